@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace TORVATIA.UI
+{
+    [Serializable]
+    class BoolSector
+    {
+    }
+}
