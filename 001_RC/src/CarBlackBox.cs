@@ -307,7 +307,7 @@ public class CarBlackBox : MonoBehaviour {
 
 			if (flyTimeTemp >= flyRewardDelayStatic) {
 				CoreData.CurrentLevel.flightTime = CoreData.CurrentLevel.flightTime <= flyTimeTemp ? flyTimeTemp : CoreData.CurrentLevel.flightTime;
-				CoreData.CurrentLevel.totalFlyTime += CoreData.CurrentLevel.flightTime;
+				CoreData.CurrentLevel.totalFlyTime += flyTimeTemp;
 			}
 
 			startFlightTime = 0f;

@@ -118,7 +118,7 @@ public class CouponsManager : BaseSDKManager
 
         if (!string.IsNullOrEmpty(www.error))
         {
-            RC.UI.MessageBox.Message = TextPresets.Coupon_expired;
+            RC.UI.MessageBox.Message = TextPresets.Get(TextPresets.Coupon_expired);
         }
     }
 

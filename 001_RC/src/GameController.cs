@@ -498,12 +498,12 @@ public class GameController : MonoBehaviour
 		// StopCoroutine by name only stops coroutines started by name, so the string form on the
 		// next lines is required; the previous pending state change is cancelled so only the
 		// latest state is handled.
-		StopCoroutine("gameSateChange");
+		StopCoroutine("IEgameSateChange");
 
 		// StartCoroutine throws on an inactive GameObject, so state changes that arrive while this
 		// object is disabled are dropped.
 		if(gameObject.activeSelf)
-			StartCoroutine("gameSateChange");
+			StartCoroutine("IEgameSateChange");
 	}
 	private void gameStateRoverBuilderMenu()
 	{

@@ -281,8 +281,8 @@ public class LevelConstructor : MonoBehaviour
             {
                 if (noiseValuesMedium[i] == noiseValuesMedium[i - 1])
                 {
-                    noiseValuesMedium[i] = (rnd2.Next (easyRegions.Length,
-                            easyRegions.Length + mediumRegions.Length)) - 1;
+                    noiseValuesMedium[i] = rnd2.Next (easyRegions.Length,
+                            easyRegions.Length + mediumRegions.Length);
                 }
             }
             noiseValues.Add (noiseValuesMedium[i]);
@@ -297,8 +297,8 @@ public class LevelConstructor : MonoBehaviour
             {
                 if (noiseValuesHard[i] == noiseValuesHard[i - 1])
                 {
-                    noiseValuesHard[i] = (rnd2.Next (easyRegions.Length + mediumRegions.Length,
-                            easyRegions.Length + mediumRegions.Length + hardRegions.Length)) - 1;
+                    noiseValuesHard[i] = rnd2.Next (easyRegions.Length + mediumRegions.Length,
+                            easyRegions.Length + mediumRegions.Length + hardRegions.Length);
                 }
             }
             noiseValues.Add (noiseValuesHard[i]);

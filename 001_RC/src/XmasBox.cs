@@ -69,7 +69,12 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			{ 
 				giftCache = UnityEngine.PlayerPrefs.GetInt("Xmas2016Gift", -1);
 			}
-			return XmasCollection.Instance.CheckGift(giftCache);
+			int checkedGift = XmasCollection.Instance.CheckGift(giftCache);
+			if (checkedGift != giftCache)
+			{
+				gift = checkedGift;
+			}
+			return checkedGift;
 		}
 		set
 		{

@@ -269,6 +269,7 @@ public class XmasCollection : MonoBehaviour
 				UnityEngine.Debug.Log("(5f3290-2) XmasCollection.genPull usefulParts.Count > 0");
 			int usefulGiftIndex = UnityEngine.Random.Range(0, usefulParts.Count);
 			pull.Add(usefulParts[usefulGiftIndex].id);
+			usefulParts.RemoveAt(usefulGiftIndex);
 		}
 
 		// E.g. one useful pick and 2 other parts gives min(3, 2) = 2, and the loop below tops the

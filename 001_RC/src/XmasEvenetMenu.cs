@@ -85,7 +85,7 @@ public class XmasEvenetMenu : MonoBehaviour
 	{
 		// Refreshes about once a second: the remainder after %= 1 keeps the sub-second drift, so a
 		// 1.3 s frame leaves 0.3 s carried over.
-		if (updateTimer > 0f)
+		if (updateTimer >= 1f)
 		{
 			updateTimerText();
 			updateTimer %= 1f;

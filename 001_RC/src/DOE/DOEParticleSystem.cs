@@ -67,9 +67,8 @@ namespace DOE
 		
 		public void DOEPlay()
 		{
-			// An idle controller resumes without a new run; TryRun is called only while already
-			// playing.
-			if(controller.IsPlaying && !controller.TryRun())
+			// Each play starts a run through TryRun, as DOERestart does.
+			if(!controller.TryRun())
 				return;
 			
 			foreach(Tween tween in tweens)

@@ -633,10 +633,10 @@ namespace RC
 			audioSource.clip = audioClip.Clip;
 
 			audioSource.volume = audioClip.Volume < 0.0f ? 0.0f : audioClip.Volume;
-			audioSource.volume = audioClip.Volume > 1.0f ? 1.0f : audioClip.Volume;
+			audioSource.volume = audioSource.volume > 1.0f ? 1.0f : audioSource.volume;
 
 			audioSource.time = startState < 0.0f ? 0.0f : startState;
-			audioSource.time = startState > audioClip.Clip.length ? 0.0f : startState;
+			audioSource.time = audioSource.time > audioClip.Clip.length ? 0.0f : audioSource.time;
 
 			audioSource.loop = false;
 
@@ -774,7 +774,7 @@ namespace RC
 				return;
 			}
 
-			AudioClipExt cl = new AudioClipExt();
+			AudioClipExt cl = null;
 
 			// continue does not stop the loop, so the last matching entry in the list wins.
 			foreach(AudioClipExt s_cl in FXClips)
@@ -837,7 +837,7 @@ namespace RC
 				return;
 			}
 
-			AudioClipExt cl = new AudioClipExt();
+			AudioClipExt cl = null;
 
 			foreach(AudioClipExt s_cl in FXClips)
 			{
@@ -902,7 +902,7 @@ namespace RC
 				return;
 			}
 
-			AudioClipExt cl = new AudioClipExt();
+			AudioClipExt cl = null;
 
 			foreach(AudioClipExt s_cl in FXClips)
 			{

@@ -113,11 +113,9 @@ namespace RC
                     // below GAME_COINS_FOR_VIDEO.
                     startBonus = Mathf.Max(CurrentLevel.Coin*CoreDataSocial.GameCoinsRewardvideoCoef, GAME_COINS_FOR_VIDEO);
                     resultBonus = (int)startBonus;
-                    // The bonus is bumped up to the next multiple of the rounder in every case
-                    // except when it sits exactly at the floor value. Because the step adds a full
-                    // rounder, an exact multiple also goes up one step. With a rounder of 50, 120
-                    // becomes 150 and 150 becomes 200, while exactly 100 stays 100.
-                    if (startBonus != GAME_COINS_FOR_VIDEO || (startBonus % GAME_COINS_FOR_VIDEO_ROUNDER) > 0)
+                    // The bonus is bumped up to the next multiple of the rounder unless it already is
+                    // one. With a rounder of 50, 120 becomes 150, while 150 and exactly 100 stay.
+                    if (startBonus != GAME_COINS_FOR_VIDEO && (startBonus % GAME_COINS_FOR_VIDEO_ROUNDER) > 0)
                     {
                         resultBonus = ((int)resultBonus / GAME_COINS_FOR_VIDEO_ROUNDER + 1) * GAME_COINS_FOR_VIDEO_ROUNDER;
                     }

@@ -732,7 +732,7 @@ namespace RC
         {
             try
             {
-                CoreDataOptions.soundEffectActive = PlayerPrefs.HasKey("SoundMusic") ? Convert.ToBoolean(PlayerPrefs.GetInt("SoundEffect")) : true;
+                CoreDataOptions.soundEffectActive = PlayerPrefs.HasKey("SoundEffect") ? Convert.ToBoolean(PlayerPrefs.GetInt("SoundEffect")) : true;
             }
             catch (Exception e)
             {

@@ -1261,7 +1261,7 @@ namespace RC
                     // Subtracts a quarter of Money truncated toward zero, so the discount rounds
                     // down and the price rounds up. 1000 becomes 750, 333 becomes 333 - 83 = 250,
                     // and 3 stays 3 because 0.75 truncates to 0.
-                    item.Money -= (int)(item.Money * 0.25);
+                    item = new CurrencyItem(item.Money - (int)(item.Money * 0.25), item.CurrencyType);
                 }
             }
             return item;

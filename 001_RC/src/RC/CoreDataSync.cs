@@ -192,7 +192,7 @@ namespace RC
             PlayerPrefs.DeleteKey("MoonChallengeLevelsStatus");
             PlayerPrefs.DeleteKey("GarageSlotState1");
             PlayerPrefs.DeleteKey("GarageSlotState2");
-            PlayerPrefs.DeleteKey("GarageSlotState");
+            PlayerPrefs.DeleteKey("GarageSlotState3");
             PlayerPrefs.DeleteKey("SeqiAP");
             PlayerPrefs.DeleteKey("MoneyiAP");
             PlayerPrefs.DeleteKey("countOfStartingGame");

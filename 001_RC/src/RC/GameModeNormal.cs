@@ -50,7 +50,7 @@ namespace RC
         {
             base.init();
             id = CoreData.GameModeId.Normal;
-            self = this;
+            if (self == null) self = this;
         }
 
         protected override void levelCompleteFirstTime (Level.Level.LevelName levelName) 

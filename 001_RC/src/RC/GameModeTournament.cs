@@ -64,15 +64,15 @@ namespace RC {
             base.init ();
             data = TourneyData;
             id = CoreData.GameModeId.Tournament;
-            // The level layout is built from the tournament seed, so every player drives the same
-            // track.
-            LevelConstructor.seed = CoreDataSocial.Tournament.tournamentData.Seed;
         }
 
         protected override void levelCompleteFirstTime(RC.Level.Level.LevelName levelName) {
         }
 
         public override AsyncOperation LoadLevel () {
+            // The level layout is built from the tournament seed, so every player drives the same
+            // track.
+            LevelConstructor.seed = CoreDataSocial.Tournament.tournamentData.Seed;
             return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync ("Tourney_1", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         }
 
@@ -91,6 +91,9 @@ namespace RC {
             if(currentMeters <= 0){
                 return;
             }
+            if (Analytics.Instance != null) {
+                Analytics.Instance.LogEventFinishTournament(CoreDataSocial.Tournament.tournamentData.Seed, CoreData.gameState, currentMeters, CoreData.CurrentLevel.totalCoinsCollected);
+            }
             if (GameCenterManager.WasInit) {
                 String id = GameCenterManager.Instance.GetUserID ();
                 if (id.Length > 0 && !id.Equals(String.Empty)){
@@ -100,9 +103,6 @@ namespace RC {
             }
             SyncManager.SendTournamentData("No name",UnityEngine.SystemInfo.deviceUniqueIdentifier,currentMeters,CoreData.CarConstructor.GetRoveZoneString());
             if (SplashDevMenu.isLogDebugInfo) Debug.Log("GameModeTournament.TournamebtLevelEnd : GC not inited, results will send fake username and id");
-            if (Analytics.Instance != null) {
-                Analytics.Instance.LogEventFinishTournament(CoreDataSocial.Tournament.tournamentData.Seed, CoreData.gameState, currentMeters, CoreData.CurrentLevel.totalCoinsCollected);
-            }
         }
 
         public override void ChallengeMissionOnEnable () {

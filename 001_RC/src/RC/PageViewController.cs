@@ -183,8 +183,7 @@ namespace RC
       gameObject.SetActive( true );
       foreach( var item in pageDots )
       {
-        // Only the sprite component is destroyed, not its GameObject.
-        Destroy( item );
+        Destroy( item.gameObject );
       }
       pageDots.Clear();
 

@@ -161,11 +161,11 @@ namespace RC
         /// </summary>
         private void AllAssetWasLoadedReaction()
         {
+            // The saved queue is loaded first, so a task completed during the connect calls below
+            // is added to it.
+            loadNotShowedTasks();
             connectToAllTrophyTask();
             connectToAllTrophy();
-            // This replaces the in-memory queue with the saved one. Any task completed during the
-            // connect calls above is dropped from memory, although it was already saved.
-            loadNotShowedTasks();
         }
 
         /// <summary>

@@ -170,6 +170,7 @@ namespace RC
             this.url = url;
             this.rawData = rawData;
             this.specialData = specialData;
+            countOfTry = 0;
             State = PostState.active;
 
             gameObject.SetActive(true);

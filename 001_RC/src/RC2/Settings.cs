@@ -193,7 +193,7 @@ namespace RC2
 			// install-hours window, after any purchase receipt or in-app purchase, while the
 			// BlockAd alarm is running, or when interstitials are off or no stop-ads video is
 			// loaded. The button is only ever turned off here, never back on.
-			if ((CoreData.MainData.CountOfStartingGame <= CoreDataSocial.AdBeforeStartsIteration && CoreData.TimeAfterInstall.Hours < CoreDataSocial.AdBeforeHours) || PlayerPrefs.GetInt("TransactionReceiptIndex", 0) > 0 || CoreData.MainData.SeqiAP > 0 || GlobalTimeCounter.AlarmIsActive("BlockAd") || !MobMediationSDK.IsInterstitialActive || !MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.stopADS))
+			if ((CoreData.MainData.CountOfStartingGame <= CoreDataSocial.AdBeforeStartsIteration && CoreData.TimeAfterInstall.TotalHours < CoreDataSocial.AdBeforeHours) || PlayerPrefs.GetInt("TransactionReceiptIndex", 0) > 0 || CoreData.MainData.SeqiAP > 0 || GlobalTimeCounter.AlarmIsActive("BlockAd") || !MobMediationSDK.IsInterstitialActive || !MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.stopADS))
 			{
 				if (SplashDevMenu.isLogDebugInfo)
 				{

@@ -111,7 +111,7 @@ namespace RC2
                 // Only the transitions listed below are allowed; any other logs a warning and
                 // returns before the subscribe switch, so the new state is stored but has no
                 // handlers.
-                if ((lastStatus == TournamentsStatus.Start || lastStatus == TournamentsStatus.Unavailable || lastStatus == TournamentsStatus.Available) &&
+                if ((lastStatus == TournamentsStatus.Start || lastStatus == TournamentsStatus.Unavailable || lastStatus == TournamentsStatus.Available || lastStatus == TournamentsStatus.TryPlay) &&
                     value == TournamentsStatus.Wait)
                 {
                     playButton.gameObject.SetActive(false);

@@ -48,9 +48,8 @@ namespace RC.CarElement
           WheelJoint2D wheelJoint2D = allWheelJoints[index];
           num += ((Joint2D) wheelJoint2D).connectedBody.angularVelocity;
         }
-        // Divides by one less than the joint count, so with four joints whose bodies each spin at
-        // 30 this returns 120 / 3 = 40; a single joint divides by zero.
-        return num / (float) (allWheelJoints.Length - 1);
+        // The mean over all joints: four joints whose bodies each spin at 30 give 30.
+        return num / (float) allWheelJoints.Length;
       }
     }
 

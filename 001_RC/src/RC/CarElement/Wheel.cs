@@ -101,9 +101,8 @@ namespace RC.CarElement
                 if (collision.contacts.Length > 0)
                 {
                     dirtEmitTransform.position = collision.contacts[0].point;
-                    // This checks the wheel's own collider tag (otherCollider), not the surface it
-                    // hit.
-                    if (collision.contacts[0].otherCollider.transform.tag.Equals(TagPresets.Snow))
+                    // This checks the tag of the surface the wheel hit.
+                    if (collision.contacts[0].collider.transform.tag.Equals(TagPresets.Snow))
                     {
                         // The material is swapped only when the surface type changes, so the
                         // renderer is not reassigned every frame.

@@ -470,9 +470,8 @@ namespace RC.MiniGame
 				if (gameEvent.CurrentEventTarget == GameEvent.EventTarget.Roulette
 					&& gameEvent.CurrentEventType == GameEvent.EventType.DoubleCount)
 				{
-					// During a DoubleCount roulette event the amount is replaced by 2, whatever
-					// was passed in.
-					newSpins = 2;
+					// During a DoubleCount roulette event the amount is doubled.
+					newSpins *= 2;
 				}
 			}
 			Debug.LogFormat("MiniGames.addSpin (3f3bfe-4) : newSpins : {0}", newSpins);
@@ -865,7 +864,7 @@ namespace RC.MiniGame
 				for (int i = 0; i < 4; i++)
 				{
 					// Four random picks may repeat, so one to four lamps light up.
-					lamps[UnityEngine.Random.Range(0, lamps.Length - 1)].SetSprite(spriteIds[1]);
+					lamps[UnityEngine.Random.Range(0, lamps.Length)].SetSprite(spriteIds[1]);
 				}
 				yield return new WaitForSeconds(duration);
 			}

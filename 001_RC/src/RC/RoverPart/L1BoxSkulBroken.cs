@@ -36,8 +36,8 @@ namespace RC.RoverPart
                 if (_coll[i].attachedRigidbody != null)
                 {
                     // Force is scaled by mass, so light and heavy bodies get the same
-                    // acceleration; relative force applies it in the body's local axes.
-                    _coll[i].attachedRigidbody.AddRelativeForce(_direction * _coll[i].attachedRigidbody.mass * RoverPartsExplosionForce);
+                    // acceleration; it is applied in world axes, away from the box.
+                    _coll[i].attachedRigidbody.AddForce(_direction * _coll[i].attachedRigidbody.mass * RoverPartsExplosionForce);
                 }
             }
         }

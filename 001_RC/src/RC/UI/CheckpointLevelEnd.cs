@@ -170,7 +170,7 @@ namespace RC.UI
             //Load count of active parts
             RoverImpact.countOfActivePart = new System.Collections.Generic.Dictionary<CoreDataShop.PartType, int>(RoverImpact.checkPointSavedcountOfActivePart);
             //Highlight button turbo
-            if (RoverImpact.GetCountOfActivePart(CoreDataShop.PartType.turbine) > 0 && levelParam.turboIsActivated == false)
+            if (RoverImpact.GetCountOfActivePart(CoreDataShop.PartType.jet) > 0 && levelParam.turboIsActivated == false)
                 CarController.btnJetState = CarController.BtnJetState.Normal;
             CoreData.gameMode.ReturnToGame();
             // Incremented after ReturnToGame, so code run inside ReturnToGame still sees the old

@@ -97,7 +97,7 @@ namespace RC.UI
                 GameController.Instance.StartCoroutine(GameController.Instance.showSplashLevelEnd());
             }
             if (SDK.Analytics.Instance != null)
-                SDK.Analytics.Instance.LogEventFinishWatchAd(levelEnded.ToString(), "rewarded", "refuel", 0);
+                SDK.Analytics.Instance.LogEventFinishWatchAd(levelEnded.splashName.ToString(), "rewarded", "refuel", 0);
 
             // These flags make the level end treat this video as already used.
             CoreData.CurrentLevel.alreadyActiveVideo = true;

@@ -192,14 +192,13 @@ namespace RC.UI
             set
             {
                 // When a splash is already on top, or there is no controller yet, the message is
-                // stored for ShowOffer. Otherwise the currently stored message is shown, not the
-                // new value.
+                // stored for ShowOffer. Otherwise the new message is shown.
                 if (SplashController.Instance == null || SplashController.Instance.GetTopSplash() != null)
                 {
                     MessageBox.messageCache = value;
                     return;
                 }
-                MessageBox.instance.showMessageBox(MessageBox.messageCache);
+                MessageBox.instance.showMessageBox(value);
             }
         }
 

@@ -207,8 +207,7 @@ namespace RC.UI
             }
             set
             {
-                // The discount writes into the passed CurrencyItem itself, not a copy, so the
-                // caller's object is reduced too.
+                // The discount is written into a copy, so the caller's object keeps its price.
                 var valuecache = value;
 
                 if (valuecache != null)
@@ -229,7 +228,7 @@ namespace RC.UI
                             {
                                 // Removes a quarter, truncated toward zero: 99 becomes 99 - 24 =
                                 // 75, and 3 becomes 3 - 0 = 3.
-                                valuecache.Money -= (int)(valuecache.Money * 0.25);
+                                valuecache = new CurrencyItem(valuecache.Money - (int)(valuecache.Money * 0.25), valuecache.CurrencyType);
                             }
                         }
                     }

@@ -39,6 +39,7 @@ namespace RC.UI
 
         protected override void OnDisable()
         {
+            base.OnDisable();
             btn_open.OnButtonClick -= openAction;
         }
 

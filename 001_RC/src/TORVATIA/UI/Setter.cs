@@ -122,9 +122,7 @@ namespace TORVATIA.UI
                     ExperienceManager.Level += val;
                     break;
                 case SPIN://spin
-                    // Spins take the typed value for plus too, and minus sets it to the negated
-                    // value, unlike the other types which add.
-                    CoreData.SpinsAvailable = val;
+                    CoreData.SpinsAvailable += val;
                     break;
                 case ATTEMPTS://attempts
                     CoreData.GameModes.Moon.ChallengeData.Attempts += val;
