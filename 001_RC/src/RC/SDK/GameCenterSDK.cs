@@ -3,8 +3,10 @@ using UnityEngine;
 namespace RC.SDK
 {
     /// <summary>
-    /// Static facade over GameCenterManager. Until the user is signed in, the id and name read ""
-    /// and achievements, board values and the Game Center screens are skipped.
+    /// Static facade over GameCenterManager. Every call goes to the manager once it exists, signed
+    /// in or not: the id and name then read what Social's local user holds ("" while signed out),
+    /// and reports go to Social, which refuses them while signed out. Without a manager the id and
+    /// name read "" and the other calls do nothing.
     /// </summary>
     public class GameCenterSDK : BaseSDK
     {
@@ -61,39 +63,39 @@ namespace RC.SDK
 
         public static string GetUserID()
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 return GameCenterManager.Instance.GetUserID();
             return string.Empty;
         }
 
         public static string GetUserName()
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 return GameCenterManager.Instance.GetUserName();
             return string.Empty;
         }
 
         public static void SetAchievements(float percent, CoreDataSocial.Achievements achievement)
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 GameCenterManager.Instance.SetAchievements(percent, achievement);
         }
 
         public static void SetBoardValue(double time, Level.Level.LevelName levelName)
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 GameCenterManager.Instance.SetBoardValue(time, levelName);
         }
 
         public static void OpenDefBoard()
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 GameCenterManager.Instance.OpenDefBoard();
         }
 
         public static void OpenAchievements()
         {
-            if (GameCenterManager.WasInit)
+            if (GameCenterManager.Instance != null)
                 GameCenterManager.Instance.OpenAchievements();
         }
     }
