@@ -48,7 +48,6 @@ namespace RC.SDK.AdNetwork
 			}
 
 			bool useTestMode = false;
-			// The Android wrapper needs the device's Java plugin; elsewhere the game's own fake stands in.
 			this.unityAds = Application.platform == RuntimePlatform.Android ? (UnityAds.IUnityAds)new UnityAds.UnityAdsAndroid() : new UnityAds.UnityAdsFake();
 			this.unityAds.AdStarted += OnAdStarted;
 			this.unityAds.AdReady += OnAdReady;
