@@ -48,7 +48,7 @@ namespace RC.SDK.AdNetwork
 			}
 
 			bool useTestMode = false;
-			this.unityAds = new UnityAds.UnityAdsAndroid();
+			this.unityAds = Application.platform == RuntimePlatform.Android ? (UnityAds.IUnityAds)new UnityAds.UnityAdsAndroid() : new UnityAds.UnityAdsFake();
 			this.unityAds.AdStarted += OnAdStarted;
 			this.unityAds.AdReady += OnAdReady;
 			this.unityAds.AdFinished += OnAdFinished;
