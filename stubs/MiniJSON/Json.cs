@@ -71,7 +71,7 @@ namespace MiniJSON
                         return reader.Value;
                     }
                     // Integers beyond long come back as doubles, like MiniJSON's fallback parse.
-                    return Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
+                    return double.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                 case JsonToken.Float:
                     return Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
                 case JsonToken.String:
