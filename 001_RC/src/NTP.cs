@@ -1,4 +1,4 @@
-using TORVATIA.UI;
+using RC.UI;
 using System;
 using System.Collections;
 using System.Diagnostics;

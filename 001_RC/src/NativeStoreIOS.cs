@@ -1,4 +1,4 @@
-using TORVATIA.UI;
+using RC.UI;
 using UnityEngine;
 
 public class NativeStoreIOS : BaseSDKManager

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using TORVATIA;
-using TORVATIA.UI;
+using RC;
+using RC.UI;
 using UnityEngine;
 
 /// <summary>

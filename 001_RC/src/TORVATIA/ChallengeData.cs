@@ -2,11 +2,11 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using TORVATIA.SDK;
-using TORVATIA.UI;
-using TORVATIA.Currency;
+using RC.SDK;
+using RC.UI;
+using RC.Currency;
 
-namespace TORVATIA
+namespace RC
 {
 	/// <summary>
 	/// Данные, соответсвующие режиму Не Твоя Луна.
@@ -196,10 +196,10 @@ namespace TORVATIA
 
 		public int AttemptsSmallIcon { get { return 3; }}
 
-		public TORVATIA.Currency.CurrencyItem AttemptsPrice 
+		public RC.Currency.CurrencyItem AttemptsPrice 
 		{
 			get {
-				return new TORVATIA.Currency.CurrencyItem(DailyLivePrice, CurrencyType.CRYSTALS);
+				return new RC.Currency.CurrencyItem(DailyLivePrice, CurrencyType.CRYSTALS);
 			}
 		}
 

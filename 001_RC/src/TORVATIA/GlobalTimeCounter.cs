@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TORVATIA.UI;
+using RC.UI;
 using UnityEngine;
 
 /* НУЖНО ДЛЯ ПОСЧИТЫВАНИЯ АЛАРМОВ В ФОНОВОМ РЕЖИМЕ */
-namespace TORVATIA {
+namespace RC {
   /// <summary>
   /// Keeps alarms, stopwatches and timers counting across pauses and app closes by saving state to
   /// PlayerPrefs and adding the time spent away on reload. All collections are static, so only one

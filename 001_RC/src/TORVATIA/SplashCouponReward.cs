@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using TORVATIA.DataItem;
-using TORVATIA.UI;
+using RC.DataItem;
+using RC.UI;
 using UnityEngine;
 using MiniJSON;
 
-namespace TORVATIA
+namespace RC
 {
     /// <summary>
     /// Popup showing the single reward of a coupon. Only one reward container is visible at a time.
@@ -21,7 +21,7 @@ namespace TORVATIA
         [SerializeField]
         private tk2dTextMesh annotationMesh = null;
         [SerializeField]
-        private TORVATIA.UI.SimpleBtn btnClose = null;
+        private RC.UI.SimpleBtn btnClose = null;
 
         [SerializeField]
         private GameObject spinsContainer = null;

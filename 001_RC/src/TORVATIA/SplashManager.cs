@@ -1,6 +1,6 @@
 using UnityEngine;
     
-namespace TORVATIA
+namespace RC
 {
     public class SplashManager : BaseSDKManager
     {
@@ -91,7 +91,7 @@ namespace TORVATIA
 
         private void TryOpenSplash()
         {
-            TORVATIA.UI.SplashLevelUp spLvlUp = SplashController.Instance.splashLevelUp;
+            RC.UI.SplashLevelUp spLvlUp = SplashController.Instance.splashLevelUp;
 
             if (spLvlUp.CanOpenSplash())
             {
@@ -124,7 +124,7 @@ namespace TORVATIA
         }
         private void InitSplashManager()
         {
-            if (TORVATIA.UI.SplashDevMenu.isLogDebugInfo)
+            if (RC.UI.SplashDevMenu.isLogDebugInfo)
             {
                 Debug.Log("SplashManager.InitSplashManager");
             }

@@ -1,9 +1,9 @@
 using System;
-using TORVATIA.DataItem.ConfigDataPacket;
-using TORVATIA.UI;
+using static RC.DataItem.ConfigDataPacket;
+using RC.UI;
 using UnityEngine;
 
-namespace TORVATIA.Currency
+namespace RC.Currency
 {
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
 	/// <summary>
 	/// Tracks visibility itself so Show and Hide run their actions only on a real state change;
 	/// repeated calls do nothing.

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     [Serializable]
     class BoolSector

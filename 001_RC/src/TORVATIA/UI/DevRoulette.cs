@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-namespace TORVATIA.UI {
+namespace RC.UI {
 	[System.Serializable]
 	public class DevRoulette {
 

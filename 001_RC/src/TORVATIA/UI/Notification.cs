@@ -1,8 +1,8 @@
-using TORVATIA.SDK;
+using RC.SDK;
 using System;
 using UnityEngine;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     [Serializable]
     class Notification

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-namespace TORVATIA.UI
+namespace RC.UI
 {
     [Serializable]
     class Setter
@@ -110,10 +110,10 @@ namespace TORVATIA.UI
             switch (_type)
             {
                 case COINS://coins
-                    TORVATIA.Currency.CurrencyManager.GetCurrency(TORVATIA.Currency.CurrencyType.COINS).AddMoney(val);
+                    RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.COINS).AddMoney(val);
                     break;
                 case CRYSTALS://cristals
-                    TORVATIA.Currency.CurrencyManager.GetCurrency(TORVATIA.Currency.CurrencyType.CRYSTALS).AddMoney(val);
+                    RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS).AddMoney(val);
                     break;
                 case XP://xp
                     ExperienceManager.AddExperience(new ExperienceItem(val), ExperienceManager.REASON_OF_CHANGE.dev.ToString());
@@ -194,10 +194,10 @@ namespace TORVATIA.UI
             switch (_type)
             {
                 case COINS://coins
-                    TORVATIA.Currency.CurrencyManager.GetCurrency(TORVATIA.Currency.CurrencyType.COINS).SetBalance(_value);
+                    RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.COINS).SetBalance(_value);
                     break;
                 case CRYSTALS://cristals
-                    TORVATIA.Currency.CurrencyManager.GetCurrency(TORVATIA.Currency.CurrencyType.CRYSTALS).SetBalance(_value);
+                    RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS).SetBalance(_value);
                     break;
                 case XP://xp
                     ExperienceManager.SetExperience(new ExperienceItem(_value));

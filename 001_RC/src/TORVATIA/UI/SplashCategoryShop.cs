@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using TORVATIA.DataItem;
+using RC.DataItem;
 using UnityEngine;
-namespace TORVATIA.UI
+namespace RC.UI
 {
     /// <summary>
     /// Shop screen of category tiles; each tile shows how many items of its category the player can

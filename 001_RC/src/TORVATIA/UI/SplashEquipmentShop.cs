@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using TORVATIA.DataItem;
-using TORVATIA.Props;
+using RC.DataItem;
 using UnityEngine;
 using System.Collections;
-using TORVATIA.Currency;
+using RC.Currency;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     public class SplashEquipmentShop : SplashShopBase
     {

@@ -1,11 +1,10 @@
 using DG.Tweening;
-using TORVATIA.Props;
-using TORVATIA.DataItem;
-using TORVATIA.Currency;
+using RC.DataItem;
+using RC.Currency;
 using UnityEngine;
 using System.Collections.Generic;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     public class SplashForPack : SplashBase
     {

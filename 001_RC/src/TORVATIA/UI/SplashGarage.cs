@@ -1,6 +1,6 @@
-using TORVATIA.DataItem;
+using RC.DataItem;
 using UnityEngine;
-namespace TORVATIA.UI
+namespace RC.UI
 {
     /// <summary>
     /// Garage popup that only has a close button; its SetContent overloads do nothing.

@@ -1,10 +1,10 @@
 using DG.Tweening;
-using TORVATIA.Currency;
-using TORVATIA.DataItem;
-using TORVATIA.SDK;
+using RC.Currency;
+using RC.DataItem;
+using RC.SDK;
 using UnityEngine;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
     public class SplashGiveGift : SplashBase
     {
         [SerializeField]
@@ -60,7 +60,7 @@ namespace TORVATIA.UI {
             }
 
             // Spends the whole token balance as a gift purchase, then disables the token currency.
-            TORVATIA.Currency.CurrencyManager.BuyItem(CurrencyManager.GetCurrency(CurrencyType.TOKENS).BalanceItem, CurrencyManager.REASON_OF_CHANGE.buy_gift);
+            RC.Currency.CurrencyManager.BuyItem(CurrencyManager.GetCurrency(CurrencyType.TOKENS).BalanceItem, CurrencyManager.REASON_OF_CHANGE.buy_gift);
 
             CurrencyManager.GetCurrency(CurrencyType.TOKENS).DisableCurrency();
             base.CloseSplash();

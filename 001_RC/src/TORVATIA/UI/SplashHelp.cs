@@ -1,8 +1,7 @@
-using TORVATIA.Utils;
 using UnityEngine;
-using TORVATIA.SDK;
+using RC.SDK;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     public class SplashHelp : SplashBase
     {

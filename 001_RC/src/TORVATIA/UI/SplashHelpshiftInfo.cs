@@ -1,8 +1,7 @@
 using UnityEngine;
-using TORVATIA.Screens;
-using TORVATIA.SDK;
+using RC.SDK;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
     public class SplashHelpshiftInfo : SplashBase
     {
         #region Inspector Values

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
 	/// <summary>
 	/// Tooltip text followed by a translated on/off word that follows the state of a BtnOnOff.
 	/// </summary>

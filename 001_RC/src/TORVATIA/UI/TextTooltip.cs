@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
 	public class TextTooltip : BaseTooltip {
 	    [SerializeField]
 		protected tk2dTextMesh tooltipMesh;

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using TORVATIA.Animation;
 
-namespace TORVATIA.UI {
+namespace RC.UI {
 	public class UIDirection {
 	    public static Dictionary<UIGrowthDirection, Vector3> DirectionDelta
 	    = new Dictionary<UIGrowthDirection, Vector3>() {

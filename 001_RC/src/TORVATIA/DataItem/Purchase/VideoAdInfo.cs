@@ -1,12 +1,12 @@
 using UnityEngine;
 
-using TORVATIA.SDK;
-using TORVATIA.SDK.AdNetwork;
-using TORVATIA.Currency;
-using TORVATIA.UI;
-using Metrix = TORVATIA.SDK.Analytics;
+using RC.SDK;
+using RC.SDK.AdNetwork;
+using RC.Currency;
+using RC.UI;
+using Metrix = RC.SDK.Analytics;
 
-namespace TORVATIA.DataItem.Purchase
+namespace RC.DataItem.Purchase
 {
 	public class VideoAdInfo : PurchaseInfo
         {

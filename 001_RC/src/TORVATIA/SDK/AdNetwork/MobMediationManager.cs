@@ -1,10 +1,10 @@
-using TORVATIA.UI;
+using RC.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 
-namespace TORVATIA.SDK.AdNetwork
+namespace RC.SDK.AdNetwork
 {
     /// <summary>
     /// Singleton kept across scenes. It picks one ad network by weight once per session, gates
