@@ -6,7 +6,7 @@ using UnityEngine.Events;
 /// Copies every DOEAnimation from the template object onto each button and counts running tweens to
 /// fire OnComplate once.
 /// </summary>
-public class DOTweenExtendedGeneratorManager : DOEAbstractManager, IDOEExecutable
+public class DOTweenExtendedGeneratorManager : MonoBehaviour, DOEAbstractManager, IDOEExecutable
 {
     [SerializeField]
     GameObject[] buttons;
@@ -18,19 +18,19 @@ public class DOTweenExtendedGeneratorManager : DOEAbstractManager, IDOEExecutabl
     DOEAnimation[] animButtons;
 
     DOEAbstractManager sourceCache;
-    public override DOEAbstractManager Source
+    public DOEAbstractManager Source
     {
         get { return sourceCache; }
         set { sourceCache = value; }
     }
 
     int countOfPlayingDOECache;
-    public override int CountOfPlayingDOE
+    public int CountOfPlayingDOE
     {
         get { return countOfPlayingDOECache; }
     }
 
-    public override bool IsPlaying
+    public bool IsPlaying
     {
         get { return countOfPlayingDOECache > 0; }
     }
@@ -82,11 +82,11 @@ public class DOTweenExtendedGeneratorManager : DOEAbstractManager, IDOEExecutabl
         }
     }
 
-    public override void DOEStarted(IDOEExecutable executable)
+    public void DOEStarted(IDOEExecutable executable)
     {
         countOfPlayingDOECache++;
     }
-    public override void DOEStoped(IDOEExecutable executable)
+    public void DOEStoped(IDOEExecutable executable)
     {
         // An extra stop call is logged and the counter is held at zero instead of going negative.
         if (countOfPlayingDOECache <= 0)
@@ -106,7 +106,7 @@ public class DOTweenExtendedGeneratorManager : DOEAbstractManager, IDOEExecutabl
             }
         }
     }
-    public override void ManagerOfDOEExecutableChanged(IDOEExecutable executable)
+    public void ManagerOfDOEExecutableChanged(IDOEExecutable executable)
     {
         // A tween moving to another manager counts as stopped here.
         DOEStoped(executable);
