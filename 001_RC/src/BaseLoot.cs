@@ -1,6 +1,6 @@
 using DG.Tweening;
 using RC;
-using RC.CoreData;
+using static RC.CoreData;
 using RC.DataItem;
 using System;
 using System.Collections;

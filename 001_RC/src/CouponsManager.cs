@@ -3,7 +3,6 @@ using RC;
 using RC.DataItem;
 using RC.UI;
 using UnityEngine;
-using ZergRush.CloudDataStorage;
 
 /// <summary>
 /// Tracks one coupon at a time in activeCoupon.

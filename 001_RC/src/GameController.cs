@@ -7,7 +7,6 @@ using DG.Tweening;
 using Ease = DG.Tweening.Ease;
 using System;
 using System.Collections.Generic;
-using ShopApiSDK;
 using RC.Currency;
 using RC.SDK;
 using RC.UI;

@@ -1,7 +1,8 @@
+using RC;
 using RC.UI;
-using RC.CoreData;
+using static RC.CoreData;
 using UnityEngine;
-using RC.CoreDataShop;
+using static RC.CoreDataShop;
 using RC.Currency;
 
 /// <summary>

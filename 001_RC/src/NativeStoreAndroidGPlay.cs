@@ -1,11 +1,11 @@
 using System;
 using RC.SDK;
 using RC.UI;
-using RC.Text;
+using RC;
 using UnityEngine;
-using RC.CoreData;
+using static RC.CoreData;
 using RC.DataItem;
-using RC.MapObject;
+using static RC.CoreDataShop;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using RC.RoverPart;

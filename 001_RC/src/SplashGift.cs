@@ -4,10 +4,8 @@ using UnityEngine;
 using RC;
 using RC.DataItem;
 using RC.UI;
-using RC.DataItem.ParamDataClasses;
 using RC.Currency;
 using RC2;
-using Metrica;
 using RC.RoverPart;
 
 /// <summary>

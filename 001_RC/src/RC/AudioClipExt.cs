@@ -1,7 +1,6 @@
 using System;
 using RC.UI;
 using UnityEngine;
-using ZergRush.CloudDataStorage;
 
 namespace RC
 {

@@ -7,7 +7,6 @@ using RC;
 using RC.DataItem;
 using RC.MiniGame;
 using RC.UI;
-using RC.Managers; 
 
 namespace RC
 {

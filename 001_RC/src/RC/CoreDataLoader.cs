@@ -7,7 +7,6 @@ namespace RC
     using RC.Currency;
     using RC.DataItem;
     using RC.DataItem.Purchase;
-    using RC.Management;
     using RC.RoverPart;
     using RC.UI;
     using UnityEngine;

@@ -1,13 +1,9 @@
 using RC.UI;
-using com.ootii.Messages;
-using RC.Build;
 using RC.RoverPart;
 using RC.SDK;
 using RC.SDK.AdNetwork;
 using RC.Currency;
-using RC.UI.DevMenu;
-using com.ootii.Messages;
-using CoreData;
+using static RC.CoreData;
 namespace RC
 {
     /// <summary>

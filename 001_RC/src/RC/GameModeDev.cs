@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RC.Challenges.Tournaments;
 using RC.Currency;
 using RC.UI;
 using RC.RoverPart;

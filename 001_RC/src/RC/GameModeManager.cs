@@ -1,11 +1,9 @@
 using System;
-using CoreData;
+using static RC.CoreData;
 using RC.RoverPart;
 using RC.DataItem;
 using DG.Tweening;
 using RC.UI;
-using com.ootii.Messages;
-using Priveza;
 using RC.Currency;
 
 namespace RC

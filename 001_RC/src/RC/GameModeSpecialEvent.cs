@@ -6,13 +6,12 @@ using RC.UI;
 using RC.Level;
 using RC.DataItem;
 using RC.SDK;
-using RC2.UI;
-using TextPresets = RC2.TextPresets;
-using CoreData = RC2.CoreData;
-using CoreDataOptions = RC2.CoreDataOptions;
-using CoreDataShop = RC2.CoreDataShop;
-using CoreDataLoader = RC2.CoreDataLoader;
-using CoreDataSaver = RC2.CoreDataSaver;
+using TextPresets = global::TextPresets;
+using CoreData = RC.CoreData;
+using CoreDataOptions = RC.CoreDataOptions;
+using CoreDataShop = RC.CoreDataShop;
+using CoreDataLoader = RC.CoreDataLoader;
+using CoreDataSaver = RC.CoreDataSaver;
 
 namespace RC {
     /// <summary>
@@ -225,7 +224,7 @@ namespace RC {
         }
         #region GameMode path
         public override void OnEnable () {
-            RC2.CoreDataOptions.EveryplayActive = false;
+            RC.CoreDataOptions.EveryplayActive = false;
         }
 
         public override AsyncOperation LoadLevel () {

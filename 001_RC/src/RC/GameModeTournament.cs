@@ -3,15 +3,13 @@ using System;
 using RC2;
 using RC.DataItem;
 using RC.UI;
-using RC.Coin;
 using RC.Level;
 using RC.SDK;
-using RC2.UI;
-using CoreData = RC2.CoreData;
-using CoreDataShop = RC2.CoreDataShop;
-using CoreDataLoader = RC2.CoreDataLoader;
-using CoreDataSaver = RC2.CoreDataSaver;
-using CoreDataSocial = RC2.CoreDataSocial;
+using CoreData = RC.CoreData;
+using CoreDataShop = RC.CoreDataShop;
+using CoreDataLoader = RC.CoreDataLoader;
+using CoreDataSaver = RC.CoreDataSaver;
+using CoreDataSocial = RC.CoreDataSocial;
 
 namespace RC {
     /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using RC.DataItem;
 using RC.UI;
 using RC2;
-using SceneSwitcher = RC.UI.SceneSwitcher;
 
 namespace RC{
 	/// <summary>

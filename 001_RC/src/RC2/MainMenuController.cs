@@ -1,7 +1,7 @@
 using System;
 using RC;
 using RC.DataItem;
-using RC.GameModeDailyChallenges;
+using static RC.GameModeDailyChallenges;
 using RC.RoverPart;
 using RC.SDK;
 using RC.UI;

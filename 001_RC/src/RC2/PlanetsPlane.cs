@@ -3,7 +3,6 @@ namespace RC2
     using UnityEngine;
     using RC;
     using RC.UI;
-    using RC2.UI;
     using RC.Level;
     using Events = UnityEngine.Events;
     

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-using CustomAssets;
 using RC;
 using RC.Level;
 

@@ -1,7 +1,6 @@
 namespace RC2
 {
     using RC;
-    using RC2.UI;
     using RC.SDK;
     using UnityEngine;
     

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DragAndDrop;
 using UnityEngine;
-using Sleipnir;
 using RC.CarElement;
-using RC.CarElement.Menu.View;
 using RC.UI;
 
 namespace RC.DataItem

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Data;
 using RC.Currency;
 using RC.DataItem;
 

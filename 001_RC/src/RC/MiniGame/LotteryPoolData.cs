@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RC.PoolingSystem;
 using System.Collections.Generic;
 using RC;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RC.InAppBilling;
 using RC.Level;
 using RC.DataItem;
 

@@ -1,12 +1,7 @@
-using MB.UI;
-using RC.CoreTutor;
 using RC.Currency;
 using RC.DataItem;
-using RC.Level.Modes;
-using RC.Plot;
 using RC.RoverPart;
 using RC.SDK;
-using RC.UI.ConfigData;
 using System;
 using UnityEngine;
 

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using DG.Tweening;
-using DarkTonic.MasterAudio;
-using I2.Loc;
 
 using RC.DataItem;
-using RC.DataItem.NetworkData;
 using RC.DataItem.Purchase;
 using RC.SDK;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using DG.Tweening;
 
-using RC.Backend;
 using RC.DataItem;
 
 using RC2;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using RC.UI;
-using Prime31;
 using RC.DataItem.Purchase;
-using RC.Player;
-using UnityStore;
+using RC2;
 using RC.DataItem;
 using RC.SDK;
 

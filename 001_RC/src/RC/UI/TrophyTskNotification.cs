@@ -1,5 +1,4 @@
 using UnityEngine;
-using RC.Data;
 using RC.DataItem;
 
 namespace RC.UI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RC.Data;
 using RC.Currency;
 using RC2;
 

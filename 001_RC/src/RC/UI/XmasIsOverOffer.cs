@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using RC.Data;
 using RC.Currency;
 using RC.DataItem;
 

@@ -1,5 +1,5 @@
-using MobMediationManager;
-using MobMediationSDK;
+using static RC.SDK.AdNetwork.MobMediationManager;
+using static RC.SDK.MobMediationSDK;
 using UnityEngine;
 
 namespace RC.SDK.AdNetwork
