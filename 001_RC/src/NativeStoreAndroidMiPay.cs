@@ -9,6 +9,7 @@ using RC.DataItem.Purchase;
 using UnityEngine.Store;
 
 using RC.SDK;
+using RoverPart = RC.RoverPart;
 
 /// <summary>
 /// Unity Channel store front. It logs in through StoreService, initializes Unity IAP with the

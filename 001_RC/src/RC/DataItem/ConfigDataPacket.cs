@@ -40,7 +40,7 @@ namespace RC.DataItem
         {
             [JsonProperty (PropertyName = "type", Required = Required.Always)]
             [JsonConverter(typeof(StringEnumConverter))]
-            public RC.DataItem.CoreDataShop.PartType partType;
+            public RC.CoreDataShop.PartType partType;
             [JsonProperty (PropertyName = "id", Required = Required.Always)]
             public int id;
             /// <summary>
@@ -51,7 +51,7 @@ namespace RC.DataItem
             public float inShopPosition;
             [JsonProperty (PropertyName = "part_of_event", Required = Required.Always)]
             [JsonConverter(typeof(StringEnumConverter))]
-            public RC.DataItem.CoreDataShop.GameSpecialEvents partOfEvent;
+            public RC.CoreDataShop.GameSpecialEvents partOfEvent;
             /// <summary>
             /// Parts take a list of prices, so one part can have several prices in different
             /// currencies. Equipment, by contrast, takes exactly one.
@@ -74,7 +74,7 @@ namespace RC.DataItem
             public float inShopPosition;
             [JsonProperty (PropertyName = "equipment_of_event", Required = Required.Always)]
             [JsonConverter(typeof(StringEnumConverter))]
-            public RC.DataItem.CoreDataShop.GameSpecialEvents equipmentOfEvent;
+            public RC.CoreDataShop.GameSpecialEvents equipmentOfEvent;
             /// <summary>
             /// The JSON key is plural, but the value is a single object. A JSON array under
             /// "buy_prices" fails to deserialize into CurrencyConfigItem.
@@ -105,7 +105,7 @@ namespace RC.DataItem
             [JsonProperty (PropertyName = "user_level_unlock", Required = Required.Always)]
             public int userLevelUnlocked;
             [JsonProperty (PropertyName = "exclude_parts", Required = Required.Always)]
-            public List<DataItem.CoreDataShop.PartType> excludeParts = new List<DataItem.CoreDataShop.PartType>();
+            public List<CoreDataShop.PartType> excludeParts = new List<CoreDataShop.PartType>();
         }
 
         public class LotteryConfigData
