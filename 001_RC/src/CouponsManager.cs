@@ -140,7 +140,7 @@ public class CouponsManager : BaseSDKManager
 
             switch (coupon.State)
             {
-                case Coupon.CouponState.Succes:
+                case Coupon.CouponState.Enable:
                     {
                         if (SplashDevMenu.isLogDebugInfo)
                             Debug.Log("CouponsManager.couponCallbackReaction : sendCongratulationsMessage: " + coupon.CouponData);

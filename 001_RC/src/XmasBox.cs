@@ -101,7 +101,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			switch (statCache)
 			{
 				case BoxStats.Empty:
-					if (targetPageId != Pages.Id.none)
+					if (targetPageId != Pages.Id.None)
 					{
 						buyBtn.OnClick -= pressButton;
 					}
@@ -121,7 +121,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			{
 				case BoxStats.Empty:
 					pulseTween = null;
-					if (targetPageId == Pages.Id.none)
+					if (targetPageId == Pages.Id.None)
 					{
 						hideBuyBtnContainer();
 					}
@@ -257,7 +257,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			}
 		}
 
-		if (targetPageId == Pages.Id.none)
+		if (targetPageId == Pages.Id.None)
 		{
 			switcher.Switch(1);
 		}
@@ -382,7 +382,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 		
 		gift = collection.GenGift();
 
-		if (targetPageId != Pages.Id.none)
+		if (targetPageId != Pages.Id.None)
 		{
 			PageController.MoveToPageByIdFunc(targetPageId);
 			return;
@@ -393,7 +393,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 
 	private void showOffer()
 	{
-		if (targetPageId != Pages.Id.none)
+		if (targetPageId != Pages.Id.None)
 		{
 			PageController.MoveToPageByIdFunc(targetPageId);
 		}

@@ -381,13 +381,13 @@ namespace RC
         /// </summary>
         private static string roverZoneToString() {
             var arrStrBuilder = new List<string>();
-            // The zone is read as 5 rows by 10 columns; empty cells are written as the carcassNone
+            // The zone is read as 5 rows by 10 columns; empty cells are written as the None
             // type with top rotation, so every row has exactly 10 "type:rotation|" tokens.
             for (int y = 0; y < 5; y++) {
                 string strBuilder = string.Empty;
                 for (int x = 0; x < 10; x++) {
                     if (CoreData.CarConstructor.PreloadedRoverZone[y, x] == null) {
-                        strBuilder += ((int)CoreDataShop.PartType.carcassNone + ":" + (int) RoverPartRotatePosition.top + "|");
+                        strBuilder += ((int)CoreDataShop.PartType.None + ":" + (int) RoverPartRotatePosition.top + "|");
                         continue;
                     }
                     strBuilder += (int)CoreData.CarConstructor.PreloadedRoverZone[y, x].ObjectType + ":" +

@@ -207,7 +207,7 @@ namespace RC
 
                     PartSlot parentSlot = constructionZoneGM[i, j];
                     if ( parentSlot.CurrentPartType == CoreDataShop.PartType.Locked || 
-                         parentSlot.CurrentPartType == CoreDataShop.PartType.Empty )
+                         parentSlot.CurrentPartType == CoreDataShop.PartType.None )
                     {
                         continue;
                     }

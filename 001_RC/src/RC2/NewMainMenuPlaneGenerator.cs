@@ -348,7 +348,7 @@ namespace RC2 {
 			}
 			// Tier 0 is skipped, so checks start from index 1.
 			for (int i = 1; i < GameModeChallenges.LevelToUnlockTierCount; ++i) {
-				if (ExperienceManager.Level >= GameModeChallenges.GetLevelToUnlockTier(i) && needShoowDailyChallengesNotifications && GameModeChallenges.Self.ChallengeData.GetTierStatus(i) == TierStatus.Locked) {
+				if (ExperienceManager.Level >= GameModeChallenges.GetLevelToUnlockTier(i) && needShoowDailyChallengesNotifications && GameModeChallenges.Self.ChallengeData.GetTierStatus(i) == ChallengeData.ChallengeStatus.LOCKED) {
 					needToShow = true;
 				}
 			}

@@ -62,7 +62,7 @@ namespace RC2
                     this.timer.gameObject.SetActive(false);
                 }
                 //NOTE: fix bug with incorrect timer and waiting on start app 
-                else if (status != TournamentsLauncherMenu.TournamentsStatus.NotStart)
+                else if (status != TournamentsLauncherMenu.TournamentsStatus.Start)
                 {
                     TournamentsLauncherMenu.Instance.UpdateContent();
                     this.timer.setText(TextPresets.Get(TextPresets.PLEASE_WAIT));

@@ -109,7 +109,7 @@ namespace RC2
         {
             // Empty and locked cells are skipped, as is every cabin after the first. If there is
             // no cabin, the hero is never activated here.
-            if ( type == CoreDataShop.PartType.none ||
+            if ( type == CoreDataShop.PartType.None ||
                  type == CoreDataShop.PartType.Locked ||
                  ( type == CoreDataShop.PartType.cabin && cabinCreated ) )
                 return;

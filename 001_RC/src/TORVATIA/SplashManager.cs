@@ -53,7 +53,7 @@ namespace RC
                 return;
             }
 
-            if (!CoreData.IsGameStateOneOfThese(CoreData.GameState.BattleInitialization | CoreData.GameState.Battle | CoreData.GameState.Cutscene))
+            if (!CoreData.IsGameStateOneOfThese(CoreData.GameState.mainMenu))
             {
                 return;
             }

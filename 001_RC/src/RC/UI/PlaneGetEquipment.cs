@@ -392,7 +392,7 @@ namespace RC.UI
                 return;
             }
 
-            if (partType == CoreDataShop.PartType.GameWheelBoobLeft && CoreDataShop.IsLockedEquip(equipmentID))
+            if (partType == CoreDataShop.PartType.None && CoreDataShop.IsLockedEquip(equipmentID))
             {
                 return;
             }

@@ -112,7 +112,7 @@ namespace RC.UI
             {
                 if (CoreDataShop.IsLockedEquip(equip.Key)) continue;
                 // Event-only equipment is skipped unless its event is active.
-                if(!CoreData.ActiveSpecialEvents.Contains("Xmas2015") && equip.Value.EquipmentOfEvent != CoreDataShop.EquipmentEvent.Nothing) continue;
+                if(!CoreData.ActiveSpecialEvents.Contains("Xmas2015") && equip.Value.EquipmentOfEvent != CoreDataShop.GameSpecialEvents.None) continue;
 
                 if (category == PlaneGetEquipment.PlaneCategory.cockpits)
                 {
@@ -124,7 +124,7 @@ namespace RC.UI
                 }
                 else if (category == PlaneGetEquipment.PlaneCategory.clothes)
                 {
-                    if (equip.Value.PackType == CoreDataShop.EquipmentPackType.all || equip.Value.PackType == CoreDataShop.EquipmentPackType.bottom_part || equip.Value.PackType == CoreDataShop.EquipmentPackType.top_part)
+                    if (equip.Value.PackType == CoreDataShop.EquipmentPackType.helmet || equip.Value.PackType == CoreDataShop.EquipmentPackType.bottom_part || equip.Value.PackType == CoreDataShop.EquipmentPackType.top_part)
                     {
                         // Clothes priced at Money -1 never count as new.
                         if (!equip.Value.IsViewed && equip.Value.CurrencyPrice.Money != -1  && equip.Value.InVersion >= 130)
@@ -138,7 +138,7 @@ namespace RC.UI
             foreach (var partCom in CoreDataShop.AllParts)
             {
                 if (CoreDataShop.IsLockedPart(partCom.Key)) continue;
-                if (!CoreData.ActiveSpecialEvents.Contains(CoreDataShop.XmasEvent.EventName) && partCom.Value.PartOfEvent != CoreDataShop.PartEvent.Nothing) continue;
+                if (!CoreData.ActiveSpecialEvents.Contains(CoreDataShop.XmasEvent.EventName) && partCom.Value.PartOfEvent != CoreDataShop.GameSpecialEvents.None) continue;
 
                 if (category == PlaneGetEquipment.PlaneCategory.wheels)
                 {

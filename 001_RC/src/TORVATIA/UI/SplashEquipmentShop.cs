@@ -320,7 +320,7 @@ namespace RC.UI
 
                 if (!CoreData.ActiveSpecialEvents.Contains("Xmas2015"))
                 {
-                    if (pair.Value.EquipmentOfEvent != CoreDataEvent.EventId.NONE && !CoreDataShop.ListPurchasedEquipmentId.Contains(pair.Key))
+                    if (pair.Value.EquipmentOfEvent != CoreDataShop.GameSpecialEvents.None && !CoreDataShop.ListPurchasedEquipmentId.Contains(pair.Key))
                     {
                         continue;
                     }
