@@ -103,5 +103,5 @@ public class ConfigParametr
 	}
 
     public override string ToString() { return string.Format("{0}: {1}", Key, this.ParametrsToString()); }
-    public string ParametrsToString() { return values.DictionaryToString(); }
+    public string ParametrsToString() { return ConfigParser.DictionaryToString(values); }
 }

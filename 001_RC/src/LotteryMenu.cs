@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RC;
 using RC.MiniGame;
+using RC2;
 using UnityEngine;
 
 public class LotteryMenu : MonoBehaviour {

@@ -180,7 +180,7 @@ namespace RC2
             actions( );
         }
 
-        public static T[] FillArray<T>( T[] arr, T element )
+        public static T[] FillArray<T>( this T[] arr, T element )
         {
             for ( int i = 0; i < arr.Length; ++i )
             {
@@ -315,12 +315,12 @@ namespace RC2
             textMesh.text = resText;
         }
 
-        public static string DebugList< T >( List< T > objs )
+        public static string DebugList< T >( this List< T > objs )
         {
             return string.Empty;
         }
 
-        public static string DebugArray< T >( T[] objs )
+        public static string DebugArray< T >( this T[] objs )
         {
             return string.Empty;
         }
