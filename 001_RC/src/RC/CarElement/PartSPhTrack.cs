@@ -119,7 +119,7 @@ namespace RC.CarElement
       this.StartCoroutine(this.IEForwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(wheelJoint2D.jointSpeed);
-      float num = Math.Abs(this.CarBlackBox.exactSpeed);
+      float num = Math.Abs(CarBlackBox.exactSpeed);
       // Reported power is consumption × |speed| × |joint speed| × 0.01; for example 2 × 10 × 50 ×
       // 0.01 = 10.
       float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
@@ -162,7 +162,7 @@ namespace RC.CarElement
       this.StartCoroutine(this.IEBackwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(wheelJoint2D.jointSpeed);
-      float num = Math.Abs(this.CarBlackBox.exactSpeed);
+      float num = Math.Abs(CarBlackBox.exactSpeed);
       float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhTrack.WheelPowerActive(this.instanceID, power);
     }

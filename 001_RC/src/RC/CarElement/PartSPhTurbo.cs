@@ -38,13 +38,13 @@ namespace RC.CarElement
     protected override void SpecialTurboAction()
     {
       Rigidbody2D component = this.GetComponent<Rigidbody2D>();
-      if ((double) this.CoreData.CurrentLevel.energy > 0.0)
+      if ((double) CoreData.CurrentLevel.energy > 0.0)
       {
         this.partSPrTurbo.FireParticle.Emit(1);
         float power = this.partSPrTurbo.Properties.Power;
         // Speed is held at 2 or more, so the force stays bounded near standstill and shrinks as
         // the car speeds up.
-        float num = (double) Mathf.Abs(this.CarBlackBox.speed) < 2.0 ? 2f : Mathf.Abs(this.CarBlackBox.speed);
+        float num = (double) Mathf.Abs(CarBlackBox.speed) < 2.0 ? 2f : Mathf.Abs(CarBlackBox.speed);
         // Force is 60 × power × dt ÷ (speed / 5); for example with power 10, dt 0.02 and speed 10
         // it is 12 along local right.
         Vector2 vector2 = 60f * Vector2.right * power * Time.fixedDeltaTime / (num / 5f);

@@ -67,7 +67,7 @@ namespace RC.CarElement
       if (!((UnityEngine.Object) this.partSPrWheel.EngineTransform != (UnityEngine.Object) null))
         return;
       // The engine follows the background with horizontal jitter between -0.1 and SpendFuelTime.
-      Vector3 vector3_1 = new Vector3(this.partSPrWheel.BgTransform.position.x + UnityEngine.Random.Range(-0.1f, this.SpendFuelTime), this.partSPrWheel.BgTransform.position.y, this.partSPrWheel.EngineTransform.position.z);
+      Vector3 vector3_1 = new Vector3(this.partSPrWheel.BgTransform.position.x + UnityEngine.Random.Range(-0.1f, SpendFuelTime), this.partSPrWheel.BgTransform.position.y, this.partSPrWheel.EngineTransform.position.z);
       this.partSPrWheel.EngineTransform.rotation = this.partSPrWheel.BgTransform.rotation;
       this.partSPrWheel.EngineTransform.position = vector3_1;
     }
@@ -94,7 +94,7 @@ namespace RC.CarElement
       this.StartCoroutine(this.IEForwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(this.wheelSpring.jointSpeed);
-      float num = Math.Abs(this.CarBlackBox.exactSpeed);
+      float num = Math.Abs(CarBlackBox.exactSpeed);
       float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhWheel.WheelPowerActive(this.instanceID, power);
     }
@@ -124,7 +124,7 @@ namespace RC.CarElement
       this.StartCoroutine(this.IEBackwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(this.wheelSpring.jointSpeed);
-      float num = Math.Abs(this.CarBlackBox.exactSpeed);
+      float num = Math.Abs(CarBlackBox.exactSpeed);
       float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhWheel.WheelPowerActive(this.instanceID, power);
     }
