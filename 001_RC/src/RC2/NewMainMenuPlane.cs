@@ -437,14 +437,14 @@ namespace RC2
         {
             if (isPanelAvalible)
             {
-                onDown();
+                onDown.Invoke();
             }
         }
         private void itemUpAction()
         {
             if (isPanelAvalible)
             {
-                onUp();
+                onUp.Invoke();
             }
         }
 
