@@ -79,32 +79,32 @@ namespace DOE
 			floatPointer = 0;
 		}
 
-		public void Float(string name, ref float value)
+		public override void Float(string name, ref float value)
 		{
 			// The name is only a label; values are taken by position.
 			value = data[floatPointer++];
 		}
 
-		public void RangFloat(string name, ref float value1, ref float value2)
+		public override void RangFloat(string name, ref float value1, ref float value2)
 		{
 			value1 = data[floatPointer++];
 			value2 = data[floatPointer++];
 		}
 
-		public void Vector2(string name, ref Vector2 value)
+		public override void Vector2(string name, ref Vector2 value)
 		{
 			value.x = data[floatPointer++];
 			value.y = data[floatPointer++];
 		}
 
-		public void Vector3(string name, ref Vector3 value)
+		public override void Vector3(string name, ref Vector3 value)
 		{
 			value.x = data[floatPointer++];
 			value.y = data[floatPointer++];
 			value.z = data[floatPointer++];
 		}
 
-		public void Color(string name, ref Color value)
+		public override void Color(string name, ref Color value)
 		{
 			value.r = data[floatPointer++];
 			value.g = data[floatPointer++];
@@ -112,7 +112,7 @@ namespace DOE
 			value.a = data[floatPointer++];
 		}
 
-		public void Ears(string name, ref DG.Tweening.Ease ease, string curveName, ref AnimationCurve curve)
+		public override void Ears(string name, ref DG.Tweening.Ease ease, string curveName, ref AnimationCurve curve)
 		{
 			// The ease is stored as a float and cast back to the enum through int.
 			ease = (DG.Tweening.Ease) (int) data[floatPointer++];
