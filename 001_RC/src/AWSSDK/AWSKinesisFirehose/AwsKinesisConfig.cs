@@ -21,6 +21,13 @@ namespace AWSSDK.AWSKinesisFirehose {
 
 
     /// <summary>
+    /// Settings are given by the object initializer; no log level is kept unless one is set.
+    /// </summary>
+    public AwsKinesisConfig() {
+      LogLevels = new LogType[0];
+    }
+
+    /// <summary>
     /// Copy constructor. WriteKinesisLogs is not copied and stays false. LogLevels shares the same
     /// array instance.
     /// </summary>
