@@ -709,7 +709,7 @@ namespace RC
       },
       {
         PurchaseType.WATCH_VIDEO_CRYSTAL,
-        new VideoAdInfo(CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL, buyCurrency: new CurrencyItem(1, CurrencyType.CRYSTALS))
+        new VideoAdInfo(CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL, gameCoins: new CurrencyItem(1, CurrencyType.CRYSTALS))
       },
       {
         PurchaseType.STARTER_PACK,
