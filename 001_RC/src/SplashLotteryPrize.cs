@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using RC.UI;
 using RC.DataItem;
-using UnityEngine.SocialPlatforms;
 using RC.RoverPart;
-using UnityEngine.SocialPlatforms.GameCenter;
 
 /// <summary>
 /// Popup that reveals lottery prizes one at a time from a queue; OK grants the current prize and
