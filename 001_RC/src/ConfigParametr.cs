@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// One named config entry holding sub-key to string values; more than one sub-key makes it
