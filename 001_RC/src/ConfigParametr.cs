@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// One named config entry holding sub-key to string values; more than one sub-key makes it
@@ -103,5 +102,5 @@ public class ConfigParametr
 	}
 
     public override string ToString() { return string.Format("{0}: {1}", Key, this.ParametrsToString()); }
-    public string ParametrsToString() { return values.DictionaryToString(); }
+    public string ParametrsToString() { return ConfigParser.DictionaryToString(values); }
 }

@@ -3,7 +3,6 @@ using RC;
 using RC.DataItem;
 using RC.UI;
 using UnityEngine;
-using ZergRush.CloudDataStorage;
 
 /// <summary>
 /// Tracks one coupon at a time in activeCoupon.
@@ -141,7 +140,7 @@ public class CouponsManager : BaseSDKManager
 
             switch (coupon.State)
             {
-                case Coupon.CouponState.Succes:
+                case Coupon.CouponState.Enable:
                     {
                         if (SplashDevMenu.isLogDebugInfo)
                             Debug.Log("CouponsManager.couponCallbackReaction : sendCongratulationsMessage: " + coupon.CouponData);

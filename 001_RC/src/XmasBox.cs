@@ -106,7 +106,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			switch (statCache)
 			{
 				case BoxStats.Empty:
-					if (targetPageId != Pages.Id.none)
+					if (targetPageId != Pages.Id.None)
 					{
 						buyBtn.OnClick -= pressButton;
 					}
@@ -126,7 +126,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			{
 				case BoxStats.Empty:
 					pulseTween = null;
-					if (targetPageId == Pages.Id.none)
+					if (targetPageId == Pages.Id.None)
 					{
 						hideBuyBtnContainer();
 					}
@@ -262,7 +262,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 			}
 		}
 
-		if (targetPageId == Pages.Id.none)
+		if (targetPageId == Pages.Id.None)
 		{
 			switcher.Switch(1);
 		}
@@ -387,7 +387,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 		
 		gift = collection.GenGift();
 
-		if (targetPageId != Pages.Id.none)
+		if (targetPageId != Pages.Id.None)
 		{
 			PageController.MoveToPageByIdFunc(targetPageId);
 			return;
@@ -398,7 +398,7 @@ public class XmasBox : UnityEngine.MonoBehaviour
 
 	private void showOffer()
 	{
-		if (targetPageId != Pages.Id.none)
+		if (targetPageId != Pages.Id.None)
 		{
 			PageController.MoveToPageByIdFunc(targetPageId);
 		}

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using TORVATIA.DataItem;
-using TORVATIA.Props;
+using RC.DataItem;
 using UnityEngine;
 using System.Collections;
-using TORVATIA.Currency;
+using RC.Currency;
 
-namespace TORVATIA.UI
+namespace RC.UI
 {
     public class SplashEquipmentShop : SplashShopBase
     {
@@ -321,7 +320,7 @@ namespace TORVATIA.UI
 
                 if (!CoreData.ActiveSpecialEvents.Contains("Xmas2015"))
                 {
-                    if (pair.Value.EquipmentOfEvent != CoreDataEvent.EventId.NONE && !CoreDataShop.ListPurchasedEquipmentId.Contains(pair.Key))
+                    if (pair.Value.EquipmentOfEvent != CoreDataShop.GameSpecialEvents.None && !CoreDataShop.ListPurchasedEquipmentId.Contains(pair.Key))
                     {
                         continue;
                     }
