@@ -1,0 +1,361 @@
+// Stand-in for the DOTween tweening library (DG.Tweening): settings and control methods of tweens, written for this project's build.
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class TweenSettingsExtensions
+    {
+        public static T SetAutoKill<T>(this T t) where T : Tween
+        {
+            return SetAutoKill(t, true);
+        }
+
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.autoKill = autoKillOnCompletion;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.id = id;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.target = target;
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            return SetLoops(t, loops, t != null ? t.loopType : LoopType.Restart);
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return t;
+            t.loops = loops < 0 ? -1 : loops == 0 ? 1 : loops;
+            t.loopType = loopType;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            if (t != null && t.isActive)
+            {
+                t.easeType = ease;
+                t.easeCurve = null;
+            }
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
+        {
+            if (t != null && t.isActive)
+            {
+                t.easeType = ease;
+                t.easeCurve = null;
+                t.easeOvershootOrAmplitude = overshoot;
+            }
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
+        {
+            if (t != null && t.isActive)
+            {
+                t.easeType = Ease.INTERNAL_Custom;
+                t.easeCurve = animCurve;
+            }
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            if (t != null && t.isActive && !t.startupDone)
+                t.delay = Mathf.Max(0f, delay);
+            return t;
+        }
+
+        public static T SetRelative<T>(this T t) where T : Tween
+        {
+            return SetRelative(t, true);
+        }
+
+        public static T SetRelative<T>(this T t, bool isRelative) where T : Tween
+        {
+            if (t != null && t.isActive && !t.startupDone && !t.isFrom)
+                t.isRelative = isRelative;
+            return t;
+        }
+
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onStart = action;
+            return t;
+        }
+
+        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onPlay = action;
+            return t;
+        }
+
+        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onPause = action;
+            return t;
+        }
+
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onUpdate = action;
+            return t;
+        }
+
+        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onStepComplete = action;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onComplete = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onKill = action;
+            return t;
+        }
+
+        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null && t.isActive)
+                t.onRewind = action;
+            return t;
+        }
+
+        /// <summary>The tween runs from the given end value back to the value the target has now (which it takes at once).</summary>
+        public static T From<T>(this T t) where T : Tweener
+        {
+            return From(t, false);
+        }
+
+        public static T From<T>(this T t, bool isRelative) where T : Tweener
+        {
+            if (t == null || !t.isActive || t.startupDone)
+                return t;
+            t.MakeFrom(isRelative);
+            return t;
+        }
+
+        public static Sequence Append(this Sequence s, Tween t)
+        {
+            if (s != null && s.isActive)
+                s.Append(t);
+            return s;
+        }
+
+        public static Sequence Join(this Sequence s, Tween t)
+        {
+            if (s != null && s.isActive)
+                s.Join(t);
+            return s;
+        }
+
+        public static Sequence Prepend(this Sequence s, Tween t)
+        {
+            if (s != null && s.isActive)
+                s.Prepend(t);
+            return s;
+        }
+
+        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
+        {
+            if (s != null && s.isActive)
+                s.AddTween(atPosition, t);
+            return s;
+        }
+
+        public static Sequence AppendInterval(this Sequence s, float interval)
+        {
+            if (s != null && s.isActive)
+                s.Interval(interval, false);
+            return s;
+        }
+
+        public static Sequence PrependInterval(this Sequence s, float interval)
+        {
+            if (s != null && s.isActive)
+                s.Interval(interval, true);
+            return s;
+        }
+
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
+        {
+            if (s != null && s.isActive)
+                s.AddCallback(s.Length, callback);
+            return s;
+        }
+
+        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
+        {
+            if (s != null && s.isActive)
+                s.AddCallback(atPosition, callback);
+            return s;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            if (complete)
+                t.DoComplete(false);
+            t.DoKill();
+        }
+
+        public static void Complete(this Tween t)
+        {
+            Complete(t, false);
+        }
+
+        public static void Complete(this Tween t, bool withCallbacks)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.DoComplete(withCallbacks);
+        }
+
+        public static T Play<T>(this T t) where T : Tween
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return t;
+            if (!t.isPlaying && !t.isComplete)
+            {
+                t.isPlaying = true;
+                if (t.onPlay != null)
+                    t.onPlay();
+            }
+            return t;
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return t;
+            if (t.isPlaying)
+            {
+                t.isPlaying = false;
+                if (t.onPause != null)
+                    t.onPause();
+            }
+            return t;
+        }
+
+        public static void TogglePause(this Tween t)
+        {
+            if (t == null || !t.isActive)
+                return;
+            if (t.isPlaying)
+                Pause(t);
+            else
+                Play(t);
+        }
+
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.DoRewind(includeDelay);
+            t.isPlaying = true;
+        }
+
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.DoRewind(includeDelay);
+        }
+
+        public static void Goto(this Tween t, float to, bool andPlay = false)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.SetTime(t.delay + to, true);
+            t.isPlaying = andPlay && !t.isComplete;
+        }
+
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.isActive;
+        }
+
+        public static bool IsPlaying(this Tween t)
+        {
+            return t != null && t.isActive && t.isPlaying;
+        }
+
+        public static bool IsComplete(this Tween t)
+        {
+            return t != null && t.isActive && t.isComplete;
+        }
+
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.isActive)
+                return 0f;
+            if (!includeLoops)
+                return t.duration;
+            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
+        }
+
+        public static float Elapsed(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.isActive)
+                return 0f;
+            float local = Mathf.Max(0f, t.time - t.delay);
+            if (includeLoops || t.duration <= 0f)
+                return local;
+            return local - t.completedLoops * t.duration;
+        }
+
+        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
+        {
+            float total = Duration(t, includeLoops);
+            if (total <= 0f || float.IsInfinity(total))
+                return 0f;
+            return Elapsed(t, includeLoops) / total;
+        }
+
+        public static int CompletedLoops(this Tween t)
+        {
+            return t != null && t.isActive ? t.completedLoops : 0;
+        }
+    }
+}
