@@ -28,6 +28,7 @@ namespace DG.Tweening
         internal bool isFrom;
         internal bool isIndependentUpdate;
         internal bool isPlaying = true;
+        internal bool isBackwards;
         internal bool isActive = true;
         internal bool isComplete;
         internal bool startupDone;
@@ -50,6 +51,8 @@ namespace DG.Tweening
         internal Tween()
         {
         }
+
+        internal const float Epsilon = 0.0001f;
 
         internal float FullDuration
         {
@@ -74,9 +77,10 @@ namespace DG.Tweening
         /// <summary>Moves to the time t since the start (delay included).</summary>
         internal void SetTime(float t, bool fireCallbacks)
         {
+            // Frame times are floats: a time within Epsilon of the end counts as the end.
             if (t < 0f)
                 t = 0f;
-            if (t > FullDuration)
+            if (t > FullDuration - Epsilon)
                 t = FullDuration;
             bool backwards = t < time;
             if (backwards)
@@ -115,8 +119,8 @@ namespace DG.Tweening
             }
             else if (duration > 0f)
             {
-                newLoops = (int)(local / duration);
-                position = local - newLoops * duration;
+                newLoops = (int)((local + Epsilon) / duration);
+                position = Mathf.Max(0f, local - newLoops * duration);
             }
             else
             {
@@ -195,6 +199,7 @@ namespace DG.Tweening
         internal void DoRewind(bool includeDelay)
         {
             isPlaying = false;
+            isBackwards = false;
             if (startupDone)
             {
                 completedLoops = 0;
@@ -230,6 +235,19 @@ namespace DG.Tweening
                 isActive = false;
                 isPlaying = false;
                 DOTween.Remove(this);
+                return;
+            }
+            if (isBackwards)
+            {
+                // Playing backwards stops at the start, which counts as a rewind.
+                float back = time - deltaTime * timeScale;
+                SetTime(back, true);
+                if (isActive && back <= 0f)
+                {
+                    isPlaying = false;
+                    if (onRewind != null)
+                        onRewind();
+                }
                 return;
             }
             SetTime(time + deltaTime * timeScale, true);
@@ -421,7 +439,7 @@ namespace DG.Tweening
                 }
                 else if (item.callback != null && !item.fired && fireCallbacks)
                 {
-                    bool reached = backwardPass ? p <= item.start : p >= item.start;
+                    bool reached = backwardPass ? p <= item.start + Epsilon : p >= item.start - Epsilon;
                     if (reached)
                     {
                         item.fired = true;

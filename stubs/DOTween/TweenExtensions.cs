@@ -256,13 +256,41 @@ namespace DG.Tweening
         {
             if (t == null || !t.isActive || t.sequenceParent != null)
                 return t;
-            if (!t.isPlaying && !t.isComplete)
+            if (!t.isPlaying && (t.isBackwards ? t.time > 0f : !t.isComplete))
             {
                 t.isPlaying = true;
                 if (t.onPlay != null)
                     t.onPlay();
             }
             return t;
+        }
+
+        public static void PlayBackwards(this Tween t)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.isBackwards = true;
+            if (t.time > 0f)
+                t.isPlaying = true;
+        }
+
+        public static void PlayForward(this Tween t)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.isBackwards = false;
+            if (!t.isComplete)
+                t.isPlaying = true;
+        }
+
+        /// <summary>Turns the play direction round; a playing tween goes on playing the other way.</summary>
+        public static void Flip(this Tween t)
+        {
+            if (t == null || !t.isActive || t.sequenceParent != null)
+                return;
+            t.isBackwards = !t.isBackwards;
+            if (!t.isBackwards && t.isPlaying && t.isComplete)
+                t.isPlaying = false;
         }
 
         public static T Pause<T>(this T t) where T : Tween
