@@ -45,19 +45,19 @@ namespace DG.Tweening
 
         public Tween tween;
 
-        private void Awake()
+        protected void Awake()
         {
             if (tween == null && target != null)
                 CreateTween();
         }
 
-        private void Start()
+        protected void Start()
         {
             if (tween == null && target != null)
                 CreateTween();
         }
 
-        private void OnDestroy()
+        protected void OnDestroy()
         {
             if (tween != null && tween.IsActive())
                 tween.Kill();

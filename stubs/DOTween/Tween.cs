@@ -416,26 +416,55 @@ namespace DG.Tweening
             float played = LoopPosition(loopIndex, position);
             float p = duration > 0f ? EasedRatio(played) * duration : 0f;
             bool backwardPass = loopType == LoopType.Yoyo && loopIndex % 2 == 1;
-            // A new loop, or a jump back, plays the callbacks again.
-            if (loopIndex != lastLoop || (backwardPass ? p > lastPosition : p < lastPosition))
+            bool newLoop = loopIndex != lastLoop;
+            bool goingBack;
+            if (newLoop)
             {
+                // A new loop plays the callbacks again; a loop that starts over first takes every
+                // tween back to its start, the last ones first.
                 foreach (Item item in items)
                     item.fired = false;
+                if (lastLoop >= 0 && !backwardPass && loopType != LoopType.Yoyo)
+                    MoveChildren(0f, false, true);
+                goingBack = backwardPass;
+            }
+            else
+            {
+                goingBack = p < lastPosition;
+                if (backwardPass ? p > lastPosition : p < lastPosition)
+                {
+                    foreach (Item item in items)
+                        item.fired = false;
+                }
             }
             lastLoop = loopIndex;
             lastPosition = p;
-            foreach (Item item in items)
+            MoveChildren(p, fireCallbacks, goingBack);
+        }
+
+        // Moves the nested tweens to the sequence position p, in timeline order (reversed when going
+        // back, so the earliest tween is applied last), firing the callbacks reached on the way.
+        private void MoveChildren(float p, bool fireCallbacks, bool reverse)
+        {
+            bool backwardPass = loopType == LoopType.Yoyo && lastLoop % 2 == 1;
+            int count = items.Count;
+            for (int n = 0; n < count; ++n)
             {
                 if (!isActive)
                     return;
+                Item item = items[reverse ? count - 1 - n : n];
                 if (item.tween != null)
                 {
-                    if (!item.tween.isActive)
+                    Tween child = item.tween;
+                    if (!child.isActive)
                         continue;
                     float local = p - item.start;
-                    if (local < 0f && !item.tween.startupDone)
+                    if (local < 0f && !child.startupDone)
                         continue;
-                    item.tween.SetTime(Mathf.Min(Mathf.Max(local, 0f), item.tween.FullDuration), fireCallbacks);
+                    float to = Mathf.Min(Mathf.Max(local, 0f), child.FullDuration);
+                    if (child.startupDone && child.time == to)
+                        continue;
+                    child.SetTime(to, fireCallbacks);
                 }
                 else if (item.callback != null && !item.fired && fireCallbacks)
                 {

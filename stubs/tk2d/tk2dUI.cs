@@ -38,6 +38,8 @@ public class tk2dUIManager : MonoBehaviour
         {
             if (instance == null)
                 instance = FindObjectOfType<tk2dUIManager>();
+            if (instance == null)
+                instance = new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
             return instance;
         }
     }
@@ -85,10 +87,10 @@ public class tk2dUIItem : MonoBehaviour
     /// <summary>The touch that pressed the item, updated until it ends.</summary>
     public tk2dUITouch Touch { get { return touch; } }
 
-    /// <summary>A touch begins on the item at the given screen position: OnAnyPress, OnDown.</summary>
+    /// <summary>A touch begins on the item at the given screen position: OnAnyPress, OnDown. A disabled or inactive item takes no touch.</summary>
     public void SimulateDown(Vector2 screenPosition)
     {
-        if (isPressed)
+        if (isPressed || !enabled || !gameObject.activeInHierarchy)
             return;
         touch = new tk2dUITouch(TouchPhase.Began, 0, screenPosition, Vector2.zero, 0f);
         isPressed = true;
