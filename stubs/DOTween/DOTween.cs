@@ -37,11 +37,6 @@ namespace DG.Tweening
             return Make(getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b, (a, b) => a - b);
         }
 
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-        {
-            return Make(getter, setter, endValue, duration, (a, b, t) => (int)Math.Round(a + (b - a) * t), (a, b) => a + b, (a, b) => a - b);
-        }
-
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
         {
             return Make(getter, setter, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b, (a, b) => a - b);
@@ -169,15 +164,6 @@ namespace DG.Tweening
             return list.Count > 0 ? list : null;
         }
 
-        public static int TotalPlayingTweens()
-        {
-            int count = 0;
-            foreach (Tween t in tweens)
-                if (t.isActive && t.isPlaying)
-                    count++;
-            return count;
-        }
-
         internal static void Add(Tween t)
         {
             EnsureRunner();
@@ -209,7 +195,19 @@ namespace DG.Tweening
             {
                 if (!t.isActive || t.sequenceParent != null)
                     continue;
-                t.Advance((t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * timeScale);
+                try
+                {
+                    t.Advance((t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * timeScale);
+                }
+                catch (Exception e)
+                {
+                    // As DOTween's safe mode does, a tween that fails is logged and dropped; the
+                    // other tweens go on.
+                    Debug.LogWarning("DOTween: an error inside a tween was taken care of and the tween killed: " + e);
+                    t.isActive = false;
+                    t.isPlaying = false;
+                    Remove(t);
+                }
             }
         }
     }

@@ -14,16 +14,6 @@ namespace DG.Tweening
             return Vector(target, () => target.position, x => target.position = Snap(x, snapping), endValue, duration);
         }
 
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Float(target, () => target.position.x, x => { Vector3 p = target.position; p.x = Snap(x, snapping); target.position = p; }, endValue, duration);
-        }
-
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Float(target, () => target.position.y, x => { Vector3 p = target.position; p.y = Snap(x, snapping); target.position = p; }, endValue, duration);
-        }
-
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return Vector(target, () => target.localPosition, x => target.localPosition = Snap(x, snapping), endValue, duration);
@@ -64,10 +54,8 @@ namespace DG.Tweening
         {
             Vector3 start = Vector3.zero;
             Vector3[] points = ShakePoints(duration, strength, vibrato, randomness, fadeOut);
-            Tweener t = DOTween.To(() => 0f, p => target.localEulerAngles = start + ShakeAt(points, p), 1f, duration);
-            ((TweenerCore<float>)t).startValue = 0f;
-            ((TweenerCore<float>)t).hasStartValue = true;
-            t.onStart = () => start = target.localEulerAngles;
+            // The getter runs once, when the tween begins: that is where the shake centres.
+            Tweener t = DOTween.To(() => { start = target.localEulerAngles; return 0f; }, p => target.localEulerAngles = start + ShakeAt(points, p), 1f, duration);
             TweenSettingsExtensions.SetEase(t, Ease.Linear);
             return TweenSettingsExtensions.SetTarget(t, target);
         }
@@ -77,10 +65,7 @@ namespace DG.Tweening
         {
             Vector3 start = Vector3.zero;
             Vector3[] points = ShakePoints(duration, strength, vibrato, randomness, fadeOut);
-            Tweener t = DOTween.To(() => 0f, p => target.localPosition = Snap(start + ShakeAt(points, p), snapping), 1f, duration);
-            ((TweenerCore<float>)t).startValue = 0f;
-            ((TweenerCore<float>)t).hasStartValue = true;
-            t.onStart = () => start = target.localPosition;
+            Tweener t = DOTween.To(() => { start = target.localPosition; return 0f; }, p => target.localPosition = Snap(start + ShakeAt(points, p), snapping), 1f, duration);
             TweenSettingsExtensions.SetEase(t, Ease.Linear);
             return TweenSettingsExtensions.SetTarget(t, target);
         }
@@ -90,16 +75,13 @@ namespace DG.Tweening
         {
             Vector3 start = Vector3.zero;
             int swings = Math.Max(1, vibrato);
-            Tweener t = DOTween.To(() => 0f, p =>
+            Tweener t = DOTween.To(() => { start = target.localScale; return 0f; }, p =>
             {
                 float decay = 1f - p;
                 float wave = Mathf.Sin(p * Mathf.PI * swings);
                 float amount = p * swings < 1f ? wave : wave * Mathf.Clamp01(elasticity);
                 target.localScale = start + punch * (amount * decay);
             }, 1f, duration);
-            ((TweenerCore<float>)t).startValue = 0f;
-            ((TweenerCore<float>)t).hasStartValue = true;
-            t.onStart = () => start = target.localScale;
             TweenSettingsExtensions.SetEase(t, Ease.Linear);
             return TweenSettingsExtensions.SetTarget(t, target);
         }

@@ -36,8 +36,6 @@ namespace DG.Tweening
         internal Sequence sequenceParent;
 
         internal TweenCallback onStart;
-        internal TweenCallback onPlay;
-        internal TweenCallback onPause;
         internal TweenCallback onUpdate;
         internal TweenCallback onStepComplete;
         internal TweenCallback onComplete;
@@ -381,16 +379,10 @@ namespace DG.Tweening
             items.RemoveAt(items.Count - 1);
         }
 
-        internal void Interval(float interval, bool prepend)
+        internal void Interval(float interval)
         {
             if (startupDone)
                 return;
-            if (prepend)
-            {
-                foreach (Item item in items)
-                    item.start += interval;
-                lastAppendStart += interval;
-            }
             duration += interval;
         }
 

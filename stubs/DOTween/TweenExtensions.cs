@@ -109,20 +109,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onPlay = action;
-            return t;
-        }
-
-        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onPause = action;
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.isActive)
@@ -203,14 +189,7 @@ namespace DG.Tweening
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
             if (s != null && s.isActive)
-                s.Interval(interval, false);
-            return s;
-        }
-
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            if (s != null && s.isActive)
-                s.Interval(interval, true);
+                s.Interval(interval);
             return s;
         }
 
@@ -259,8 +238,6 @@ namespace DG.Tweening
             if (!t.isPlaying && (t.isBackwards ? t.time > 0f : !t.isComplete))
             {
                 t.isPlaying = true;
-                if (t.onPlay != null)
-                    t.onPlay();
             }
             return t;
         }
@@ -274,46 +251,20 @@ namespace DG.Tweening
                 t.isPlaying = true;
         }
 
-        public static void PlayForward(this Tween t)
-        {
-            if (t == null || !t.isActive || t.sequenceParent != null)
-                return;
-            t.isBackwards = false;
-            if (!t.isComplete)
-                t.isPlaying = true;
-        }
-
         /// <summary>Turns the play direction round; a playing tween goes on playing the other way.</summary>
         public static void Flip(this Tween t)
         {
             if (t == null || !t.isActive || t.sequenceParent != null)
                 return;
             t.isBackwards = !t.isBackwards;
-            if (!t.isBackwards && t.isPlaying && t.isComplete)
-                t.isPlaying = false;
         }
 
         public static T Pause<T>(this T t) where T : Tween
         {
             if (t == null || !t.isActive || t.sequenceParent != null)
                 return t;
-            if (t.isPlaying)
-            {
-                t.isPlaying = false;
-                if (t.onPause != null)
-                    t.onPause();
-            }
+            t.isPlaying = false;
             return t;
-        }
-
-        public static void TogglePause(this Tween t)
-        {
-            if (t == null || !t.isActive)
-                return;
-            if (t.isPlaying)
-                Pause(t);
-            else
-                Play(t);
         }
 
         public static void Restart(this Tween t, bool includeDelay = true)
@@ -373,17 +324,5 @@ namespace DG.Tweening
             return local - t.completedLoops * t.duration;
         }
 
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-        {
-            float total = Duration(t, includeLoops);
-            if (total <= 0f || float.IsInfinity(total))
-                return 0f;
-            return Elapsed(t, includeLoops) / total;
-        }
-
-        public static int CompletedLoops(this Tween t)
-        {
-            return t != null && t.isActive ? t.completedLoops : 0;
-        }
     }
 }
