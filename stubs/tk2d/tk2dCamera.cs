@@ -85,17 +85,10 @@ public class tk2dCamera : MonoBehaviour
 public class tk2dCameraAnchor : MonoBehaviour
 {
     [SerializeField] private tk2dBaseSprite.Anchor anchorPoint = tk2dBaseSprite.Anchor.UpperLeft;
-    [SerializeField] private tk2dCamera anchorCamera;
 
     public tk2dBaseSprite.Anchor AnchorPoint
     {
         get { return anchorPoint; }
         set { anchorPoint = value; }
-    }
-
-    public tk2dCamera AnchorCamera
-    {
-        get { return anchorCamera; }
-        set { anchorCamera = value; }
     }
 }

@@ -23,11 +23,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
         return id >= 0 && id < Count && spriteDefinitions[id] != null;
     }
 
-    public int GetSpriteIdByName(string name)
-    {
-        return GetSpriteIdByName(name, 0);
-    }
-
     public int GetSpriteIdByName(string name, int defaultValue)
     {
         for (int i = 0; i < Count; ++i)
@@ -105,18 +100,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
         }
         SetSprite(id);
         return true;
-    }
-
-    public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId)
-    {
-        collection = newCollection;
-        SetSprite(newSpriteId);
-    }
-
-    public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
-    {
-        collection = newCollection;
-        SetSprite(spriteName);
     }
 
     /// <summary>Local bounds of the sprite: the definition's bounds times scale.</summary>
