@@ -97,6 +97,7 @@ namespace StandIn.Server
             private readonly Profiles profiles = new Profiles();
             private readonly Coupons coupons = new Coupons();
             private readonly Boards boards;
+            private const int TICKER_COUNT = 10;
             private readonly List<string> storeEvents = new List<string>();
 
             public Instance(int httpPort, int ntpPort, string configPath)
@@ -276,9 +277,16 @@ namespace StandIn.Server
                 return new Reply(200, "application/octet-stream", EncodeConfig(plain, CONFIG_XOR_KEY));
             }
 
+            /// <summary>
+            /// The ticker shows the latest jackpot and bigfoot events, oldest first.
+            /// </summary>
             private JObject storeEvent(string text)
             {
                 storeEvents.Add(text);
+                if (storeEvents.Count > TICKER_COUNT)
+                {
+                    storeEvents.RemoveAt(0);
+                }
                 return new JObject { { "status", 0 } };
             }
 
