@@ -1,0 +1,9 @@
+namespace RC.UI
+{
+    /// <summary>
+    /// Popup showing a bought carbon part.
+    /// </summary>
+    public class SplashCarbonPartDlg : SplashBase
+    {
+    }
+}

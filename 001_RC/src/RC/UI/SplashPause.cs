@@ -1,0 +1,9 @@
+namespace RC.UI
+{
+    /// <summary>
+    /// Pause popup of the game scene.
+    /// </summary>
+    public class SplashPause : SplashBase
+    {
+    }
+}

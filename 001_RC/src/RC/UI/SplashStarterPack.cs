@@ -1,0 +1,9 @@
+namespace RC.UI
+{
+    /// <summary>
+    /// Popup offering the starter pack.
+    /// </summary>
+    public class SplashStarterPack : SplashBase
+    {
+    }
+}
