@@ -60,12 +60,6 @@ namespace RC.UI
             {
                 uiItem = GetComponent<tk2dUIItem>();
             }
-            if (uiItem != null)
-            {
-                uiItem.OnDown += itemDown;
-                uiItem.OnUp += itemUp;
-                uiItem.OnClick += itemClick;
-            }
         }
 
         protected virtual void Start()
@@ -77,6 +71,24 @@ namespace RC.UI
         }
 
         protected virtual void OnDestroy()
+        {
+        }
+
+        /// <summary>
+        /// The item's events are followed only while the button is enabled, so a disabled button
+        /// does not react.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (uiItem != null)
+            {
+                uiItem.OnDown += itemDown;
+                uiItem.OnUp += itemUp;
+                uiItem.OnClick += itemClick;
+            }
+        }
+
+        private void OnDisable()
         {
             if (uiItem != null)
             {
