@@ -54,7 +54,7 @@ public class DOEAnimation : DOTweenAnimation, IDOEExecutable
 			return;
 		// Restart may report a rewind first, so the start is counted after it.
 		tween.Restart();
-		started();
+		reportStarted();
 	}
 
 	public void DOERestartOrFlip()
@@ -77,21 +77,21 @@ public class DOEAnimation : DOTweenAnimation, IDOEExecutable
 		if(!prepareTween())
 			return;
 		tween.PlayBackwards();
-		started();
+		reportStarted();
 	}
 
 	public void DOERewind()
 	{
 		if(tween != null)
 			tween.Rewind();
-		stopped();
+		reportStopped();
 	}
 
 	public void DOEComplete()
 	{
 		if(tween != null)
 			tween.Complete();
-		stopped();
+		reportStopped();
 	}
 
 	public void DOERestartById(string id)
@@ -136,13 +136,13 @@ public class DOEAnimation : DOTweenAnimation, IDOEExecutable
 		{
 			// Reaching either end stops the animation for its manager.
 			hookedTween = tween;
-			tween.OnComplete(stopped);
-			tween.OnRewind(stopped);
+			tween.OnComplete(reportStopped);
+			tween.OnRewind(reportStopped);
 		}
 		return true;
 	}
 
-	void started()
+	void reportStarted()
 	{
 		if(isPlayingDOE)
 			return;
@@ -151,7 +151,7 @@ public class DOEAnimation : DOTweenAnimation, IDOEExecutable
 			sourceCache.DOEStarted(this);
 	}
 
-	void stopped()
+	void reportStopped()
 	{
 		if(!isPlayingDOE)
 			return;
