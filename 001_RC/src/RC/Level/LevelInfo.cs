@@ -1,5 +1,5 @@
 using UnityEngine;
-using Level;
+using static RC.Level.Level;
 using RC.Currency;
 
 namespace RC.Level

@@ -1,5 +1,5 @@
 using System;
-using Level;
+using static RC.Level.Level;
 using RC.UI;
 using UnityEngine;
 
