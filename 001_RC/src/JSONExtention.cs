@@ -9,9 +9,6 @@ using MiniJSON;
 /// </summary>
 public static class JSONExtention
 {
-    private static string lastJson;
-    private static Dictionary<string, object> lastDict;
-
     /// <summary>The JSON object in the text, or null when the text is not a JSON object.</summary>
     public static Dictionary<string, object> convertJSonToDict( string json )
     {
@@ -27,22 +24,16 @@ public static class JSONExtention
 
     /// <summary>
     /// The value under the key of the JSON object in the text: a Dictionary for an object, an
-    /// IList for an array, the scalar otherwise; null when the key or the object is missing. The
-    /// text last read is kept parsed, since callers read many keys of one text.
+    /// IList for an array, the scalar otherwise; null when the key or the object is missing.
     /// </summary>
     public static object GetValueJsonDataByKey( ref string json, string key )
     {
         if ( json == null || key == null )
             return null;
 
-        if ( !ReferenceEquals( json, lastJson ) || lastDict == null )
-        {
-            lastDict = convertJSonToDict( json );
-            lastJson = json;
-        }
-
+        Dictionary<string, object> dict = convertJSonToDict( json );
         object value;
-        if ( lastDict != null && lastDict.TryGetValue( key, out value ) )
+        if ( dict != null && dict.TryGetValue( key, out value ) )
             return value;
         return null;
     }
