@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class TextFormatter
 {
-  public static string FormatNumber( int number )
+  public static string FormatNumber( this int number )
   {
     // Group separators become spaces. For example 1234567 gives "1 234 567" when the current
     // culture uses commas.
@@ -103,7 +103,7 @@ public static class TextFormatter
     }
   }
 
-  public static string FormatTimeForStopwatcher( double time )
+  public static string FormatTimeForStopwatcher( this double time )
   {
     TimeSpan span = TimeSpan.FromSeconds( time );
 
