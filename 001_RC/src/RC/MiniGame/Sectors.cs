@@ -1,14 +1,18 @@
 using System;
+using RC.Currency;
+using RC.DataItem;
+using RC.SDK;
 using UnityEngine;
 
 namespace RC.MiniGame
 {
     /// <summary>
-    /// The 16 sectors of the roulette wheel: the chance and the reward of each (from the config,
-    /// CoreDataConfigLoader.applyRouletteConfig) and the sector the last spin stopped on. The
-    /// wheel turns by CurrentSectorAngle to show it. The sector is kept in PlayerPrefs
-    /// ("RouletteSector") until its reward is given, so a result left unshown comes back
-    /// (TryLoad).
+    /// The 16 sectors of the roulette wheel: the chance and the reward in coins of each (from the
+    /// config, CoreDataConfigLoader.applyRouletteConfig) and the sector the last spin stopped on.
+    /// The reward is given as soon as the sector is picked (the spin is spent at the same time);
+    /// the wheel turns by CurrentSectorAngle to show it. The sector is kept in PlayerPrefs
+    /// ("RouletteSector") until the result window has shown it, so a result left unshown comes
+    /// back (TryLoad) without being given again.
     /// </summary>
     public static class Sectors
     {
@@ -23,7 +27,6 @@ namespace RC.MiniGame
 
         private static int currentSectorIndex = -1;
         private static RouletteResult rouletteResult;
-        private static Transform wheel;
 
         /// <summary>The sector the last spin stopped on; -1 before any spin.</summary>
         public static int CurrentSectorIndex
@@ -52,16 +55,15 @@ namespace RC.MiniGame
             }
         }
 
-        /// <summary>Keeps the roulette's result window and wheel.</summary>
+        /// <summary>Keeps the roulette's result window, whose end tells that the result was shown.</summary>
         public static void InitSectors( RouletteResult result, Transform spinningPart )
         {
             rouletteResult = result;
-            wheel = spinningPart;
         }
 
         /// <summary>
-        /// Picks the sector of a new spin, each with its SectorProbabilities share, and keeps it
-        /// until its reward is given.
+        /// Picks the sector of a new spin, each with its SectorProbabilities share, gives its
+        /// reward (doubled while a roulette DoubleCount game event runs) and keeps it until shown.
         /// </summary>
         public static void FindeNewSector()
         {
@@ -94,7 +96,23 @@ namespace RC.MiniGame
 
             currentSectorIndex = picked;
             PlayerPrefs.SetInt( SAVED_SECTOR_KEY, picked );
+
+            int reward = CurrentSectorValue;
+            if ( GameEventsData.SomeGameEventIsActive )
+            {
+                GameEvent gameEvent = GameEventsData.ActiveGameEvent;
+                if ( gameEvent.CurrentEventTarget == GameEvent.EventTarget.Roulette && gameEvent.CurrentEventType == GameEvent.EventType.DoubleCount )
+                    reward *= 2;
+            }
+            if ( reward > 0 )
+            {
+                CurrencyManager.AddMoney( reward, CurrencyType.COINS, CurrencyManager.REASON_OF_CHANGE.roulette_get_coins );
+                if ( Analytics.Instance != null )
+                    Analytics.Instance.LogEventUseSpin( CurrencyType.COINS.ToString(), reward );
+            }
             PlayerPrefs.Save();
+
+            waitForResultShown();
         }
 
         /// <summary>
@@ -109,13 +127,23 @@ namespace RC.MiniGame
                     return false;
 
                 currentSectorIndex = saved;
+                waitForResultShown();
                 return true;
             }
         }
 
-        /// <summary>The current sector's reward was given: it is no longer kept.</summary>
-        public static void ResultWasGiven()
+        private static void waitForResultShown()
         {
+            if ( rouletteResult == null )
+                return;
+            rouletteResult.OnComplete -= resultWasShown;
+            rouletteResult.OnComplete += resultWasShown;
+        }
+
+        private static void resultWasShown()
+        {
+            if ( rouletteResult != null )
+                rouletteResult.OnComplete -= resultWasShown;
             PlayerPrefs.DeleteKey( SAVED_SECTOR_KEY );
             PlayerPrefs.Save();
         }
