@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RC.Currency;
 using RC.DataItem;
 using RC.DataItem.Purchase;
-using RC.UI;
 using UnityEngine;
 
 namespace RC.RoverPart
