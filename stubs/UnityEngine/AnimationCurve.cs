@@ -1,0 +1,289 @@
+// Stand-in for the Unity engine's AnimationCurve and Keyframe (Hermite-evaluated curves), written for this project's build.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            inTangent = 0f;
+            outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+
+    public enum WrapMode
+    {
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        Default = 0,
+        ClampForever = 8,
+        Clamp = 1
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        // Kept sorted by time.
+        [SerializeField]
+        private List<Keyframe> m_Keys = new List<Keyframe>();
+
+        public WrapMode preWrapMode = WrapMode.ClampForever;
+        public WrapMode postWrapMode = WrapMode.ClampForever;
+
+        public AnimationCurve()
+        {
+        }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys;
+        }
+
+        public Keyframe[] keys
+        {
+            get { return m_Keys.ToArray(); }
+            set
+            {
+                m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
+                m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+            }
+        }
+
+        public int length { get { return m_Keys.Count; } }
+
+        public Keyframe this[int index] { get { return m_Keys[index]; } }
+
+        // Adds the key in time order; a key at an existing time is refused (-1), as Unity does.
+        public int AddKey(Keyframe key)
+        {
+            int i = 0;
+            while (i < m_Keys.Count && m_Keys[i].time < key.time)
+                i++;
+            if (i < m_Keys.Count && m_Keys[i].time == key.time)
+                return -1;
+            m_Keys.Insert(i, key);
+            return i;
+        }
+
+        // Adds a key whose tangents follow its neighbours (smooth).
+        public int AddKey(float time, float value)
+        {
+            float tangent = 0f;
+            int i = 0;
+            while (i < m_Keys.Count && m_Keys[i].time < time)
+                i++;
+            if (i > 0 && i < m_Keys.Count)
+            {
+                Keyframe prev = m_Keys[i - 1];
+                Keyframe next = m_Keys[i];
+                tangent = (next.value - prev.value) / (next.time - prev.time);
+            }
+            return AddKey(new Keyframe(time, value, tangent, tangent));
+        }
+
+        public void RemoveKey(int index)
+        {
+            m_Keys.RemoveAt(index);
+        }
+
+        public int MoveKey(int index, Keyframe key)
+        {
+            m_Keys.RemoveAt(index);
+            return AddKey(key);
+        }
+
+        public float Evaluate(float time)
+        {
+            int count = m_Keys.Count;
+            if (count == 0)
+                return 0f;
+            if (count == 1)
+                return m_Keys[0].value;
+
+            Keyframe first = m_Keys[0];
+            Keyframe last = m_Keys[count - 1];
+            float span = last.time - first.time;
+            if (time < first.time)
+                time = WrapTime(time, first.time, span, preWrapMode, true);
+            else if (time > last.time)
+                time = WrapTime(time, first.time, span, postWrapMode, false);
+
+            if (time <= first.time)
+                return first.value;
+            if (time >= last.time)
+                return last.value;
+
+            int i = 1;
+            while (i < count - 1 && m_Keys[i].time < time)
+                i++;
+            return Hermite(m_Keys[i - 1], m_Keys[i], time);
+        }
+
+        private static float WrapTime(float time, float start, float span, WrapMode mode, bool before)
+        {
+            if (span <= 0f)
+                return start;
+            if (mode == WrapMode.Loop)
+                return start + Mathf.Repeat(time - start, span);
+            if (mode == WrapMode.PingPong)
+                return start + Mathf.PingPong(time - start, span);
+            return before ? start : start + span;
+        }
+
+        private static float Hermite(Keyframe k0, Keyframe k1, float time)
+        {
+            float dt = k1.time - k0.time;
+            if (dt <= 0f)
+                return k0.value;
+            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
+                return k0.value;
+            float t = (time - k0.time) / dt;
+            float t2 = t * t;
+            float t3 = t2 * t;
+            float m0 = k0.outTangent * dt;
+            float m1 = k1.inTangent * dt;
+            float a = 2f * t3 - 3f * t2 + 1f;
+            float b = t3 - 2f * t2 + t;
+            float c = t3 - t2;
+            float d = -2f * t3 + 3f * t2;
+            return a * k0.value + b * m0 + c * m1 + d * k1.value;
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, tangent, tangent), new Keyframe(timeEnd, valueEnd, tangent, tangent));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+        {
+            return Linear(timeStart, value, timeEnd, value);
+        }
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+
+        public GradientColorKey(Color col, float time)
+        {
+            color = col;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public class Gradient
+    {
+        private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+
+        public GradientColorKey[] colorKeys
+        {
+            get { return m_ColorKeys; }
+            set { m_ColorKeys = value; }
+        }
+
+        public GradientAlphaKey[] alphaKeys
+        {
+            get { return m_AlphaKeys; }
+            set { m_AlphaKeys = value; }
+        }
+
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
+        {
+            m_ColorKeys = colorKeys;
+            m_AlphaKeys = alphaKeys;
+        }
+
+        // Blends linearly between the keys around the time.
+        public Color Evaluate(float time)
+        {
+            Color c = Color.white;
+            if (m_ColorKeys != null && m_ColorKeys.Length > 0)
+            {
+                GradientColorKey[] k = m_ColorKeys;
+                if (time <= k[0].time)
+                    c = k[0].color;
+                else if (time >= k[k.Length - 1].time)
+                    c = k[k.Length - 1].color;
+                else
+                {
+                    for (int i = 1; i < k.Length; i++)
+                    {
+                        if (time <= k[i].time)
+                        {
+                            c = Color.Lerp(k[i - 1].color, k[i].color, Mathf.InverseLerp(k[i - 1].time, k[i].time, time));
+                            break;
+                        }
+                    }
+                }
+            }
+            float a = 1f;
+            if (m_AlphaKeys != null && m_AlphaKeys.Length > 0)
+            {
+                GradientAlphaKey[] k = m_AlphaKeys;
+                if (time <= k[0].time)
+                    a = k[0].alpha;
+                else if (time >= k[k.Length - 1].time)
+                    a = k[k.Length - 1].alpha;
+                else
+                {
+                    for (int i = 1; i < k.Length; i++)
+                    {
+                        if (time <= k[i].time)
+                        {
+                            a = Mathf.Lerp(k[i - 1].alpha, k[i].alpha, Mathf.InverseLerp(k[i - 1].time, k[i].time, time));
+                            break;
+                        }
+                    }
+                }
+            }
+            c.a = a;
+            return c;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine's Gizmos and TextAnchor: editor drawing that this build keeps as no-ops, written for this project's build.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class Gizmos
+    {
+        public static Color color { get; set; }
+        public static Matrix4x4 matrix { get; set; }
+
+        static Gizmos()
+        {
+            color = Color.white;
+            matrix = Matrix4x4.identity;
+        }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft = 0,
+        UpperCenter = 1,
+        UpperRight = 2,
+        MiddleLeft = 3,
+        MiddleCenter = 4,
+        MiddleRight = 5,
+        LowerLeft = 6,
+        LowerCenter = 7,
+        LowerRight = 8
+    }
+}

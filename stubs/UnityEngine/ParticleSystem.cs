@@ -1,0 +1,233 @@
+// Stand-in for the Unity engine's ParticleSystem (state and module values only, no particles), written for this project's build.
+using System;
+
+namespace UnityEngine
+{
+    public enum ParticleSystemCurveMode
+    {
+        Constant = 0,
+        Curve = 1,
+        TwoCurves = 2,
+        TwoConstants = 3
+    }
+
+    public enum ParticleSystemGradientMode
+    {
+        Color = 0,
+        Gradient = 1,
+        TwoColors = 2,
+        TwoGradients = 3
+    }
+
+    public class ParticleSystem : Component
+    {
+        [SerializeField]
+        private bool m_Playing;
+        [SerializeField]
+        private bool m_Paused;
+        [SerializeField]
+        private bool m_EmissionEnabled = true;
+        [SerializeField]
+        private MinMaxCurve m_EmissionRate = new MinMaxCurve(10f);
+        [SerializeField]
+        private bool m_ColorOverLifetimeEnabled;
+        [SerializeField]
+        private MinMaxGradient m_ColorOverLifetime = new MinMaxGradient(Color.white);
+
+        public float startSpeed = 5f;
+        public Color startColor = Color.white;
+
+        protected ParticleSystem()
+        {
+        }
+
+        public bool isPlaying { get { return m_Playing && !m_Paused; } }
+        public bool isPaused { get { return m_Paused; } }
+        public bool isStopped { get { return !m_Playing; } }
+
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
+
+        public void Play()
+        {
+            m_Playing = true;
+            m_Paused = false;
+        }
+
+        public void Play(bool withChildren)
+        {
+            Play();
+        }
+
+        public void Stop()
+        {
+            m_Playing = false;
+            m_Paused = false;
+        }
+
+        public void Stop(bool withChildren)
+        {
+            Stop();
+        }
+
+        public void Pause()
+        {
+            if (m_Playing)
+                m_Paused = true;
+        }
+
+        // No particles are simulated in this build.
+        public void Emit(int count)
+        {
+        }
+
+        // Module views write straight through to their particle system, as in Unity.
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem m_ParticleSystem;
+
+            internal EmissionModule(ParticleSystem particleSystem)
+            {
+                m_ParticleSystem = particleSystem;
+            }
+
+            public bool enabled
+            {
+                get { return m_ParticleSystem.m_EmissionEnabled; }
+                set { m_ParticleSystem.m_EmissionEnabled = value; }
+            }
+
+            public MinMaxCurve rate
+            {
+                get { return m_ParticleSystem.m_EmissionRate; }
+                set { m_ParticleSystem.m_EmissionRate = value; }
+            }
+
+            public MinMaxCurve rateOverTime
+            {
+                get { return m_ParticleSystem.m_EmissionRate; }
+                set { m_ParticleSystem.m_EmissionRate = value; }
+            }
+        }
+
+        public struct ColorOverLifetimeModule
+        {
+            private readonly ParticleSystem m_ParticleSystem;
+
+            internal ColorOverLifetimeModule(ParticleSystem particleSystem)
+            {
+                m_ParticleSystem = particleSystem;
+            }
+
+            public bool enabled
+            {
+                get { return m_ParticleSystem.m_ColorOverLifetimeEnabled; }
+                set { m_ParticleSystem.m_ColorOverLifetimeEnabled = value; }
+            }
+
+            public MinMaxGradient color
+            {
+                get { return m_ParticleSystem.m_ColorOverLifetime; }
+                set { m_ParticleSystem.m_ColorOverLifetime = value; }
+            }
+        }
+
+        [Serializable]
+        public struct MinMaxCurve
+        {
+            [SerializeField]
+            private ParticleSystemCurveMode m_Mode;
+            [SerializeField]
+            private float m_ConstantMin;
+            [SerializeField]
+            private float m_ConstantMax;
+            [SerializeField]
+            private AnimationCurve m_CurveMin;
+            [SerializeField]
+            private AnimationCurve m_CurveMax;
+            [SerializeField]
+            private float m_CurveMultiplier;
+
+            public MinMaxCurve(float constant)
+            {
+                m_Mode = ParticleSystemCurveMode.Constant;
+                m_ConstantMin = 0f;
+                m_ConstantMax = constant;
+                m_CurveMin = null;
+                m_CurveMax = null;
+                m_CurveMultiplier = 0f;
+            }
+
+            public MinMaxCurve(float min, float max)
+            {
+                m_Mode = ParticleSystemCurveMode.TwoConstants;
+                m_ConstantMin = min;
+                m_ConstantMax = max;
+                m_CurveMin = null;
+                m_CurveMax = null;
+                m_CurveMultiplier = 0f;
+            }
+
+            public MinMaxCurve(float multiplier, AnimationCurve curve)
+            {
+                m_Mode = ParticleSystemCurveMode.Curve;
+                m_ConstantMin = 0f;
+                m_ConstantMax = 0f;
+                m_CurveMin = null;
+                m_CurveMax = curve;
+                m_CurveMultiplier = multiplier;
+            }
+
+            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
+            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
+            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
+            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
+            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
+            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
+
+            public static implicit operator MinMaxCurve(float constant)
+            {
+                return new MinMaxCurve(constant);
+            }
+        }
+
+        [Serializable]
+        public struct MinMaxGradient
+        {
+            [SerializeField]
+            private ParticleSystemGradientMode m_Mode;
+            [SerializeField]
+            private Gradient m_GradientMax;
+            [SerializeField]
+            private Color m_ColorMax;
+
+            public MinMaxGradient(Color color)
+            {
+                m_Mode = ParticleSystemGradientMode.Color;
+                m_GradientMax = null;
+                m_ColorMax = color;
+            }
+
+            public MinMaxGradient(Gradient gradient)
+            {
+                m_Mode = ParticleSystemGradientMode.Gradient;
+                m_GradientMax = gradient;
+                m_ColorMax = Color.black;
+            }
+
+            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
+            public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
+            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
+
+            public static implicit operator MinMaxGradient(Color color)
+            {
+                return new MinMaxGradient(color);
+            }
+
+            public static implicit operator MinMaxGradient(Gradient gradient)
+            {
+                return new MinMaxGradient(gradient);
+            }
+        }
+    }
+}
