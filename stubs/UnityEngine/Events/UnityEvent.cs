@@ -1,0 +1,237 @@
+// Stand-in for the Unity engine's UnityEvent and UnityAction (runtime listeners plus the persistent calls a scene wires, called by reflection), written for this project's build.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    // One call wired in the editor: a target object, the name of one of its methods and, for a
+    // method with one parameter, the fixed argument passed to it.
+    [Serializable]
+    public class PersistentCall
+    {
+        [SerializeField]
+        private Object m_Target;
+        [SerializeField]
+        private string m_MethodName;
+        [SerializeField]
+        private bool m_HasArgument;
+        [SerializeField]
+        private object m_Argument;
+
+        public PersistentCall(Object target, string methodName)
+        {
+            m_Target = target;
+            m_MethodName = methodName;
+        }
+
+        public PersistentCall(Object target, string methodName, object argument)
+        {
+            m_Target = target;
+            m_MethodName = methodName;
+            m_HasArgument = true;
+            m_Argument = argument;
+        }
+
+        public Object target { get { return m_Target; } }
+        public string methodName { get { return m_MethodName; } }
+
+        internal void Invoke(object[] eventArgs)
+        {
+            // A destroyed or missing target is skipped, as in Unity.
+            if (m_Target == null || string.IsNullOrEmpty(m_MethodName))
+                return;
+            object[] args;
+            if (m_HasArgument)
+                args = new[] { m_Argument };
+            else
+                args = eventArgs;
+            MethodInfo method = Find(m_Target.GetType(), m_MethodName, args);
+            if (method == null)
+            {
+                Debug.LogError("Invalid method data for " + m_Target.name + "." + m_MethodName);
+                return;
+            }
+            UnityEventBase.Call(method, m_Target, method.GetParameters().Length == 0 ? null : args);
+        }
+
+        private static MethodInfo Find(Type type, string name, object[] args)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(flags | BindingFlags.DeclaredOnly))
+                {
+                    if (m.Name != name)
+                        continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length == 0 && args.Length == 0)
+                        return m;
+                    if (ps.Length != args.Length)
+                        continue;
+                    bool fits = true;
+                    for (int i = 0; i < ps.Length; i++)
+                    {
+                        if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i]))
+                            fits = false;
+                    }
+                    if (fits)
+                        return m;
+                }
+            }
+            return null;
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField]
+        private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [NonSerialized]
+        private List<Delegate> m_RuntimeCalls;
+
+        private List<Delegate> RuntimeCalls
+        {
+            get
+            {
+                if (m_RuntimeCalls == null)
+                    m_RuntimeCalls = new List<Delegate>();
+                return m_RuntimeCalls;
+            }
+        }
+
+        // Calls by reflection and lets the called code's own exception through.
+        internal static void Call(MethodBase method, object target, object[] args)
+        {
+            try
+            {
+                method.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                if (e.InnerException == null)
+                    throw;
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
+
+        public int GetPersistentEventCount()
+        {
+            return m_PersistentCalls.Count;
+        }
+
+        public Object GetPersistentTarget(int index)
+        {
+            return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].target : null;
+        }
+
+        public string GetPersistentMethodName(int index)
+        {
+            return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].methodName : string.Empty;
+        }
+
+        // What the editor does when a call is wired on a scene object; the start and tests use it
+        // to wire what the scene wired.
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall(target, methodName));
+        }
+
+        public void AddPersistentListener(Object target, string methodName, object argument)
+        {
+            m_PersistentCalls.Add(new PersistentCall(target, methodName, argument));
+        }
+
+        public void RemoveAllListeners()
+        {
+            RuntimeCalls.Clear();
+        }
+
+        protected void AddCall(Delegate call)
+        {
+            if (call != null)
+                RuntimeCalls.Add(call);
+        }
+
+        protected void RemoveCall(Delegate call)
+        {
+            RuntimeCalls.Remove(call);
+        }
+
+        // Persistent calls run first, then the listeners added at run time, as in Unity.
+        protected void InvokeAll(object[] args)
+        {
+            PersistentCall[] persistent = m_PersistentCalls.ToArray();
+            foreach (PersistentCall call in persistent)
+                call.Invoke(args);
+            Delegate[] runtime = RuntimeCalls.ToArray();
+            foreach (Delegate call in runtime)
+            {
+                UnityAction action = call as UnityAction;
+                if (action != null)
+                {
+                    action();
+                    continue;
+                }
+                try
+                {
+                    call.DynamicInvoke(args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    if (e.InnerException == null)
+                        throw;
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public UnityEvent()
+        {
+        }
+
+        public void AddListener(UnityAction call)
+        {
+            AddCall(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            RemoveCall(call);
+        }
+
+        public void Invoke()
+        {
+            InvokeAll(new object[0]);
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call)
+        {
+            AddCall(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            RemoveCall(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            InvokeAll(new object[] { arg0 });
+        }
+    }
+}
