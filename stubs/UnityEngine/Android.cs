@@ -1,0 +1,65 @@
+// Stand-in for the Unity engine's Java bridge (AndroidJavaObject, AndroidJavaClass): this host is not Android, so no Java class is reached, written for this project's build.
+using System;
+
+namespace UnityEngine
+{
+    // Constructing one logs it; calls do nothing and every answer is the type's default.
+    public class AndroidJavaObject : IDisposable
+    {
+        private readonly string m_ClassName;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            m_ClassName = className;
+            Debug.Log("AndroidJavaObject: " + className + " (no Java on this host)");
+        }
+
+        protected AndroidJavaObject(string className, bool log)
+        {
+            m_ClassName = className;
+            if (log)
+                Debug.Log("AndroidJavaClass: " + className + " (no Java on this host)");
+        }
+
+        public string ClassName { get { return m_ClassName; } }
+
+        public void Call(string methodName, params object[] args)
+        {
+        }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return default(T);
+        }
+
+        public void CallStatic(string methodName, params object[] args)
+        {
+        }
+
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return default(T);
+        }
+
+        public T Get<T>(string fieldName)
+        {
+            return default(T);
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            return default(T);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className, true)
+        {
+        }
+    }
+}
