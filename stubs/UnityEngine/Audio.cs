@@ -141,11 +141,6 @@ namespace UnityEngine
             m_Playing = true;
         }
 
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
         }

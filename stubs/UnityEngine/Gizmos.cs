@@ -6,12 +6,10 @@ namespace UnityEngine
     public sealed class Gizmos
     {
         public static Color color { get; set; }
-        public static Matrix4x4 matrix { get; set; }
 
         static Gizmos()
         {
             color = Color.white;
-            matrix = Matrix4x4.identity;
         }
 
         public static void DrawLine(Vector3 from, Vector3 to)

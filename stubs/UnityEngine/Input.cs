@@ -110,23 +110,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return s_MousePosition; } }
         public static Vector3 acceleration { get { return s_Acceleration; } }
         public static int touchCount { get { return touches.Count; } }
-        public static bool anyKey
-        {
-            get
-            {
-                foreach (ButtonState s in keys.Values)
-                {
-                    if (s.held)
-                        return true;
-                }
-                foreach (ButtonState s in mouseButtons.Values)
-                {
-                    if (s.held)
-                        return true;
-                }
-                return false;
-            }
-        }
 
         public static Touch GetTouch(int index)
         {

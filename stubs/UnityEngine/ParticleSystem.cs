@@ -42,8 +42,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !m_Playing; } }
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
@@ -54,20 +52,10 @@ namespace UnityEngine
             m_Paused = false;
         }
 
-        public void Play(bool withChildren)
-        {
-            Play();
-        }
-
         public void Stop()
         {
             m_Playing = false;
             m_Paused = false;
-        }
-
-        public void Stop(bool withChildren)
-        {
-            Stop();
         }
 
         public void Pause()

@@ -107,11 +107,6 @@ namespace UnityEngine
             this.position = position;
         }
 
-        public void MoveRotation(float angle)
-        {
-            rotation = angle;
-        }
-
         public void AddForce(Vector2 force)
         {
             AddForce(force, ForceMode2D.Force);
@@ -249,11 +244,6 @@ namespace UnityEngine
                     pathCount = 1;
                 m_Paths[0] = value != null ? (Vector2[])value.Clone() : new Vector2[0];
             }
-        }
-
-        public Vector2[] GetPath(int index)
-        {
-            return (Vector2[])m_Paths[index].Clone();
         }
 
         public void SetPath(int index, Vector2[] points)

@@ -125,9 +125,6 @@ namespace UnityEngine
             return floats.TryGetValue(name, out v) ? v : 0f;
         }
 
-        public void SetInt(string name, int value) { floats[name] = value; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-
         public void SetColor(string name, Color value) { colors[name] = value; }
 
         public Color GetColor(string name)
@@ -311,10 +308,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
 
         public void DiscardContents()
-        {
-        }
-
-        public void Release()
         {
         }
     }

@@ -116,7 +116,7 @@ namespace UnityEngine
             }
             if (!uri.IsLoopback)
             {
-                error = "Cannot resolve destination host";
+                error = "No server address set: this build reaches no host but this machine";
                 return null;
             }
             return uri;
