@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's audio types (AudioSource, AudioClip, AudioListener): plain holders that keep a playback clock, no sound, written for this project's build.
+// Stand-in for the Unity engine's audio types (AudioSource, AudioClip): plain holders that keep a playback clock, no sound, written for this project's build.
 using System;
 
 namespace UnityEngine
@@ -29,16 +29,6 @@ namespace UnityEngine
 
         // Length in seconds.
         public float length { get { return m_Frequency > 0 ? m_Samples / (float)m_Frequency : 0f; } }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        protected AudioListener()
-        {
-        }
-
-        public static float volume = 1f;
-        public static bool pause;
     }
 
     // Plays nothing; keeps the state Unity reports. A source plays from Play until Stop, Pause or,

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Color and Color32 (colours and their conversions), written for this project's build.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -95,7 +96,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
         }
     }
 
@@ -138,7 +139,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+            return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Rect, Bounds and Ray (geometry value types), written for this project's build.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -107,7 +108,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
         }
     }
 
@@ -167,7 +168,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
+            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
         }
     }
 
@@ -192,7 +193,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction);
+            return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
         }
     }
 }

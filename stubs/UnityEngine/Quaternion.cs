@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Quaternion (rotations, Unity's Z-X-Y Euler order), written for this project's build.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -255,7 +256,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }

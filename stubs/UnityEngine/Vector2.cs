@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Vector2 (2D vector math), written for this project's build.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -121,12 +122,12 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("({0:F1}, {1:F1})", x, y);
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
 
         public string ToString(string format)
         {
-            return string.Format("({0}, {1})", x.ToString(format), y.ToString(format));
+            return string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Vector3 (3D vector math), written for this project's build.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -165,12 +166,12 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
+            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
         }
 
         public string ToString(string format)
         {
-            return string.Format("({0}, {1}, {2})", x.ToString(format), y.ToString(format), z.ToString(format));
+            return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture));
         }
     }
 }
