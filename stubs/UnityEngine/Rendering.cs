@@ -420,27 +420,49 @@ namespace UnityEngine
         {
         }
 
-        // Half the view's width and height at the given distance in front of the camera.
-        private Vector2 HalfExtents(float distance)
-        {
-            float halfHeight = orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
-            return new Vector2(halfHeight * aspect, halfHeight);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Vector2 half = HalfExtents(position.z);
-            Vector3 local = new Vector3((position.x * 2f - 1f) * half.x, (position.y * 2f - 1f) * half.y, position.z);
-            return transform.position + transform.rotation * local;
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
+        // Camera space as Unity uses it: the camera looks down its negative z axis.
+        private Vector3 WorldToCamera(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            Vector2 half = HalfExtents(local.z);
-            float vx = half.x != 0f ? local.x / half.x * 0.5f + 0.5f : 0.5f;
-            float vy = half.y != 0f ? local.y / half.y * 0.5f + 0.5f : 0.5f;
-            return new Vector3(vx, vy, local.z);
+            return new Vector3(local.x, local.y, -local.z);
+        }
+
+        // Through the projection matrix, so that a projection set by code counts as well.
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 c = WorldToCamera(position);
+            Matrix4x4 p = projectionMatrix;
+            float x = p.m00 * c.x + p.m01 * c.y + p.m02 * c.z + p.m03;
+            float y = p.m10 * c.x + p.m11 * c.y + p.m12 * c.z + p.m13;
+            float w = p.m30 * c.x + p.m31 * c.y + p.m32 * c.z + p.m33;
+            if (w == 0f)
+                w = 1E-07f;
+            return new Vector3(x / w * 0.5f + 0.5f, y / w * 0.5f + 0.5f, -c.z);
+        }
+
+        // The point at the given viewport position and at distance z in front of the camera.
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            Matrix4x4 p = projectionMatrix;
+            float nx = position.x * 2f - 1f;
+            float ny = position.y * 2f - 1f;
+            float cz = -position.z;
+            // Solve the projection for the camera-space x and y at that depth.
+            float a00 = p.m00 - nx * p.m30;
+            float a01 = p.m01 - nx * p.m31;
+            float b0 = nx * (p.m32 * cz + p.m33) - (p.m02 * cz + p.m03);
+            float a10 = p.m10 - ny * p.m30;
+            float a11 = p.m11 - ny * p.m31;
+            float b1 = ny * (p.m32 * cz + p.m33) - (p.m12 * cz + p.m13);
+            float det = a00 * a11 - a01 * a10;
+            float cx = 0f;
+            float cy = 0f;
+            if (det != 0f)
+            {
+                cx = (b0 * a11 - a01 * b1) / det;
+                cy = (a00 * b1 - b0 * a10) / det;
+            }
+            return transform.position + transform.rotation * new Vector3(cx, cy, position.z);
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 position)
@@ -469,9 +491,8 @@ namespace UnityEngine
         {
             Vector3 viewport = ScreenToViewportPoint(position);
             Vector3 near = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, nearClipPlane));
-            if (orthographic)
-                return new Ray(near, transform.rotation * Vector3.forward);
-            return new Ray(near, near - transform.position);
+            Vector3 further = ViewportToWorldPoint(new Vector3(viewport.x, viewport.y, nearClipPlane + 1f));
+            return new Ray(near, further - near);
         }
     }
 }
