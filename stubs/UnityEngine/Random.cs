@@ -66,25 +66,5 @@ namespace UnityEngine
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
             }
         }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v = onUnitSphere;
-                return v * (float)Math.Pow(NextDouble(), 1.0 / 3.0);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = NextDouble() * 2.0 - 1.0;
-                double angle = NextDouble() * Math.PI * 2.0;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-            }
-        }
     }
 }

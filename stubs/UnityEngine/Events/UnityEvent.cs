@@ -23,6 +23,11 @@ namespace UnityEngine.Events
         [SerializeField]
         private object m_Argument;
 
+        // For the engine's serializer.
+        private PersistentCall()
+        {
+        }
+
         public PersistentCall(Object target, string methodName)
         {
             m_Target = target;
