@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's assertions (UnityEngine.Assertions), written for this project's build.
+// Stand-in for the Unity engine's assertions (UnityEngine.Assertions) and AOT's MonoPInvokeCallback attribute, written for this project's build.
 using System;
 
 namespace UnityEngine.Assertions

@@ -130,8 +130,6 @@ namespace UnityEngine
             [SerializeField]
             private float m_ConstantMax;
             [SerializeField]
-            private AnimationCurve m_CurveMin;
-            [SerializeField]
             private AnimationCurve m_CurveMax;
             [SerializeField]
             private float m_CurveMultiplier;
@@ -141,7 +139,6 @@ namespace UnityEngine
                 m_Mode = ParticleSystemCurveMode.Constant;
                 m_ConstantMin = 0f;
                 m_ConstantMax = constant;
-                m_CurveMin = null;
                 m_CurveMax = null;
                 m_CurveMultiplier = 0f;
             }
@@ -151,7 +148,6 @@ namespace UnityEngine
                 m_Mode = ParticleSystemCurveMode.TwoConstants;
                 m_ConstantMin = min;
                 m_ConstantMax = max;
-                m_CurveMin = null;
                 m_CurveMax = null;
                 m_CurveMultiplier = 0f;
             }
@@ -161,7 +157,6 @@ namespace UnityEngine
                 m_Mode = ParticleSystemCurveMode.Curve;
                 m_ConstantMin = 0f;
                 m_ConstantMax = 0f;
-                m_CurveMin = null;
                 m_CurveMax = curve;
                 m_CurveMultiplier = multiplier;
             }

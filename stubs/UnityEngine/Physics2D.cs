@@ -314,19 +314,6 @@ namespace UnityEngine
         private HingeJoint2D()
         {
         }
-
-        // Degrees per second of the connected body against this one.
-        public float jointSpeed
-        {
-            get { return RelativeSpeed(attachedRigidbody, connectedBody); }
-        }
-
-        internal static float RelativeSpeed(Rigidbody2D body, Rigidbody2D connected)
-        {
-            float a = body != null ? body.angularVelocity : 0f;
-            float b = connected != null ? connected.angularVelocity : 0f;
-            return b - a;
-        }
     }
 
     public sealed class WheelJoint2D : AnchoredJoint2D
@@ -342,7 +329,13 @@ namespace UnityEngine
         // Degrees per second of the connected body (the wheel) against this one.
         public float jointSpeed
         {
-            get { return HingeJoint2D.RelativeSpeed(attachedRigidbody, connectedBody); }
+            get
+            {
+                Rigidbody2D body = attachedRigidbody;
+                float a = body != null ? body.angularVelocity : 0f;
+                float b = connectedBody != null ? connectedBody.angularVelocity : 0f;
+                return b - a;
+            }
         }
     }
 

@@ -249,7 +249,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private readonly TextureFormat m_Format;
-        private readonly bool m_MipChain;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
@@ -260,7 +259,6 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
             m_Format = textureFormat;
-            m_MipChain = mipChain;
             name = "";
         }
 

@@ -54,7 +54,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-        public void Dispose() { }
     }
 
     public static class EngineHost
