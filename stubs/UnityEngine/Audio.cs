@@ -43,7 +43,6 @@ namespace UnityEngine
         private float m_Pitch = 1f;
         public bool loop;
         public bool mute;
-        public bool playOnAwake = true;
 
         private bool m_Playing;
         private float m_StartPosition;
