@@ -1,0 +1,57 @@
+// Stand-in for the Unity engine's Time (frame clock driven by EngineHost), written for this project's build.
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static bool inFixedStep;
+        private static float timeScaleValue = 1f;
+
+        public static float time { get; internal set; }
+
+        public static float unscaledTime { get; internal set; }
+
+        public static float fixedTime { get; internal set; }
+
+        public static float timeSinceLevelLoad
+        {
+            get { return time - EngineHost.levelLoadTime; }
+        }
+
+        public static float realtimeSinceStartup
+        {
+            get { return unscaledTime; }
+        }
+
+        public static int frameCount { get; internal set; }
+
+        public static float unscaledDeltaTime
+        {
+            get { return EngineHost.FrameTime; }
+        }
+
+        public static float deltaTime
+        {
+            get { return inFixedStep ? fixedDeltaTime : EngineHost.FrameTime * timeScaleValue; }
+        }
+
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+
+        public static float timeScale
+        {
+            get { return timeScaleValue; }
+            set { timeScaleValue = value < 0f ? 0f : value; }
+        }
+
+        internal static void ResetClock()
+        {
+            time = 0f;
+            unscaledTime = 0f;
+            fixedTime = 0f;
+            frameCount = 0;
+            inFixedStep = false;
+            timeScaleValue = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+}
