@@ -218,7 +218,7 @@ namespace UnityEngine
                 case Coroutine.Wait.NextFrame:
                     return c.yieldFrame < Time.frameCount;
                 case Coroutine.Wait.Seconds:
-                    return c.yieldFrame < Time.frameCount && Time.time >= c.resumeTime;
+                    return c.yieldFrame < Time.frameCount && Time.time + EngineHost.Epsilon >= c.resumeTime;
                 case Coroutine.Wait.OtherCoroutine:
                     return ((Coroutine)c.waitObject).done;
                 case Coroutine.Wait.Operation:

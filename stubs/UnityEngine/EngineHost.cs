@@ -39,6 +39,8 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static float fixedBudget;
         internal static float levelLoadTime;
+        // Tolerance for comparing the accumulated float clock with due times.
+        internal const float Epsilon = 1e-4f;
 
         /// <summary>Frame time step in seconds (unscaled); Time.deltaTime = FrameTime * Time.timeScale.</summary>
         public static float FrameTime { get; set; } = 0.02f;
@@ -354,20 +356,21 @@ namespace UnityEngine
             }
         }
 
-        private static void CollectActiveSubtree(Transform t, List<GameObject> into)
+        // The object itself (whose state just changed) and its descendants that are active themselves.
+        private static void CollectActiveSubtree(Transform t, List<GameObject> into, bool isRoot)
         {
-            if (!t.attachedObject.activeSelfFlag || t.attachedObject.isDestroyed)
+            if ((!isRoot && !t.attachedObject.activeSelfFlag) || t.attachedObject.isDestroyed)
                 return;
             into.Add(t.attachedObject);
             foreach (Transform child in t.children.ToArray())
-                CollectActiveSubtree(child, into);
+                CollectActiveSubtree(child, into, false);
         }
 
         // Runs Awake/OnEnable or OnDisable for the subtree whose activeInHierarchy just changed.
         internal static void HierarchyActivationChanged(GameObject go, bool nowActive)
         {
             List<GameObject> subtree = new List<GameObject>();
-            CollectActiveSubtree(go.transform, subtree);
+            CollectActiveSubtree(go.transform, subtree, true);
             foreach (GameObject g in subtree)
             {
                 foreach (Component c in g.components.ToArray())
@@ -409,7 +412,7 @@ namespace UnityEngine
         {
             foreach (PendingDestroy p in pendingDestroys.ToArray())
             {
-                if (p.time <= Time.time)
+                if (p.time <= Time.time + Epsilon)
                 {
                     pendingDestroys.Remove(p);
                     DestroyNow(p.target);
@@ -446,13 +449,8 @@ namespace UnityEngine
         {
             if (go.isDestroyed)
                 return;
-            bool wasActive = go.activeInHierarchy;
-            if (wasActive)
-            {
-                go.activeSelfFlag = false;
+            if (go.activeInHierarchy)
                 HierarchyActivationChanged(go, false);
-                go.activeSelfFlag = true;
-            }
             DestroyTree(go.transform);
             go.transform.DetachFromParentSilently();
         }
@@ -544,7 +542,7 @@ namespace UnityEngine
                     invokes.Remove(e);
                     continue;
                 }
-                if (e.addedFrame >= Time.frameCount || Time.time < e.due)
+                if (e.addedFrame >= Time.frameCount || Time.time + Epsilon < e.due)
                     continue;
                 if (e.rate > 0f)
                     e.due += e.rate;
