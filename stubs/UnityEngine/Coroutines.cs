@@ -162,6 +162,10 @@ namespace UnityEngine
                     if (c.stack.Count == 0)
                     {
                         c.Stop();
+                        // A coroutine that waited on this one with "yield return StartCoroutine(...)" goes on at once.
+                        foreach (Coroutine waiter in running.ToArray())
+                            if (!waiter.done && waiter.wait == Coroutine.Wait.OtherCoroutine && ReferenceEquals(waiter.waitObject, c))
+                                Advance(waiter);
                         return;
                     }
                     continue;

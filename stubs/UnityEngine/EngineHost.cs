@@ -137,7 +137,7 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0f && fixedBudget >= Time.fixedDeltaTime - 1e-5f)
             {
                 fixedBudget -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
+                Time.fixedTimeValue += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
                 try
                 {
@@ -159,8 +159,8 @@ namespace UnityEngine
             RunDestroys();
 
             Time.frameCount++;
-            Time.time += FrameTime * Time.timeScale;
-            Time.unscaledTime += FrameTime;
+            Time.timeValue += (double)FrameTime * Time.timeScale;
+            Time.unscaledTimeValue += FrameTime;
         }
 
         public static void RunFrames(int count)

@@ -8,16 +8,22 @@ namespace UnityEngine
 {
     internal static class Messages
     {
-        private static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         // Finds the most derived method of that name taking one parameter (withArg) or none, public or private.
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + withArg;
+            string key = withArg ? name + "/1" : name;
             lock (cache)
             {
+                Dictionary<string, MethodInfo> perType;
+                if (!cache.TryGetValue(type, out perType))
+                {
+                    perType = new Dictionary<string, MethodInfo>();
+                    cache[type] = perType;
+                }
                 MethodInfo found;
-                if (cache.TryGetValue(key, out found))
+                if (perType.TryGetValue(key, out found))
                     return found;
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 {
@@ -32,14 +38,9 @@ namespace UnityEngine
                     if (found != null)
                         break;
                 }
-                cache[key] = found;
+                perType[key] = found;
                 return found;
             }
-        }
-
-        internal static bool Has(Type type, string name)
-        {
-            return Find(type, name, false) != null || Find(type, name, true) != null;
         }
 
         // Calls the message on the behaviour; a method returning IEnumerator is started as a coroutine.

@@ -7,11 +7,25 @@ namespace UnityEngine
         internal static bool inFixedStep;
         private static float timeScaleValue = 1f;
 
-        public static float time { get; internal set; }
+        // The clocks add up in double so that long runs keep their precision.
+        internal static double timeValue;
+        internal static double unscaledTimeValue;
+        internal static double fixedTimeValue;
 
-        public static float unscaledTime { get; internal set; }
+        public static float time
+        {
+            get { return (float)timeValue; }
+        }
 
-        public static float fixedTime { get; internal set; }
+        public static float unscaledTime
+        {
+            get { return (float)unscaledTimeValue; }
+        }
+
+        public static float fixedTime
+        {
+            get { return (float)fixedTimeValue; }
+        }
 
         public static float timeSinceLevelLoad
         {
@@ -45,9 +59,9 @@ namespace UnityEngine
 
         internal static void ResetClock()
         {
-            time = 0f;
-            unscaledTime = 0f;
-            fixedTime = 0f;
+            timeValue = 0.0;
+            unscaledTimeValue = 0.0;
+            fixedTimeValue = 0.0;
             frameCount = 0;
             inFixedStep = false;
             timeScaleValue = 1f;
