@@ -6,6 +6,14 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    // Called by the engine around (de)serialization: Resources loading and Instantiate.
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+
+        void OnAfterDeserialize();
+    }
+
     internal static class Serialization
     {
         private static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
@@ -173,8 +181,19 @@ namespace UnityEngine
 
         private static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
+            CopySerialized(src, dst, map, 0);
+        }
+
+        private static void CopySerialized(object src, object dst, Dictionary<object, object> map, int depth)
+        {
+            ISerializationCallbackReceiver receiver = src as ISerializationCallbackReceiver;
+            if (receiver != null)
+                receiver.OnBeforeSerialize();
             foreach (FieldInfo f in Serialization.SerializedFields(src.GetType()))
-                f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+                f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, depth));
+            receiver = dst as ISerializationCallbackReceiver;
+            if (receiver != null)
+                receiver.OnAfterDeserialize();
         }
 
         private static object CopyValue(object value, Type declared, Dictionary<object, object> map, int depth)
@@ -213,8 +232,7 @@ namespace UnityEngine
             if (!Serialization.IsSerializableType(t, 0))
                 return value;
             object nested = Activator.CreateInstance(t, true);
-            foreach (FieldInfo f in Serialization.SerializedFields(t))
-                f.SetValue(nested, CopyValue(f.GetValue(value), f.FieldType, map, depth + 1));
+            CopySerialized(value, nested, map, depth + 1);
             return nested;
         }
     }

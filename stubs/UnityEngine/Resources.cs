@@ -353,6 +353,14 @@ namespace UnityEngine
 
         private static void Populate(object target, JObject data, string file)
         {
+            PopulateFields(target, data, file);
+            ISerializationCallbackReceiver receiver = target as ISerializationCallbackReceiver;
+            if (receiver != null)
+                receiver.OnAfterDeserialize();
+        }
+
+        private static void PopulateFields(object target, JObject data, string file)
+        {
             JsonSerializer serializer = CreateSerializer();
             foreach (FieldInfo f in Serialization.SerializedFields(target.GetType()))
             {
@@ -389,6 +397,22 @@ namespace UnityEngine
                 if (Serialization.IsEngineType(objectType))
                     return base.GetSerializableMembers(objectType);
                 return new List<MemberInfo>(Serialization.SerializedFields(objectType).ToArray());
+            }
+
+            // A collection type that keeps its own serialized fields (the callback pattern) is read as an object.
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType) && !Serialization.IsEngineType(objectType))
+                    return CreateObjectContract(objectType);
+                return base.CreateContract(objectType);
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                    contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                return contract;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
