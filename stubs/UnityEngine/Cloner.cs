@@ -60,6 +60,34 @@ namespace UnityEngine
             }
         }
 
+        // As after the engine's deserialization: serialized strings, arrays, lists and plain classes are never null.
+        internal static void FillNulls(object target, int depth)
+        {
+            if (target == null || depth > 7)
+                return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (IsEngineType(f.DeclaringType) || typeof(Object).IsAssignableFrom(t) || t.IsValueType)
+                    continue;
+                object value = f.GetValue(target);
+                if (value == null)
+                {
+                    if (t == typeof(string))
+                        value = "";
+                    else if (t.IsArray)
+                        value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (!t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        value = Activator.CreateInstance(t, true);
+                    if (value == null)
+                        continue;
+                    f.SetValue(target, value);
+                }
+                if (!t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && t != typeof(string))
+                    FillNulls(value, depth + 1);
+            }
+        }
+
         internal static bool IsSerializableType(Type t, int depth)
         {
             if (depth > 1)
@@ -191,6 +219,8 @@ namespace UnityEngine
                 receiver.OnBeforeSerialize();
             foreach (FieldInfo f in Serialization.SerializedFields(src.GetType()))
                 f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, depth));
+            if (depth == 0)
+                Serialization.FillNulls(dst, 0);
             receiver = dst as ISerializationCallbackReceiver;
             if (receiver != null)
                 receiver.OnAfterDeserialize();

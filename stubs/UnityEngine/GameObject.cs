@@ -119,6 +119,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.attachedObject = this;
             components.Add(c);
+            Serialization.FillNulls(c, 0);
             if (!isAsset && activeInHierarchy)
                 EngineHost.ComponentAddedToActive(c);
             else if (!isAsset)

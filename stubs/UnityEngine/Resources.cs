@@ -53,7 +53,9 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            return (ScriptableObject)Activator.CreateInstance(type, true);
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serialization.FillNulls(so, 0);
+            return so;
         }
     }
 
@@ -354,6 +356,7 @@ namespace UnityEngine
         private static void Populate(object target, JObject data, string file)
         {
             PopulateFields(target, data, file);
+            Serialization.FillNulls(target, 0);
             ISerializationCallbackReceiver receiver = target as ISerializationCallbackReceiver;
             if (receiver != null)
                 receiver.OnAfterDeserialize();
