@@ -206,9 +206,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            System.Reflection.MethodInfo m = Messages.Find(GetType(), methodName, value != null);
-            if (m == null)
-                m = Messages.Find(GetType(), methodName, false);
+            System.Reflection.MethodInfo m = Messages.Find(GetType(), methodName, value != null) ?? Messages.Find(GetType(), methodName, value == null);
             if (m == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

@@ -127,9 +127,11 @@ namespace UnityEngine
 
         // ---- Frame loop ----
 
-        /// <summary>Runs one frame: scene loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, destroys, time.</summary>
+        /// <summary>Runs one frame: destroys asked for between frames, scene loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, destroys, time.</summary>
         public static void Step()
         {
+            // Destroys asked for between frames (by the host or a test) happen before anything starts.
+            RunDestroys();
             SceneManagement.SceneManager.ProcessPendingLoads();
             RunStarts();
 
