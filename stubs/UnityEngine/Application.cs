@@ -68,6 +68,18 @@ namespace UnityEngine
     {
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
 
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        // Raised for every Debug message (see Debug).
+        public static event LogCallback logMessageReceived;
+
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
+        {
+            LogCallback handler = logMessageReceived;
+            if (handler != null)
+                handler(condition, stackTrace, type);
+        }
+
         private static int targetFrameRateValue = -1;
 
         public static string persistentDataPath

@@ -3,6 +3,15 @@ using System;
 
 namespace UnityEngine
 {
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
     public static class Debug
     {
         private static readonly object sync = new object();
@@ -10,9 +19,24 @@ namespace UnityEngine
         private static void Write(string level, object message)
         {
             string text = message == null ? "Null" : message.ToString();
+            LogType type = level == "Warning" ? LogType.Warning : level == "Error" ? LogType.Error : LogType.Log;
+            Write(level, text, text, type == LogType.Error ? Environment.StackTrace : "", type);
+        }
+
+        // Writes the line and hands the message to Application.logMessageReceived (one call at a time, from any thread).
+        private static void Write(string level, string line, string condition, string stackTrace, LogType type)
+        {
             lock (sync)
             {
-                Console.WriteLine("[" + level + "] " + text);
+                Console.WriteLine("[" + level + "] " + line);
+                try
+                {
+                    Application.RaiseLogMessage(condition, stackTrace, type);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("[Exception] " + e);
+                }
             }
         }
 
@@ -48,12 +72,17 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Write("Exception", exception);
+            if (exception == null)
+            {
+                Write("Exception", "Null", "Null", "", LogType.Exception);
+                return;
+            }
+            Write("Exception", exception.ToString(), exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
         public static void LogException(Exception exception, Object context)
         {
-            Write("Exception", exception);
+            LogException(exception);
         }
 
         public static void LogFormat(string format, params object[] args)
