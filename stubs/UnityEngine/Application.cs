@@ -97,11 +97,6 @@ namespace UnityEngine
             get { return RuntimePlatform.LinuxPlayer; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
         public static bool isPlaying
         {
             get { return true; }

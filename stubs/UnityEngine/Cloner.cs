@@ -129,7 +129,9 @@ namespace UnityEngine
             }
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool unused, Vector3 position, Quaternion rotation, bool hasPosition)
+        // Clones a GameObject (or a component's whole GameObject) with its children, or another asset.
+        // A root clone keeps the original's world position and rotation and has no parent.
+        internal static Object Instantiate(Object original)
         {
             if (original == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -148,21 +150,8 @@ namespace UnityEngine
                     CopyFields(src, pair.Value, map);
             }
             clone.name = go.name + "(Clone)";
-            Transform ct = clone.transform;
-            if (parent != null)
-            {
-                ct.AttachSilently(parent);
-            }
-            else
-            {
-                ct.localPosition = go.transform.position;
-                ct.localRotation = go.transform.rotation;
-            }
-            if (hasPosition)
-            {
-                ct.position = position;
-                ct.rotation = rotation;
-            }
+            clone.transform.localPosition = go.transform.position;
+            clone.transform.localRotation = go.transform.rotation;
             EngineHost.RegisterHierarchy(clone);
             return (Object)map[original];
         }

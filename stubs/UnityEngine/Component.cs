@@ -51,19 +51,9 @@ namespace UnityEngine
             return attachedObject.GetComponent(type);
         }
 
-        public Component GetComponent(string type)
-        {
-            return attachedObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return attachedObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return attachedObject.GetComponents(type);
         }
 
         public T GetComponentInChildren<T>()
@@ -76,11 +66,6 @@ namespace UnityEngine
             return attachedObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return attachedObject.GetComponentInChildren(type);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return attachedObject.GetComponentsInChildren<T>();
@@ -91,29 +76,9 @@ namespace UnityEngine
             return attachedObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return attachedObject.GetComponentsInChildren(type);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return attachedObject.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return attachedObject.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return attachedObject.GetComponentInParent(type);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return attachedObject.GetComponentsInParent<T>();
         }
 
         public void SendMessage(string methodName)
@@ -131,20 +96,6 @@ namespace UnityEngine
             attachedObject.SendMessage(methodName, value, options);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            attachedObject.SendMessage(methodName, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            attachedObject.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            attachedObject.BroadcastMessage(methodName, parameter);
-        }
     }
 
     public class Behaviour : Component
@@ -225,11 +176,6 @@ namespace UnityEngine
                 routine.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutines.StopWhere(this, c => c.routine == routine);
-        }
-
         public void StopCoroutine(string methodName)
         {
             Coroutines.StopWhere(this, c => c.methodName == methodName);
@@ -252,29 +198,10 @@ namespace UnityEngine
             EngineHost.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            EngineHost.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             EngineHost.CancelInvokes(this, methodName);
         }
 
-        public bool IsInvoking()
-        {
-            return EngineHost.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineHost.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

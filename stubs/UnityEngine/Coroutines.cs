@@ -49,7 +49,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        internal bool activationAllowed = true;
 
         public bool isDone
         {
@@ -58,14 +57,9 @@ namespace UnityEngine
 
         public float progress
         {
-            get { return done ? 1f : (activationAllowed ? 0f : 0.9f); }
+            get { return done ? 1f : 0f; }
         }
 
-        public bool allowSceneActivation
-        {
-            get { return activationAllowed; }
-            set { activationAllowed = value; }
-        }
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -38,7 +38,6 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static float fixedBudget;
-        internal static float levelLoadTime;
         // Tolerance for comparing the accumulated float clock with due times.
         internal const float Epsilon = 1e-4f;
 
@@ -197,7 +196,6 @@ namespace UnityEngine
             invokes.Clear();
             Coroutines.running.Clear();
             fixedBudget = 0f;
-            levelLoadTime = 0f;
             QuitRequested = false;
             Time.ResetClock();
             Resources.ClearCache();
@@ -267,7 +265,6 @@ namespace UnityEngine
 
         internal static void RegisterObject(GameObject go)
         {
-            go.sceneHandle = SceneManagement.SceneManager.ActiveHandle;
             objects.Add(go);
         }
 
@@ -507,7 +504,6 @@ namespace UnityEngine
             foreach (PendingDestroy p in pendingDestroys.ToArray())
                 if (p.target == null)
                     pendingDestroys.Remove(p);
-            levelLoadTime = Time.time;
         }
 
         // ---- Invoke ----

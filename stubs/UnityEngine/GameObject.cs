@@ -17,13 +17,8 @@ namespace UnityEngine
         internal bool keptOnLoad;
         // A template loaded from Resources: not part of the scene, gets no messages.
         internal bool isAsset;
-        internal int sceneHandle;
         private Transform transformComponent;
         private string tagName = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, false)
         {
@@ -148,7 +143,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
+        internal Component GetComponentByTypeName(string type)
         {
             foreach (Component c in components)
                 if (!c.isDestroyed && (c.GetType().Name == type || c.GetType().FullName == type))
@@ -165,15 +160,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> found = new List<Component>();
-            foreach (Component c in components)
-                if (!c.isDestroyed && type.IsInstanceOfType(c))
-                    found.Add(c);
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -181,19 +167,9 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
             List<Component> found = new List<Component>();
-            CollectInChildren(transformComponent, type, includeInactive, found, true);
-            return found.Count > 0 ? found[0] : null;
+            CollectInChildren(transformComponent, typeof(T), includeInactive, found, true);
+            return found.Count > 0 ? (T)(object)found[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -209,18 +185,6 @@ namespace UnityEngine
             for (int i = 0; i < found.Count; i++)
                 result[i] = (T)(object)found[i];
             return result;
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> found = new List<Component>();
-            CollectInChildren(transformComponent, type, includeInactive, found, false);
-            return found.ToArray();
         }
 
         private static void CollectInChildren(Transform t, Type type, bool includeInactive, List<Component> found, bool firstOnly)
@@ -253,7 +217,7 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T));
         }
 
-        public Component GetComponentInParent(Type type)
+        private Component GetComponentInParent(Type type)
         {
             Transform t = transformComponent;
             while (t != null)
@@ -268,19 +232,6 @@ namespace UnityEngine
                 t = t.parent;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> found = new List<T>();
-            Transform t = transformComponent;
-            while (t != null)
-            {
-                if (t.attachedObject.activeInHierarchy || t.attachedObject.isAsset)
-                    found.AddRange(t.attachedObject.GetComponents<T>());
-                t = t.parent;
-            }
-            return found.ToArray();
         }
 
         // ---- Lookup ----
@@ -323,17 +274,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] found = FindGameObjectsWithTag(tag);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
         // ---- Messages ----
 
         public void SendMessage(string methodName)
@@ -344,11 +284,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -366,26 +301,5 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            List<Component> all = new List<Component>();
-            CollectInChildren(transformComponent, typeof(MonoBehaviour), false, all, false);
-            bool received = false;
-            foreach (Component c in all)
-                if (!c.isDestroyed && Messages.Send((MonoBehaviour)c, methodName, parameter, true))
-                    received = true;
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
     }
 }

@@ -98,13 +98,6 @@ namespace UnityEngine
             EngineHost.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj == null)
-                return;
-            EngineHost.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             if (target == null)
@@ -121,42 +114,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, default(Vector3), default(Quaternion), false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion), false);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, false, position, rotation, true);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, position, rotation, true);
+            return Cloner.Instantiate(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
         }
 
         // ---- Find ----
@@ -166,7 +129,7 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
-        public static Object FindObjectOfType(Type type)
+        private static Object FindObjectOfType(Type type)
         {
             foreach (Object o in EngineHost.FindActive(type))
                 return o;
@@ -181,9 +144,5 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(EngineHost.FindActive(type)).ToArray();
-        }
     }
 }

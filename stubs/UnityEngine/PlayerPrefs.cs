@@ -139,21 +139,6 @@ namespace UnityEngine
             return Get(key, defaultValue);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, value);
-        }
-
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");

@@ -46,12 +46,7 @@ namespace UnityEngine
         {
         }
 
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
+        internal static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             Serialization.FillNulls(so, 0);
@@ -109,12 +104,7 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        internal static Object Load(string path, Type systemTypeInstance)
         {
             string full = Path.Combine(EngineHost.ResourcesPath, path.Replace('/', Path.DirectorySeparatorChar));
             string dir = Path.GetDirectoryName(full);
@@ -142,16 +132,7 @@ namespace UnityEngine
             return LoadAll(path, typeof(Object));
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            T[] result = new T[all.Length];
-            for (int i = 0; i < all.Length; i++)
-                result[i] = (T)all[i];
-            return result;
-        }
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        private static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             List<Object> result = new List<Object>();
             string full = Path.Combine(EngineHost.ResourcesPath, path.Replace('/', Path.DirectorySeparatorChar));
@@ -465,7 +446,7 @@ namespace UnityEngine
                         return null;
                     GameObject go = t.gameObject;
                     if (obj["$component"] != null)
-                        return go.GetComponent((string)obj["$component"]);
+                        return go.GetComponentByTypeName((string)obj["$component"]);
                     if (objectType.IsInstanceOfType(go))
                         return go;
                     if (typeof(Component).IsAssignableFrom(objectType))

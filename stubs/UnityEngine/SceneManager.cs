@@ -21,15 +21,6 @@ namespace UnityEngine.SceneManagement
             get { return sceneName; }
         }
 
-        public int buildIndex
-        {
-            get { return handle == 0 ? -1 : index; }
-        }
-
-        public bool IsValid()
-        {
-            return handle != 0;
-        }
     }
 
     public static class SceneManager
@@ -89,12 +80,7 @@ namespace UnityEngine.SceneManagement
             return s;
         }
 
-        internal static int ActiveHandle
-        {
-            get { return GetActiveScene().handle; }
-        }
-
-        // Forgets the scene list, the pending loads and the event handlers; the first scene of the list is active again.
+        // Forgets the scene list and the pending loads; the first scene of the list is active again.
         internal static void ResetScenes()
         {
             sceneNames = null;
@@ -107,16 +93,6 @@ namespace UnityEngine.SceneManagement
             if (activeScene.handle == 0)
                 activeScene = MakeScene(0);
             return activeScene;
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Queue(IndexOfScene(sceneName), sceneName, mode);
         }
 
         public static void LoadScene(int sceneBuildIndex)
@@ -159,8 +135,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (PendingLoad p in pending.ToArray())
             {
-                if (!p.operation.allowSceneActivation)
-                    continue;
                 pending.Remove(p);
                 Scene loaded = MakeScene(p.index);
                 if (p.mode == LoadSceneMode.Single)

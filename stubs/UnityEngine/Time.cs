@@ -17,26 +17,6 @@ namespace UnityEngine
             get { return (float)timeValue; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)unscaledTimeValue; }
-        }
-
-        public static float fixedTime
-        {
-            get { return (float)fixedTimeValue; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return time - EngineHost.levelLoadTime; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
-
         public static int frameCount { get; internal set; }
 
         public static float unscaledDeltaTime

@@ -24,12 +24,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        internal void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentTransform))
                 return;
@@ -85,7 +80,7 @@ namespace UnityEngine
             parentTransform = null;
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -101,7 +96,7 @@ namespace UnityEngine
             get { return children.Count; }
         }
 
-        public Transform GetChild(int index)
+        internal Transform GetChild(int index)
         {
             return children[index];
         }
@@ -204,7 +199,7 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue); }
         }
@@ -219,18 +214,13 @@ namespace UnityEngine
             get { return rotation * Vector3.up; }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = localRotationValue * Vector3.Scale(localScaleValue, p) + localPositionValue;
             return parentTransform == null ? v : parentTransform.TransformPoint(v);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
             v = Quaternion.Inverse(localRotationValue) * (v - localPositionValue);
