@@ -24,12 +24,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
         internal GameObject(string name, bool asAsset)
         {
             this.name = name;
@@ -44,11 +38,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return transformComponent; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -109,7 +98,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType)
+        private Component AddComponent(Type componentType)
         {
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.attachedObject = this;

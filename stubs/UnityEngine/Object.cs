@@ -88,14 +88,9 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
             if (obj == null)
                 return;
-            EngineHost.ScheduleDestroy(obj, t);
+            EngineHost.ScheduleDestroy(obj, 0f);
         }
 
         public static void DontDestroyOnLoad(Object target)
