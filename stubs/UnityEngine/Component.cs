@@ -46,6 +46,11 @@ namespace UnityEngine
             return attachedObject.GetComponent<T>();
         }
 
+        public Component GetComponent(Type type)
+        {
+            return attachedObject.GetComponent(type);
+        }
+
         public T[] GetComponents<T>()
         {
             return attachedObject.GetComponents<T>();

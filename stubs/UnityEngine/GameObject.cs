@@ -40,6 +40,11 @@ namespace UnityEngine
             get { return transformComponent; }
         }
 
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
         public bool activeSelf
         {
             get { return activeSelfFlag; }
