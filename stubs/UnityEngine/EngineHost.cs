@@ -11,12 +11,6 @@ namespace UnityEngine
     /// </summary>
     public static class EngineHost
     {
-        private sealed class PendingDestroy
-        {
-            internal Object target;
-            internal float time;
-        }
-
         private sealed class InvokeEntry
         {
             internal MonoBehaviour target;
@@ -35,7 +29,7 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
-        private static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
+        private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static float fixedBudget;
         // Tolerance for comparing the accumulated float clock with due times.
@@ -138,7 +132,6 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0f && fixedBudget >= Time.fixedDeltaTime - 1e-5f)
             {
                 fixedBudget -= Time.fixedDeltaTime;
-                Time.fixedTimeValue += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
                 try
                 {
@@ -161,7 +154,6 @@ namespace UnityEngine
 
             Time.frameCount++;
             Time.timeValue += (double)FrameTime * Time.timeScale;
-            Time.unscaledTimeValue += FrameTime;
         }
 
         public static void RunFrames(int count)
@@ -399,24 +391,17 @@ namespace UnityEngine
 
         // ---- Destroy ----
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            PendingDestroy p = new PendingDestroy();
-            p.target = obj;
-            p.time = Time.time + (delay > 0f ? delay : 0f);
-            pendingDestroys.Add(p);
+            pendingDestroys.Add(obj);
         }
 
         private static void RunDestroys()
         {
-            foreach (PendingDestroy p in pendingDestroys.ToArray())
-            {
-                if (p.time <= Time.time + Epsilon)
-                {
-                    pendingDestroys.Remove(p);
-                    DestroyNow(p.target);
-                }
-            }
+            Object[] due = pendingDestroys.ToArray();
+            pendingDestroys.Clear();
+            foreach (Object o in due)
+                DestroyNow(o);
         }
 
         internal static void DestroyNow(Object obj)
@@ -501,9 +486,7 @@ namespace UnityEngine
                 if (!go.keptOnLoad)
                     DestroyGameObject(go);
             }
-            foreach (PendingDestroy p in pendingDestroys.ToArray())
-                if (p.target == null)
-                    pendingDestroys.Remove(p);
+            pendingDestroys.RemoveAll(o => o == null);
         }
 
         // ---- Invoke ----

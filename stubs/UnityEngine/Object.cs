@@ -90,7 +90,7 @@ namespace UnityEngine
         {
             if (obj == null)
                 return;
-            EngineHost.ScheduleDestroy(obj, 0f);
+            EngineHost.ScheduleDestroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -7,10 +7,8 @@ namespace UnityEngine
         internal static bool inFixedStep;
         private static float timeScaleValue = 1f;
 
-        // The clocks add up in double so that long runs keep their precision.
+        // The clock adds up in double so that long runs keep their precision.
         internal static double timeValue;
-        internal static double unscaledTimeValue;
-        internal static double fixedTimeValue;
 
         public static float time
         {
@@ -40,8 +38,6 @@ namespace UnityEngine
         internal static void ResetClock()
         {
             timeValue = 0.0;
-            unscaledTimeValue = 0.0;
-            fixedTimeValue = 0.0;
             frameCount = 0;
             inFixedStep = false;
             timeScaleValue = 1f;
