@@ -276,7 +276,7 @@ public class CarBlackBox : MonoBehaviour {
 			NewCollizionStarted();
 
 			if (SplashDevMenu.isLogDebugInfo) {
-				Debug.DrawRay(collision.Value.point, collision.Value.normal + new Vector3(7, 7 ,7), Color.cyan);
+				Debug.DrawRay(collision.Value.point, (Vector3)collision.Value.normal + new Vector3(7, 7 ,7), Color.cyan);
 			}
 
 			break;

@@ -5,6 +5,7 @@ using RC.Currency;
 using RC.UI;
 using RC.RoverPart;
 using RC.DataItem;
+using static RC.CoreData;
 namespace RC
 {
 	/// <summary>

@@ -6,7 +6,6 @@ using RC.UI;
 using RC.Level;
 using RC.DataItem;
 using RC.SDK;
-using TextPresets = global::TextPresets;
 using CoreData = RC.CoreData;
 using CoreDataOptions = RC.CoreDataOptions;
 using CoreDataShop = RC.CoreDataShop;

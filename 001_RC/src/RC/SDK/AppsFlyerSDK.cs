@@ -45,6 +45,11 @@ namespace RC.SDK
         /// <summary>
         /// Events are dropped silently until the manager has been initialized.
         /// </summary>
+        public static void SendEvent(EventName eventName)
+        {
+            SendEvent(eventName, string.Empty);
+        }
+
         public static void SendEvent(EventName eventName, object eventData)
         {
             if (AppsFlyerManager.WasInit)

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RC.Level
+{
+    /// <summary>
+    /// The level's background holder that LevelManager keeps a field of.
+    /// </summary>
+    public class BackgroundLoader : MonoBehaviour
+    {
+    }
+}
