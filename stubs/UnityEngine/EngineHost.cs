@@ -154,6 +154,23 @@ namespace UnityEngine
 
             Time.frameCount++;
             Time.timeValue += (double)FrameTime * Time.timeScale;
+            if (RealTime)
+                WaitForWallClock();
+        }
+
+        /// <summary>When set, frames are paced to the wall clock (one FrameTime each), as on a device, so that game
+        /// timers and network replies keep their real order.</summary>
+        public static bool RealTime { get; set; }
+
+        private static readonly System.Diagnostics.Stopwatch wallClock = System.Diagnostics.Stopwatch.StartNew();
+        private static double pacedUntil;
+
+        private static void WaitForWallClock()
+        {
+            double now = wallClock.Elapsed.TotalSeconds;
+            pacedUntil = Math.Max(pacedUntil + FrameTime, now - FrameTime);
+            if (pacedUntil > now)
+                System.Threading.Thread.Sleep((int)((pacedUntil - now) * 1000));
         }
 
         public static void RunFrames(int count)
@@ -193,6 +210,12 @@ namespace UnityEngine
             Resources.ClearCache();
             SceneManagement.SceneManager.ResetScenes();
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>A new prefab template outside the scene (no messages until Instantiate'd), for the host that makes what a scene's fields point at.</summary>
+        public static GameObject NewPrefab(string name)
+        {
+            return new GameObject(name, true);
         }
 
         /// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>

@@ -42,6 +42,9 @@ namespace RC
       [SerializeField]
       private SplashManager         splashManager;
 
+      [SerializeField]
+      private Analytics             analytics;
+
       #endregion
 
 
@@ -69,6 +72,7 @@ namespace RC
          initTrophyActivityManager ();
          initHalloweenActivityManager ();
          initSplashManager ();
+         initAnalytics ();
       }
 
       #endregion
@@ -166,6 +170,12 @@ namespace RC
             if (SplashDevMenu.isLogDebugInfo) {
                Debug.Log ("GameSystemInitializer.initTrophyActivityManager : GameLoader: SplashManager init complete.");
             }
+         }
+      }
+
+      private void initAnalytics () {
+         if (analytics != null && Analytics.Instance == null) {
+            Analytics.InitAnalytics (analytics);
          }
       }
 
