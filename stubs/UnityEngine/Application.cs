@@ -102,10 +102,10 @@ namespace UnityEngine
             get { return true; }
         }
 
-        // The bundle id the game's own store code names.
+        // The application's bundle id, as the player's build settings would give it.
         public static string identifier
         {
-            get { return "com.torralio.rovercraft"; }
+            get { return "com.example.game"; }
         }
 
         // The OS language, as the engine reports it.

@@ -6,7 +6,7 @@ namespace RC.DataItem.Purchase
 {
     /// <summary>
     /// A shop entry sold by the platform store. The product id is the bundle id and the suffix
-    /// joined with a dot, e.g. "com.torralio.rovercraft.starterpack". The store gives the content
+    /// joined with a dot, e.g. "<bundle id>.starterpack". The store gives the content
     /// (NativeStore.ProvideContent); this entry only starts the transaction and reports completion.
     /// </summary>
     public class InApplicationPurchaseInfo : PurchaseInfo
