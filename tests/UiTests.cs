@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RC;
+using RC.UI;
+using RC.Level;
+using RC2;
+using UnityEngine;
+using Xunit;
+
+public class UiTests
+{
+    private static T Add<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+            go.transform.parent = parent.transform;
+        return go.AddComponent<T>();
+    }
+
+    private static SimpleBtn Button(GameObject parent, string name)
+    {
+        return Add<tk2dUIItem>(parent, name).gameObject.AddComponent<SimpleBtn>();
+    }
+
+    private static void Escape()
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        Input.SetKey(KeyCode.Escape, false);
+        EngineHost.Step();
+    }
+
+    /// <summary>The menu scene's navigation objects: pop-ups, pages, page controller, menu controller, start-up queue.</summary>
+    private static GameObject BuildMenu()
+    {
+        var root = new GameObject("Menu");
+        root.SetActive(false);
+
+        var switcher = Add<SceneSwitcher>(root, "SceneSwitcher");
+        foreach (string field in new[] { "fadeSceneSlicedSprite", "fadeVinetteSceneSlicedSprite", "progressBar" })
+            FirstScene.Set(switcher, field, Add<tk2dSlicedSprite>(switcher.gameObject, field));
+        FirstScene.Set(switcher, "spaceship", Add<tk2dSprite>(switcher.gameObject, "spaceship"));
+        FirstScene.Set(switcher, "fadeBoxCollider", Add<BoxCollider>(switcher.gameObject, "fadeBoxCollider"));
+
+        var splashes = Add<SplashController>(root, "SplashController");
+        var messageBox = Add<MessageBox>(splashes.gameObject, "MessageBox");
+        FirstScene.Set(messageBox, "btnGetCoins", Button(messageBox.gameObject, "btnGetCoins"));
+        FirstScene.Set(messageBox, "messageText", Add<tk2dTextMesh>(messageBox.gameObject, "messageText"));
+        FirstScene.Set(messageBox, "btnText", Add<tk2dTextMesh>(messageBox.gameObject, "btnText"));
+        splashes.splashMessageBox = messageBox;
+        var help = Add<SplashHelp>(splashes.gameObject, "SplashHelp");
+        foreach (string field in new[] { "btnFaq", "btnHelpshift", "btnClose" })
+            FirstScene.Set(help, field, Button(help.gameObject, field));
+        splashes.splashHelp = help;
+        var levelUp = Add<SplashLevelUp>(splashes.gameObject, "SplashLevelUp");
+        foreach (string field in new[] { "levelText", "infoText", "unlockedContentText" })
+            FirstScene.Set(levelUp, field, Add<ShadowTextMesh>(levelUp.gameObject, field));
+        splashes.splashLevelUp = levelUp;
+
+        Ntp(root);
+        var camera = Add<Camera>(root, "MainMenuCamera").gameObject;
+        camera.AddComponent<tk2dCamera>();
+        camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+        var pageController = Add<PageController>(root, "PageController");
+        FirstScene.Set(pageController, "mainMenuCameraTransform", camera.transform);
+        FirstScene.Set(pageController, "duration", 0.2f);
+
+        var pages = Add<Pages>(root, "Pages");
+        int x = 0;
+        foreach (var field in typeof(Pages).GetFields().Where(f => f.FieldType == typeof(Page) && f.Name != "PlayMenu"))
+        {
+            Page page = Add<Page>(pages.gameObject, field.Name);
+            FirstScene.Set(page, "pagePosition", new Vector2(x++, 0f));
+            field.SetValue(pages, page);
+        }
+
+        var menu = Add<MainMenuController>(root, "MainMenuController");
+        FirstScene.Set(menu, "devButton", Button(menu.gameObject, "devButton"));
+        FirstScene.Set(menu, "versionText", Add<tk2dTextMesh>(menu.gameObject, "versionText"));
+        Add<SequenceInitializer>(root, "SequenceInitializer");
+
+        root.SetActive(true);
+        return root;
+    }
+
+    /// <summary>The time service the start scene leaves behind for the menu.</summary>
+    private static void Ntp(GameObject root)
+    {
+        var ntp = Add<NTP>(root, "NTP");
+        FirstScene.Set(ntp, "ntpServer", "127.0.0.1");
+        FirstScene.Set(ntp, "ntpPort", Host.NtpPort);
+    }
+
+    private static void LoadGameData()
+    {
+        CoreDataLoader.LoadContentFromAsset();
+        CoreDataLoader.LoadAllData();
+    }
+
+    [Fact]
+    public void MenuStartShowsTheStoredMessageFirstAndANewMessageAtOnce()
+    {
+        Host.Fresh();
+        LoadGameData();
+        MessageBox.Message = "stored before the menu";
+
+        BuildMenu();
+        EngineHost.RunFrames(2);
+
+        SplashBase top = SplashController.Instance.GetTopSplash();
+        Assert.Same(SplashController.Instance.splashMessageBox, top);
+        Assert.Equal("stored before the menu", top.transform.Find("messageText").GetComponent<tk2dTextMesh>().text);
+
+        SplashController.Instance.CloseSplash();
+        Assert.False(MessageBox.ShowOffer());
+        MessageBox.Message = "new message";
+        Assert.True(top.gameObject.activeSelf);
+        Assert.Equal("new message", top.transform.Find("messageText").GetComponent<tk2dTextMesh>().text);
+    }
+
+    [Fact]
+    public void BackButtonClosesPopupsTopFirstThenGoesBackAPageThenQuits()
+    {
+        Host.Fresh();
+        LoadGameData();
+        BuildMenu();
+        EngineHost.RunFrames(2);
+        PageController.ClearStack();
+        PageController.SetFisrtPage(Pages.Instance.MainMenu);
+        SplashController splashes = SplashController.Instance;
+        Assert.False(splashes.HasOpenedSplases);
+
+        splashes.RegisterOpenedSplash(SplashController.SplashNames.SplashMessageBox);
+        splashes.RegisterOpenedSplash(SplashController.SplashNames.SplashHelp);
+        Assert.Equal(2, splashes.CountOfOpenedSplases);
+
+        Escape();
+        Assert.Same(splashes.splashMessageBox, splashes.GetTopSplash());
+        Assert.False(splashes.splashHelp.gameObject.activeSelf);
+        Escape();
+        Assert.False(splashes.HasOpenedSplases);
+        Assert.False(splashes.splashMessageBox.gameObject.activeSelf);
+
+        Page settings = Pages.Instance.Settings;
+        PageController.MoveToPageFunc(settings);
+        PageController.MoveToPageFunc(Pages.Instance.TrophyMenu);
+        Assert.True(EngineHost.RunUntil(() => PageController.IsComplate, 50));
+        Assert.Equal(Pages.Id.Settings, PageController.CurrentPage);
+        Assert.True(EngineHost.RunUntil(() => Camera().position.x == settings.transform.position.x, 50));
+
+        Escape();
+        Assert.True(EngineHost.RunUntil(() => PageController.IsComplate, 50));
+        Assert.Equal(Pages.Id.MainMenu, PageController.CurrentPage);
+        Assert.True(PageController.PageStackIsClean());
+        Assert.False(EngineHost.QuitRequested);
+
+        Escape();
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    private static Transform Camera()
+    {
+        return GameObject.Find("MainMenuCamera").transform;
+    }
+
+    [Fact]
+    public void StartupQueueRunsByPriorityAndStopsAtTheFirstFault()
+    {
+        Host.Fresh();
+        var ran = new List<string>();
+        SequenceInitializer.AddInitialization(SequenceInitializer.Priority.last, "late", () => ran.Add("late"));
+        SequenceInitializer.AddInitialization(SequenceInitializer.Priority.first, "early", () => ran.Add("early"));
+        SequenceInitializer.AddInitialization(SequenceInitializer.Priority.second, "faulty", () => { ran.Add("faulty"); throw new InvalidOperationException(); });
+        Add<SequenceInitializer>(null, "SequenceInitializer");
+        EngineHost.Step();
+
+        Assert.Equal(new[] { "early", "faulty" }, ran);
+    }
+
+    private static ShadowTextMesh Text(GameObject parent, string name)
+    {
+        var mesh = Add<tk2dTextMesh>(parent, name);
+        mesh.gameObject.SetActive(false);
+        var text = mesh.gameObject.AddComponent<ShadowTextMesh>();
+        FirstScene.Set(text, "mainMesh", mesh);
+        FirstScene.Set(text, "needToTranslate", false);
+        mesh.gameObject.SetActive(true);
+        return text;
+    }
+
+    [Fact]
+    public void PlanetPlanesAreBuiltFromTheShopLevelTableInMenuOrder()
+    {
+        Host.Fresh();
+        LoadGameData();
+        var root = new GameObject("PlanetsPage");
+        root.SetActive(false);
+        Add<Camera>(root, "Camera").gameObject.AddComponent<tk2dCamera>();
+        Ntp(root);
+        Page page = Add<Page>(root, "Page");
+
+        var plane = EngineHost.NewPrefab("PlanetsPlane").AddComponent<tk2dUIItem>().gameObject.AddComponent<PlanetsPlane>();
+        var background = Add<tk2dSprite>(plane.gameObject, "background");
+        background.Collection = Add<tk2dSpriteCollectionData>(plane.gameObject, "collection");
+        background.Collection.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "background_1" }, new tk2dSpriteDefinition { name = "planet_1" } };
+        FirstScene.Set(plane, "backgroundSprite", background);
+        var icon = Add<tk2dSprite>(plane.gameObject, "icon");
+        icon.Collection = background.Collection;
+        FirstScene.Set(plane, "iconSprite", icon);
+        FirstScene.Set(plane, "openCloseAnimation", plane.gameObject.AddComponent<DOEOpeningClosing>());
+        FirstScene.Set(plane, "lockedIconSprite", Add<tk2dSprite>(plane.gameObject, "locked"));
+        FirstScene.Set(plane, "buttonLeaderboard", Button(plane.gameObject, "leaderboard"));
+        foreach (string field in new[] { "infoText", "unlockedOnText", "unlockedLevelText" })
+            FirstScene.Set(plane, field, Text(plane.gameObject, field));
+        FirstScene.Set(plane, "onUp", new UnityEngine.Events.UnityEvent());
+        FirstScene.Set(plane, "onDown", new UnityEngine.Events.UnityEvent());
+
+        var generator = Add<PlanetsPlaneGenerator>(root, "Generator");
+        FirstScene.Set(generator, "scroll", Add<tk2dUIScrollableArea>(root, "Scroll"));
+        FirstScene.Set(generator, "planePref", plane);
+        FirstScene.Set(generator, "contentOffset", new GameObject("ContentOffset").transform);
+        FirstScene.Set(generator, "page", page);
+        root.SetActive(true);
+        page.CameraComesToPageStart();
+        EngineHost.RunFrames(50);
+
+        List<LevelInfo> simple = CoreDataShop.AllLevelsInfo.Values.Where(l => l.LevelType == RC.Level.Level.LevelType.Simple)
+            .OrderBy(l => l.LevelPositionInMenu).ToList();
+        Assert.NotEmpty(simple);
+        Assert.Equal(simple.Select(l => l.LevelName), generator.GetLevelInfo().Select(l => l.LevelName));
+        PlanetsPlane[] planes = UnityEngine.Object.FindObjectsOfType<PlanetsPlane>();
+        Assert.Equal(simple.Count, planes.Length);
+        foreach (LevelInfo level in simple)
+        {
+            PlanetsPlane card = planes.Single(p => p.name == level.LevelName.ToString());
+            bool locked = level.UserLevelUnlocked > ExperienceManager.Level;
+            Assert.Equal(locked, card.transform.Find("locked").gameObject.activeSelf);
+            if (locked)
+                Assert.EndsWith(" " + level.UserLevelUnlocked, card.transform.Find("unlockedLevelText").GetComponent<ShadowTextMesh>().text);
+        }
+    }
+}
