@@ -240,4 +240,89 @@ public class UiTests
                 Assert.EndsWith(" " + level.UserLevelUnlocked, card.transform.Find("unlockedLevelText").GetComponent<ShadowTextMesh>().text);
         }
     }
+
+    /// <summary>A dev panel (a plain serialized object inside the dev menu) with its buttons; the panel's OnEnable wires them.</summary>
+    private static Dictionary<string, SimpleBtn> DevPanel(object panel, params string[] buttons)
+    {
+        var go = new GameObject(panel.GetType().Name);
+        var result = new Dictionary<string, SimpleBtn>();
+        foreach (string field in buttons)
+        {
+            result[field] = Button(go, field);
+            FirstScene.Set(panel, field, result[field]);
+        }
+        return result;
+    }
+
+    private static void Click(SimpleBtn button)
+    {
+        button.GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+    [Fact]
+    public void DevSetterSpinPlusAndMinusAddLikeTheOtherTypes()
+    {
+        Host.Fresh();
+        object setter = Activator.CreateInstance(typeof(SplashDevMenu).Assembly.GetType("RC.UI.Setter"), true);
+        var b = DevPanel(setter, "btn_0", "btn_1", "btn_2", "btn_3", "btn_4", "btn_5", "btn_6", "btn_7", "btn_8", "btn_9",
+            "btn_del", "btn_minus", "btn_set", "btn_plus", "btn_next");
+        var valueText = Add<tk2dTextMesh>(null, "valueText");
+        FirstScene.Set(setter, "valueText", valueText);
+        setter.GetType().GetMethod("OnEnable").Invoke(setter, null);
+
+        for (int i = 0; i < 4; i++)
+            Click(b["btn_next"]);
+        Click(b["btn_5"]);
+        Assert.Equal("5\u00be", valueText.text);
+        Click(b["btn_set"]);
+        Assert.Equal(5, CoreData.SpinsAvailable);
+        Click(b["btn_plus"]);
+        Assert.Equal(10, CoreData.SpinsAvailable);
+        Click(b["btn_minus"]);
+        Assert.Equal(5, CoreData.SpinsAvailable);
+        Assert.Equal(5, PlayerPrefs.GetInt("SpinsRemains"));
+    }
+
+    [Fact]
+    public void DevRouletteStepsMapToDelaysAndApplyKeepsTheNextSpinTime()
+    {
+        Host.Fresh();
+        var roulette = new DevRoulette();
+        var b = DevPanel(roulette, "nextSpinDownBtn", "nextSpinUpBtn", "applyBtn");
+        var text = Add<tk2dTextMesh>(null, "nextSpinText");
+        FirstScene.Set(roulette, "nextSpinText", text);
+        roulette.OnEnable();
+        try
+        {
+            for (int i = 0; i < 60; i++)
+                Click(b["nextSpinDownBtn"]);
+            Assert.Equal("off", text.text);
+            var seconds = new List<float>();
+            for (int i = 0; i < 60; i++)
+            {
+                Click(b["nextSpinUpBtn"]);
+                seconds.Add(DevRoulette.NextSpinSeconds);
+            }
+            Assert.Equal(new[] { 60f, 120f, 180f, 240f, 300f, 600f }, seconds.Take(6));
+            Assert.Equal(1800f, seconds[9]);
+            Assert.Equal(3600f, seconds[10]);
+            Assert.Equal(86400f, seconds[56]);
+            Assert.Equal(86400f, seconds[59]);
+
+            DateTime before = DateTime.Now;
+            Click(b["applyBtn"]);
+            Assert.InRange(DevRoulette.SpinsTimes.Value, before.AddSeconds(86400 - 1), DateTime.Now.AddSeconds(86400 + 1));
+            Assert.True(PlayerPrefs.HasKey("spinTimePlayerPrefsKey"));
+
+            for (int i = 0; i < 60; i++)
+                Click(b["nextSpinDownBtn"]);
+            Click(b["applyBtn"]);
+            Assert.Null(DevRoulette.SpinsTimes);
+            Assert.False(PlayerPrefs.HasKey("spinTimePlayerPrefsKey"));
+        }
+        finally
+        {
+            roulette.OnDisable();
+        }
+    }
 }

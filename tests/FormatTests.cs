@@ -1,0 +1,44 @@
+using System;
+using RC.Currency;
+using UnityEngine;
+using Xunit;
+
+public class FormatTests
+{
+    [Fact]
+    public void NumbersTimesLanguageMarkerAndSpinSlotsFollowTheirRules()
+    {
+        Host.Fresh();
+        Assert.Equal("1 234 567", 1234567.FormatNumber());
+        Assert.Equal("1 500" + TextPresets.COINS, TextFormatter.FormatCurrency(new CurrencyItem(-1500, CurrencyType.COINS)));
+        Assert.Equal("FF8000FF", TextFormatter.FormatColorToHex(new Color32(255, 128, 0, 255)));
+        Assert.Equal(2.5f, TextFormatter.ConvertStringToFloat("2,5"));
+
+        // The time formats are built when the text table hooks the language.
+        TextPresets.Get(TextPresets.COMPLETED);
+        Assert.Equal("01TEXT_FORMATTER_D 05TEXT_FORMATTER_H", TextFormatter.FormatTimeHhmmss(new TimeSpan(1, 5, 3, 0)));
+        Assert.Equal("02TEXT_FORMATTER_H 07TEXT_FORMATTER_M", TextFormatter.FormatTimeHhmmss(new TimeSpan(2, 7, 9)));
+        Assert.Equal("03TEXT_FORMATTER_M 09TEXT_FORMATTER_S", TextFormatter.FormatTimeHhmmss(189f));
+        Assert.Equal("09TEXT_FORMATTER_S", TextFormatter.FormatTimeHhmmss(9f));
+        Assert.Equal("04.4TEXT_FORMATTER_S", 4.45.FormatTimeForStopwatcher());
+        Assert.Equal("01TEXT_FORMATTER_M 05.2TEXT_FORMATTER_S", 65.2.FormatTimeForStopwatcher());
+
+        try
+        {
+            Language.SwitchLanguage(LanguageCode.KO);
+            Assert.Equal("①" + TextPresets.COMPLETED, TextPresets.Get(TextPresets.COMPLETED));
+            Assert.Equal("①" + TextPresets.COMPLETED + "!", TextPresets.GetFormat("{0}!", TextPresets.COMPLETED));
+            Assert.Equal("①09TEXT_FORMATTER_S", TextFormatter.FormatTimeHhmmss(9f));
+        }
+        finally
+        {
+            Language.SwitchLanguage(LanguageCode.EN);
+        }
+        Assert.Equal(TextPresets.COMPLETED, TextPresets.Get(TextPresets.COMPLETED));
+
+        DateTime today = DateTime.Now.Date;
+        Assert.Equal(today.AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(-1)));
+        Assert.Equal(today.AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(3)));
+        Assert.Equal(today.AddDays(1).AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(6)));
+    }
+}
