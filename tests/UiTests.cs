@@ -281,6 +281,9 @@ public class UiTests
         Click(b["btn_minus"]);
         Assert.Equal(5, CoreData.SpinsAvailable);
         Assert.Equal(5, PlayerPrefs.GetInt("SpinsRemains"));
+        Click(b["btn_del"]);
+        Click(b["btn_set"]);
+        Assert.Equal(0, CoreData.SpinsAvailable);
     }
 
     [Fact]
@@ -324,5 +327,71 @@ public class UiTests
         {
             roulette.OnDisable();
         }
+    }
+
+    [Fact]
+    public void DoeTweenSettingsReadBackAndWriteOutTheSameFloats()
+    {
+        float custom = (float)DG.Tweening.Ease.INTERNAL_Custom;
+        var list = new DOE.DOEListOfTweenCreators
+        {
+            serializableData = new[]
+            {
+                new DOE.DOEData { Type = DOE.DOETweenCreatorTypes.RandScale, Data = new[] { 0.4f, custom, 2f, 0f, 0f, 0f, 2f, 1f, 1f, 2f, 0f, 1.5f, 2.5f } },
+                new DOE.DOEData { Type = DOE.DOETweenCreatorTypes.Fade, Data = new[] { 0.25f, (float)DG.Tweening.Ease.OutQuad, 0.5f } },
+            },
+        };
+        list.LoadTweenCreators();
+
+        Assert.IsType<DOE.DOERangScale>(list.creators[0]);
+        Assert.Equal(0.4f, list.creators[0].Duration);
+        Assert.Equal(2, list.creators[0].Curve.length);
+        Assert.Equal(2f, list.creators[0].Curve[0].outTangent);
+        Assert.Equal(DG.Tweening.Ease.OutQuad, list.creators[1].Ease);
+        var writer = new DOE.DOEDataWriter();
+        for (int i = 0; i < list.creators.Length; i++)
+        {
+            writer.Reset();
+            list.creators[i].Translate(writer);
+            Assert.Equal(list.serializableData[i].Data, writer.ToArray());
+        }
+
+        // A custom ease with no curve is written as a straight line from (0,0) to (1,1).
+        DOE.DOETweenCreator scale = DOE.DOETweenCreators.Make(DOE.DOETweenCreatorTypes.Scale);
+        scale.Ease = DG.Tweening.Ease.INTERNAL_Custom;
+        scale.Curve = null;
+        writer.Reset();
+        scale.Translate(writer);
+        Assert.Equal(new[] { 0f, custom, 2f, 0f, 0f, 1f, 1f, 1f, 1f, 1f, 1f, 0f }, writer.ToArray());
+    }
+
+    [Fact]
+    public void DoeParticlePlayRunsItsTweensToTheEndUnderItsManager()
+    {
+        Host.Fresh();
+        Add<SequenceInitializer>(null, "SequenceInitializer");
+        var go = new GameObject("Particles");
+        go.SetActive(false);
+        var system = go.AddComponent<DOE.DOEParticleSystem>();
+        system.types.Add(new DOE.DOEParticleSystem.DOEParticle
+        {
+            CountOfParticles = 3,
+            Prefabs = { Add<tk2dSprite>(go, "Particle") },
+            serializableData = new[] { new DOE.DOEData { Type = DOE.DOETweenCreatorTypes.Scale, Data = new[] { 0.2f, (float)DG.Tweening.Ease.Linear, 3f } } },
+        });
+        go.SetActive(true);
+        EngineHost.Step();
+        tk2dSprite[] particles = go.GetComponentsInChildren<tk2dSprite>().Where(p => p.name != "Particle").ToArray();
+        Assert.Equal(3, particles.Length);
+        Assert.All(particles, p => Assert.Equal(Vector3.one, p.transform.localScale));
+
+        var manager = Add<DOEFade>(null, "Manager");
+        system.Source = manager;
+        system.DOEPlay();
+        Assert.True(manager.IsPlaying);
+        EngineHost.RunFrames(5);
+        Assert.All(particles, p => Assert.InRange(p.transform.localScale.x, 1.1f, 2.9f));
+        Assert.True(EngineHost.RunUntil(() => !manager.IsPlaying, 30));
+        Assert.All(particles, p => Assert.Equal(new Vector3(3f, 3f, 3f), p.transform.localScale));
     }
 }
