@@ -105,7 +105,7 @@ public class UiTests
         LoadGameData();
         MessageBox.Message = "stored before the menu";
 
-        BuildMenu();
+        GameObject menu = BuildMenu();
         EngineHost.RunFrames(2);
 
         SplashBase top = SplashController.Instance.GetTopSplash();
@@ -117,6 +117,7 @@ public class UiTests
         MessageBox.Message = "new message";
         Assert.True(top.gameObject.activeSelf);
         Assert.Equal("new message", top.transform.Find("messageText").GetComponent<tk2dTextMesh>().text);
+        menu.SetActive(false);
     }
 
     [Fact]
@@ -124,7 +125,7 @@ public class UiTests
     {
         Host.Fresh();
         LoadGameData();
-        BuildMenu();
+        GameObject menu = BuildMenu();
         EngineHost.RunFrames(2);
         PageController.ClearStack();
         PageController.SetFisrtPage(Pages.Instance.MainMenu);
@@ -132,12 +133,15 @@ public class UiTests
         Assert.False(splashes.HasOpenedSplases);
 
         splashes.RegisterOpenedSplash(SplashController.SplashNames.SplashMessageBox);
+        splashes.splashHelp.hidePrevious = true;
         splashes.RegisterOpenedSplash(SplashController.SplashNames.SplashHelp);
         Assert.Equal(2, splashes.CountOfOpenedSplases);
+        Assert.False(splashes.splashMessageBox.gameObject.activeSelf);
 
         Escape();
         Assert.Same(splashes.splashMessageBox, splashes.GetTopSplash());
         Assert.False(splashes.splashHelp.gameObject.activeSelf);
+        Assert.True(splashes.splashMessageBox.gameObject.activeSelf);
         Escape();
         Assert.False(splashes.HasOpenedSplases);
         Assert.False(splashes.splashMessageBox.gameObject.activeSelf);
@@ -147,7 +151,7 @@ public class UiTests
         PageController.MoveToPageFunc(Pages.Instance.TrophyMenu);
         Assert.True(EngineHost.RunUntil(() => PageController.IsComplate, 50));
         Assert.Equal(Pages.Id.Settings, PageController.CurrentPage);
-        Assert.True(EngineHost.RunUntil(() => Camera().position.x == settings.transform.position.x, 50));
+        Assert.True(EngineHost.RunUntil(() => MenuCamera().position.x == settings.transform.position.x, 50));
 
         Escape();
         Assert.True(EngineHost.RunUntil(() => PageController.IsComplate, 50));
@@ -157,9 +161,10 @@ public class UiTests
 
         Escape();
         Assert.True(EngineHost.QuitRequested);
+        menu.SetActive(false);
     }
 
-    private static Transform Camera()
+    private static Transform MenuCamera()
     {
         return GameObject.Find("MainMenuCamera").transform;
     }
@@ -239,6 +244,9 @@ public class UiTests
             if (locked)
                 Assert.EndsWith(" " + level.UserLevelUnlocked, card.transform.Find("unlockedLevelText").GetComponent<ShadowTextMesh>().text);
         }
+        foreach (PlanetsPlane card in planes)
+            card.gameObject.SetActive(false);
+        root.SetActive(false);
     }
 
     /// <summary>A dev panel (a plain serialized object inside the dev menu) with its buttons; the panel's OnEnable wires them.</summary>
