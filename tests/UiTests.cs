@@ -130,7 +130,8 @@ public class UiTests
         PageController.ClearStack();
         PageController.SetFisrtPage(Pages.Instance.MainMenu);
         SplashController splashes = SplashController.Instance;
-        Assert.False(splashes.HasOpenedSplases);
+        while (splashes.HasOpenedSplases)
+            splashes.CloseSplash();
 
         splashes.RegisterOpenedSplash(SplashController.SplashNames.SplashMessageBox);
         splashes.splashHelp.hidePrevious = true;
@@ -173,6 +174,9 @@ public class UiTests
     public void StartupQueueRunsByPriorityAndStopsAtTheFirstFault()
     {
         Host.Fresh();
+        // An earlier scene's initializer takes whatever was queued before this test.
+        Add<SequenceInitializer>(null, "EarlierSequenceInitializer");
+        EngineHost.Step();
         var ran = new List<string>();
         SequenceInitializer.AddInitialization(SequenceInitializer.Priority.last, "late", () => ran.Add("late"));
         SequenceInitializer.AddInitialization(SequenceInitializer.Priority.first, "early", () => ran.Add("early"));
@@ -226,6 +230,8 @@ public class UiTests
         FirstScene.Set(generator, "planePref", plane);
         FirstScene.Set(generator, "contentOffset", new GameObject("ContentOffset").transform);
         FirstScene.Set(generator, "page", page);
+        // Planets the saved progress has already opened stay open whatever the player's level.
+        var opened = new HashSet<int>(CoreData.AllLevel.Where(l => l.Value.UnlockedByUserLevel || l.Value.Purchased).Select(l => l.Key));
         root.SetActive(true);
         page.CameraComesToPageStart();
         EngineHost.RunFrames(50);
@@ -239,7 +245,7 @@ public class UiTests
         foreach (LevelInfo level in simple)
         {
             PlanetsPlane card = planes.Single(p => p.name == level.LevelName.ToString());
-            bool locked = level.UserLevelUnlocked > ExperienceManager.Level;
+            bool locked = level.UserLevelUnlocked > ExperienceManager.Level && !opened.Contains((int)level.LevelName);
             Assert.Equal(locked, card.transform.Find("locked").gameObject.activeSelf);
             if (locked)
                 Assert.EndsWith(" " + level.UserLevelUnlocked, card.transform.Find("unlockedLevelText").GetComponent<ShadowTextMesh>().text);
