@@ -195,4 +195,62 @@ public class DataTests
         Assert.NotEqual("a bad config", PlayerPrefs.GetString("OldConfHash"));
         Assert.False(PlayerPrefs.HasKey("torralioJsonParam"));
     }
+
+    /// <summary>GameSystemInitializer's start of the time counter, then the host's focus on start.</summary>
+    private static void StartTimeCounter()
+    {
+        GlobalTimeCounter.InitGlobalTimeCounter(EngineHost.NewPrefab("GlobalTimeCounter").AddComponent<GlobalTimeCounter>());
+        EngineHost.SendApplicationFocus(true);
+    }
+
+    [Fact]
+    public void AlarmAndTimerSurviveARestartAndFireAfterTheirTime()
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        StartTimeCounter();
+        GlobalTimeCounter.AddNewAlarm("TestAlarm", 3f);
+        GlobalTimeCounter.AddTimer(new GlobalTimeCounter.Timer("TestTimer").SetParameters(GlobalTimeCounter.TimerType.LocalTime, 3f));
+        EngineHost.SendApplicationQuit();
+
+        Host.Fresh(data);
+        GlobalTimeCounter.ClearAllAlarms();
+        GlobalTimeCounter.DeleteTimerById("TestTimer");
+        StartTimeCounter();
+
+        GlobalTimeCounter.Timer timer = GlobalTimeCounter.GetOrCreateTimer("TestTimer");
+        Assert.True(GlobalTimeCounter.AlarmIsActive("TestAlarm"));
+        Assert.InRange(GlobalTimeCounter.GetLeftTime("TestAlarm"), 0.5f, 3f);
+        Assert.True(timer.IsActive);
+        Assert.InRange(timer.Remaining, 0.5f, 3f);
+        bool fired = false;
+        System.Action<string> onAlarm = id => fired |= id == "TestAlarm";
+        GlobalTimeCounter.AlarmActivate += onAlarm;
+        try
+        {
+            Assert.True(Host.RunUntil(() => fired, 400));
+        }
+        finally
+        {
+            GlobalTimeCounter.AlarmActivate -= onAlarm;
+        }
+        Assert.False(GlobalTimeCounter.AlarmIsActive("TestAlarm"));
+        Assert.True(Host.RunUntil(() => !timer.IsActive, 50));
+        Assert.True(timer.IsComplete);
+    }
+
+    [Fact]
+    public void NetworkTimeIsTakenFromTheServer()
+    {
+        Host.Fresh();
+        NTP prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
+        FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
+        FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
+        Object.Instantiate(prefab.gameObject);
+
+        NTP.RequestDate();
+
+        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
+        Assert.InRange((NTP.Instance.DateNow - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+    }
 }
