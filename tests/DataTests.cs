@@ -253,4 +253,134 @@ public class DataTests
         Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
         Assert.InRange((NTP.Instance.DateNow - System.DateTime.UtcNow).TotalSeconds, -5, 5);
     }
+
+    /// <summary>The settings page as the menu scene holds it, opened by the page system.</summary>
+    private sealed class SettingsPage
+    {
+        public RC2.Settings Settings;
+        public RC.UI.BtnOnOff Effects;
+        public RC.UI.BtnOnOff Music;
+        public RC.UI.SimpleBtn StopAds;
+
+        public static SettingsPage Open()
+        {
+            var go = new GameObject("Settings");
+            go.SetActive(false);
+            var page = new SettingsPage { Settings = go.AddComponent<RC2.Settings>() };
+            System.Reflection.FieldInfo positionings = typeof(RC2.Settings).GetField("positionings", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            positionings.SetValue(page.Settings, System.Array.CreateInstance(positionings.FieldType.GetElementType(), 0));
+            FirstScene.Set(page.Settings, "page", EngineHost.NewPrefab("Page").AddComponent<RC2.Page>());
+            FirstScene.Set(page.Settings, "languageButton", Button<RC.UI.SimpleBtn>(go, "Language"));
+            FirstScene.Set(page.Settings, "statsButton", Button<RC.UI.SimpleBtn>(go, "Stats"));
+            FirstScene.Set(page.Settings, "stopAdsButton", page.StopAds = Button<RC.UI.SimpleBtn>(go, "StopAds"));
+            FirstScene.Set(page.Settings, "soundEffectButton", page.Effects = Button<RC.UI.BtnOnOff>(go, "SoundEffect"));
+            FirstScene.Set(page.Settings, "soundMusicButton", page.Music = Button<RC.UI.BtnOnOff>(go, "SoundMusic"));
+            go.SetActive(true);     // Awake hides the page
+            go.SetActive(true);     // the page system shows it
+            EngineHost.RunFrames(1);
+            return page;
+        }
+
+        /// <summary>Closing the page drops its handlers of the game's static events.</summary>
+        public void Close()
+        {
+            Settings.gameObject.SetActive(false);
+        }
+
+        private static T Button<T>(GameObject parent, string name) where T : RC.UI.BaseButton
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            go.AddComponent<tk2dUIItem>();
+            T button = go.AddComponent<T>();
+            if (button is RC.UI.TooltipBtn)
+            {
+                FirstScene.Set(button, "btnFirstSprite", new GameObject("On").AddComponent<tk2dSprite>());
+                FirstScene.Set(button, "btnSecondSprite", new GameObject("Off").AddComponent<tk2dSprite>());
+            }
+            return button;
+        }
+    }
+
+    [Fact]
+    public void SoundEffectsSwitchedOffInSettingsStayOffAfterARestart()
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        Boot();
+        SettingsPage settings = SettingsPage.Open();
+        Assert.True(settings.Effects.stateOn);
+
+        settings.Effects.GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.False(CoreDataOptions.soundEffectActive);
+
+        Restart(data);
+        settings = SettingsPage.Open();
+        try
+        {
+            Assert.False(CoreDataOptions.soundEffectActive);
+            Assert.True(CoreDataOptions.soundMusicActive);
+            Assert.False(settings.Effects.stateOn);
+            Assert.True(settings.Music.stateOn);
+        }
+        finally
+        {
+            settings.Close();
+        }
+    }
+
+    [Theory]
+    [InlineData("SoundEffect", false, true)]    // a save holding only the effects choice
+    [InlineData("SoundMusic", true, false)]     // a save holding only the music choice
+    public void EachSoundChoiceIsLoadedFromItsOwnKey(string savedKey, bool effects, bool music)
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        PlayerPrefs.SetInt(savedKey, 0);
+
+        Restart(data);
+
+        Assert.Equal(effects, CoreDataOptions.soundEffectActive);
+        Assert.Equal(music, CoreDataOptions.soundMusicActive);
+    }
+
+    [Theory]
+    [InlineData(30, true)]      // a day and six hours after install: past the 24 h without the stop-ads offer
+    [InlineData(6, false)]      // six hours after install: still too early
+    public void StopAdsButtonShowsOnlyOnceTheHoursAfterInstallHavePassed(int hoursAfterInstall, bool shown)
+    {
+        Host.Fresh();
+        Boot();
+        JObject adsOn = ShippedConfig();
+        adsOn["hash"] = "ads on";
+        foreach (string key in new[] { "ad_applovin_enabled", "ad_applovin_interstitial_enabled", "ad_applovin_rewarded_enabled" })
+            adsOn["advertising"][key] = true;
+        Assert.True(CoreDataConfigLoader.StartParsingConfig(adsOn.ToString()));
+        GlobalTimeCounter.ClearAllAlarms();
+        PlayerPrefs.SetString("InstallDataTime", System.DateTime.UtcNow.AddHours(-hoursAfterInstall).Ticks.ToString());
+        RC.SDK.AdNetwork.MobMediationManager mediation = EngineHost.NewPrefab("MobMediationManager").AddComponent<RC.SDK.AdNetwork.MobMediationManager>();
+        FirstScene.Set(mediation, "applovinManager", EngineHost.NewPrefab("AppLovinManager").AddComponent<RC.SDK.AdNetwork.AppLovinManager>());
+        AppLovin.MakeRewardedReadyForTest();
+        SettingsPage settings = null;
+        try
+        {
+            RC.SDK.AdNetwork.MobMediationManager.Init(mediation);
+            EngineHost.RunFrames(510);
+            Assert.True(RC.SDK.MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.stopADS));
+
+            settings = SettingsPage.Open();
+
+            Assert.Equal(shown, settings.StopAds.gameObject.activeSelf);
+        }
+        finally
+        {
+            // Leave no filled ad, open page or switched-on network to the next test.
+            if (settings != null)
+                settings.Close();
+            AppLovin.ShowRewardedInterstitial("cleanup");
+            JObject shipped = ShippedConfig();
+            shipped["hash"] = string.Empty;
+            CoreDataConfigLoader.StartParsingConfig(shipped.ToString(), true);
+        }
+    }
 }
