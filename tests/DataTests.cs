@@ -239,19 +239,40 @@ public class DataTests
         Assert.True(timer.IsComplete);
     }
 
-    [Fact]
-    public void NetworkTimeIsTakenFromTheServer()
+    /// <summary>GameSystemInitializer's start of the NTP object, its server and port pointed at the server stand-in.</summary>
+    private static void StartNtp()
     {
-        Host.Fresh();
         NTP prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
         FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
         FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
         Object.Instantiate(prefab.gameObject);
+    }
 
-        NTP.RequestDate();
-
+    [Fact]
+    public void ServerTimeTimerCountsTheTimeAwayByNetworkTime()
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        StartNtp();
+        StartTimeCounter();
         Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
         Assert.InRange((NTP.Instance.DateNow - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+        GlobalTimeCounter.AddTimer(new GlobalTimeCounter.Timer("ServerTimer").SetParameters(GlobalTimeCounter.TimerType.ServerTime, 60f));
+        EngineHost.SendApplicationQuit();
+
+        // Two minutes away by the network's clock, while the device clock shows no time away.
+        System.DateTime validTime = System.DateTime.Parse(PlayerPrefs.GetString("LocalTimeWasValid"));
+        PlayerPrefs.SetString("LocalTimeWasValid", validTime.AddMinutes(-2).ToString());
+        Host.Fresh(data);
+        GlobalTimeCounter.DeleteTimerById("ServerTimer");
+        StartNtp();
+        StartTimeCounter();
+
+        GlobalTimeCounter.Timer timer = GlobalTimeCounter.GetOrCreateTimer("ServerTimer");
+        Assert.True(timer.IsActive);
+        Assert.InRange(timer.seconds, 0f, 5f);
+        Assert.True(Host.RunUntil(() => !timer.IsActive, 500));
+        Assert.True(timer.IsComplete);
     }
 
     /// <summary>The settings page as the menu scene holds it, opened by the page system.</summary>
