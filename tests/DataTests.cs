@@ -133,7 +133,7 @@ public class DataTests
     }
 
     /// <summary>GameLoader's download of the config from the server stand-in; returns what LoadingCompleted said.</summary>
-    private static bool? DownloadConfig()
+    private static bool? DownloadConfig(int maxFrames = 500)
     {
         bool? applied = null;
         System.Action<bool> done = ok => applied = ok;
@@ -142,7 +142,7 @@ public class DataTests
         {
             CoreDataConfigLoader.SetConfigNotLoaded();
             CoreDataConfigLoader.LoadParametrs();
-            Host.RunUntil(() => applied != null, 500);
+            Host.RunUntil(() => applied != null, maxFrames);
         }
         finally
         {
@@ -170,6 +170,23 @@ public class DataTests
         CoreDataShop.AllParts[CoreDataShop.PartType.box_base].CurrencyPrices = new List<CurrencyItem> { new CurrencyItem(999, CurrencyType.COINS) };
         Assert.False(DownloadConfig());
         Assert.Equal(999, BoxPrice());
+    }
+
+    [Fact]
+    public void NoConfigIsDownloadedDuringARun()
+    {
+        Host.Fresh();
+        Boot();
+        CoreData.gameState = CoreData.GameState.gameRuning;
+        try
+        {
+            Assert.Null(DownloadConfig(50));
+            Assert.False(CoreDataConfigLoader.ConfigWasLoaded);
+        }
+        finally
+        {
+            CoreData.gameState = CoreData.GameState.mainMenu;
+        }
     }
 
     [Theory]
