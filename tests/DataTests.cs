@@ -10,7 +10,8 @@ using Xunit;
 
 public class DataTests
 {
-    /// <summary>What GameLoader does at start: the shipped tables, then the saved progress.</summary>
+    /// <summary>What GameLoader does at start: the shipped tables, then the saved progress (its loaded flags
+    /// cleared first, as ClearSyncData does, since they outlive a test).</summary>
     internal static void Boot()
     {
         CoreDataLoader.LoadContentFromAsset();
@@ -82,8 +83,8 @@ public class DataTests
         CoreData.MainData.TotalRaceCount = 12;
         CoreData.MainData.CountOfStartingGame = 4;
         CoreDataShop.PartType part = CoreDataShop.PartType.turbine;
-        GamePartData.UserParts[part] = 2;
-        CoreDataSaver.SavePart(part, 2);
+        GamePartData.AddNewPart(part);
+        GamePartData.AddNewPart(part);
 
         Restart(data);
 
@@ -106,7 +107,7 @@ public class DataTests
         Boot();
         CoreData.AllLevel[3] = new LevelData(3, true, false) { RecordMileage = 100f };
         CoreDataSaver.SaveLevelByID(3);
-        CoreDataSaver.SavePart(CoreDataShop.PartType.turbine, 1);
+        GamePartData.AddNewPart(CoreDataShop.PartType.turbine);
 
         // Edited outside the game: a better record and more turbines, without the check value.
         string[] record = PlayerPrefsX.GetStringArray("Level_3");
