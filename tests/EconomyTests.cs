@@ -22,8 +22,7 @@ public class EconomyTests
         Host.Fresh();
         CurrencyManager.ClearAllCurrency();
         CoreDataLoader.LoadContentFromAsset();
-        CoreDataLoader.ClearAllLoadedPointer();
-        CoreDataLoader.LoadAllData();
+        CoreDataSync.ClearSyncData();
         Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));
         CurrencyManager.SetMoney(coins, CurrencyType.COINS);
         CurrencyManager.SetMoney(crystals, CurrencyType.CRYSTALS);
@@ -59,6 +58,8 @@ public class EconomyTests
 
     private static Component Part(GameObject go, Type type, int depth)
     {
+        if (type == typeof(BaseButton))
+            type = typeof(SimpleBtn);
         if (typeof(BaseButton).IsAssignableFrom(type) && go.GetComponent<tk2dUIItem>() == null)
             go.AddComponent<tk2dUIItem>();
         var component = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
@@ -90,7 +91,7 @@ public class EconomyTests
                     Fill(boxed, owner, depth);
                     f.SetValue(target, boxed);
                 }
-                else if (value == null && depth < 3 && (ft == typeof(GameObject) || ft == typeof(Transform)
+                else if (value == null && depth < 4 && (ft == typeof(GameObject) || ft == typeof(Transform)
                          || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(SplashBase).IsAssignableFrom(ft))))
                 {
                     var child = new GameObject(f.Name);
@@ -129,6 +130,52 @@ public class EconomyTests
     {
         var btn = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         btn.GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+
+    /// <summary>Schedules a 25 % plane-category discount running now (the calendar is otherwise empty).</summary>
+    private static IDisposable Discount(PlaneGetEquipment.PlaneCategory category)
+    {
+        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25,
+                                     GameEvent.EventTarget.PlaneCategory, new List<PlaneGetEquipment.PlaneCategory> { category });
+        schedule.Add(discount);
+        Assert.Same(discount, GameEventsData.ActiveGameEvent);
+        return new Undo(() => schedule.Remove(discount));
+    }
+
+    private sealed class Undo : IDisposable
+    {
+        private readonly Action action;
+        public Undo(Action action) { this.action = action; }
+        public void Dispose() { action(); }
+    }
+
+    /// <summary>The equipment shop of a menu scene, open on one category.</summary>
+    private static SplashEquipmentShop EquipmentShop(PlaneGetEquipment.PlaneCategory category)
+    {
+        Popups();
+        var shop = Scene<SplashEquipmentShop>();
+        shop.gameObject.AddComponent<tk2dCameraAnchor>();
+        shop.gameObject.SetActive(true);
+        shop.OpenSplash();
+        shop.SortShopContentByType(category);
+        EngineHost.RunFrames(1);
+        return shop;
+    }
+
+    private static PlaneGetEquipment Card(Component shop, int equipmentID)
+    {
+        foreach (PlaneGetEquipment card in shop.GetComponentsInChildren<PlaneGetEquipment>())
+            if (card.equipmentID == equipmentID)
+                return card;
+        throw new InvalidOperationException("no card " + equipmentID);
+    }
+
+    private static void ClickCard(PlaneGetEquipment card)
+    {
+        object front = typeof(PlaneGetEquipment).GetField("frontSide", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card);
+        ((Component)front.GetType().GetField("button").GetValue(front)).GetComponent<tk2dUIItem>().SimulateClick();
     }
 
     // ---------------------------------------------------------------- 6. wallet and shortfall dialog
@@ -203,5 +250,72 @@ public class EconomyTests
         Assert.Equal("second", Text(box, "messageText"));
         box.CloseSplash();
         Assert.False(MessageBox.ShowOffer());
+    }
+
+    // ---------------------------------------------------------------- 7. shop
+
+    [Fact]
+    public void EquipmentShopBuysACockpitWithCoinsAndEquipsTheChosenOne()
+    {
+        Profile(coins: 6000);
+        SplashEquipmentShop shop = EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits);
+        PlaneGetEquipment black = Card(shop, 200);
+        Assert.Equal(new CurrencyItem(5000, CurrencyType.COINS), black.gameCoins);
+
+        ClickCard(black);
+
+        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+        Assert.Equal(PlaneGetEquipment.PlaneState.Use, black.planeState);
+        Assert.Equal(200, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
+
+        PlaneGetEquipment other = Card(shop, 49);
+        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, other.planeState);
+        ClickCard(other);
+
+        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.Equal(49, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
+        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, black.planeState);
+    }
+
+    [Fact]
+    public void Discount25CutsTheShopPriceOnceAndNotTheCatalogue()
+    {
+        Profile(coins: 3750);
+        using (Discount(PlaneGetEquipment.PlaneCategory.cockpits))
+        {
+            CurrencyItem catalogue = CoreDataShop.AllEquipComplect[200].CurrencyPrice;
+            int affordable = CoreDataShop.GetMaxPurchaseEquipmentOfType(CoreDataShop.EquipmentPackType.cockpit, PlaneGetEquipment.PlaneCategory.cockpits);
+            Assert.Equal(affordable, CoreDataShop.GetMaxPurchaseEquipmentOfType(CoreDataShop.EquipmentPackType.cockpit, PlaneGetEquipment.PlaneCategory.cockpits));
+            Assert.Equal(5000, catalogue.Money);
+
+            PlaneGetEquipment black = Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200);
+            black.ResetSubWin();
+            Assert.Equal(3750, black.gameCoins.Money);
+            Assert.Equal(5000, catalogue.Money);
+
+            ClickCard(black);
+            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+            Assert.Equal(0, Balance(CurrencyType.COINS));
+        }
+    }
+
+    [Fact]
+    public void Discount25OnAPartCardStaysAtAQuarterOffOverRefreshes()
+    {
+        Profile();
+        Popups();
+        using (Discount(PlaneGetEquipment.PlaneCategory.frames))
+        {
+            var card = Scene<PlaneGetEquipment>();
+            card.category = PlaneGetEquipment.PlaneCategory.frames;
+            card.SetContent(CoreDataShop.PartType.box_base);
+            int full = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money;
+            card.UpdateContent(CoreDataShop.PartType.box_base);
+            card.UpdateContent(CoreDataShop.PartType.box_base);
+
+            Assert.Equal(full - full / 4, card.gameCoins.Money);
+            Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
+        }
     }
 }

@@ -246,8 +246,9 @@ namespace UnityEngine
                     list.Add(CopyValue(item, element, map, depth + 1));
                 return list;
             }
-            if (t.IsValueType)
+            if (t.IsValueType && Serialization.IsEngineType(t))
                 return value;
+            // A serializable struct of the game's is copied field by field, so its references are remapped too.
             if (!Serialization.IsSerializableType(t, 0))
                 return value;
             object nested = Activator.CreateInstance(t, true);
