@@ -318,4 +318,213 @@ public class EconomyTests
             Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
         }
     }
+
+    // ---------------------------------------------------------------- 11. upgrade a part
+
+    [Fact]
+    public void UpgradePaysEachStepAndStopsAtTheTopLevel()
+    {
+        Profile(coins: 2000);
+        var menu = Scene<UpgradeMenuSplash>();
+        menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+        Assert.Equal(1, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+
+        for (int i = 0; i < 5; i++)
+            Click(menu, "btnUpgrade");
+
+        Assert.Equal(5, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+        Assert.Equal(2000 - 200 - 300 - 400 - 500, Balance(CurrencyType.COINS));
+        Assert.Equal(4, PlayerPrefs.GetInt("PropPart_" + (int)CoreDataShop.PartType.box_base));
+        Assert.False(((GameObject)typeof(UpgradeMenuSplash).GetField("btnUpgradeGo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).activeSelf);
+    }
+
+    [Fact]
+    public void UpgradeNotAffordableKeepsTheLevel()
+    {
+        Profile(coins: 199);
+        var menu = Scene<UpgradeMenuSplash>();
+        menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+
+        Click(menu, "btnUpgrade");
+
+        Assert.Equal(1, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+        Assert.Equal(199, Balance(CurrencyType.COINS));
+    }
+
+    // ---------------------------------------------------------------- 20. XP and level-up rewards
+
+    [Fact]
+    public void XpReachesNewLevelsAndTheLevelUpSplashPaysTheirRewardsOnce()
+    {
+        Profile();
+        var splash = Scene<SplashLevelUp>();
+        splash.gameObject.SetActive(true);
+        Assert.False(splash.CanOpenSplash());
+        Assert.Equal(1, ExperienceManager.Level);
+
+        ExperienceManager.AddExperience(new ExperienceItem(400 - ExperienceManager.Experience), "test");
+
+        Assert.Equal(3, ExperienceManager.Level);
+        Assert.Equal(400 - 100 - 250, ExperienceManager.Experience);
+        Assert.True(splash.CanOpenSplash());
+        splash.OpenSplash();
+        splash.CloseSplash();
+
+        Assert.Equal(200 + 300, Balance(CurrencyType.COINS));
+        Assert.False(splash.CanOpenSplash());
+        splash.OpenSplash();
+        splash.CloseSplash();
+        Assert.Equal(200 + 300, Balance(CurrencyType.COINS));
+    }
+
+    // ---------------------------------------------------------------- issue 5: the config and the purchase family
+
+    [Fact]
+    public void ConfigSetsShopPricesAndAnUnchangedHashIsNotAppliedAgain()
+    {
+        Profile(coins: 4000);
+        JObject config = ConfigJson();
+        config["hash"] = "changed";
+        foreach (JToken equipment in config["equipments"])
+            if ((int)equipment["id"] == 200)
+                equipment["buy_prices"]["count"] = 4000;
+        config["money_iap"]["crystals1"]["count"] = 90;
+        try
+        {
+            Assert.True(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
+            Assert.Equal(4000, CoreDataShop.AllEquipComplect[200].CurrencyPrice.Money);
+            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
+
+            config["money_iap"]["crystals1"]["count"] = 95;
+            Assert.False(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
+            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
+
+            ClickCard(Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200));
+            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+            Assert.Equal(0, Balance(CurrencyType.COINS));
+        }
+        finally
+        {
+            Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));
+        }
+    }
+
+    [Theory]
+    [InlineData(CoreDataShop.PurchaseType.LOTTERY_TICKET, 80, 0)]
+    [InlineData(CoreDataShop.PurchaseType.SPINSPACK1, 8, 0)]
+    [InlineData(CoreDataShop.PurchaseType.BIGFOOT_PACK, 1600, 0)]
+    [InlineData(CoreDataShop.PurchaseType.COINS_BAG, 40, 5000)]
+    public void GameCurrencyEntriesChargeCrystalsBeforeTheyComplete(CoreDataShop.PurchaseType type, int crystals, int coinsGiven)
+    {
+        Profile(crystals: crystals - 1);
+        var entry = CoreDataShop.Purchases[type];
+        if (coinsGiven == 0)
+            Assert.Equal(new CurrencyItem(crystals, CurrencyType.CRYSTALS), entry.GameCurrency);
+        int completed = 0;
+        EventHandler done = (o, e) => completed++;
+        entry.onComplete += done;
+        try
+        {
+            entry.PurchaseAction();
+            Assert.Equal(0, completed);
+            Assert.Equal(crystals - 1, Balance(CurrencyType.CRYSTALS));
+
+            CurrencyManager.AddMoney(1, CurrencyType.CRYSTALS, CurrencyManager.REASON_OF_CHANGE.DEV);
+            entry.PurchaseAction();
+            Assert.Equal(1, completed);
+            Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+            Assert.Equal(coinsGiven, Balance(CurrencyType.COINS));
+        }
+        finally
+        {
+            entry.onComplete -= done;
+        }
+    }
+
+    // ---------------------------------------------------------------- 8. in-app store
+
+    /// <summary>Starts the store as ExtentionsInitializer does and waits for the prices.</summary>
+    private static void Store()
+    {
+        // As in a new process: the store listener keeps Unity IAP's controller in statics for the process's life.
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            typeof(NativeStoreAndroidMiPay).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        var sdk = Scene<RC.SDK.NativeSDK>();
+        FirstScene.Set(sdk, "nativeStore", EngineHost.NewPrefab("NativeStore").AddComponent<NativeStore>());
+        FirstScene.Set(sdk, "nativeStoreAndroidMiPay", EngineHost.NewPrefab("NativeStoreAndroidMiPay").AddComponent<NativeStoreAndroidMiPay>());
+        sdk.gameObject.SetActive(true);
+        sdk.Init();
+        Assert.True(Host.RunUntil(() => NativeStore.ShopPriceIsLoaded, 100));
+    }
+
+    private const string Crystals1 = "com.torralio.rovercraft.crystals1";
+
+    [Fact]
+    public void StoreLoadsPricesAndAPurchaseNotPaidGivesNothing()
+    {
+        Profile();
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        UnityEngine.Purchasing.StandInStore.SetPrice(Crystals1, 1.99m, "USD", "$1.99");
+        Store();
+        Assert.Equal("$1.99", RC.SDK.NativeSDK.GetFormattedPriceByProductID(Crystals1));
+
+        int answers = 0;
+        Action answered = () => answers++;
+        RC.SDK.NativeSDK.StoreSendCallbackEvent += answered;
+        try
+        {
+            CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].PurchaseAction();
+            Assert.True(Host.RunUntil(() => answers == 1, 100));
+        }
+        finally
+        {
+            RC.SDK.NativeSDK.StoreSendCallbackEvent -= answered;
+        }
+        Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(0, CoreData.MainData.SeqiAP);
+    }
+
+    [Fact]
+    public void PaidPurchaseWhoseReceiptIsRefusedGivesNothing()
+    {
+        Profile();
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        Store();
+        int provided = 0;
+        NativeStore.Instance.ContentWasProvided += t => provided++;
+
+        UnityEngine.Purchasing.StandInStore.PayNext(Crystals1);
+        CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].PurchaseAction();
+        EngineHost.RunFrames(10);
+
+        Assert.Equal(0, provided);
+        Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(0, CoreData.MainData.SeqiAP);
+    }
+
+    [Theory]
+    [InlineData("crystals1", 80)]
+    [InlineData("crystals2", 200 + 40)]
+    [InlineData("crystals5", 3000 + 1000)]
+    public void ProvidedContentIsGrantedByTheProductsType(string product, int crystals)
+    {
+        Profile();
+        Store();
+
+        NativeStore.Instance.ProvideContent("com.torralio.rovercraft." + product, "tx", NativeStore.RCTransactionState.Purchased);
+
+        Assert.Equal(crystals, Balance(CurrencyType.CRYSTALS));
+    }
+
+    [Fact]
+    public void ProvidedStarterPackGivesItsParts()
+    {
+        Profile();
+        Store();
+
+        NativeStore.Instance.ProvideContent("com.torralio.rovercraft.starterpack", "tx", NativeStore.RCTransactionState.Purchased);
+
+        Assert.Equal(2, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
+        Assert.True(CoreDataShop.EquipmentWasPurchased(262));
+    }
 }
