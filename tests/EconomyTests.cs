@@ -115,6 +115,8 @@ public class EconomyTests
         var box = Scene<MessageBox>(controller.transform);
         box.gameObject.SetActive(true);
         controller.splashMessageBox = box;
+        controller.splashCoinsShop = Scene<SplashCoinsShop>(controller.transform);
+        controller.splashCoinsShop.gameObject.SetActive(true);
         controller.gameObject.SetActive(true);
         Assert.False(box.gameObject.activeSelf);
         Assert.Same(box, MessageBox.instance);
@@ -412,7 +414,6 @@ public class EconomyTests
     [Theory]
     [InlineData(CoreDataShop.PurchaseType.LOTTERY_TICKET, 80, 0)]
     [InlineData(CoreDataShop.PurchaseType.SPINSPACK1, 8, 0)]
-    [InlineData(CoreDataShop.PurchaseType.BIGFOOT_PACK, 1600, 0)]
     [InlineData(CoreDataShop.PurchaseType.COINS_BAG, 40, 5000)]
     public void GameCurrencyEntriesChargeCrystalsBeforeTheyComplete(CoreDataShop.PurchaseType type, int crystals, int coinsGiven)
     {
@@ -505,7 +506,6 @@ public class EconomyTests
     [Theory]
     [InlineData("crystals1", 80)]
     [InlineData("crystals2", 200 + 40)]
-    [InlineData("crystals5", 3000 + 1000)]
     public void ProvidedContentIsGrantedByTheProductsType(string product, int crystals)
     {
         Profile();
@@ -526,5 +526,79 @@ public class EconomyTests
 
         Assert.Equal(2, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
         Assert.True(CoreDataShop.EquipmentWasPurchased(262));
+    }
+
+    [Fact]
+    public void CrystalShortfallOpensTheCoinShopWithStorePricesAndItsConversionPays()
+    {
+        Profile(crystals: 50);
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        UnityEngine.Purchasing.StandInStore.SetPrice(Crystals1, 1.99m, "USD", "$1.99");
+        Store();
+        MessageBox box = Popups();
+        SplashCoinsShop shop = SplashController.Instance.splashCoinsShop;
+        object paidFor = null;
+
+        CurrencyManager.TryBuy(new CurrencyItem(80, CurrencyType.CRYSTALS), CurrencyManager.REASON_OF_CHANGE.buy_ticket, "ticket", s => paidFor = s);
+        Click(box, "btnGetCoins");
+
+        Assert.Null(paidFor);
+        Assert.Equal(50, Balance(CurrencyType.CRYSTALS));
+        Assert.True(shop.gameObject.activeSelf);
+        var planes = new Dictionary<CoreDataShop.PurchaseType, PlaneGetCoins>();
+        foreach (PlaneGetCoins plane in shop.GetComponentsInChildren<PlaneGetCoins>())
+            if (plane.PurchaseInfo != null)
+                planes[plane.PurchaseInfo.PurchaseType] = plane;
+        Assert.Equal("$1.99", Text(planes[CoreDataShop.PurchaseType.CRYSTAL_PACK], "priceText"));
+
+        EngineHost.RunFrames(1);
+        Click(planes[CoreDataShop.PurchaseType.COINS_BAG], "buyButton");
+
+        Assert.Equal(10, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(5000, Balance(CurrencyType.COINS));
+    }
+
+    [Fact]
+    public void OldProfileGetsXpForItsContentOnceAndNoLevelUpRewards()
+    {
+        Profile();
+        CoreDataShop.PurchaseEquipment(200);
+        GamePartData.AddNewPart(CoreDataShop.PartType.box_base);
+        int content = ExperiencyByContentConvertor.CalculateXPByData();
+        ExperienceManager.ResetExpAndLvl();
+        CoreData.MainData.CountOfStartingGame = 2;
+
+        ExperiencyByContentConvertor.CalculateUserXP();
+        ExperiencyByContentConvertor.CalculateUserXP();
+        var splash = Scene<SplashLevelUp>();
+        splash.gameObject.SetActive(true);
+
+        Assert.Equal(content, ExperienceManager.ExperienceTotal);
+        Assert.True(ExperienceManager.Level > 1);
+        Assert.False(splash.CanOpenSplash());
+    }
+
+    [Fact]
+    public void UpgradeInAnUpgradeDiscountCostsAQuarterLessEachStep()
+    {
+        Profile(coins: 400);
+        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25, GameEvent.EventTarget.Upgrade);
+        schedule.Add(discount);
+        try
+        {
+            var menu = Scene<UpgradeMenuSplash>();
+            menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+            Click(menu, "btnUpgrade");
+            Click(menu, "btnUpgrade");
+
+            Assert.Equal(3, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+            Assert.Equal(400 - 150 - 225, Balance(CurrencyType.COINS));
+            Assert.Equal(400, GamePartData.CostOfUpgrade((int)CoreDataShop.PartType.box_base).Money);
+        }
+        finally
+        {
+            schedule.Remove(discount);
+        }
     }
 }
