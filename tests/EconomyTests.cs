@@ -284,11 +284,15 @@ public class EconomyTests
     public void Discount25CutsTheShopPriceOnceAndNotTheCatalogue()
     {
         Profile(coins: 3750);
+        CurrencyItem catalogue = CoreDataShop.AllEquipComplect[200].CurrencyPrice;
+        var categories = Scene<SplashCategoryShop>();
+        categories.CalculateCount();
+        int affordable = categories.equipAvailableCount;
         using (Discount(PlaneGetEquipment.PlaneCategory.cockpits))
         {
-            CurrencyItem catalogue = CoreDataShop.AllEquipComplect[200].CurrencyPrice;
-            int affordable = CoreDataShop.GetMaxPurchaseEquipmentOfType(CoreDataShop.EquipmentPackType.cockpit, PlaneGetEquipment.PlaneCategory.cockpits);
-            Assert.Equal(affordable, CoreDataShop.GetMaxPurchaseEquipmentOfType(CoreDataShop.EquipmentPackType.cockpit, PlaneGetEquipment.PlaneCategory.cockpits));
+            categories.CalculateCount();
+            categories.CalculateCount();
+            Assert.Equal(affordable + 1, categories.equipAvailableCount);
             Assert.Equal(5000, catalogue.Money);
 
             PlaneGetEquipment black = Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200);
