@@ -11,12 +11,15 @@ using RC.UI;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Wallet, shortfall dialog, shop, upgrades, XP and level-up rewards.</summary>
+/// <summary>Wallet and shortfall dialog, shop and discounts, part upgrades, XP and level-up rewards, the in-app store.</summary>
 public class EconomyTests
 {
     // ---------------------------------------------------------------- helpers
 
-    /// <summary>A fresh profile with the shipped catalogue and config, and this wallet.</summary>
+    /// <summary>
+    /// A fresh profile (the game's own wipe, so that nothing an earlier test bought stays in memory) with the
+    /// shipped catalogue and config, and this wallet.
+    /// </summary>
     private static void Profile(int coins = 0, int crystals = 0)
     {
         Host.Fresh();
@@ -34,7 +37,7 @@ public class EconomyTests
         while (!Directory.Exists(Path.Combine(dir.FullName, "001_RC")))
             dir = dir.Parent;
         JObject config = JObject.Parse(File.ReadAllText(Path.Combine(dir.FullName, "001_RC", "Config", "game_config.json")));
-        config["hash"] = "shipped";
+        config["hash"] = "shipped";     // as the server stand-in adds one to a config without it
         return config;
     }
 
