@@ -1,0 +1,611 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using RC;
+using RC.Currency;
+using RC.DataItem;
+using RC.RoverPart;
+using RC.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Wallet and shortfall dialog, shop and discounts, part upgrades, XP and level-up rewards, the in-app store.</summary>
+public class EconomyTests
+{
+    // ---------------------------------------------------------------- helpers
+
+    /// <summary>
+    /// A fresh profile (the game's own wipe, so that nothing an earlier test bought stays in memory) with the
+    /// shipped catalogue and config, and this wallet.
+    /// </summary>
+    private static void Profile(int coins = 0, int crystals = 0)
+    {
+        Host.Fresh();
+        CurrencyManager.ClearAllCurrency();
+        CoreDataLoader.LoadContentFromAsset();
+        CoreDataSync.ClearSyncData();
+        Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));
+        CurrencyManager.SetMoney(coins, CurrencyType.COINS);
+        CurrencyManager.SetMoney(crystals, CurrencyType.CRYSTALS);
+    }
+
+    private static JObject ConfigJson()
+    {
+        var dir = new FileInfo(typeof(EconomyTests).Assembly.Location).Directory;
+        while (!Directory.Exists(Path.Combine(dir.FullName, "001_RC")))
+            dir = dir.Parent;
+        JObject config = JObject.Parse(File.ReadAllText(Path.Combine(dir.FullName, "001_RC", "Config", "game_config.json")));
+        config["hash"] = "shipped";     // as the server stand-in adds one to a config without it
+        return config;
+    }
+
+    private static int Balance(CurrencyType type)
+    {
+        return CurrencyManager.GetCurrency(type).Balance;
+    }
+
+    /// <summary>
+    /// Creates a component as the scene holds it: on an inactive object (activate it to wake it), with
+    /// each serialized reference it leaves empty pointed at a part of its own.
+    /// </summary>
+    private static T Scene<T>(Transform parent = null) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        if (parent != null)
+            go.transform.parent = parent;
+        return (T)Part(go, typeof(T), 0);
+    }
+
+    private static Component Part(GameObject go, Type type, int depth)
+    {
+        if (type == typeof(BaseButton))
+            type = typeof(SimpleBtn);
+        if (typeof(BaseButton).IsAssignableFrom(type) && go.GetComponent<tk2dUIItem>() == null)
+            go.AddComponent<tk2dUIItem>();
+        var component = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
+        if (component is BaseButton)
+            FirstScene.Set(component, "uiItem", go.GetComponent<tk2dUIItem>());
+        if (component is ShadowTextMesh)
+            ((ShadowTextMesh)component).needToTranslate = false;
+        Fill(component, go.transform, depth);
+        return component;
+    }
+
+    private static void Fill(object target, Transform owner, int depth)
+    {
+        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                    continue;
+                Type ft = f.FieldType;
+                object value = f.GetValue(target);
+                if (ft.IsArray && value == null)
+                {
+                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                }
+                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.Assembly == typeof(CoreData).Assembly)
+                {
+                    object boxed = value;
+                    Fill(boxed, owner, depth);
+                    f.SetValue(target, boxed);
+                }
+                else if (value == null && depth < 4 && (ft == typeof(GameObject) || ft == typeof(Transform)
+                         || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !typeof(SplashBase).IsAssignableFrom(ft))))
+                {
+                    var child = new GameObject(f.Name);
+                    child.transform.parent = owner;
+                    if (ft == typeof(GameObject))
+                        f.SetValue(target, child);
+                    else if (ft == typeof(Transform))
+                        f.SetValue(target, child.transform);
+                    else
+                        f.SetValue(target, Part(child, ft, depth + 1));
+                }
+            }
+        }
+    }
+
+    /// <summary>The popup controller of a menu scene holding a message box.</summary>
+    private static MessageBox Popups()
+    {
+        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        var controller = Scene<SplashController>();
+        var box = Scene<MessageBox>(controller.transform);
+        box.gameObject.SetActive(true);
+        controller.splashMessageBox = box;
+        controller.splashCoinsShop = Scene<SplashCoinsShop>(controller.transform);
+        controller.splashCoinsShop.gameObject.SetActive(true);
+        controller.gameObject.SetActive(true);
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Same(box, MessageBox.instance);
+        return box;
+    }
+
+    private static string Text(Component owner, string field)
+    {
+        return ((tk2dTextMesh)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).text;
+    }
+
+    private static void Click(Component owner, string field)
+    {
+        var btn = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        btn.GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+
+    /// <summary>Schedules a 25 % plane-category discount running now (the calendar is otherwise empty).</summary>
+    private static IDisposable Discount(PlaneGetEquipment.PlaneCategory category)
+    {
+        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25,
+                                     GameEvent.EventTarget.PlaneCategory, new List<PlaneGetEquipment.PlaneCategory> { category });
+        schedule.Add(discount);
+        Assert.Same(discount, GameEventsData.ActiveGameEvent);
+        return new Undo(() => schedule.Remove(discount));
+    }
+
+    private sealed class Undo : IDisposable
+    {
+        private readonly Action action;
+        public Undo(Action action) { this.action = action; }
+        public void Dispose() { action(); }
+    }
+
+    /// <summary>The equipment shop of a menu scene, open on one category.</summary>
+    private static SplashEquipmentShop EquipmentShop(PlaneGetEquipment.PlaneCategory category)
+    {
+        Popups();
+        var shop = Scene<SplashEquipmentShop>();
+        shop.gameObject.AddComponent<tk2dCameraAnchor>();
+        shop.gameObject.SetActive(true);
+        shop.OpenSplash();
+        shop.SortShopContentByType(category);
+        EngineHost.RunFrames(1);
+        return shop;
+    }
+
+    private static PlaneGetEquipment Card(Component shop, int equipmentID)
+    {
+        foreach (PlaneGetEquipment card in shop.GetComponentsInChildren<PlaneGetEquipment>())
+            if (card.equipmentID == equipmentID)
+                return card;
+        throw new InvalidOperationException("no card " + equipmentID);
+    }
+
+    private static void ClickCard(PlaneGetEquipment card)
+    {
+        object front = typeof(PlaneGetEquipment).GetField("frontSide", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card);
+        ((Component)front.GetType().GetField("button").GetValue(front)).GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+    // ---------------------------------------------------------------- 6. wallet and shortfall dialog
+
+    [Fact]
+    public void TryBuySpendsWhenAffordableAndTheBalanceIsKept()
+    {
+        Profile(coins: 700);
+        object paidFor = null;
+
+        CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => paidFor = s);
+
+        Assert.Equal("part", paidFor);
+        Assert.Equal(200, Balance(CurrencyType.COINS));
+        CurrencyManager.ClearAllCurrency();
+        Assert.Equal(200, Balance(CurrencyType.COINS));
+    }
+
+    [Fact]
+    public void ShortfallOffersCrystalsForTheMissingCoinsAndPaysWithThem()
+    {
+        Profile(coins: 300, crystals: 5);
+        MessageBox box = Popups();
+        object paidFor = null;
+
+        CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => paidFor = s);
+
+        Assert.Null(paidFor);
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Equal("2", Text(box, "btnText").Replace(TextPresets.CRYSTALS, string.Empty).Trim());
+        Assert.Equal(300, Balance(CurrencyType.COINS));
+
+        Click(box, "btnGetCoins");
+
+        Assert.Equal("part", paidFor);
+        Assert.Equal(3, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(0, Balance(CurrencyType.COINS));
+        Assert.False(box.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ShortfallClosedWithoutPayingGivesNothing()
+    {
+        Profile(coins: 300, crystals: 5);
+        MessageBox box = Popups();
+        object paidFor = null, discarded = null;
+
+        CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => paidFor = s, s => discarded = s);
+        Click(box, "btn_x");
+
+        Assert.Null(paidFor);
+        Assert.Equal("part", discarded);
+        Assert.Equal(300, Balance(CurrencyType.COINS));
+        Assert.Equal(5, Balance(CurrencyType.CRYSTALS));
+        Assert.False(box.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MessageShowsTheNewTextOrKeepsItForLaterWhileAPopupIsOpen()
+    {
+        Profile();
+        MessageBox box = Popups();
+
+        MessageBox.Message = "first";
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Equal("first", Text(box, "messageText"));
+
+        MessageBox.Message = "second";
+        Assert.Equal("first", Text(box, "messageText"));
+        box.CloseSplash();
+        Assert.True(MessageBox.ShowOffer());
+        Assert.Equal("second", Text(box, "messageText"));
+        box.CloseSplash();
+        Assert.False(MessageBox.ShowOffer());
+    }
+
+    // ---------------------------------------------------------------- 7. shop
+
+    [Fact]
+    public void EquipmentShopBuysACockpitWithCoinsAndEquipsTheChosenOne()
+    {
+        Profile(coins: 6000);
+        SplashEquipmentShop shop = EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits);
+        PlaneGetEquipment black = Card(shop, 200);
+        Assert.Equal(new CurrencyItem(5000, CurrencyType.COINS), black.gameCoins);
+
+        ClickCard(black);
+
+        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+        Assert.Equal(PlaneGetEquipment.PlaneState.Use, black.planeState);
+        Assert.Equal(200, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
+
+        PlaneGetEquipment other = Card(shop, 49);
+        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, other.planeState);
+        ClickCard(other);
+
+        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.Equal(49, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
+        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, black.planeState);
+    }
+
+    [Fact]
+    public void Discount25CutsTheShopPriceOnceAndNotTheCatalogue()
+    {
+        Profile(coins: 3750);
+        CurrencyItem catalogue = CoreDataShop.AllEquipComplect[200].CurrencyPrice;
+        var categories = Scene<SplashCategoryShop>();
+        categories.CalculateCount();
+        int affordable = categories.equipAvailableCount;
+        using (Discount(PlaneGetEquipment.PlaneCategory.cockpits))
+        {
+            categories.CalculateCount();
+            categories.CalculateCount();
+            Assert.Equal(affordable + 1, categories.equipAvailableCount);
+            Assert.Equal(5000, catalogue.Money);
+
+            PlaneGetEquipment black = Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200);
+            black.ResetSubWin();
+            Assert.Equal(3750, black.gameCoins.Money);
+            Assert.Equal(5000, catalogue.Money);
+
+            ClickCard(black);
+            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+            Assert.Equal(0, Balance(CurrencyType.COINS));
+        }
+    }
+
+    [Fact]
+    public void Discount25OnAPartCardStaysAtAQuarterOffOverRefreshes()
+    {
+        Profile();
+        Popups();
+        using (Discount(PlaneGetEquipment.PlaneCategory.frames))
+        {
+            var card = Scene<PlaneGetEquipment>();
+            card.category = PlaneGetEquipment.PlaneCategory.frames;
+            card.SetContent(CoreDataShop.PartType.box_base);
+            int full = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money;
+            card.UpdateContent(CoreDataShop.PartType.box_base);
+            card.UpdateContent(CoreDataShop.PartType.box_base);
+
+            Assert.Equal(full - full / 4, card.gameCoins.Money);
+            Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
+        }
+    }
+
+    // ---------------------------------------------------------------- 11. upgrade a part
+
+    [Fact]
+    public void UpgradePaysEachStepAndStopsAtTheTopLevel()
+    {
+        Profile(coins: 2000);
+        var menu = Scene<UpgradeMenuSplash>();
+        menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+        Assert.Equal(1, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+
+        for (int i = 0; i < 5; i++)
+            Click(menu, "btnUpgrade");
+
+        Assert.Equal(5, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+        Assert.Equal(2000 - 200 - 300 - 400 - 500, Balance(CurrencyType.COINS));
+        Assert.Equal(4, PlayerPrefs.GetInt("PropPart_" + (int)CoreDataShop.PartType.box_base));
+        Assert.False(((GameObject)typeof(UpgradeMenuSplash).GetField("btnUpgradeGo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).activeSelf);
+    }
+
+    [Fact]
+    public void UpgradeNotAffordableKeepsTheLevel()
+    {
+        Profile(coins: 199);
+        var menu = Scene<UpgradeMenuSplash>();
+        menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+
+        Click(menu, "btnUpgrade");
+
+        Assert.Equal(1, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+        Assert.Equal(199, Balance(CurrencyType.COINS));
+    }
+
+    // ---------------------------------------------------------------- 20. XP and level-up rewards
+
+    [Fact]
+    public void XpReachesNewLevelsAndTheLevelUpSplashPaysTheirRewardsOnce()
+    {
+        Profile();
+        var splash = Scene<SplashLevelUp>();
+        splash.gameObject.SetActive(true);
+        Assert.False(splash.CanOpenSplash());
+        Assert.Equal(1, ExperienceManager.Level);
+
+        ExperienceManager.AddExperience(new ExperienceItem(400 - ExperienceManager.Experience), "test");
+
+        Assert.Equal(3, ExperienceManager.Level);
+        Assert.Equal(400 - 100 - 250, ExperienceManager.Experience);
+        Assert.True(splash.CanOpenSplash());
+        splash.OpenSplash();
+        splash.CloseSplash();
+
+        Assert.Equal(200 + 300, Balance(CurrencyType.COINS));
+        Assert.False(splash.CanOpenSplash());
+        splash.OpenSplash();
+        splash.CloseSplash();
+        Assert.Equal(200 + 300, Balance(CurrencyType.COINS));
+    }
+
+    // ---------------------------------------------------------------- issue 5: the config and the purchase family
+
+    [Fact]
+    public void ConfigSetsShopPricesAndAnUnchangedHashIsNotAppliedAgain()
+    {
+        Profile(coins: 4000);
+        JObject config = ConfigJson();
+        config["hash"] = "changed";
+        foreach (JToken equipment in config["equipments"])
+            if ((int)equipment["id"] == 200)
+                equipment["buy_prices"]["count"] = 4000;
+        config["money_iap"]["crystals1"]["count"] = 90;
+        try
+        {
+            Assert.True(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
+            Assert.Equal(4000, CoreDataShop.AllEquipComplect[200].CurrencyPrice.Money);
+            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
+
+            config["money_iap"]["crystals1"]["count"] = 95;
+            Assert.False(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
+            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
+
+            ClickCard(Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200));
+            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
+            Assert.Equal(0, Balance(CurrencyType.COINS));
+        }
+        finally
+        {
+            Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));
+        }
+    }
+
+    [Theory]
+    [InlineData(CoreDataShop.PurchaseType.LOTTERY_TICKET, 80, 0)]
+    [InlineData(CoreDataShop.PurchaseType.SPINSPACK1, 8, 0)]
+    [InlineData(CoreDataShop.PurchaseType.COINS_BAG, 40, 5000)]
+    public void GameCurrencyEntriesChargeCrystalsBeforeTheyComplete(CoreDataShop.PurchaseType type, int crystals, int coinsGiven)
+    {
+        Profile(crystals: crystals - 1);
+        var entry = CoreDataShop.Purchases[type];
+        if (coinsGiven == 0)
+            Assert.Equal(new CurrencyItem(crystals, CurrencyType.CRYSTALS), entry.GameCurrency);
+        int completed = 0;
+        EventHandler done = (o, e) => completed++;
+        entry.onComplete += done;
+        try
+        {
+            entry.PurchaseAction();
+            Assert.Equal(0, completed);
+            Assert.Equal(crystals - 1, Balance(CurrencyType.CRYSTALS));
+
+            CurrencyManager.AddMoney(1, CurrencyType.CRYSTALS, CurrencyManager.REASON_OF_CHANGE.DEV);
+            entry.PurchaseAction();
+            Assert.Equal(1, completed);
+            Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+            Assert.Equal(coinsGiven, Balance(CurrencyType.COINS));
+        }
+        finally
+        {
+            entry.onComplete -= done;
+        }
+    }
+
+    // ---------------------------------------------------------------- 8. in-app store
+
+    /// <summary>Starts the store as ExtentionsInitializer does and waits for the prices.</summary>
+    private static void Store()
+    {
+        // As in a new process: the store listener keeps Unity IAP's controller in statics for the process's life.
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            typeof(NativeStoreAndroidMiPay).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        var sdk = Scene<RC.SDK.NativeSDK>();
+        FirstScene.Set(sdk, "nativeStore", EngineHost.NewPrefab("NativeStore").AddComponent<NativeStore>());
+        FirstScene.Set(sdk, "nativeStoreAndroidMiPay", EngineHost.NewPrefab("NativeStoreAndroidMiPay").AddComponent<NativeStoreAndroidMiPay>());
+        sdk.gameObject.SetActive(true);
+        sdk.Init();
+        Assert.True(Host.RunUntil(() => NativeStore.ShopPriceIsLoaded, 100));
+    }
+
+    private const string Crystals1 = "com.torralio.rovercraft.crystals1";
+
+    [Fact]
+    public void StoreLoadsPricesAndAPurchaseNotPaidGivesNothing()
+    {
+        Profile();
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        UnityEngine.Purchasing.StandInStore.SetPrice(Crystals1, 1.99m, "USD", "$1.99");
+        Store();
+        Assert.Equal("$1.99", RC.SDK.NativeSDK.GetFormattedPriceByProductID(Crystals1));
+
+        int answers = 0;
+        Action answered = () => answers++;
+        RC.SDK.NativeSDK.StoreSendCallbackEvent += answered;
+        try
+        {
+            CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].PurchaseAction();
+            Assert.True(Host.RunUntil(() => answers == 1, 100));
+        }
+        finally
+        {
+            RC.SDK.NativeSDK.StoreSendCallbackEvent -= answered;
+        }
+        Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(0, CoreData.MainData.SeqiAP);
+    }
+
+    [Fact]
+    public void PaidPurchaseWhoseReceiptIsRefusedGivesNothing()
+    {
+        Profile();
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        Store();
+        int provided = 0;
+        NativeStore.Instance.ContentWasProvided += t => provided++;
+
+        UnityEngine.Purchasing.StandInStore.PayNext(Crystals1);
+        CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].PurchaseAction();
+        EngineHost.RunFrames(10);
+
+        Assert.Equal(0, provided);
+        Assert.Equal(0, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(0, CoreData.MainData.SeqiAP);
+    }
+
+    [Theory]
+    [InlineData("crystals1", 80)]
+    [InlineData("crystals2", 200 + 40)]
+    public void ProvidedContentIsGrantedByTheProductsType(string product, int crystals)
+    {
+        Profile();
+        Store();
+
+        NativeStore.Instance.ProvideContent("com.torralio.rovercraft." + product, "tx", NativeStore.RCTransactionState.Purchased);
+
+        Assert.Equal(crystals, Balance(CurrencyType.CRYSTALS));
+    }
+
+    [Fact]
+    public void ProvidedStarterPackGivesItsParts()
+    {
+        Profile();
+        Store();
+
+        NativeStore.Instance.ProvideContent("com.torralio.rovercraft.starterpack", "tx", NativeStore.RCTransactionState.Purchased);
+
+        Assert.Equal(2, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
+        Assert.True(CoreDataShop.EquipmentWasPurchased(262));
+    }
+
+    [Fact]
+    public void CrystalShortfallOpensTheCoinShopWithStorePricesAndItsConversionPays()
+    {
+        Profile(crystals: 50);
+        UnityEngine.Purchasing.StandInStore.ClearTestSettings();
+        UnityEngine.Purchasing.StandInStore.SetPrice(Crystals1, 1.99m, "USD", "$1.99");
+        Store();
+        MessageBox box = Popups();
+        SplashCoinsShop shop = SplashController.Instance.splashCoinsShop;
+        object paidFor = null;
+
+        CurrencyManager.TryBuy(new CurrencyItem(80, CurrencyType.CRYSTALS), CurrencyManager.REASON_OF_CHANGE.buy_ticket, "ticket", s => paidFor = s);
+        Click(box, "btnGetCoins");
+
+        Assert.Null(paidFor);
+        Assert.Equal(50, Balance(CurrencyType.CRYSTALS));
+        Assert.True(shop.gameObject.activeSelf);
+        var planes = new Dictionary<CoreDataShop.PurchaseType, PlaneGetCoins>();
+        foreach (PlaneGetCoins plane in shop.GetComponentsInChildren<PlaneGetCoins>())
+            if (plane.PurchaseInfo != null)
+                planes[plane.PurchaseInfo.PurchaseType] = plane;
+        Assert.Equal("$1.99", Text(planes[CoreDataShop.PurchaseType.CRYSTAL_PACK], "priceText"));
+
+        EngineHost.RunFrames(1);
+        Click(planes[CoreDataShop.PurchaseType.COINS_BAG], "buyButton");
+
+        Assert.Equal(10, Balance(CurrencyType.CRYSTALS));
+        Assert.Equal(5000, Balance(CurrencyType.COINS));
+    }
+
+    [Fact]
+    public void OldProfileGetsXpForItsContentOnceAndNoLevelUpRewards()
+    {
+        Profile();
+        CoreDataShop.PurchaseEquipment(200);
+        GamePartData.AddNewPart(CoreDataShop.PartType.box_base);
+        int content = ExperiencyByContentConvertor.CalculateXPByData();
+        ExperienceManager.ResetExpAndLvl();
+        CoreData.MainData.CountOfStartingGame = 2;
+
+        ExperiencyByContentConvertor.CalculateUserXP();
+        ExperiencyByContentConvertor.CalculateUserXP();
+        var splash = Scene<SplashLevelUp>();
+        splash.gameObject.SetActive(true);
+
+        Assert.Equal(content, ExperienceManager.ExperienceTotal);
+        Assert.True(ExperienceManager.Level > 1);
+        Assert.False(splash.CanOpenSplash());
+    }
+
+    [Fact]
+    public void UpgradeInAnUpgradeDiscountCostsAQuarterLessEachStep()
+    {
+        Profile(coins: 400);
+        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25, GameEvent.EventTarget.Upgrade);
+        schedule.Add(discount);
+        try
+        {
+            var menu = Scene<UpgradeMenuSplash>();
+            menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
+            Click(menu, "btnUpgrade");
+            Click(menu, "btnUpgrade");
+
+            Assert.Equal(3, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
+            Assert.Equal(400 - 150 - 225, Balance(CurrencyType.COINS));
+            Assert.Equal(400, GamePartData.CostOfUpgrade((int)CoreDataShop.PartType.box_base).Money);
+        }
+        finally
+        {
+            schedule.Remove(discount);
+        }
+    }
+}
