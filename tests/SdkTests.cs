@@ -93,6 +93,16 @@ public class SdkTests : IDisposable
         Assert.True(configuration.AdForCrystal(7, MobMediationManager.ADZones.winCrystals));
         int before = balance(CurrencyType.CRYSTALS);
 
+        watchLevelEndVideo(configuration);
+
+        Assert.Equal(before + 7, balance(CurrencyType.CRYSTALS));
+        Assert.True(CoreData.CurrentLevel.alreadyActiveVideo);
+        Assert.True(GlobalTimeCounter.AlarmIsActive("AdTimer"));
+    }
+
+    /// <summary>As SplashLevelEnded does: the reward goes to the configuration, the video shown is its zone's.</summary>
+    private static void watchLevelEndVideo(LevelEndedConfiguration configuration)
+    {
         // SplashLevelEnded hands the reward to the configuration and shows the video of its zone.
         MobMediationSDK.AdRewardedSuccess reward = () => configuration.onAdRewardedVideoResultSuccess();
         MobMediationSDK.OnAdRewardedSuccess += reward;
@@ -105,10 +115,30 @@ public class SdkTests : IDisposable
         {
             MobMediationSDK.OnAdRewardedSuccess -= reward;
         }
+    }
 
-        Assert.Equal(before + 7, balance(CurrencyType.CRYSTALS));
-        Assert.True(CoreData.CurrentLevel.alreadyActiveVideo);
-        Assert.True(GlobalTimeCounter.AlarmIsActive("AdTimer"));
+    [Fact]
+    public void LevelEndRefuelVideoRefillsAndReportsTheSplashName()
+    {
+        startMediation("unityads");
+        Analytics.InitAnalytics(EngineHost.NewPrefab("Analytics").AddComponent<Analytics>());
+        var scene = new GameObject("SplashController");
+        scene.SetActive(false);
+        var controller = scene.AddComponent<SplashController>();
+        var levelEnded = newSplash<SplashLevelEnded>();
+        levelEnded.transform.parent = scene.transform;
+        FirstScene.Set(controller, "splashLevelEnded", levelEnded);
+        scene.SetActive(true);
+        CoreData.CurrentLevel = new RC.Level.LevelParam { energyLimit = 100, energyRealLimit = 50 };
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+
+        var configuration = new LevelEndedConfiguration();
+        Assert.True(configuration.AdForRefuel());
+        watchLevelEndVideo(configuration);
+
+        Assert.Equal(50f, CoreData.CurrentLevel.energy);
+        Assert.Equal(CoreData.GameState.returnToGame, CoreData.gameState);
+        Assert.Contains("\"window_id\":\"SplashLevelEnded\",\"type\":\"rewarded\",\"reward\":\"refuel\"", analyticsRecords());
     }
 
     [Fact]
@@ -191,10 +221,11 @@ public class SdkTests : IDisposable
         Assert.Equal(0, showInterstitial());
     }
 
-    /// <summary>A pop-up as the scene holds it: hidden, with its buttons (tk2dUIItem + SimpleBtn) and text parts.</summary>
+    /// <summary>A pop-up as the scene loads it (its Awake hides it), with its buttons (tk2dUIItem + SimpleBtn) and text parts.</summary>
     private static T newSplash<T>() where T : Component
     {
         var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
         T splash = go.AddComponent<T>();
         for (Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
         {
@@ -215,6 +246,7 @@ public class SdkTests : IDisposable
                     field.SetValue(splash, part.AddComponent<tk2dSprite>());
             }
         }
+        go.SetActive(true);
         return splash;
     }
 
@@ -222,5 +254,55 @@ public class SdkTests : IDisposable
     {
         var button = (SimpleBtn)splash.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
         button.GetComponent<tk2dUIItem>().SimulateClick();
+    }
+
+    // ---- 28. Analytics records to the Firehose client ----
+
+    private static string streamFile()
+    {
+        return Amazon.KinesisFirehose.AmazonKinesisFirehoseClient.StreamFilePath("RC_log");
+    }
+
+    private static string delivered()
+    {
+        return File.Exists(streamFile()) ? File.ReadAllText(streamFile()) : string.Empty;
+    }
+
+    /// <summary>Every analytics record so far: those delivered and those the queue still holds (saved on pause).</summary>
+    private static string analyticsRecords()
+    {
+        EngineHost.SendApplicationPause(true);
+        return delivered() + File.ReadAllText(Path.Combine(EngineHost.DataPath, "FirehoseQueue.dat"));
+    }
+
+    [Fact]
+    public void BootStartsAnalyticsAndDeliversTheInstallRecord()
+    {
+        Host.Fresh();
+        FirstScene.Build("127.0.0.1", Host.NtpPort);
+
+        Assert.True(Host.RunUntil(() => delivered().Contains("\"event\":\"install\""), 500));
+        Assert.NotNull(Analytics.Instance);
+    }
+
+    [Fact]
+    public void RecordsThatCannotBeDeliveredAreKeptAndSentAtTheNextStart()
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        // The stream cannot take records: its file's place is taken.
+        Directory.CreateDirectory(streamFile());
+        Analytics.InitAnalytics(EngineHost.NewPrefab("Analytics").AddComponent<Analytics>());
+        Analytics.Instance.LogEventStartLevel(42);
+        EngineHost.RunFrames(10);
+        EngineHost.SendApplicationPause(true);
+        Assert.Contains("\"planet_id\":42", File.ReadAllText(Path.Combine(data, "FirehoseQueue.dat")));
+
+        Host.Fresh(data);
+        Directory.Delete(streamFile());
+        Analytics.InitAnalytics(EngineHost.NewPrefab("Analytics").AddComponent<Analytics>());
+        EngineHost.RunFrames(10);
+
+        Assert.Contains("\"planet_id\":42", delivered());
     }
 }
