@@ -305,4 +305,32 @@ public class SdkTests : IDisposable
 
         Assert.Contains("\"planet_id\":42", delivered());
     }
+
+    // ---- 33. Ticker, jackpot and bigfoot events ----
+
+    [Fact]
+    public void JackpotAndBigfootEventsComeBackInTheTickerBar()
+    {
+        Host.Fresh();
+        CoreDataLoader.LoadContentFromAsset();
+        CoreDataLoader.LoadAllData();
+        SyncManager.Init(EngineHost.NewPrefab("SyncManager").AddComponent<SyncManager>());
+        string player = "Pilot" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        // SyncManager sends these only for a player signed in to Game Center, with the name from there.
+        var events = new SyncExternal();
+        events.SndJackpotEvent(player);
+        events.SndBigfootEvent(player);
+        // A request in flight keeps its post active; a finished one is put away.
+        Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<WWWPost>() == null, 500));
+
+        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        var bar = new GameObject("TickerBar");
+        bar.SetActive(false);
+        var text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+        FirstScene.Set(bar.AddComponent<TickerBar>(), "textMesh", text);
+        bar.SetActive(true);
+
+        Assert.True(Host.RunUntil(() => text.text.Contains(player + " found Bigfoot"), 500));
+        Assert.Contains(player + " hit the jackpot", text.text);
+    }
 }
