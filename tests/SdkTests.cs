@@ -333,4 +333,47 @@ public class SdkTests : IDisposable
         Assert.True(Host.RunUntil(() => text.text.Contains(player + " found Bigfoot"), 500));
         Assert.Contains(player + " hit the jackpot", text.text);
     }
+
+    // ---- 34. Local notifications ----
+
+    [Fact]
+    public void AttemptsNotificationIsReceivedOnlyAfterTheLastRefillAlarm()
+    {
+        Host.Fresh();
+        GlobalTimeCounter.ClearAllAlarms();
+        CoreDataLoader.LoadContentFromAsset();
+        CoreDataLoader.LoadAllData();
+        GlobalTimeCounter.AddNewAlarm("MoonAttempts1", 0.2f);
+        GlobalTimeCounter.AddNewAlarm("MoonAttempts2", 0.6f);
+
+        CoreData.GameModes.Moon.ChallengeData.UpdateNotifiaction();
+        System.Threading.Thread.Sleep(300);
+        Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
+        System.Threading.Thread.Sleep(400);
+
+        Assert.Equal(new[] { "MoonAttempts" }, NotificationManager.GetAllReceivedNotifiactionID());
+    }
+
+    [Fact]
+    public void DailyChallengeNotificationReceivedInTheBackgroundStartsTheChallengeOnReturn()
+    {
+        Host.Fresh();
+        GlobalTimeCounter.ClearAllAlarms();
+        GlobalTimeCounter.InitGlobalTimeCounter(EngineHost.NewPrefab("GlobalTimeCounter").AddComponent<GlobalTimeCounter>());
+        new GameObject("GameLoader").AddComponent<GameLoader>();
+        EngineHost.SendApplicationFocus(true);
+        EngineHost.RunFrames(2);
+        CoreData.gameState = CoreData.GameState.mainMenu;
+        NotificationManager.SetOnesNotification("Old", "handled before", 0);
+
+        EngineHost.SendApplicationPause(true);
+        Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
+        NotificationManager.SetOnesNotification("DailyChallengeTimer", "a new daily challenge", 0.1);
+        System.Threading.Thread.Sleep(200);
+        EngineHost.SendApplicationPause(false);
+
+        Assert.IsType<GameModeDailyChallenges>(CoreData.gameMode);
+        Assert.Equal(1, CoreData.CurrentLevel.levelID);
+        Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
+    }
 }
