@@ -376,4 +376,34 @@ public class SdkTests : IDisposable
         Assert.Equal(1, CoreData.CurrentLevel.levelID);
         Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
     }
+
+    // ---- 35. The RCTesting server checks, as Unity Test Tools runs them ----
+
+    [Theory]
+    [InlineData(typeof(RCTesting.RC_SyncTestingCheckSync))]
+    [InlineData(typeof(RCTesting.RC_SyncTestingCheckMerge))]
+    [InlineData(typeof(RCTesting.RC_WWWTesting))]
+    public void ServerCheckPassesAgainstTheServerStandIn(Type check)
+    {
+        Host.Fresh();
+        IntegrationTest.ClearResult();
+        if (check == typeof(RCTesting.RC_SyncTestingCheckMerge))
+        {
+            // The sandbox tester's profile was synced from another device before.
+            using (var client = new System.Net.WebClient())
+            {
+                client.UploadValues("http://127.0.0.1:" + Host.HttpPort + "/profile_sync", new System.Collections.Specialized.NameValueCollection
+                {
+                    { "device_id", "other-device" },
+                    { "profile", "{\"service_GCUserID\":\"G:1000000001\"}" },
+                });
+            }
+        }
+
+        typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(check).Invoke(new GameObject(check.Name), null);
+
+        // Its fixed address is not reachable from here: only the engine's server address setting gets it an answer.
+        Assert.True(Host.RunUntil(() => IntegrationTest.Passed != null && UnityEngine.Object.FindObjectOfType<WWWPost>() == null, 1500));
+        Assert.True(IntegrationTest.Passed, IntegrationTest.FailureMessage);
+    }
 }
