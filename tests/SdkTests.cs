@@ -406,4 +406,86 @@ public class SdkTests : IDisposable
         Assert.True(Host.RunUntil(() => IntegrationTest.Passed != null && UnityEngine.Object.FindObjectOfType<WWWPost>() == null, 1500));
         Assert.True(IntegrationTest.Passed, IntegrationTest.FailureMessage);
     }
+
+    // ---- Network time, receipts, request retries ----
+
+    [Fact]
+    public void NtpIsOkOnceTheTimeServerAnswered()
+    {
+        Host.Fresh();
+        var prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
+        FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
+        FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
+        UnityEngine.Object.Instantiate(prefab);
+
+        NTP.RequestDate();
+        Assert.False(NTP.IsOk);
+
+        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
+        Assert.InRange((NTP.Instance.DateNow - DateTime.UtcNow).TotalSeconds, -5, 5);
+    }
+
+    [Fact]
+    public void ReceiptIsNotValidatedWhenTheVerificationServerRefusesIt()
+    {
+        Host.Fresh();
+        MobInAppService.Init(EngineHost.NewPrefab("MobInAppService").AddComponent<MobInAppService>());
+        string transaction = Guid.NewGuid().ToString("N");
+
+        MobInAppService.Instance.ValidateInApp("receipt-data", transaction, true, "crystals_pack_1", NativeStore.RCTransactionState.Purchased);
+        EngineHost.RunFrames(2);
+        Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<WWWPost>() == null, 500));
+
+        Assert.False(MobInAppService.Instance.IsValidInApp(transaction));
+    }
+
+    [Fact]
+    public void ReusedRequestThatFailedBeforeIsRetriedAgain()
+    {
+        Host.Fresh();
+        int port;
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        int requests = 0;
+        // A server that is down: every request gets 503.
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+        {
+            try
+            {
+                while (true)
+                {
+                    var context = listener.GetContext();
+                    System.Threading.Interlocked.Increment(ref requests);
+                    context.Response.StatusCode = 503;
+                    context.Response.Close();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        });
+        EngineHost.ServerAddress = "http://127.0.0.1:" + port;
+        try
+        {
+            int failures = 0;
+            WWWPost first = WWWManager.Instance.NewPOSTRequest("https://sync.example/v2/store/ticker_json");
+            first.WWWResponseWithError += (post, www, data) => failures++;
+            Assert.True(Host.RunUntil(() => failures == 1, 1000));
+            Assert.Equal(4, requests);
+
+            WWWPost second = WWWManager.Instance.NewPOSTRequest("https://sync.example/v2/store/ticker_json");
+            Assert.Same(first, second);
+            Assert.True(Host.RunUntil(() => failures == 2, 1000));
+            Assert.Equal(8, requests);
+        }
+        finally
+        {
+            listener.Close();
+        }
+    }
 }
