@@ -21,6 +21,8 @@ public class SdkTests : IDisposable
     {
         if (adConfigChanged)
             applyAdConfig(null);
+        GlobalTimeCounter.ClearAllAlarms();
+        IntegrationTest.ClearResult();
     }
 
     /// <summary>Applies the shipped config with one ad network (all its ad types) turned on, as the config loader does.</summary>
@@ -219,6 +221,51 @@ public class SdkTests : IDisposable
         Assert.False(splash.gameObject.activeSelf);
         GlobalTimeCounter.DeleteAlarm("AdTimer");
         Assert.Equal(0, showInterstitial());
+    }
+
+    [Theory]
+    [InlineData("unityads", true)]
+    [InlineData("applovin", false)]
+    public void NoLivesVideoGivesAttemptsOnlyWhenAVideoIsReady(string network, bool videoReady)
+    {
+        startMediation(network);
+        CoreData.gameMode = CoreData.GameModes.Moon;
+        ChallengeData moon = CoreData.GameModes.Moon.ChallengeData;
+        moon.Attempts = 0;
+        var splash = newSplash<NoDailyLivesMessage>();
+        splash.gameObject.SetActive(true);
+        var watch = (SimpleBtn)typeof(NoDailyLivesMessage).GetField("btnWatchVideo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
+        Assert.Equal(videoReady, watch.gameObject.activeSelf);
+
+        watch.GetComponent<tk2dUIItem>().SimulateClick();
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(videoReady ? ChallengeData.LIFE_BUY_COUNT : 0, moon.Attempts);
+        Assert.Equal(!videoReady, splash.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MediationNeverPicksANetworkWithNoWeight()
+    {
+        Host.Fresh();
+        var config = JObject.Parse(File.ReadAllText(StandInServer.FindConfigPath()));
+        foreach (string network in new[] { "applovin", "unityads" })
+            config["advertising"]["ad_" + network + "_enabled"] = true;
+        config["advertising"]["ad_mediate_applovin_ratio"] = 0;
+        config["hash"] = Guid.NewGuid().ToString("N");
+        adConfigChanged = true;
+        Assert.True(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
+
+        for (int run = 0; run < 10; run++)
+        {
+            Host.Fresh();
+            var mediation = EngineHost.NewPrefab("MobMediationManager").AddComponent<MobMediationManager>();
+            FirstScene.Set(mediation, "applovinManager", EngineHost.NewPrefab("AppLovinManager").AddComponent<AppLovinManager>());
+            FirstScene.Set(mediation, "unityADSManager", EngineHost.NewPrefab("UnityADSManager").AddComponent<UnityADSManager>());
+            MobMediationManager.Init(mediation);
+            Assert.True(EngineHost.RunUntil(() => MobMediationManager.WasInit, 1000));
+            Assert.Equal("UnityADS", MobMediationSDK.GetActiveNetworkName());
+        }
     }
 
     /// <summary>A pop-up as the scene loads it (its Awake hides it), with its buttons (tk2dUIItem + SimpleBtn) and text parts.</summary>
