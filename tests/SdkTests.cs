@@ -87,7 +87,7 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
-    public void LevelEndCrystalVideoPaysTheAmountOnItsButtonOnce()
+    public void LevelEndCrystalVideoPaysTheAmountOnItsButton()
     {
         startMediation("unityads");
         CoreData.CurrentLevel = new RC.Level.LevelParam();
@@ -105,7 +105,6 @@ public class SdkTests : IDisposable
     /// <summary>As SplashLevelEnded does: the reward goes to the configuration, the video shown is its zone's.</summary>
     private static void watchLevelEndVideo(LevelEndedConfiguration configuration)
     {
-        // SplashLevelEnded hands the reward to the configuration and shows the video of its zone.
         MobMediationSDK.AdRewardedSuccess reward = () => configuration.onAdRewardedVideoResultSuccess();
         MobMediationSDK.OnAdRewardedSuccess += reward;
         try
@@ -214,7 +213,7 @@ public class SdkTests : IDisposable
         var splash = newSplash<SplashADSMessage>();
         splash.gameObject.SetActive(true);
 
-        clickButton(splash, "btnWatchVideo");
+        button(splash, "btnWatchVideo").GetComponent<tk2dUIItem>().SimulateClick();
         EngineHost.RunFrames(3);
 
         Assert.True(GlobalTimeCounter.AlarmIsActive("BlockAd"));
@@ -234,10 +233,9 @@ public class SdkTests : IDisposable
         moon.Attempts = 0;
         var splash = newSplash<NoDailyLivesMessage>();
         splash.gameObject.SetActive(true);
-        var watch = (SimpleBtn)typeof(NoDailyLivesMessage).GetField("btnWatchVideo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
-        Assert.Equal(videoReady, watch.gameObject.activeSelf);
+        Assert.Equal(videoReady, button(splash, "btnWatchVideo").gameObject.activeSelf);
 
-        watch.GetComponent<tk2dUIItem>().SimulateClick();
+        button(splash, "btnWatchVideo").GetComponent<tk2dUIItem>().SimulateClick();
         EngineHost.RunFrames(3);
 
         Assert.Equal(videoReady ? ChallengeData.LIFE_BUY_COUNT : 0, moon.Attempts);
@@ -297,10 +295,9 @@ public class SdkTests : IDisposable
         return splash;
     }
 
-    private static void clickButton(Component splash, string field)
+    private static SimpleBtn button(Component splash, string field)
     {
-        var button = (SimpleBtn)splash.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
-        button.GetComponent<tk2dUIItem>().SimulateClick();
+        return (SimpleBtn)splash.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
     }
 
     // ---- 28. Analytics records to the Firehose client ----
@@ -391,12 +388,12 @@ public class SdkTests : IDisposable
         CoreDataLoader.LoadContentFromAsset();
         CoreDataLoader.LoadAllData();
         GlobalTimeCounter.AddNewAlarm("MoonAttempts1", 0.2f);
-        GlobalTimeCounter.AddNewAlarm("MoonAttempts2", 0.6f);
+        GlobalTimeCounter.AddNewAlarm("MoonAttempts2", 1.0f);
 
         CoreData.GameModes.Moon.ChallengeData.UpdateNotifiaction();
         System.Threading.Thread.Sleep(300);
         Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
-        System.Threading.Thread.Sleep(400);
+        System.Threading.Thread.Sleep(800);
 
         Assert.Equal(new[] { "MoonAttempts" }, NotificationManager.GetAllReceivedNotifiactionID());
     }
@@ -490,10 +487,9 @@ public class SdkTests : IDisposable
     public void ReusedRequestThatFailedBeforeIsRetriedAgain()
     {
         Host.Fresh();
-        int port;
         var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
-        port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         int requests = 0;
         // A server that is down: every request gets 503.
