@@ -70,11 +70,14 @@ public class SdkTests : IDisposable
     // ---- 9. Rewarded and interstitial ads ----
 
     [Theory]
-    [InlineData("unityads", 1)]
-    [InlineData("applovin", 0)]
-    [InlineData(null, 0)]
-    public void ShopVideoPaysItsCrystalOnlyWhenTheNetworkHasAVideo(string network, int crystalsPaid)
+    [InlineData("unityads", false, 1)]
+    [InlineData("applovin", true, 1)]
+    [InlineData("applovin", false, 0)]
+    [InlineData(null, false, 0)]
+    public void ShopVideoPaysItsCrystalOnlyWhenTheNetworkHasAVideo(string network, bool appLovinFilled, int crystalsPaid)
     {
+        if (appLovinFilled)
+            AppLovin.MakeRewardedReadyForTest();
         startMediation(network);
         PurchaseInfo video = CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL];
         int before = balance(CurrencyType.CRYSTALS);
@@ -84,6 +87,34 @@ public class SdkTests : IDisposable
         EngineHost.RunFrames(5);
 
         Assert.Equal(before + crystalsPaid, balance(CurrencyType.CRYSTALS));
+    }
+
+    [Fact]
+    public void GameIsFrozenOnlyWhileAnAdPlays()
+    {
+        startMediation("unityads");
+        float timeScaleDuringAd = -1;
+        bool lockedDuringAd = false;
+        MobMediationSDK.AdVideoStarted started = type =>
+        {
+            timeScaleDuringAd = CoreDataOptions.GameTimeScale;
+            lockedDuringAd = CoreDataOptions.LockTimeScaleByAD && MobMediationSDK.GUIActive;
+        };
+        MobMediationSDK.OnAdVideoStarted += started;
+        try
+        {
+            CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL].PurchaseAction();
+            EngineHost.RunFrames(3);
+        }
+        finally
+        {
+            MobMediationSDK.OnAdVideoStarted -= started;
+        }
+
+        Assert.Equal(0f, timeScaleDuringAd);
+        Assert.True(lockedDuringAd);
+        Assert.Equal(1f, CoreDataOptions.GameTimeScale);
+        Assert.False(CoreDataOptions.LockTimeScaleByAD || MobMediationSDK.GUIActive);
     }
 
     [Fact]
