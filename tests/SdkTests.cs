@@ -195,6 +195,7 @@ public class SdkTests : IDisposable
     [InlineData("payer", 0)]
     [InlineData("receipt", 0)]
     [InlineData("newInstall", 0)]
+    [InlineData("fewStartsLongAgo", 1)]
     [InlineData("AdWarmup", 0)]
     [InlineData("AdTimer", 0)]
     public void InterstitialIsHeldBackByEachGate(string gate, int shown)
@@ -206,7 +207,8 @@ public class SdkTests : IDisposable
             case "payer": CoreData.MainData.SeqiAP = 1; break;
             case "receipt": PlayerPrefs.SetInt("TransactionReceiptIndex", 1); break;
             case "newInstall": CoreData.MainData.CountOfStartingGame = 2; PlayerPrefs.SetString("InstallDataTime", DateTime.UtcNow.Ticks.ToString()); break;
-            case "AdTimer": GlobalTimeCounter.AddNewAlarm(gate, 100); break;
+            case "fewStartsLongAgo": CoreData.MainData.CountOfStartingGame = 2; break;
+            case "AdTimer": Assert.Equal(1, showInterstitial()); break;
         }
         Assert.Equal(shown, showInterstitial());
     }
