@@ -149,11 +149,9 @@ public class SdkTests : IDisposable
         }
     }
 
-    [Fact]
-    public void LevelEndRefuelVideoRefillsAndReportsTheSplashName()
+    /// <summary>The pop-up controller of the scene, holding the level-end pop-up.</summary>
+    private static void levelEndScene()
     {
-        startMediation("unityads");
-        Analytics.InitAnalytics(EngineHost.NewPrefab("Analytics").AddComponent<Analytics>());
         var scene = new GameObject("SplashController");
         scene.SetActive(false);
         var controller = scene.AddComponent<SplashController>();
@@ -161,6 +159,31 @@ public class SdkTests : IDisposable
         levelEnded.transform.parent = scene.transform;
         FirstScene.Set(controller, "splashLevelEnded", levelEnded);
         scene.SetActive(true);
+    }
+
+    [Fact]
+    public void LevelEndCoinsVideoPaysTheVideoBonusNotTheButtonAmount()
+    {
+        startMediation("unityads");
+        levelEndScene();
+        CoreData.CurrentLevel = new RC.Level.LevelParam();
+        int bonus = CoreData.GetVideoViewBonus(CurrencyType.COINS);
+        Assert.NotEqual(3, bonus);
+        var configuration = new LevelEndedConfiguration();
+        Assert.True(configuration.AdForCoins(3, MobMediationManager.ADZones.winCoins));
+        int before = balance(CurrencyType.COINS);
+
+        watchLevelEndVideo(configuration);
+
+        Assert.Equal(before + bonus, balance(CurrencyType.COINS));
+    }
+
+    [Fact]
+    public void LevelEndRefuelVideoRefillsAndReportsTheSplashName()
+    {
+        startMediation("unityads");
+        Analytics.InitAnalytics(EngineHost.NewPrefab("Analytics").AddComponent<Analytics>());
+        levelEndScene();
         CoreData.CurrentLevel = new RC.Level.LevelParam { energyLimit = 100, energyRealLimit = 50 };
         CoreData.gameState = CoreData.GameState.fuelEmpty;
 
