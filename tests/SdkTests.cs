@@ -464,6 +464,10 @@ public class SdkTests : IDisposable
         EngineHost.SendApplicationFocus(true);
         EngineHost.RunFrames(2);
         CoreData.gameState = CoreData.GameState.mainMenu;
+        CoreData.gameMode = CoreData.GameModes.Normal;
+        CoreData.CurrentLevel = new RC.Level.LevelParam { levelID = 5 };
+        // No daily challenge is running.
+        GameModeDailyChallenges.Timer.Disable();
         NotificationManager.SetOnesNotification("Old", "handled before", 0);
 
         EngineHost.SendApplicationPause(true);
