@@ -69,6 +69,13 @@ public static class KTPlay
     {
         notificationEnabled = enabled;
     }
+
+    /// <summary>The community hands out rewards to the game (only a test's own call does this).</summary>
+    public static void DispatchRewardsForTest(KTPlayReward reward)
+    {
+        if (didDispatchRewards != null)
+            didDispatchRewards(reward);
+    }
 }
 
 public static class KTAccountManager
