@@ -80,9 +80,10 @@ namespace RC{
 		void buyBtnClick(object obj){
 			if(purchaseType != CoreDataShop.PurchaseType.NONE){
 				// The splash closes before the purchase attempt; the trophy is granted only in the
-				// success callback.
+				// success callback. Closing resets purchaseType (OnDisable), so it is read first.
+				var type = purchaseType;
 				CloseSplash();
-				CurrencyManager.TryBuy(CoreDataShop.Purchases[purchaseType].GameCurrency, CurrencyManager.REASON_OF_CHANGE.provide_trophy, this, completeReaction);
+				CurrencyManager.TryBuy(CoreDataShop.Purchases[type].GameCurrency, CurrencyManager.REASON_OF_CHANGE.provide_trophy, this, completeReaction);
 			}
 
 		}
