@@ -26,6 +26,7 @@ public class CouponTests
         link("rovercraft://coupon/COINS2000?from=mail");
         Assert.True(Host.RunUntil(() => splashes.splashCouponReward.gameObject.activeSelf, 500));
         Assert.Equal(coins + 2000, MetaScene.Coins);
+        Assert.True(((GameObject)MetaScene.Get(splashes.splashCouponReward, "coinsContainer")).activeSelf);
         Assert.Contains("COINS2000", PlayerPrefsX.GetStringArray("AllCoupons"));
         splashes.splashCouponReward.CloseSplash();
 
