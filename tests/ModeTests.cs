@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using RC;
 using RC.DataItem;
+using RC.Level;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +18,11 @@ public class ModeTests
         Host.Fresh();
         CoreDataLoader.LoadContentFromAsset();
         CoreDataLoader.LoadAllData();
-        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        Camera camera = new GameObject("Camera").AddComponent<Camera>();
+        camera.gameObject.tag = "MainCamera";
+        camera.gameObject.AddComponent<tk2dCamera>();
+        UnityEngine.Object.DontDestroyOnLoad(camera.gameObject);
+        build<SceneSwitcher>().gameObject.SetActive(true);
     }
 
     private static T prefab<T>() where T : Component
@@ -51,9 +56,7 @@ public class ModeTests
                     f.SetValue(component, component.GetComponent<tk2dUIItem>() ?? component.gameObject.AddComponent<tk2dUIItem>());
                     continue;
                 }
-                bool part = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                    && (f.FieldType.Assembly == typeof(tk2dTextMesh).Assembly || typeof(RC.UI.BaseButton).IsAssignableFrom(f.FieldType)
-                        || f.FieldType == typeof(RC2.Page) || f.FieldType == typeof(ShadowTextMesh));
+                bool part = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform);
                 if (f.FieldType == typeof(GameObject) || part)
                 {
                     var child = new GameObject(f.Name);
@@ -205,5 +208,102 @@ public class ModeTests
 
         Assert.Equal(1, closed);
         Assert.False(offer.gameObject.activeSelf);
+    }
+
+    private static bool reachScene(string name)
+    {
+        return Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name, 200);
+    }
+
+    [Fact]
+    public void PlanetUnlocksAtItsPlayerLevelAndItsSecondTapStartsTheLevel()
+    {
+        freshWithData();
+        LevelInfo info = CoreDataShop.AllLevelsInfo.Values.Where(l => l.UserLevelUnlocked > ExperienceManager.Level && l.LevelName != RC.Level.Level.LevelName.Tournament)
+            .OrderBy(l => l.UserLevelUnlocked).First();
+        int id = (int)info.LevelName;
+        RC2.NewMainMenuPlane plane = build<RC2.NewMainMenuPlane>();
+        plane.gameObject.SetActive(true);
+
+        plane.SetContent(info);
+        Assert.False(plane.isPanelAvalible);
+
+        ExperienceManager.Level = info.UserLevelUnlocked;
+        plane.SetContent(info);
+        Assert.True(plane.isPanelAvalible);
+        Assert.True(plane.needAnimationUnlocking);
+        Assert.True(CoreData.AllLevel[id].UnlockedByUserLevel);
+
+        // The carousel selects the card it centres; a tap on the selected card opens it.
+        plane.SetSelected(true);
+        plane.GetComponent<tk2dUIItem>().SimulateClick();
+        Assert.Same(CoreData.GameModes.Normal, CoreData.gameMode);
+        Assert.Equal(id, CoreData.CurrentLevel.levelID);
+        Assert.True(reachScene("Game"));
+
+        Host.Fresh(EngineHost.DataPath);
+        CoreDataLoader.LoadAllData();
+        Assert.True(CoreData.AllLevel[id].UnlockedByUserLevel);
+    }
+
+    [Fact]
+    public void MoonChallengeProvidedTierIsPlayedAndFinishedForAnAttempt()
+    {
+        freshWithData();
+        GameModeChallenges moon = CoreData.GameModes.Moon;
+        RC2.ChallengeTierPlane.Provide(CoreData.GameModeId.Moon, 1);
+        Assert.Equal(ChallengeData.ChallengeStatus.UNLOCKED, moon.ChallengeData.LevelsStatus[9]);
+        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moon.ChallengeData.LevelsStatus[10]);
+
+        CoreData.gameMode = moon;
+        moon.ChallengeId = 3;
+        CoreData.CurrentLevel = new RC.Level.LevelParam();
+        int attempts = moon.Data.Attempts;
+        moon.TryRunGame();
+        Assert.Equal(CoreData.GameState.startGame, CoreData.gameState);
+        Assert.NotNull(moon.LoadLevel());
+        moon.StartGame();
+        CoreData.gameState = CoreData.GameState.finish;
+        moon.Finish();
+
+        Assert.Equal(attempts - 1, moon.Data.Attempts);
+        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[2]);
+        Host.Fresh(EngineHost.DataPath);
+        CoreDataLoader.LoadAllData();
+        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[2]);
+    }
+
+    [Fact]
+    public void DailyChallengeOfferStartsItAndTheFinishPaysAndLocksItUntilTomorrow()
+    {
+        freshWithData();
+        RC.UI.DailyChallengeOffer offer = build<RC.UI.DailyChallengeOffer>();
+        offer.gameObject.SetActive(true);
+        offer.OpenSplash();
+        var play = (RC.UI.SimpleBtn)typeof(RC.UI.DailyChallengeOffer).GetField("btn_play", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(offer);
+        Assert.True(play.gameObject.activeSelf);
+
+        play.GetComponent<tk2dUIItem>().SimulateClick();
+        GameModeDailyChallenges daily = CoreData.GameModes.DailyChallenges;
+        Assert.Same(daily, CoreData.gameMode);
+        Assert.True(reachScene("Game"));
+
+        int crystals = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS).GetBalance();
+        int spins = CoreData.SpinsAvailable;
+        int attempts = daily.Data.Attempts;
+        CoreData.gameState = CoreData.GameState.finish;
+        daily.Finish();
+        daily.SplashLevelEnded_Finish();
+
+        Assert.Equal(attempts - 1, daily.Data.Attempts);
+        Assert.Equal(crystals + ChallengeData.REWARD_DAILY_CHALLENGE_CRYSTALS, RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS).GetBalance());
+        Assert.Equal(spins + ChallengeData.REWARD_DAILY_CHALLENGE_SPIN, CoreData.SpinsAvailable);
+        Assert.True(GameModeDailyChallenges.Timer.IsActive);
+
+        offer = build<RC.UI.DailyChallengeOffer>();
+        offer.gameObject.SetActive(true);
+        offer.OpenSplash();
+        play = (RC.UI.SimpleBtn)typeof(RC.UI.DailyChallengeOffer).GetField("btn_play", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(offer);
+        Assert.False(play.gameObject.activeSelf);
     }
 }
