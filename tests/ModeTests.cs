@@ -100,13 +100,8 @@ public class ModeTests
         Assert.Contains(HalloweenActivityManager.Instance.HalloweenTournamentData.Leaders, l => l.Result == 4321);
     }
 
-    [Fact]
-    public void TournamentBoardFromServerFillsSocialDataAndItsSeedBuildsTheLevel()
+    private static void loadTournament()
     {
-        freshWithData();
-        SyncManager.Init(prefab<SyncManager>());
-        CoreDataSocial.Tournament.tournamentData = new TournamentData();
-
         bool loaded = false;
         Action onLoaded = () => loaded = true;
         SyncManager.TournamentDataLoaded += onLoaded;
@@ -119,6 +114,16 @@ public class ModeTests
         {
             SyncManager.TournamentDataLoaded -= onLoaded;
         }
+    }
+
+    [Fact]
+    public void TournamentBoardFromServerFillsSocialDataAndItsSeedBuildsTheLevel()
+    {
+        freshWithData();
+        SyncManager.Init(prefab<SyncManager>());
+        CoreDataSocial.Tournament.tournamentData = new TournamentData();
+
+        loadTournament();
         DateTime today = DateTime.UtcNow.Date;
         int seed = today.Year * 10000 + today.Month * 100 + today.Day;
         Assert.Equal(seed, CoreDataSocial.Tournament.tournamentData.Seed);
@@ -305,5 +310,29 @@ public class ModeTests
         offer.OpenSplash();
         play = (RC.UI.SimpleBtn)typeof(RC.UI.DailyChallengeOffer).GetField("btn_play", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(offer);
         Assert.False(play.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TournamentRunEndPutsTheDistanceOnTheBoardAndLogsTheFinish()
+    {
+        freshWithData();
+        RC.SDK.Analytics.InitAnalytics(prefab<RC.SDK.Analytics>());
+        SyncManager.Init(prefab<SyncManager>());
+        loadTournament();
+        CoreData.gameMode = CoreData.GameModes.Tournament;
+        RC2.RC2Utill.SetCurrentLevelByMissionId(8000);
+        CoreData.CurrentLevel.mileage = 777;
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+
+        CoreData.gameMode.SplashLevelEnded_Failure();
+        Host.RunUntil(() => false, 50);
+
+        loadTournament();
+        Assert.Equal(777, CoreDataSocial.Tournament.tournamentData.Position_My.Result);
+        // Going to the background keeps the records not yet sent in the data folder.
+        EngineHost.SendApplicationPause(true);
+        string records = string.Join("\n", System.IO.Directory.GetFiles(EngineHost.DataPath).Select(System.IO.File.ReadAllText));
+        Assert.Contains("\"seed_id\":" + CoreDataSocial.Tournament.tournamentData.Seed, records);
+        Assert.Contains("\"mileage\":777", records);
     }
 }
