@@ -43,7 +43,7 @@ public class ModeTests
         return component;
     }
 
-    private static void fill(Component component)
+    private static void fill(Component component, int depth = 0)
     {
         for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
@@ -56,22 +56,25 @@ public class ModeTests
                     f.SetValue(component, component.GetComponent<tk2dUIItem>() ?? component.gameObject.AddComponent<tk2dUIItem>());
                     continue;
                 }
-                bool part = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform);
-                if (f.FieldType == typeof(GameObject) || part)
+                bool part = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
+                if (f.FieldType != typeof(GameObject) && !part)
+                    continue;
+                var child = new GameObject(f.Name);
+                child.transform.parent = component.transform;
+                if (f.FieldType == typeof(GameObject))
                 {
-                    var child = new GameObject(f.Name);
-                    child.transform.parent = component.transform;
-                    if (part)
-                    {
-                        Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(f.FieldType).Invoke(child, null);
-                        if (c is RC.UI.BaseButton || c is ShadowTextMesh)
-                            fill(c);
-                        f.SetValue(component, c);
-                    }
-                    else
-                    {
-                        f.SetValue(component, child);
-                    }
+                    f.SetValue(component, child);
+                }
+                else if (f.FieldType == typeof(Transform))
+                {
+                    f.SetValue(component, child.transform);
+                }
+                else
+                {
+                    Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(f.FieldType).Invoke(child, null);
+                    if (depth < 2 && (c.GetType().Assembly == typeof(CoreData).Assembly))
+                        fill(c, depth + 1);
+                    f.SetValue(component, c);
                 }
             }
         }
@@ -334,5 +337,63 @@ public class ModeTests
         string records = string.Join("\n", System.IO.Directory.GetFiles(EngineHost.DataPath).Select(System.IO.File.ReadAllText));
         Assert.Contains("\"seed_id\":" + CoreDataSocial.Tournament.tournamentData.Seed, records);
         Assert.Contains("\"mileage\":777", records);
+    }
+
+    [Fact]
+    public void XmasEventDaySetIsPlayedForTokensAndTheCountdownTicksEachSecond()
+    {
+        freshWithData();
+        NTP ntp = build<NTP>();
+        FirstScene.Set(ntp, "ntpServer", "127.0.0.1");
+        FirstScene.Set(ntp, "ntpPort", Host.NtpPort);
+        ntp.gameObject.SetActive(true);
+        NTP.RequestDate();
+        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
+        SpecialEventItem xmas = CoreDataShop.Xmas2016EventItem;
+        DateTime start = xmas.StartTime, end = xmas.EndTime;
+        try
+        {
+            // The event runs on the network date: its sixth day here, which is set (11 + 5) % 14.
+            xmas.StartTime = NTP.Instance.DateNow.Date.AddDays(-5);
+            xmas.EndTime = NTP.Instance.DateNow.Date.AddDays(5);
+            GameModeSpecialEvent xmasMode = CoreData.GameModes.SpecialEvent;
+            XmasEvenetMenu menu = build<XmasEvenetMenu>();
+            menu.gameObject.SetActive(true);
+            menu.gameObject.SetActive(true);
+
+            Assert.Equal(12, xmasMode.LastLevels);
+            Assert.Equal(xmasMode.MaxAttempts, xmasMode.Attempts);
+            Assert.True(CoreDataShop.HasFreeTokens);
+            Assert.True(xmasMode.Timer.IsActive);
+
+            var timerText = (tk2dTextMesh)typeof(XmasEvenetMenu).GetField("timerText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+            timerText.text = "shown";
+            EngineHost.RunFrames(10);
+            Assert.Equal("shown", timerText.text);
+            EngineHost.RunFrames(50);
+            Assert.NotEqual("shown", timerText.text);
+
+            XmasLevel first = menu.GetComponentsInChildren<XmasLevel>().Single(l => l.name == "Level1");
+            first.GetComponent<tk2dUIItem>().SimulateClick();
+            Assert.Same(xmasMode, CoreData.gameMode);
+            Assert.Equal(GameModeSpecialEvent.LEVELS_ID[12], xmasMode.levelId);
+            Assert.True(reachScene("Game"));
+
+            int tokens = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.TOKENS).GetBalance();
+            xmasMode.TryRunGame();
+            Assert.NotNull(xmasMode.LoadLevel());
+            CoreData.gameState = CoreData.GameState.finish;
+            xmasMode.Finish();
+            xmasMode.SplashLevelEnded_Finish();
+            Assert.Equal(xmasMode.MaxAttempts - 1, xmasMode.Attempts);
+            Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, GameModeSpecialEvent.LevelsStatus[12]);
+            Assert.Equal(tokens + 5, RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.TOKENS).GetBalance());
+        }
+        finally
+        {
+            xmas.StartTime = start;
+            xmas.EndTime = end;
+            CoreData.ActiveSpecialEvents.Remove(xmas.EventName);
+        }
     }
 }
