@@ -396,4 +396,24 @@ public class ModeTests
             CoreData.ActiveSpecialEvents.Remove(xmas.EventName);
         }
     }
+
+    [Fact]
+    public void EventEndGiftTakesAllTokensAndTurnsThemOff()
+    {
+        freshWithData();
+        RC.Currency.Currency tokens = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.TOKENS);
+        tokens.EnableCurrency();
+        tokens.AddMoney(30);
+        RC.UI.SplashGiveGift splash = build<RC.UI.SplashGiveGift>();
+        splash.gameObject.SetActive(true);
+        splash.OpenSplash();
+
+        var take = (RC.UI.SimpleBtn)typeof(RC.UI.SplashGiveGift).GetField("btnTakeIt", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(splash);
+        take.GetComponent<tk2dUIItem>().SimulateClick();
+
+        Assert.Equal(0, tokens.GetBalance());
+        Assert.False(tokens.Enabled);
+        Assert.False(splash.gameObject.activeSelf);
+        tokens.EnableCurrency();
+    }
 }
