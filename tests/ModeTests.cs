@@ -416,4 +416,54 @@ public class ModeTests
         Assert.False(splash.gameObject.activeSelf);
         tokens.EnableCurrency();
     }
+
+    private static HalloweenLoot pickHalloweenBox(BaseLoot.LootType box)
+    {
+        HalloweenLoot loot = build<HalloweenLoot>();
+        FirstScene.Set(loot, "region", null);
+        ((Transform)typeof(HalloweenLoot).GetField("bombContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loot)).gameObject.SetActive(false);
+        loot.lootType = box;
+        loot.gameObject.SetActive(true);
+        EngineHost.RunFrames(1);
+        loot.SendMessage("OnTriggerEnter2D", new GameObject("rover").AddComponent<BoxCollider2D>());
+        return loot;
+    }
+
+    [Fact]
+    public void HalloweenBoxGivesPumpkinBombCoinsOrOutfitAndOnlyPumpkinsOutsideARace()
+    {
+        freshWithData();
+        CoreData.CurrentLevel = new LevelParam();
+        CoreData.gameState = CoreData.GameState.finish;
+        FieldInfo iconField = typeof(BaseLoot).GetField("icon", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.Equal(324, ((tk2dSprite)iconField.GetValue(pickHalloweenBox(BaseLoot.LootType.HalloweenBox1))).spriteId);
+
+        CoreData.gameState = CoreData.GameState.gameRuning;
+        var kinds = new System.Collections.Generic.HashSet<string>();
+        int coinsShown = 0;
+        for (int i = 0; i < 40; i++)
+        {
+            HalloweenLoot loot = pickHalloweenBox(i % 2 == 0 ? BaseLoot.LootType.HalloweenBox1 : BaseLoot.LootType.HalloweenBox2);
+            var icon = (tk2dSprite)iconField.GetValue(loot);
+            var coins = (tk2dTextMesh)typeof(BaseLoot).GetField("coinsCoutMesh", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loot);
+            var bomb = (Transform)typeof(HalloweenLoot).GetField("bombContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loot);
+            if (bomb.gameObject.activeSelf)
+                kinds.Add("bomb");
+            else if (coins.gameObject.activeSelf)
+            {
+                kinds.Add("coins");
+                coinsShown += int.Parse(coins.text.TrimStart('+'));
+            }
+            else if (icon.spriteId == 324)
+                kinds.Add("pumpkin");
+            else
+            {
+                Assert.Contains(icon.spriteId, CoreDataShop.HalloweenEquipment);
+                Assert.True(CoreDataShop.EquipmentWasPurchased(icon.spriteId));
+                kinds.Add("outfit");
+            }
+        }
+        Assert.True(kinds.Count >= 3, string.Join(",", kinds));
+        Assert.Equal(coinsShown, CoreData.CurrentLevel.Coin);
+    }
 }

@@ -306,6 +306,7 @@ public abstract class BaseLoot : MonoBehaviour
                 isEmpty = true;
                 allCollectedLootsList.Add(this);
                 gotLoot();
+                LootWasActivated();
                 StartCoroutine(activeLootFx());
                 Vector3 endValue = new Vector3(lootTransform.position.x, lootTransform.position.y + 2.5f, lootTransform.position.z);
                 // Skips the fade on a sprite that is already transparent.
