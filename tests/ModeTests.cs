@@ -466,4 +466,57 @@ public class ModeTests
         Assert.True(kinds.Count >= 3, string.Join(",", kinds));
         Assert.Equal(coinsShown, CoreData.CurrentLevel.Coin);
     }
+
+    [Fact]
+    public void PlanetRunEndIsRankedOnThePlanetBoardFromTheServer()
+    {
+        freshWithData();
+        SyncManager.Init(prefab<SyncManager>());
+        const int planet = 2;
+        CoreData.gameMode = CoreData.GameModes.Normal;
+        RC2.RC2Utill.SetCurrentLevelByMissionId(planet);
+        CoreData.CurrentLevel.mileage = 321;
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+
+        CoreData.gameMode.SplashLevelEnded_Failure();
+        Host.RunUntil(() => false, 50);
+
+        int loaded = -1;
+        Action<int> onLoaded = id => loaded = id;
+        SyncManager.PlanetLeaderboardDataLoaded += onLoaded;
+        try
+        {
+            SyncManager.GetPlanetsBoardData(planet);
+            Assert.True(Host.RunUntil(() => loaded == planet, 500));
+        }
+        finally
+        {
+            SyncManager.PlanetLeaderboardDataLoaded -= onLoaded;
+        }
+        LeaderboardData board = CoreDataSocial.PlanetsLeaderboard.AllPlanetsBoard[(RC.Level.Level.LevelName)planet];
+        Assert.Equal(321, board.Position_My.Result);
+    }
+
+    [Fact]
+    public void TournamentPaysExperienceOnlyForMetresBeyondTheRecordOfTheSameSeed()
+    {
+        freshWithData();
+        CoreDataSocial.Tournament.tournamentData = new TournamentData { Seed = 4242 };
+        CoreData.gameMode = CoreData.GameModes.Tournament;
+        RC2.RC2Utill.SetCurrentLevelByMissionId(8000);
+        CoreData.gameState = CoreData.GameState.finish;
+        LevelInfo info = CoreDataShop.AllLevelsInfo[RC.Level.Level.LevelName.Tournament];
+        Assert.True(info.getExpByMeters(150) > 0);
+
+        int[] runs = { 500, 400, 650 };
+        int[] paidFor = { 500, 0, 150 };
+        for (int i = 0; i < runs.Length; i++)
+        {
+            int before = ExperienceManager.ExperienceTotal;
+            CoreData.CurrentLevel.mileage = runs[i];
+            CoreData.gameMode.AddExperienceByLevel();
+            Assert.Equal(info.getExpByMeters(paidFor[i]), ExperienceManager.ExperienceTotal - before);
+        }
+        Assert.Equal(650, CoreDataSocial.Tournament.OldRecord);
+    }
 }
