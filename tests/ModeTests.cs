@@ -25,18 +25,26 @@ public class ModeTests
         build<SceneSwitcher>().gameObject.SetActive(true);
     }
 
+    /// <summary>Runs frames until every request sent so far has its reply.</summary>
+    private static bool repliesIn()
+    {
+        return Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WWWPost>()
+            .All(p => p.State != WWWPost.PostState.active && p.State != WWWPost.PostState.inprogress), 500);
+    }
+
     private static T prefab<T>() where T : Component
     {
         return EngineHost.NewPrefab(typeof(T).Name).AddComponent<T>();
     }
 
     /// <summary>
-    /// A component on an inactive object, its unset serialized engine/tk2d parts (and buttons)
-    /// filled with child objects the way the scene holds them; the caller activates it.
+    /// A component on an inactive object, its unset serialized parts (objects, transforms,
+    /// components, and their own parts two levels down) filled with child objects the way the
+    /// scene holds them; the caller activates it.
     /// </summary>
-    private static T build<T>(string name = null) where T : Component
+    private static T build<T>() where T : Component
     {
-        var go = new GameObject(name ?? typeof(T).Name);
+        var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         T component = go.AddComponent<T>();
         fill(component);
@@ -86,7 +94,7 @@ public class ModeTests
         freshWithData();
         HalloweenActivityManager.Init(prefab<HalloweenActivityManager>());
         HalloweenActivityManager.SendData(4321);
-        Host.RunUntil(() => false, 50);
+        Assert.True(repliesIn());
 
         bool loaded = false;
         Action onLoaded = () => loaded = true;
@@ -328,7 +336,7 @@ public class ModeTests
         CoreData.gameState = CoreData.GameState.fuelEmpty;
 
         CoreData.gameMode.SplashLevelEnded_Failure();
-        Host.RunUntil(() => false, 50);
+        Assert.True(repliesIn());
 
         loadTournament();
         Assert.Equal(777, CoreDataSocial.Tournament.tournamentData.Position_My.Result);
@@ -479,7 +487,7 @@ public class ModeTests
         CoreData.gameState = CoreData.GameState.fuelEmpty;
 
         CoreData.gameMode.SplashLevelEnded_Failure();
-        Host.RunUntil(() => false, 50);
+        Assert.True(repliesIn());
 
         int loaded = -1;
         Action<int> onLoaded = id => loaded = id;
