@@ -527,4 +527,20 @@ public class ModeTests
         }
         Assert.Equal(650, CoreDataSocial.Tournament.OldRecord);
     }
+
+    [Fact]
+    public void XmasEventFailureEndsAsAPlanetRunNotAsATournamentRun()
+    {
+        freshWithData();
+        SyncManager.Init(prefab<SyncManager>());
+        CoreData.gameMode = CoreData.GameModes.SpecialEvent;
+        CoreData.CurrentLevel = new LevelParam { levelID = 1, mileage = 555 };
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+
+        CoreData.gameMode.SplashLevelEnded_Failure();
+        Assert.True(repliesIn());
+
+        loadTournament();
+        Assert.Null(CoreDataSocial.Tournament.tournamentData.Position_My);
+    }
 }
