@@ -17,12 +17,21 @@ public class ModeTests
     {
         Host.Fresh();
         CoreDataLoader.LoadContentFromAsset();
+        CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
         Camera camera = new GameObject("Camera").AddComponent<Camera>();
         camera.gameObject.tag = "MainCamera";
         camera.gameObject.AddComponent<tk2dCamera>();
         UnityEngine.Object.DontDestroyOnLoad(camera.gameObject);
         build<SceneSwitcher>().gameObject.SetActive(true);
+    }
+
+    /// <summary>A new start on the same data folder: the saved data is read again.</summary>
+    private static void restart()
+    {
+        Host.Fresh(EngineHost.DataPath);
+        CoreDataLoader.ClearAllLoadedPointer();
+        CoreDataLoader.LoadAllData();
     }
 
     /// <summary>Runs frames until every request sent so far has its reply.</summary>
@@ -39,7 +48,7 @@ public class ModeTests
 
     /// <summary>
     /// A component on an inactive object, its unset serialized parts (objects, transforms,
-    /// components, and their own parts two levels down) filled with child objects the way the
+    /// components, and their own parts three levels down) filled with child objects the way the
     /// scene holds them; the caller activates it.
     /// </summary>
     private static T build<T>() where T : Component
@@ -64,7 +73,8 @@ public class ModeTests
                     f.SetValue(component, component.GetComponent<tk2dUIItem>() ?? component.gameObject.AddComponent<tk2dUIItem>());
                     continue;
                 }
-                bool part = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
+                Type partType = f.FieldType == typeof(tk2dBaseSprite) ? typeof(tk2dSprite) : f.FieldType;
+                bool part = typeof(Component).IsAssignableFrom(partType) && !partType.IsAbstract;
                 if (f.FieldType != typeof(GameObject) && !part)
                     continue;
                 var child = new GameObject(f.Name);
@@ -79,8 +89,8 @@ public class ModeTests
                 }
                 else
                 {
-                    Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(f.FieldType).Invoke(child, null);
-                    if (depth < 2 && (c.GetType().Assembly == typeof(CoreData).Assembly))
+                    Component c = (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(partType).Invoke(child, null);
+                    if (depth < 3 && (c.GetType().Assembly == typeof(CoreData).Assembly))
                         fill(c, depth + 1);
                     f.SetValue(component, c);
                 }
@@ -257,8 +267,7 @@ public class ModeTests
         Assert.Equal(id, CoreData.CurrentLevel.levelID);
         Assert.True(reachScene("Game"));
 
-        Host.Fresh(EngineHost.DataPath);
-        CoreDataLoader.LoadAllData();
+        restart();
         Assert.True(CoreData.AllLevel[id].UnlockedByUserLevel);
     }
 
@@ -267,12 +276,13 @@ public class ModeTests
     {
         freshWithData();
         GameModeChallenges moon = CoreData.GameModes.Moon;
-        RC2.ChallengeTierPlane.Provide(CoreData.GameModeId.Moon, 1);
-        Assert.Equal(ChallengeData.ChallengeStatus.UNLOCKED, moon.ChallengeData.LevelsStatus[9]);
-        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moon.ChallengeData.LevelsStatus[10]);
+        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moon.ChallengeData.LevelsStatus[12]);
+        RC2.ChallengeTierPlane.Provide(CoreData.GameModeId.Moon, 2);
+        Assert.Equal(ChallengeData.ChallengeStatus.UNLOCKED, moon.ChallengeData.LevelsStatus[19]);
+        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moon.ChallengeData.LevelsStatus[20]);
 
         CoreData.gameMode = moon;
-        moon.ChallengeId = 3;
+        moon.ChallengeId = 13;
         CoreData.CurrentLevel = new RC.Level.LevelParam();
         int attempts = moon.Data.Attempts;
         moon.TryRunGame();
@@ -283,10 +293,9 @@ public class ModeTests
         moon.Finish();
 
         Assert.Equal(attempts - 1, moon.Data.Attempts);
-        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[2]);
-        Host.Fresh(EngineHost.DataPath);
-        CoreDataLoader.LoadAllData();
-        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[2]);
+        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[12]);
+        restart();
+        Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, moon.ChallengeData.LevelsStatus[12]);
     }
 
     [Fact]
@@ -542,5 +551,30 @@ public class ModeTests
 
         loadTournament();
         Assert.Null(CoreDataSocial.Tournament.tournamentData.Position_My);
+    }
+
+    [Fact]
+    public void MoonTiersOpenAsThePlayerReachesTheirLevel()
+    {
+        freshWithData();
+        GameModeChallenges moon = CoreData.GameModes.Moon;
+        CoreData.gameMode = moon;
+        RC2.ChallengeTierGenerator tiers = build<RC2.ChallengeTierGenerator>();
+        tiers.gameObject.SetActive(true);
+        EngineHost.RunFrames(1);
+        tiers.UpdateContent();
+        ChallengeData moonData = moon.ChallengeData;
+        int tier2 = GameModeChallenges.GetLevelToUnlockTier(2);
+        Assert.True(GameModeChallenges.GetLevelToUnlockTier(3) > tier2);
+        Assert.Equal(ChallengeData.ChallengeStatus.UNLOCKED, moonData.GetTierStatus(1));
+
+        ExperienceManager.Level = tier2 - 1;
+        EngineHost.RunFrames(5);
+        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moonData.GetTierStatus(2));
+
+        ExperienceManager.Level = tier2;
+        EngineHost.RunFrames(5);
+        Assert.Equal(ChallengeData.ChallengeStatus.UNLOCKED, moonData.GetTierStatus(2));
+        Assert.Equal(ChallengeData.ChallengeStatus.LOCKED, moonData.GetTierStatus(3));
     }
 }
