@@ -222,6 +222,7 @@ public class ModeTests
     {
         freshWithData();
         RC.UI.XmasEventOffer offer = build<RC.UI.XmasEventOffer>();
+        // Awake hides the offer; it is then shown, hidden and shown again.
         offer.gameObject.SetActive(true);
         int closed = 0;
         offer.OnClose += () => closed++;
@@ -242,7 +243,7 @@ public class ModeTests
     }
 
     [Fact]
-    public void PlanetUnlocksAtItsPlayerLevelAndItsSecondTapStartsTheLevel()
+    public void PlanetUnlocksAtItsPlayerLevelAndATapOnTheCentredCardStartsIt()
     {
         freshWithData();
         LevelInfo info = CoreDataShop.AllLevelsInfo.Values.Where(l => l.UserLevelUnlocked > ExperienceManager.Level && l.LevelName != RC.Level.Level.LevelName.Tournament)
