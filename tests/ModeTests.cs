@@ -17,6 +17,8 @@ public class ModeTests
     {
         Host.Fresh();
         CoreDataLoader.LoadContentFromAsset();
+        // A new process starts with no level data; the loaders add only what is saved.
+        CoreData.AllLevel.Clear();
         CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
         Camera camera = new GameObject("Camera").AddComponent<Camera>();
@@ -30,6 +32,8 @@ public class ModeTests
     private static void restart()
     {
         Host.Fresh(EngineHost.DataPath);
+        // A new process starts with no level data; the loaders add only what is saved.
+        CoreData.AllLevel.Clear();
         CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
     }
