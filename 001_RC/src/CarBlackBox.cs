@@ -293,8 +293,8 @@ public class CarBlackBox : MonoBehaviour {
 
 	/// <summary>
 	/// startFlightTime of 0 means not airborne. Leaving the ground records Time.time. Landing banks
-	/// the rounded duration when it reaches FlyRewardDelay, and totalFlyTime adds the level's best
-	/// flight. While still airborne, flightTime shows the running value.
+	/// the rounded duration when it reaches FlyRewardDelay: flightTime keeps the level's best and
+	/// totalFlyTime adds each flight. While still airborne, flightTime shows the running value.
 	/// </summary>
 	private static void calculateFlightTime() {
 		if (noCollisions && Math.Abs(startFlightTime) < EPSILON) {

@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using RC;
+using RC.CarElement;
+using RC.Level;
+using RC.Trigger;
+using RC.UI;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+    /// <summary>A fresh run in normal mode, in the given state, with a long level.</summary>
+    private static LevelParam Run(CoreData.GameState state = CoreData.GameState.gameRuning)
+    {
+        Host.Fresh();
+        CoreData.gameMode = CoreData.GameModes.Normal;
+        CoreData.CurrentLevel = new LevelParam { levelID = 1, maxLevelLenght = 1000f };
+        CoreData.gameState = CoreData.GameState.mainMenu;
+        CoreData.gameState = state;
+        return CoreData.CurrentLevel;
+    }
+
+    /// <summary>A collision of the wheel collider (receiver) with a piece of ground, as the wheel gets it.</summary>
+    private static Collision2D Touch(Collider2D wheel, string groundTag = "Untagged")
+    {
+        var ground = new GameObject("Ground").AddComponent<BoxCollider2D>();
+        ground.tag = groundTag;
+        return new Collision2D(ground, wheel, Vector2.zero, new ContactPoint2D(Vector2.zero, Vector2.up, ground, wheel));
+    }
+
+    private static CarBlackBox Cabin()
+    {
+        var cabin = new GameObject("Cabin");
+        cabin.AddComponent<Rigidbody2D>();
+        return cabin.AddComponent<CarBlackBox>();
+    }
+
+    /// <summary>A component whose serialized engine/plug-in references point at new objects, as a prefab's would.</summary>
+    private static T Filled<T>(string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T component = go.AddComponent<T>();
+        for (System.Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(component) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
+                    && f.FieldType.Assembly != typeof(CoreData).Assembly)
+                {
+                    var part = new GameObject(f.Name);
+                    part.transform.parent = go.transform;
+                    f.SetValue(component, typeof(GameObject).GetMethod("AddComponent", System.Type.EmptyTypes)
+                        .MakeGenericMethod(f.FieldType).Invoke(part, null));
+                }
+            }
+        }
+        go.SetActive(true);
+        return component;
+    }
+
+    [Fact]
+    public void CabinMovesCountMileageOnlyForward()
+    {
+        LevelParam level = Run();
+        CarBlackBox box = Cabin();
+
+        box.transform.position = new Vector3(100f, 6f, 0f);
+        EngineHost.RunFrames(1);
+        box.transform.position = new Vector3(80f, 6f, 0f);
+        EngineHost.RunFrames(1);
+
+        Assert.Equal(50f, level.mileage, 3);
+        Assert.Equal(50f, level.totalDistanceTravelled, 3);
+        Assert.Equal(3f, level.altitude, 3);
+        Assert.True(CarBlackBox.exactSpeed < 0f);
+    }
+
+    [Fact]
+    public void EachFlightAddsToTotalFlyTimeAndTheLongestIsKept()
+    {
+        LevelParam level = Run();
+        Cabin();
+        const int wheelId = 9001;
+        Collision2D ground = Touch(new GameObject("Wheel").AddComponent<CircleCollider2D>());
+
+        foreach (int frames in new[] { 150, 50 })
+        {
+            CarBlackBox.UpdateCollision(ground, wheelId);
+            EngineHost.RunFrames(2);
+            CarBlackBox.DeleteCollision(wheelId);
+            EngineHost.RunFrames(frames);
+        }
+        CarBlackBox.UpdateCollision(ground, wheelId);
+        EngineHost.RunFrames(1);
+        CarBlackBox.DeleteCollision(wheelId);
+
+        Assert.Equal(4f, level.totalFlyTime, 3);
+        Assert.Equal(3f, level.flightTime, 3);
+    }
+
+    [Theory]
+    [InlineData(100f, 1, 1)]     // 50 m ahead: 50 coins, under one crystal: the minimum
+    [InlineData(400f, 1, 2)]     // 200 m: 200 coins = 1 crystal and 75 more, over half: 2
+    [InlineData(240f, 1, 1)]     // 120 m rounds up to 150 coins = 1 crystal and 25 more: 1
+    [InlineData(500f, 3, 6)]     // 250 m: 250 coins x 3 tries = 750 coins = 6 crystals
+    [InlineData(-500f, 1, 1)]    // already past it
+    public void CheckpointPriceGrowsWithDistanceAndTries(float startX, int tries, int crystals)
+    {
+        Run();
+        GameController.carContainerTransform = new GameObject("CarContainer").transform;
+        var point = new GameObject("CheckPoint").AddComponent<CheckPoint>();
+        point.countOfTry = tries;
+        point.checkpointSettings = new CheckpointSettings { gizmoCenter = new GameObject("Gizmo").transform };
+        point.checkpointSettings.gizmoCenter.position = new Vector3(startX, 5f, 0f);
+        CoreData.COINS_TO_CRYSTAL_COEF = 125;
+
+        Assert.Equal(crystals, point.PriceInCrystalsOfCheckpoint());
+    }
+
+    private static T Loot<T>(BaseLoot.LootType type) where T : BaseLoot
+    {
+        var go = new GameObject("Loot");
+        var loot = go.AddComponent<T>();
+        FirstScene.Set(loot, "lootTypeCash", type);
+        FirstScene.Set(loot, "icon", new GameObject("Icon").AddComponent<tk2dSprite>());
+        FirstScene.Set(loot, "glow", new GameObject("Glow").AddComponent<tk2dSprite>());
+        FirstScene.Set(loot, "coinsCoutMesh", new GameObject("Count").AddComponent<tk2dTextMesh>());
+        EngineHost.RunFrames(1);
+        return loot;
+    }
+
+    [Fact]
+    public void LootPaysOnceAndOnlyWhileRacing()
+    {
+        LevelParam level = Run();
+        BaseLoot.CoeffCoins = 1f;
+        BaseLoot.EnableLoot = true;
+        int coinsFor05 = CoreDataShop.LootCoins[BaseLoot.LootType.Money05];
+        Loot money = Loot<Loot>(BaseLoot.LootType.Money05);
+        Loot box = Loot<Loot>(BaseLoot.LootType.DropBox);
+        level.energyLimit = level.energyRealLimit = 100f;
+        level.energy = 10f;
+        Loot battery = Loot<Loot>(BaseLoot.LootType.Battary);
+
+        money.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+        money.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+        box.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+        battery.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+
+        Assert.Equal(coinsFor05 + CoreDataShop.CoinsInDropBox, level.Coin);
+        Assert.Equal(1, level.countOfBox);
+        Assert.Equal(100f, level.energy);
+        Assert.Equal(1, level.totalJerrycansCollected);
+
+        CoreData.gameState = CoreData.GameState.restart;
+        Loot late = Loot<Loot>(BaseLoot.LootType.Money05);
+        late.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+        Assert.Equal(coinsFor05 + CoreDataShop.CoinsInDropBox, level.Coin);
+    }
+
+    [Theory]
+    [InlineData(CoreData.GameState.gameRuning, CoreData.GameState.finish)]
+    [InlineData(CoreData.GameState.pause, CoreData.GameState.pause)]
+    public void FinishFlagEndsOnlyARunningRace(CoreData.GameState before, CoreData.GameState after)
+    {
+        LevelParam level = Run(before);
+        var flag = new GameObject("Finish").AddComponent<FinishFlag>();
+        FirstScene.Set(flag, "pointerFinishAnimationController", Filled<PointerFinishAnimationController>("Pointer"));
+        flag.transform.localPosition = new Vector3(800f, 0f, 0f);
+        EngineHost.RunFrames(1);
+
+        flag.SendMessage("OnTriggerEnter2D");
+
+        Assert.Equal(400f, level.maxLevelLenght);
+        Assert.Equal(after, CoreData.gameState);
+    }
+
+    [Fact]
+    public void NormalModeIsStillSelfAfterTheTournamentModeIsBuilt()
+    {
+        new GameModeTournament();
+
+        Assert.Same(CoreData.GameModes.Normal, GameModeNormal.Self);
+    }
+
+    [Theory]
+    [InlineData(150, 150)]
+    [InlineData(120, 150)]
+    [InlineData(40, 100)]
+    public void VideoCoinBonusRoundsUpToFifty(int levelCoins, int bonus)
+    {
+        LevelParam level = Run();
+        level.Coin = levelCoins;
+        CoreDataSocial.GameCoinsRewardvideoCoef = 1f;
+        CoreData.GAME_COINS_FOR_VIDEO = 100;
+        CoreData.GAME_COINS_FOR_VIDEO_ROUNDER = 50;
+
+        Assert.Equal(bonus, CoreData.GetVideoViewBonus(RC.Currency.CurrencyType.COINS));
+    }
+
+    [Fact]
+    public void TrackIdleWheelsSpinAtTheAverageOfAllJoints()
+    {
+        Run();
+        var go = new GameObject("Track");
+        go.SetActive(false);
+        var track = go.AddComponent<PartSPhTrack>();
+        var joints = new List<WheelJoint2D>();
+        foreach (float spin in new[] { 10f, 30f })
+        {
+            var joint = go.AddComponent<WheelJoint2D>();
+            joint.connectedBody = new GameObject("Wheel").AddComponent<Rigidbody2D>();
+            joint.connectedBody.angularVelocity = spin;
+            joints.Add(joint);
+        }
+        var idle = new GameObject("Idle").AddComponent<Rigidbody2D>();
+        FirstScene.Set(track, "allWheelJoints", joints.ToArray());
+        FirstScene.Set(track, "nonDrivenWheels", new[] { idle });
+        var line = Filled<LineRendererController>("Line");
+        FirstScene.Set(line, "transformsList", new Transform[0]);
+        var lineRenderer = new GameObject("LineRenderer").AddComponent<Renderer>();
+        lineRenderer.material = new Material((Shader)null);
+        FirstScene.Set(line, "myRenderer", lineRenderer);
+        FirstScene.Set(track, "trackRenderer", line);
+        go.SetActive(true);
+
+        EngineHost.RunFrames(1);
+
+        Assert.Equal(20f, idle.angularVelocity, 3);
+    }
+}
