@@ -230,4 +230,37 @@ public class RaceTests
 
         Assert.Equal(20f, idle.angularVelocity, 3);
     }
+
+    [Theory]
+    [InlineData(CoreDataShop.PartType.jet, CarController.BtnJetState.Normal)]
+    [InlineData(CoreDataShop.PartType.turbine, CarController.BtnJetState.Drop)]
+    public void ContinueFromCheckpointRestoresTheRunAndReArmsAJet(CoreDataShop.PartType engine, CarController.BtnJetState jetButton)
+    {
+        LevelParam level = Run(CoreData.GameState.fuelEmpty);
+        level.energyLimit = level.energyRealLimit = 50f;
+        level.energy = 0f;
+        level.mileage = 300f;
+        level.RealTimePoint = new List<double> { 1.0, 2.0, 3.0 };
+        var point = new GameObject("CheckPoint").AddComponent<CheckPoint>();
+        point.checkpointSettings = new CheckpointSettings
+        {
+            energy = 40f, energyLimit = 50f, energyRealLimit = 50f, mileage = 120f, lastTimePointIndex = 2,
+        };
+        RoverImpact.ClearRoverParts();
+        RoverImpact.checkPointSavedcountOfActivePart = new Dictionary<CoreDataShop.PartType, int> { { engine, 1 } };
+        CarController.btnJetState = CarController.BtnJetState.Drop;
+        var go = new GameObject("CheckpointLevelEnd");
+        go.SetActive(false);
+        var screen = go.AddComponent<CheckpointLevelEnd>();
+        FirstScene.Set(screen, "checkPoint", point);
+
+        screen.ResetAllParams();
+
+        Assert.Equal(40f, level.energy);
+        Assert.Equal(120f, level.mileage);
+        Assert.Equal(new List<double> { 1.0, 2.0 }, level.RealTimePoint);
+        Assert.Equal(1, level.CountOfUsingCheckpoint);
+        Assert.Equal(1, RoverImpact.GetCountOfActivePart(engine));
+        Assert.Equal(jetButton, CarController.btnJetState);
+    }
 }
