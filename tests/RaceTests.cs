@@ -263,4 +263,36 @@ public class RaceTests
         Assert.Equal(1, RoverImpact.GetCountOfActivePart(engine));
         Assert.Equal(jetButton, CarController.btnJetState);
     }
+
+    [Fact]
+    public void WheelDirtTurnsToSnowOnSnowAndBackOnGround()
+    {
+        Run();
+        var physicsObject = new GameObject("WheelPart");
+        physicsObject.SetActive(false);
+        var part = physicsObject.AddComponent<Part>();
+        part.Properties = new PartProperties { SpecialPhysics = physicsObject.AddComponent<PartSPhSpoiler>() };
+        part.Properties.SpecialPhysics.PartIsEnable = true;
+        part.Id = 9002;
+        var emitter = new GameObject("Dirt").AddComponent<ParticleSystem>();
+        var dirtRenderer = emitter.gameObject.AddComponent<Renderer>();
+        Material dirt = new Material((Shader)null), snow = new Material((Shader)null);
+        var go = new GameObject("Wheel");
+        go.SetActive(false);
+        var wheel = go.AddComponent<Wheel>();
+        FirstScene.Set(wheel, "part", part);
+        FirstScene.Set(wheel, "DirtEmit", emitter);
+        FirstScene.Set(wheel, "wheelRigidbody", go.AddComponent<Rigidbody2D>());
+        FirstScene.Set(wheel, "dirtMaterial", dirt);
+        FirstScene.Set(wheel, "snowMaterial", snow);
+        go.SetActive(true);
+        var tyre = go.AddComponent<CircleCollider2D>();
+
+        wheel.SendMessage("OnCollisionStay2D", Touch(tyre, TagPresets.Snow));
+        Assert.Same(snow, dirtRenderer.material);
+
+        wheel.SendMessage("OnCollisionStay2D", Touch(tyre));
+        Assert.Same(dirt, dirtRenderer.material);
+        CarBlackBox.DeleteCollision(part.Id);
+    }
 }
