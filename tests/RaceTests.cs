@@ -35,8 +35,9 @@ public class RaceTests
         return cabin.AddComponent<CarBlackBox>();
     }
 
-    /// <summary>A component whose serialized engine/plug-in references point at new objects, as a prefab's would.</summary>
-    private static T Filled<T>(string name) where T : Component
+    /// <summary>A component whose serialized object and engine/plug-in references point at new objects, as a prefab's
+    /// would; of the game's own components, only those of the types given.</summary>
+    private static T Filled<T>(string name, params System.Type[] gameTypes) where T : Component
     {
         var go = new GameObject(name);
         go.SetActive(false);
@@ -46,8 +47,14 @@ public class RaceTests
             foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
                 | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
             {
-                if (f.GetValue(component) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                    && f.FieldType.Assembly != typeof(CoreData).Assembly)
+                if (f.FieldType == typeof(GameObject) && f.GetValue(component) == null)
+                {
+                    var child = new GameObject(f.Name);
+                    child.transform.parent = go.transform;
+                    f.SetValue(component, child);
+                }
+                else if (f.GetValue(component) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
+                    && (f.FieldType.Assembly != typeof(CoreData).Assembly || System.Array.IndexOf(gameTypes, f.FieldType) >= 0))
                 {
                     var part = new GameObject(f.Name);
                     part.transform.parent = go.transform;
@@ -294,5 +301,37 @@ public class RaceTests
         wheel.SendMessage("OnCollisionStay2D", Touch(tyre));
         Assert.Same(dirt, dirtRenderer.material);
         CarBlackBox.DeleteCollision(part.Id);
+    }
+
+    [Fact]
+    public void GameControllerHandlesOnlyTheLatestStateChangeOfAFrame()
+    {
+        LevelParam level = Run(CoreData.GameState.carBuild);
+        CoreData.MainData.TotalRaceCount = 1;
+        PlayerPrefs.SetInt("splashTutorial_1", 1);
+        PlayerPrefs.SetInt("splashHelpshiftInfo", 1);
+        CoreData.ActiveSpecialEvents = new List<string>();
+        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        var splashes = new GameObject("SplashController");
+        splashes.SetActive(false);
+        var shop = new GameObject("SplashCategoryShop");
+        shop.SetActive(false);
+        splashes.AddComponent<SplashController>().splashCategoryShop = shop.AddComponent<SplashCategoryShop>();
+        splashes.SetActive(true);
+        Filled<YesNoMessageBox>("YesNoMessageBox", typeof(SimpleBtn)).gameObject.SetActive(false);
+        GameController controller = Filled<GameController>("GameController", typeof(SimpleBtn), typeof(BtnSpecialEventTimer));
+        EngineHost.RunFrames(2);
+        try
+        {
+            CoreData.gameState = CoreData.GameState.gameRuning;
+            CoreData.gameState = CoreData.GameState.finish;
+            EngineHost.RunFrames(2);
+
+            Assert.Equal(1, level.totalFinishLevelCount);
+        }
+        finally
+        {
+            controller.gameObject.SetActive(false);
+        }
     }
 }
