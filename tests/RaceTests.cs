@@ -334,4 +334,52 @@ public class RaceTests
             controller.gameObject.SetActive(false);
         }
     }
+
+    private static PartOfLevel[] Regions(PartOfLevel.LevelDifficult difficulty, int count)
+    {
+        var regions = new PartOfLevel[count];
+        for (int i = 0; i < count; i++)
+        {
+            regions[i] = new GameObject(difficulty + " " + i).AddComponent<PartOfLevel>();
+            regions[i].levelDifficult = difficulty;
+            regions[i].Length = 40f;
+        }
+        return regions;
+    }
+
+    [Fact]
+    public void LevelLayoutPutsEachSegmentInItsDifficultySlot()
+    {
+        Run(CoreData.GameState.carBuild);
+        try
+        {
+            for (int seed = 1; seed <= 5; seed++)
+            {
+                LevelConstructor.seed = seed;
+                var go = new GameObject("LevelConstructor");
+                go.SetActive(false);
+                var level = go.AddComponent<LevelConstructor>();
+                PartOfLevel[] easy = Regions(PartOfLevel.LevelDifficult.Easy, 3);
+                FirstScene.Set(level, "easyRegions", easy);
+                FirstScene.Set(level, "mediumRegions", Regions(PartOfLevel.LevelDifficult.Medium, 2));
+                FirstScene.Set(level, "hardRegions", Regions(PartOfLevel.LevelDifficult.Hard, 2));
+                FirstScene.Set(level, "currentRegion", easy[0]);
+                level.CountOfEasyRegions = level.CountOfMediumRegions = level.CountOfHardRegions = 10;
+                level.StartPreloadedObjects = 29;
+                go.SetActive(true);
+
+                for (int slot = 1; slot <= 29; slot++)
+                {
+                    var expected = slot < 10 ? PartOfLevel.LevelDifficult.Easy
+                        : slot < 20 ? PartOfLevel.LevelDifficult.Medium : PartOfLevel.LevelDifficult.Hard;
+                    Assert.Equal(expected, level.usedRegions[slot].levelDifficult);
+                    Assert.Equal(level.usedRegions[slot - 1].transform.position.x + 40f, level.usedRegions[slot].transform.position.x, 3);
+                }
+            }
+        }
+        finally
+        {
+            LevelConstructor.seed = 1235;
+        }
+    }
 }
