@@ -382,4 +382,77 @@ public class RaceTests
             LevelConstructor.seed = 1235;
         }
     }
+
+    private static int Coins()
+    {
+        return (int)RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.COINS).GetBalance();
+    }
+
+    [Fact]
+    public void NormalFinishPaysTheBonusAndKeepsTheBestTime()
+    {
+        LevelParam level = Run(CoreData.GameState.finish);
+        level.mileage = level.maxLevelLenght = 400f;
+        level.RealTimePoint = new List<double> { 20.0, 41.5 };
+        int wallet = Coins();
+
+        LevelEndedConfiguration first = CoreData.gameMode.SplashLevelEnded_Finish();
+
+        Assert.Equal(1000, first.coins);
+        Assert.Equal(wallet + 1000, Coins());
+        Assert.True(level.missionWasComplete);
+        Assert.Equal(400, level.recordMileage);
+        Assert.Equal(41.5, first.time);
+        Assert.Equal(0.0, first.deltaTime);
+
+        level.Coin = 0;
+        level.RealTimePoint = new List<double> { 18.0, 40.0 };
+        LevelEndedConfiguration faster = CoreData.gameMode.SplashLevelEnded_Finish();
+
+        Assert.Equal(-1.5, faster.deltaTime, 3);
+        Assert.Equal(40.0, level.RecordTimePoint[level.RecordTimePoint.Count - 1]);
+        Assert.Equal(wallet + 2000, Coins());
+
+        level.RealTimePoint = new List<double> { 25.0, 45.0 };
+        LevelEndedConfiguration slower = CoreData.gameMode.SplashLevelEnded_Finish();
+        Assert.Equal(5.0, slower.deltaTime, 3);
+        Assert.Equal(40.0, level.RecordTimePoint[level.RecordTimePoint.Count - 1]);
+    }
+
+    [Fact]
+    public void NormalFailureRecordsTheBestDistanceWithoutABonus()
+    {
+        LevelParam level = Run(CoreData.GameState.pilotDown);
+        level.recordMileage = 150;
+        level.mileage = 210f;
+        level.Coin = 30;
+        int wallet = Coins();
+
+        LevelEndedConfiguration config = CoreData.gameMode.SplashLevelEnded_Failure();
+
+        Assert.True(config.isDistanceBest);
+        Assert.Equal(210, level.recordMileage);
+        Assert.Equal(30, config.coins);
+        Assert.Equal(wallet, Coins());
+        Assert.False(level.missionWasComplete);
+    }
+
+    [Fact]
+    public void ChallengeFinishPaysItsRewardAndLeavesThePlanetRecords()
+    {
+        LevelParam level = Run(CoreData.GameState.finish);
+        level.mileage = 400f;
+        FirstScene.Set(CoreData.GameModes.Moon, "reward", 300);
+        CoreData.gameMode = CoreData.GameModes.Moon;
+        int wallet = Coins();
+
+        LevelEndedConfiguration config = CoreData.gameMode.SplashLevelEnded_Finish();
+
+        Assert.Equal(300, config.coins);
+        Assert.Equal(wallet + 300, Coins());
+        Assert.False(config.enableAdButton);
+        Assert.False(level.missionWasComplete);
+        Assert.Equal(0, level.recordMileage);
+        CoreData.gameMode = CoreData.GameModes.Normal;
+    }
 }
