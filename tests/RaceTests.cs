@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using RC;
 using RC.CarElement;
@@ -454,5 +455,48 @@ public class RaceTests
         Assert.False(level.missionWasComplete);
         Assert.Equal(0, level.recordMileage);
         CoreData.gameMode = CoreData.GameModes.Normal;
+    }
+
+    [Fact]
+    public void ForwardIsReleasedWhenFuelRunsOutAndPressedAgainAfterRefuel()
+    {
+        LevelParam level = Run();
+        level.energyLimit = level.energyRealLimit = 100f;
+        level.energy = 50f;
+        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        Cabin();
+        CarController controls = Filled<CarController>("CarController");
+        EngineHost.RunFrames(1);
+        var forward = new List<bool>();
+        Action<bool> record = pressed => forward.Add(pressed);
+        CarController.ClickBtnForwardEvent += record;
+        try
+        {
+            var button = Field<tk2dUIItem>(controls, "BtnForward");
+            button.SimulateDown();
+            level.energy = 0f;
+            EngineHost.RunFrames(1);
+            Assert.Equal(CoreData.GameState.fuelEmpty, CoreData.gameState);
+            button.SimulateUp();
+            button.SimulateDown();
+
+            level.energy = 30f;
+            EngineHost.RunFrames(1);
+
+            Assert.Equal(CoreData.GameState.gameRuning, CoreData.gameState);
+            Assert.Equal(new[] { true, false, true }, forward);
+        }
+        finally
+        {
+            CarController.ClickBtnForwardEvent -= record;
+            UnityEngine.Object.Destroy(controls.gameObject);
+            EngineHost.RunFrames(1);
+        }
+    }
+
+    private static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
+            | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }
