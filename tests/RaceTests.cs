@@ -304,11 +304,10 @@ public class RaceTests
         CarBlackBox.DeleteCollision(part.Id);
     }
 
-    [Fact]
-    public void GameControllerHandlesOnlyTheLatestStateChangeOfAFrame()
+    /// <summary>The game scene's controller with the objects its Start and handlers use; disable it when done.</summary>
+    private static GameController Controller()
     {
-        LevelParam level = Run(CoreData.GameState.carBuild);
-        CoreData.MainData.TotalRaceCount = 1;
+        CoreData.MainData.TotalRaceCount = 2;
         PlayerPrefs.SetInt("splashTutorial_1", 1);
         PlayerPrefs.SetInt("splashHelpshiftInfo", 1);
         CoreData.ActiveSpecialEvents = new List<string>();
@@ -322,6 +321,14 @@ public class RaceTests
         Filled<YesNoMessageBox>("YesNoMessageBox", typeof(SimpleBtn)).gameObject.SetActive(false);
         GameController controller = Filled<GameController>("GameController", typeof(SimpleBtn), typeof(BtnSpecialEventTimer));
         EngineHost.RunFrames(2);
+        return controller;
+    }
+
+    [Fact]
+    public void GameControllerHandlesOnlyTheLatestStateChangeOfAFrame()
+    {
+        LevelParam level = Run(CoreData.GameState.carBuild);
+        GameController controller = Controller();
         try
         {
             CoreData.gameState = CoreData.GameState.gameRuning;
@@ -329,6 +336,36 @@ public class RaceTests
             EngineHost.RunFrames(2);
 
             Assert.Equal(1, level.totalFinishLevelCount);
+        }
+        finally
+        {
+            controller.gameObject.SetActive(false);
+        }
+    }
+
+    [Fact]
+    public void FlyingOutOfTheLevelForTwoSecondsEndsTheRun()
+    {
+        Run(CoreData.GameState.carBuild);
+        GameController controller = Controller();
+        CarBlackBox box = Cabin();
+        try
+        {
+            CoreData.gameState = CoreData.GameState.gameRuning;
+            EngineHost.RunFrames(2);
+            foreach (int frames in new[] { 60, 60 })
+            {
+                box.transform.position = new Vector3(0f, 70f, 0f);
+                EngineHost.RunFrames(frames);
+                box.transform.position = Vector3.zero;
+                EngineHost.RunFrames(1);
+            }
+            Assert.Equal(CoreData.GameState.gameRuning, CoreData.gameState);
+
+            box.transform.position = new Vector3(0f, -50f, 0f);
+            EngineHost.RunFrames(105);
+
+            Assert.Equal(CoreData.GameState.criticalAltitude, CoreData.gameState);
         }
         finally
         {
