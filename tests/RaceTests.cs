@@ -7,6 +7,7 @@ using RC.Trigger;
 using RC.UI;
 using UnityEngine;
 using Xunit;
+using static SceneObjects;
 
 public class RaceTests
 {
@@ -34,38 +35,6 @@ public class RaceTests
         var cabin = new GameObject("Cabin");
         cabin.AddComponent<Rigidbody2D>();
         return cabin.AddComponent<CarBlackBox>();
-    }
-
-    /// <summary>A component whose serialized object and engine/plug-in references point at new objects, as a prefab's
-    /// would; of the game's own components, only those of the types given.</summary>
-    private static T Filled<T>(string name, params System.Type[] gameTypes) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        for (System.Type t = typeof(T); t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-            {
-                if (f.FieldType == typeof(GameObject) && f.GetValue(component) == null)
-                {
-                    var child = new GameObject(f.Name);
-                    child.transform.parent = go.transform;
-                    f.SetValue(component, child);
-                }
-                else if (f.GetValue(component) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                    && (f.FieldType.Assembly != typeof(CoreData).Assembly || System.Array.IndexOf(gameTypes, f.FieldType) >= 0))
-                {
-                    var part = new GameObject(f.Name);
-                    part.transform.parent = go.transform;
-                    f.SetValue(component, typeof(GameObject).GetMethod("AddComponent", System.Type.EmptyTypes)
-                        .MakeGenericMethod(f.FieldType).Invoke(part, null));
-                }
-            }
-        }
-        go.SetActive(true);
-        return component;
     }
 
     [Fact]
@@ -175,7 +144,7 @@ public class RaceTests
     {
         LevelParam level = Run(before);
         var flag = new GameObject("Finish").AddComponent<FinishFlag>();
-        FirstScene.Set(flag, "pointerFinishAnimationController", Filled<PointerFinishAnimationController>("Pointer"));
+        FirstScene.Set(flag, "pointerFinishAnimationController", Make<PointerFinishAnimationController>("Pointer"));
         flag.transform.localPosition = new Vector3(800f, 0f, 0f);
         EngineHost.RunFrames(1);
 
@@ -226,7 +195,7 @@ public class RaceTests
         var idle = new GameObject("Idle").AddComponent<Rigidbody2D>();
         FirstScene.Set(track, "allWheelJoints", joints.ToArray());
         FirstScene.Set(track, "nonDrivenWheels", new[] { idle });
-        var line = Filled<LineRendererController>("Line");
+        var line = Make<LineRendererController>("Line");
         FirstScene.Set(line, "transformsList", new Transform[0]);
         var lineRenderer = new GameObject("LineRenderer").AddComponent<Renderer>();
         lineRenderer.material = new Material((Shader)null);
@@ -318,8 +287,8 @@ public class RaceTests
         shop.SetActive(false);
         splashes.AddComponent<SplashController>().splashCategoryShop = shop.AddComponent<SplashCategoryShop>();
         splashes.SetActive(true);
-        Filled<YesNoMessageBox>("YesNoMessageBox", typeof(SimpleBtn)).gameObject.SetActive(false);
-        GameController controller = Filled<GameController>("GameController", typeof(SimpleBtn), typeof(BtnSpecialEventTimer));
+        Make<YesNoMessageBox>("YesNoMessageBox").gameObject.SetActive(false);
+        GameController controller = Make<GameController>("GameController");
         EngineHost.RunFrames(2);
         return controller;
     }
@@ -502,7 +471,7 @@ public class RaceTests
         level.energy = 50f;
         new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
         Cabin();
-        CarController controls = Filled<CarController>("CarController");
+        CarController controls = Make<CarController>("CarController");
         EngineHost.RunFrames(1);
         var forward = new List<bool>();
         Action<bool> record = pressed => forward.Add(pressed);
@@ -529,11 +498,5 @@ public class RaceTests
             UnityEngine.Object.Destroy(controls.gameObject);
             EngineHost.RunFrames(1);
         }
-    }
-
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-            | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }
