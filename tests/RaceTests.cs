@@ -211,34 +211,45 @@ public class RaceTests
     [Theory]
     [InlineData(CoreDataShop.PartType.jet, CarController.BtnJetState.Normal)]
     [InlineData(CoreDataShop.PartType.turbine, CarController.BtnJetState.Drop)]
-    public void ContinueFromCheckpointRestoresTheRunAndReArmsAJet(CoreDataShop.PartType engine, CarController.BtnJetState jetButton)
+    public void PayingCrystalsContinuesFromTheCheckpointAndReArmsAJet(CoreDataShop.PartType engine, CarController.BtnJetState jetButton)
     {
         LevelParam level = Run(CoreData.GameState.fuelEmpty);
         level.energyLimit = level.energyRealLimit = 50f;
         level.energy = 0f;
         level.mileage = 300f;
         level.RealTimePoint = new List<double> { 1.0, 2.0, 3.0 };
+        GameController.carContainerTransform = new GameObject("CarContainer").transform;
         var point = new GameObject("CheckPoint").AddComponent<CheckPoint>();
         point.checkpointSettings = new CheckpointSettings
         {
+            gizmoCenter = new GameObject("Gizmo").transform,
             energy = 40f, energyLimit = 50f, energyRealLimit = 50f, mileage = 120f, lastTimePointIndex = 2,
         };
+        point.checkpointSettings.gizmoCenter.position = new Vector3(1000f, 0f, 0f);
+        CheckPoint.LastTakenCheckpoint = point;
         RoverImpact.ClearRoverParts();
         RoverImpact.checkPointSavedcountOfActivePart = new Dictionary<CoreDataShop.PartType, int> { { engine, 1 } };
         CarController.btnJetState = CarController.BtnJetState.Drop;
+        var crystals = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS);
+        RC.Currency.CurrencyManager.AddMoney(10, RC.Currency.CurrencyType.CRYSTALS, RC.Currency.CurrencyManager.REASON_OF_CHANGE.none);
+        double wallet = crystals.GetBalance();
         var go = new GameObject("CheckpointLevelEnd");
         go.SetActive(false);
-        var screen = go.AddComponent<CheckpointLevelEnd>();
-        FirstScene.Set(screen, "checkPoint", point);
+        var screen = (CheckpointLevelEnd)Make(go, typeof(CheckpointLevelEnd));
+        FirstScene.Set(screen, "adButtonTextIcon", new GameObject("Icon").AddComponent<tk2dSprite>());
+        go.SetActive(true);
 
-        screen.ResetAllParams();
+        Field<SimpleBtn>(screen, "crystalsButton").GetComponent<tk2dUIItem>().SimulateClick();
 
+        Assert.Equal(wallet - 4, crystals.GetBalance());   // 500 m ahead: 500 coins = 4 crystals
+        Assert.Equal(CoreData.GameState.restartFromCheckpoint, CoreData.gameState);
         Assert.Equal(40f, level.energy);
         Assert.Equal(120f, level.mileage);
         Assert.Equal(new List<double> { 1.0, 2.0 }, level.RealTimePoint);
         Assert.Equal(1, level.CountOfUsingCheckpoint);
         Assert.Equal(1, RoverImpact.GetCountOfActivePart(engine));
         Assert.Equal(jetButton, CarController.btnJetState);
+        go.SetActive(false);
     }
 
     [Fact]
