@@ -139,10 +139,12 @@ public class RaceTests
 
     [Theory]
     [InlineData(CoreData.GameState.gameRuning, CoreData.GameState.finish)]
+    [InlineData(CoreData.GameState.fuelEmpty, CoreData.GameState.finish)]   // rolled onto the flag on an empty tank
     [InlineData(CoreData.GameState.pause, CoreData.GameState.pause)]
     public void FinishFlagEndsOnlyARunningRace(CoreData.GameState before, CoreData.GameState after)
     {
         LevelParam level = Run(before);
+        new GameObject("SplashController").AddComponent<SplashController>();
         var flag = new GameObject("Finish").AddComponent<FinishFlag>();
         FirstScene.Set(flag, "pointerFinishAnimationController", Make<PointerFinishAnimationController>("Pointer"));
         flag.transform.localPosition = new Vector3(800f, 0f, 0f);
