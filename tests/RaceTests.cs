@@ -512,4 +512,36 @@ public class RaceTests
             EngineHost.RunFrames(1);
         }
     }
+
+    [Theory]
+    [InlineData(12f, CoreData.GameState.pilotDown, false)]
+    [InlineData(8f, CoreData.GameState.gameRuning, true)]
+    public void AHitAtTheCabinsHealthDownsThePilot(float impactSpeed, CoreData.GameState after, bool cabinWhole)
+    {
+        Run();
+        var go = new GameObject("Cabin");
+        go.SetActive(false);
+        var cabin = go.AddComponent<Part>();
+        FirstScene.Set(cabin, "info", new PartInfo { Type = CoreDataShop.PartType.cabin, IsCabin = true });
+        cabin.Properties = new PartProperties { Health = 10f, SpecialPhysics = go.AddComponent<PartSPhBox>() };
+        cabin.Connector = new Connector();
+        var debris = new GameObject("CabinDebris");
+        new GameObject("torso").AddComponent<Rigidbody2D>().transform.parent = debris.transform;
+        object destroible = Activator.CreateInstance(typeof(Part).Assembly.GetType("RC.CarElement.Destroible"), true);
+        FirstScene.Set(destroible, "brokenObjectPref", debris);
+        FirstScene.Set(destroible, "brokenObjectsPref", new GameObject[0]);
+        var physics = go.AddComponent<PartPhysics>();
+        FirstScene.Set(physics, "part", cabin);
+        FirstScene.Set(physics, "destroible", destroible);
+        go.SetActive(true);
+        cabin.Properties.SpecialPhysics.PartIsEnable = true;
+        var ground = new GameObject("Ground").AddComponent<BoxCollider2D>();
+
+        go.SendMessage("OnCollisionEnter2D", new Collision2D(ground, go.AddComponent<BoxCollider2D>(), new Vector2(0f, impactSpeed)));
+
+        Assert.Equal(after, CoreData.gameState);
+        Assert.Equal(cabinWhole, go.activeSelf);
+        Assert.Equal(!cabinWhole, debris.activeSelf);
+        go.SetActive(false);
+    }
 }
