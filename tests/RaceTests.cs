@@ -544,4 +544,24 @@ public class RaceTests
         Assert.Equal(!cabinWhole, debris.activeSelf);
         go.SetActive(false);
     }
+
+    [Fact]
+    public void LevelEndScreenShowsTheFinishRewardAndSavesTheRecordFlight()
+    {
+        LevelParam level = Run(CoreData.GameState.finish);
+        level.mileage = level.maxLevelLenght = 400f;
+        level.RealTimePoint = new List<double> { 20.0, 41.5 };
+        level.flightTime = 3f;
+        new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
+        int wallet = Coins();
+
+        SplashLevelEnded splash = Make<SplashLevelEnded>("SplashLevelEnded");
+        splash.OpenSplash();
+        EngineHost.RunFrames(200);
+
+        Assert.Equal(wallet + 1000, Coins());
+        Assert.Equal(3f, level.recordFlightTime);
+        Assert.Equal("+" + 1000.FormatNumber() + TextPresets.COINS, Field<ShadowTextMesh>(splash, "rewardText").MainMesh.text);
+        splash.gameObject.SetActive(false);
+    }
 }
