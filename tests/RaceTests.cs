@@ -96,14 +96,10 @@ public class RaceTests
         Assert.Equal(crystals, point.PriceInCrystalsOfCheckpoint());
     }
 
-    private static T Loot<T>(BaseLoot.LootType type) where T : BaseLoot
+    private static Loot Loot(BaseLoot.LootType type)
     {
-        var go = new GameObject("Loot");
-        var loot = go.AddComponent<T>();
+        var loot = Make<Loot>("Loot");
         FirstScene.Set(loot, "lootTypeCash", type);
-        FirstScene.Set(loot, "icon", new GameObject("Icon").AddComponent<tk2dSprite>());
-        FirstScene.Set(loot, "glow", new GameObject("Glow").AddComponent<tk2dSprite>());
-        FirstScene.Set(loot, "coinsCoutMesh", new GameObject("Count").AddComponent<tk2dTextMesh>());
         EngineHost.RunFrames(1);
         return loot;
     }
@@ -115,11 +111,11 @@ public class RaceTests
         BaseLoot.CoeffCoins = 1f;
         BaseLoot.EnableLoot = true;
         int coinsFor05 = CoreDataShop.LootCoins[BaseLoot.LootType.Money05];
-        Loot money = Loot<Loot>(BaseLoot.LootType.Money05);
-        Loot box = Loot<Loot>(BaseLoot.LootType.DropBox);
+        Loot money = Loot(BaseLoot.LootType.Money05);
+        Loot box = Loot(BaseLoot.LootType.DropBox);
         level.energyLimit = level.energyRealLimit = 100f;
         level.energy = 10f;
-        Loot battery = Loot<Loot>(BaseLoot.LootType.Battary);
+        Loot battery = Loot(BaseLoot.LootType.Battary);
 
         money.SendMessage("OnTriggerEnter2D", (Collider2D)null);
         money.SendMessage("OnTriggerEnter2D", (Collider2D)null);
@@ -132,7 +128,7 @@ public class RaceTests
         Assert.Equal(1, level.totalJerrycansCollected);
 
         CoreData.gameState = CoreData.GameState.restart;
-        Loot late = Loot<Loot>(BaseLoot.LootType.Money05);
+        Loot late = Loot(BaseLoot.LootType.Money05);
         late.SendMessage("OnTriggerEnter2D", (Collider2D)null);
         Assert.Equal(coinsFor05 + CoreDataShop.CoinsInDropBox, level.Coin);
     }
