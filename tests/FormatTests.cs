@@ -37,8 +37,19 @@ public class FormatTests
         Assert.Equal(TextPresets.COMPLETED, TextPresets.Get(TextPresets.COMPLETED));
 
         DateTime today = DateTime.Now.Date;
-        Assert.Equal(today.AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(-1)));
-        Assert.Equal(today.AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(3)));
-        Assert.Equal(today.AddDays(1).AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(6)));
+        var spinsTimes = new System.Collections.Generic.List<DateTime>(TimerPresets.SpinsTimes);
+        TimerPresets.SpinsTimes.Clear();
+        TimerPresets.SpinsTimes.AddRange(new[] { today.AddHours(17), today.AddHours(5) });
+        try
+        {
+            Assert.Equal(today.AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(-1)));
+            Assert.Equal(today.AddHours(17), TimerPresets.TimeToGiveSpin(today.AddHours(6)));
+            Assert.Equal(today.AddDays(1).AddHours(5), TimerPresets.TimeToGiveSpin(today.AddHours(18)));
+        }
+        finally
+        {
+            TimerPresets.SpinsTimes.Clear();
+            TimerPresets.SpinsTimes.AddRange(spinsTimes);
+        }
     }
 }

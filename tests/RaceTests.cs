@@ -11,12 +11,13 @@ using static SceneObjects;
 
 public class RaceTests
 {
-    /// <summary>A fresh run in normal mode, in the given state, with a long level.</summary>
+    /// <summary>A fresh run in normal mode, in the given state, with a long level (mission 19, which has no planet
+    /// entry, so its bonus is the fallback one whatever planets are loaded).</summary>
     private static LevelParam Run(CoreData.GameState state = CoreData.GameState.gameRuning)
     {
         Host.Fresh();
         CoreData.gameMode = CoreData.GameModes.Normal;
-        CoreData.CurrentLevel = new LevelParam { levelID = 1, maxLevelLenght = 1000f };
+        CoreData.CurrentLevel = new LevelParam { levelID = 19, maxLevelLenght = 1000f };
         CoreData.gameState = CoreData.GameState.mainMenu;
         CoreData.gameState = state;
         return CoreData.CurrentLevel;

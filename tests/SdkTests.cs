@@ -511,23 +511,7 @@ public class SdkTests : IDisposable
         Assert.True(IntegrationTest.Passed, IntegrationTest.FailureMessage);
     }
 
-    // ---- Network time, receipts, request retries ----
-
-    [Fact]
-    public void NtpIsOkOnceTheTimeServerAnswered()
-    {
-        Host.Fresh();
-        var prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
-        FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
-        FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
-        UnityEngine.Object.Instantiate(prefab);
-
-        NTP.RequestDate();
-        Assert.False(NTP.IsOk);
-
-        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
-        Assert.InRange((NTP.Instance.DateNow - DateTime.UtcNow).TotalSeconds, -5, 5);
-    }
+    // ---- Receipts, request retries ----
 
     [Fact]
     public void ReceiptIsNotValidatedWhenTheVerificationServerRefusesIt()

@@ -193,9 +193,13 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every object at once (no messages), clears scene, time and engine state, reloads PlayerPrefs from DataPath.</summary>
+        /// <summary>Destroys every object as closing the application does (OnDisable, OnDestroy), clears scene, time and
+        /// engine state, reloads PlayerPrefs from DataPath.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects.ToArray())
+                if (!go.isDestroyed && go.transform.parent == null)
+                    DestroyGameObject(go);
             foreach (GameObject go in objects.ToArray())
                 MarkDestroyedSilently(go);
             objects.Clear();
@@ -207,6 +211,7 @@ namespace UnityEngine
             fixedBudget = 0f;
             QuitRequested = false;
             Time.ResetClock();
+            Input.ResetState();
             Resources.ClearCache();
             SceneManagement.SceneManager.ResetScenes();
             PlayerPrefs.Reload();
