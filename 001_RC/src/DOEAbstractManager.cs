@@ -4,15 +4,6 @@
 /// </summary>
 public interface DOEAbstractManager
 {
-	/// <summary>
-	/// Manager above this one, told when this one starts and stops as a whole.
-	/// </summary>
-	DOEAbstractManager Source { get; set; }
-
-	int CountOfPlayingDOE { get; }
-
-	bool IsPlaying { get; }
-
 	void DOEStarted(IDOEExecutable executable);
 
 	void DOEStoped(IDOEExecutable executable);

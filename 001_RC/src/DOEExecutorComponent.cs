@@ -14,26 +14,9 @@ public abstract class DOEExecutorComponent : MonoBehaviour, DOEAbstractManager
 
 	protected int countOfPlayingDOECache;
 
-	DOEAbstractManager sourceCache;
-
-	public virtual DOEAbstractManager Source
-	{ get {
-			return sourceCache;
-		}
-		set {
-			sourceCache = value;
-		}
-	}
-
 	public virtual int CountOfPlayingDOE
 	{ get {
 			return countOfPlayingDOECache;
-		}
-	}
-
-	public virtual bool IsPlaying
-	{ get {
-			return CountOfPlayingDOE > 0;
 		}
 	}
 

@@ -19,7 +19,6 @@ namespace RC
         /// <summary>Reasons passed (as text) to AddExperience and logged with the change.</summary>
         public enum REASON_OF_CHANGE
         {
-            none,
             challenge,
             daily_challenge,
             planet,

@@ -28,15 +28,6 @@ namespace RC.MiniGame
         private static int currentSectorIndex = -1;
         private static RouletteResult rouletteResult;
 
-        /// <summary>The sector the last spin stopped on; -1 before any spin.</summary>
-        public static int CurrentSectorIndex
-        {
-            get
-            {
-                return currentSectorIndex;
-            }
-        }
-
         /// <summary>Rotation of the wheel (degrees around z) that shows the current sector.</summary>
         public static float CurrentSectorAngle
         {

@@ -1,10 +1,9 @@
 namespace RC.SDK
 {
     /// <summary>
-    /// What every SDK component offers the initializer: one Init call that starts its manager.
+    /// Marks the SDK components (BaseSDK); the initializer calls their Init.
     /// </summary>
     public interface IBaseSDK
     {
-        void Init();
     }
 }
