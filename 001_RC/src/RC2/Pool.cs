@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,7 +9,7 @@ namespace RC2
     /// parent with its local position and scale. With isRevertInPool, copies dropped by a smaller
     /// Count are hidden and kept for reuse; otherwise they are destroyed.
     /// </summary>
-    public class Pool<T> : IEnumerable<T> where T : Component
+    public class Pool<T> where T : Component
     {
         readonly T pref;
         readonly bool isRevertInPool;
@@ -124,11 +123,6 @@ namespace RC2
             {
                 yield return items[i];
             }
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         T create()
