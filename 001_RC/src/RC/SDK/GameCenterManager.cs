@@ -11,10 +11,6 @@ namespace RC.SDK
     {
         private static GameCenterManager instanceCache;
 
-        private GameCenterManager()
-        {
-        }
-
         public static GameCenterManager Instance
         {
             get { return instanceCache; }

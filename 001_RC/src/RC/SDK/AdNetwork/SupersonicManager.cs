@@ -15,10 +15,6 @@ namespace RC.SDK.AdNetwork
 
         private MobMediationSDK.AdType activeAdType = MobMediationSDK.AdType.none;
 
-        private SupersonicManager()
-        {
-        }
-
         public static SupersonicManager Instance
         {
             get { return instanceCache; }
