@@ -12,12 +12,6 @@ public static class AppLovin
     private static bool interstitialReady;
     private static bool rewardedReady;
 
-    /// <summary>For tests: an interstitial is filled, so it loads and can be shown once.</summary>
-    public static void MakeInterstitialReadyForTest()
-    {
-        interstitialReady = true;
-    }
-
     /// <summary>For tests: a rewarded video is filled, so it loads and can be shown (and watched to the end) once.</summary>
     public static void MakeRewardedReadyForTest()
     {

@@ -11,12 +11,6 @@ public static class AppsFlyer
     private static readonly List<KeyValuePair<string, Dictionary<string, string>>> trackedEvents =
         new List<KeyValuePair<string, Dictionary<string, string>>>();
 
-    /// <summary>The events tracked so far, in order: name and values (a plain event has its text under "value").</summary>
-    public static IList<KeyValuePair<string, Dictionary<string, string>>> TrackedEvents
-    {
-        get { return trackedEvents.AsReadOnly(); }
-    }
-
     public static void setAppsFlyerKey(string key)
     {
         devKey = key;

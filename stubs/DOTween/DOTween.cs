@@ -92,19 +92,6 @@ namespace DG.Tweening
             return count;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            int count = 0;
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (complete)
-                    t.DoComplete(false);
-                t.DoKill();
-                count++;
-            }
-            return count;
-        }
-
         public static int Complete(object targetOrId, bool withCallbacks = false)
         {
             int count = 0;
@@ -145,23 +132,6 @@ namespace DG.Tweening
                 }
             }
             return count;
-        }
-
-        public static bool IsTweening(object targetOrId)
-        {
-            foreach (Tween t in tweens)
-                if (t.isActive && t.isPlaying && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)))
-                    return true;
-            return false;
-        }
-
-        public static List<Tween> PlayingTweens()
-        {
-            List<Tween> list = new List<Tween>();
-            foreach (Tween t in tweens)
-                if (t.isActive && t.isPlaying)
-                    list.Add(t);
-            return list.Count > 0 ? list : null;
         }
 
         internal static void Add(Tween t)

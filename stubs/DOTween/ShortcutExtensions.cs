@@ -60,32 +60,6 @@ namespace DG.Tweening
             return TweenSettingsExtensions.SetTarget(t, target);
         }
 
-        /// <summary>Shakes the local position around where it is, like DOShakeRotation.</summary>
-        public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
-        {
-            Vector3 start = Vector3.zero;
-            Vector3[] points = ShakePoints(duration, strength, vibrato, randomness, fadeOut);
-            Tweener t = DOTween.To(() => { start = target.localPosition; return 0f; }, p => target.localPosition = Snap(start + ShakeAt(points, p), snapping), 1f, duration);
-            TweenSettingsExtensions.SetEase(t, Ease.Linear);
-            return TweenSettingsExtensions.SetTarget(t, target);
-        }
-
-        /// <summary>Punches the scale by punch and springs back: vibrato swings, smaller each time (elasticity 0..1).</summary>
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
-        {
-            Vector3 start = Vector3.zero;
-            int swings = Math.Max(1, vibrato);
-            Tweener t = DOTween.To(() => { start = target.localScale; return 0f; }, p =>
-            {
-                float decay = 1f - p;
-                float wave = Mathf.Sin(p * Mathf.PI * swings);
-                float amount = p * swings < 1f ? wave : wave * Mathf.Clamp01(elasticity);
-                target.localScale = start + punch * (amount * decay);
-            }, 1f, duration);
-            TweenSettingsExtensions.SetEase(t, Ease.Linear);
-            return TweenSettingsExtensions.SetTarget(t, target);
-        }
-
         // Rigidbody2D /////////////////////////////////////////////////////////
 
         public static Tweener DOMove(this Rigidbody2D target, Vector2 endValue, float duration, bool snapping = false)

@@ -95,45 +95,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onStepComplete = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.isActive)
                 t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onKill = action;
             return t;
         }
 
@@ -197,13 +162,6 @@ namespace DG.Tweening
         {
             if (s != null && s.isActive)
                 s.AddCallback(s.Length, callback);
-            return s;
-        }
-
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-        {
-            if (s != null && s.isActive)
-                s.AddCallback(atPosition, callback);
             return s;
         }
     }

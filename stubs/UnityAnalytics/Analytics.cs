@@ -21,12 +21,6 @@ namespace UnityEngine.Analytics
         private static readonly List<KeyValuePair<string, Dictionary<string, object>>> sentEvents =
             new List<KeyValuePair<string, Dictionary<string, object>>>();
 
-        /// <summary>The events queued so far, in order; a transaction is named "transaction".</summary>
-        public static IList<KeyValuePair<string, Dictionary<string, object>>> SentEvents
-        {
-            get { return sentEvents.AsReadOnly(); }
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             if (string.IsNullOrEmpty(customEventName))

@@ -21,8 +21,6 @@ namespace UnityEngine
                 Debug.Log("AndroidJavaClass: " + className + " (no Java on this host)");
         }
 
-        public string ClassName { get { return m_ClassName; } }
-
         public void Call(string methodName, params object[] args)
         {
         }
@@ -42,11 +40,6 @@ namespace UnityEngine
         }
 
         public T Get<T>(string fieldName)
-        {
-            return default(T);
-        }
-
-        public T GetStatic<T>(string fieldName)
         {
             return default(T);
         }

@@ -100,17 +100,6 @@ namespace UnityEngine
             return AddKey(new Keyframe(time, value, tangent, tangent));
         }
 
-        public void RemoveKey(int index)
-        {
-            m_Keys.RemoveAt(index);
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            return AddKey(key);
-        }
-
         public float Evaluate(float time)
         {
             int count = m_Keys.Count;
@@ -176,13 +165,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, tangent, tangent), new Keyframe(timeEnd, valueEnd, tangent, tangent));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
         {
             return Linear(timeStart, value, timeEnd, value);
@@ -220,24 +202,6 @@ namespace UnityEngine
     {
         private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return m_ColorKeys; }
-            set { m_ColorKeys = value; }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return m_AlphaKeys; }
-            set { m_AlphaKeys = value; }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_ColorKeys = colorKeys;
-            m_AlphaKeys = alphaKeys;
-        }
 
         // Blends linearly between the keys around the time.
         public Color Evaluate(float time)

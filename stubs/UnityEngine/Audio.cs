@@ -23,7 +23,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public int samples { get { return m_Samples; } }
         public int channels { get { return m_Channels; } }
         public int frequency { get { return m_Frequency; } }
 
@@ -152,14 +151,6 @@ namespace UnityEngine
             float position = time;
             m_Playing = false;
             m_StartPosition = position;
-        }
-
-        public void UnPause()
-        {
-            if (m_Clip == null || m_Playing)
-                return;
-            Seek(m_StartPosition);
-            m_Playing = true;
         }
     }
 }

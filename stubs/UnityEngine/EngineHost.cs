@@ -535,11 +535,6 @@ namespace UnityEngine
             invokes.RemoveAll(e => ReferenceEquals(e.target, target) && (methodName == null || e.methodName == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return invokes.Exists(e => ReferenceEquals(e.target, target) && (methodName == null || e.methodName == methodName));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.ToArray())

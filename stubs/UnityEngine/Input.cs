@@ -81,7 +81,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -111,35 +110,15 @@ namespace UnityEngine
         public static Vector3 acceleration { get { return s_Acceleration; } }
         public static int touchCount { get { return touches.Count; } }
 
-        public static Touch GetTouch(int index)
-        {
-            if (index < 0 || index >= touches.Count)
-                throw new ArgumentException("Index out of bounds.");
-            return touches[index];
-        }
-
-        public static bool GetKey(KeyCode key) { return Held(Get(keys, key)); }
         public static bool GetKeyDown(KeyCode key) { return Down(Get(keys, key)); }
         public static bool GetKeyUp(KeyCode key) { return Up(Get(keys, key)); }
 
-        public static bool GetMouseButton(int button) { return Held(Get(mouseButtons, button)); }
         public static bool GetMouseButtonDown(int button) { return Down(Get(mouseButtons, button)); }
         public static bool GetMouseButtonUp(int button) { return Up(Get(mouseButtons, button)); }
 
         // Setters for tests and the start.
 
         public static void SetKey(KeyCode key, bool pressed) { Set(Get(keys, key), pressed); }
-        public static void SetMouseButton(int button, bool pressed) { Set(Get(mouseButtons, button), pressed); }
-
-        public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
-        public static void SetAcceleration(Vector3 value) { s_Acceleration = value; }
-
-        public static void SetTouches(params Touch[] current)
-        {
-            touches.Clear();
-            if (current != null)
-                touches.AddRange(current);
-        }
 
         public static void ResetState()
         {
@@ -171,11 +150,6 @@ namespace UnityEngine
                 s.downPending = true;
             else
                 s.upPending = true;
-        }
-
-        private static bool Held(ButtonState s)
-        {
-            return s.held;
         }
 
         private static bool Down(ButtonState s)

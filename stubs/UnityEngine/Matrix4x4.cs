@@ -99,46 +99,6 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            Vector3 c0 = q * new Vector3(s.x, 0f, 0f);
-            Vector3 c1 = q * new Vector3(0f, s.y, 0f);
-            Vector3 c2 = q * new Vector3(0f, 0f, s.z);
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = c0.x; m.m10 = c0.y; m.m20 = c0.z;
-            m.m01 = c1.x; m.m11 = c1.y; m.m21 = c1.z;
-            m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
-            m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
-            m.m33 = 1f;
-            return m;
-        }
-
         public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
 
         public bool Equals(Matrix4x4 other)

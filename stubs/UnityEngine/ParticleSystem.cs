@@ -90,12 +90,6 @@ namespace UnityEngine
                 get { return m_ParticleSystem.m_EmissionRate; }
                 set { m_ParticleSystem.m_EmissionRate = value; }
             }
-
-            public MinMaxCurve rateOverTime
-            {
-                get { return m_ParticleSystem.m_EmissionRate; }
-                set { m_ParticleSystem.m_EmissionRate = value; }
-            }
         }
 
         public struct ColorOverLifetimeModule
@@ -162,11 +156,9 @@ namespace UnityEngine
             }
 
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
 
             public static implicit operator MinMaxCurve(float constant)
             {

@@ -12,7 +12,6 @@ namespace UnityEngine
     public class PhysicsMaterial2D : Object
     {
         public float friction = 0.4f;
-        public float bounciness;
 
         public PhysicsMaterial2D()
         {
@@ -48,12 +47,6 @@ namespace UnityEngine
         {
             get { return m_Mass; }
             set { m_Mass = Math.Max(value, 0.0001f); }
-        }
-
-        public float inertia
-        {
-            get { return m_Inertia; }
-            set { m_Inertia = Math.Max(value, 0.0001f); }
         }
 
         public Vector2 velocity
@@ -161,21 +154,6 @@ namespace UnityEngine
             m_Velocity = Vector2.zero;
             m_AngularVelocity = 0f;
         }
-
-        public void WakeUp()
-        {
-            m_Sleeping = false;
-        }
-
-        public bool IsSleeping()
-        {
-            return m_Sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !m_Sleeping;
-        }
     }
 
     public class Collider2D : Behaviour
@@ -279,9 +257,7 @@ namespace UnityEngine
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
-        public bool enableCollision;
         public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
 
         protected Joint2D()
         {
@@ -296,7 +272,6 @@ namespace UnityEngine
     public class AnchoredJoint2D : Joint2D
     {
         public Vector2 anchor;
-        public Vector2 connectedAnchor;
         public bool autoConfigureConnectedAnchor = true;
 
         protected AnchoredJoint2D()
@@ -308,7 +283,6 @@ namespace UnityEngine
     {
         public bool useMotor;
         public JointMotor2D motor;
-        public bool useLimits;
         public JointAngleLimits2D limits;
 
         private HingeJoint2D()
@@ -397,7 +371,6 @@ namespace UnityEngine
         public Collider2D collider { get { return m_Collider; } }
         public Collider2D otherCollider { get { return m_OtherCollider; } }
         public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Rigidbody2D otherRigidbody { get { return m_OtherCollider != null ? m_OtherCollider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
         public Vector2 relativeVelocity { get { return m_RelativeVelocity; } }

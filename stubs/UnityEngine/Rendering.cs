@@ -30,13 +30,6 @@ namespace UnityEngine
         Clamp = 1
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
     public class Shader : Object
     {
         private static readonly Dictionary<string, Shader> known = new Dictionary<string, Shader>();
@@ -71,7 +64,6 @@ namespace UnityEngine
         private readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         private readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        private readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
         public Shader shader;
 
@@ -90,7 +82,6 @@ namespace UnityEngine
             vectors = new Dictionary<string, Vector4>(source.vectors);
             textures = new Dictionary<string, Texture>(source.textures);
             offsets = new Dictionary<string, Vector2>(source.offsets);
-            scales = new Dictionary<string, Vector2>(source.scales);
         }
 
         public Color color
@@ -99,31 +90,13 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public Vector2 mainTextureOffset
         {
             get { return GetTextureOffset("_MainTex"); }
             set { SetTextureOffset("_MainTex", value); }
         }
 
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         public void SetFloat(string name, float value) { floats[name] = value; }
-
-        public float GetFloat(string name)
-        {
-            float v;
-            return floats.TryGetValue(name, out v) ? v : 0f;
-        }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
 
@@ -135,19 +108,7 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
 
-        public Vector4 GetVector(string name)
-        {
-            Vector4 v;
-            return vectors.TryGetValue(name, out v) ? v : Vector4.zero;
-        }
-
         public void SetTexture(string name, Texture value) { textures[name] = value; }
-
-        public Texture GetTexture(string name)
-        {
-            Texture v;
-            return textures.TryGetValue(name, out v) ? v : null;
-        }
 
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
 
@@ -155,19 +116,6 @@ namespace UnityEngine
         {
             Vector2 v;
             return offsets.TryGetValue(name, out v) ? v : Vector2.zero;
-        }
-
-        public void SetTextureScale(string name, Vector2 value) { scales[name] = value; }
-
-        public Vector2 GetTextureScale(string name)
-        {
-            Vector2 v;
-            return scales.TryGetValue(name, out v) ? v : Vector2.one;
-        }
-
-        public bool HasProperty(string name)
-        {
-            return floats.ContainsKey(name) || colors.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
         }
     }
 
@@ -219,9 +167,6 @@ namespace UnityEngine
                 m_MaterialIsInstance = true;
             }
         }
-
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
     }
 
     public class MeshRenderer : Renderer
@@ -243,7 +188,6 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -318,8 +262,6 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture;
 
@@ -381,11 +323,6 @@ namespace UnityEngine
                 m_Projection = value;
                 m_CustomProjection = true;
             }
-        }
-
-        public void ResetProjectionMatrix()
-        {
-            m_CustomProjection = false;
         }
 
         private Matrix4x4 BuildProjection()
@@ -469,20 +406,9 @@ namespace UnityEngine
             return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-        }
-
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            return ViewportToScreenPoint(WorldToViewportPoint(position));
         }
 
         public Ray ScreenPointToRay(Vector3 position)

@@ -15,12 +15,6 @@ namespace UnityEngine.SocialPlatforms
         bool authenticated { get; }
     }
 
-    public interface IScore
-    {
-        string leaderboardID { get; }
-        long value { get; }
-    }
-
     public class LocalUser : ILocalUser
     {
         internal LocalUser()
@@ -62,12 +56,6 @@ namespace UnityEngine
                 callback(false);
         }
 
-        public static void LoadScores(string leaderboardID, Action<IScore[]> callback)
-        {
-            if (callback != null)
-                callback(new IScore[0]);
-        }
-
         public static void ShowAchievementsUI()
         {
         }
@@ -75,29 +63,5 @@ namespace UnityEngine
         public static void ShowLeaderboardUI()
         {
         }
-    }
-}
-
-namespace UnityEngine.SocialPlatforms.GameCenter
-{
-    public class GameCenterPlatform
-    {
-        public static void ShowDefaultAchievementCompletionBanner(bool value)
-        {
-        }
-
-        public static void ShowLeaderboardUI(string leaderboardID, TimeScope timeScope)
-        {
-        }
-    }
-}
-
-namespace UnityEngine.SocialPlatforms
-{
-    public enum TimeScope
-    {
-        Today = 0,
-        Week = 1,
-        AllTime = 2
     }
 }

@@ -51,11 +51,6 @@ public class tk2dCamera : MonoBehaviour
         }
     }
 
-    public Camera ScreenCamera
-    {
-        get { return GetComponent<Camera>(); }
-    }
-
     public Rect ScreenExtents
     {
         get

@@ -62,7 +62,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     private bool playing;
 
     public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-    public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
     public bool Playing { get { return playing; } }
 
     public tk2dSpriteAnimationClip DefaultClip

@@ -74,10 +74,6 @@ public class tk2dUIItem : MonoBehaviour
     public event Action OnUp;
     public event Action OnClick;
     public event Action OnRelease;
-    public event Action<tk2dUIItem> OnDownUIItem;
-    public event Action<tk2dUIItem> OnUpUIItem;
-    public event Action<tk2dUIItem> OnClickUIItem;
-    public event Action<tk2dUIItem> OnReleaseUIItem;
 
     private bool isPressed;
     private tk2dUITouch touch;
@@ -98,20 +94,11 @@ public class tk2dUIItem : MonoBehaviour
         if (manager != null)
             manager.RaiseAnyPress();
         if (OnDown != null) OnDown();
-        if (OnDownUIItem != null) OnDownUIItem(this);
     }
 
     public void SimulateDown()
     {
         SimulateDown(Vector2.zero);
-    }
-
-    /// <summary>The pressing touch moves to a new screen position (still on the item).</summary>
-    public void SimulateMove(Vector2 screenPosition)
-    {
-        if (!isPressed)
-            return;
-        touch = new tk2dUITouch(TouchPhase.Moved, touch.fingerId, screenPosition, screenPosition - touch.position, Time.deltaTime);
     }
 
     /// <summary>
@@ -125,14 +112,11 @@ public class tk2dUIItem : MonoBehaviour
         isPressed = false;
         touch = new tk2dUITouch(TouchPhase.Ended, touch.fingerId, touch.position, Vector2.zero, Time.deltaTime);
         if (OnUp != null) OnUp();
-        if (OnUpUIItem != null) OnUpUIItem(this);
         if (overItem)
         {
             if (OnClick != null) OnClick();
-            if (OnClickUIItem != null) OnClickUIItem(this);
         }
         if (OnRelease != null) OnRelease();
-        if (OnReleaseUIItem != null) OnReleaseUIItem(this);
     }
 
     /// <summary>A tap on the item: SimulateDown then SimulateUp over it.</summary>

@@ -153,11 +153,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall(target, methodName, argument));
         }
 
-        public void RemoveAllListeners()
-        {
-            RuntimeCalls.Clear();
-        }
-
         protected void AddCall(Delegate call)
         {
             if (call != null)

@@ -65,12 +65,6 @@ namespace UnityEngine
             }
         }
 
-        // Header names in capitals, and "STATUS" holding the status line, as Unity gives them.
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
-        }
-
         public void Dispose()
         {
             m_Disposed = true;
@@ -84,13 +78,6 @@ namespace UnityEngine
             if (s == null)
                 return null;
             return Uri.EscapeDataString(s).Replace("%20", "+");
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            if (s == null)
-                return null;
-            return Uri.UnescapeDataString(s.Replace("+", " "));
         }
 
         // The address the request really goes to, or null with the reason in error.
