@@ -80,9 +80,6 @@ namespace DG.Tweening.Core.Enums
     // The game imports this namespace without naming anything in it.
     public enum UpdateMode
     {
-        Update,
-        Goto,
-        IgnoreOnUpdate,
     }
 }
 
@@ -91,7 +88,5 @@ namespace DG.Tweening.Plugins.Core.PathCore
     // The game imports this namespace without naming anything in it.
     public struct ControlPoint
     {
-        public UnityEngine.Vector3 a;
-        public UnityEngine.Vector3 b;
     }
 }

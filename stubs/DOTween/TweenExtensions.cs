@@ -240,14 +240,6 @@ namespace DG.Tweening
             t.DoRewind(includeDelay);
         }
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.isActive || t.sequenceParent != null)
-                return;
-            t.SetTime(t.delay + to, true);
-            t.isPlaying = andPlay && !t.isComplete;
-        }
-
         public static bool IsActive(this Tween t)
         {
             return t != null && t.isActive;

@@ -23,7 +23,6 @@ namespace TouchScript.Gestures
         {
             Changed,
             Ended,
-            Failed,
         }
 
         public event EventHandler<GestureStateChangeEventArgs> StateChanged;

@@ -7,13 +7,7 @@ namespace UnityEngine.Analytics
     public enum AnalyticsResult
     {
         Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        InvalidData
     }
 
     public static class Analytics

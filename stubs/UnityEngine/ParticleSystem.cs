@@ -7,16 +7,13 @@ namespace UnityEngine
     {
         Constant = 0,
         Curve = 1,
-        TwoCurves = 2,
         TwoConstants = 3
     }
 
     public enum ParticleSystemGradientMode
     {
         Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3
+        Gradient = 1
     }
 
     public class ParticleSystem : Component

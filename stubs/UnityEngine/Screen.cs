@@ -6,12 +6,7 @@ namespace UnityEngine
     public enum ScreenOrientation
     {
         Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        Landscape = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public sealed class SleepTimeout

@@ -10,15 +10,13 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum InitializationFailureReason
     {
         PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
@@ -26,10 +24,7 @@ namespace UnityEngine.Purchasing
         PurchasingUnavailable,
         ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
         UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
         Unknown
     }
 
@@ -42,8 +37,7 @@ namespace UnityEngine.Purchasing
     public enum FakeStoreUIMode
     {
         Default,
-        StandardUser,
-        DeveloperUser
+        StandardUser
     }
 
     public interface IStoreListener
