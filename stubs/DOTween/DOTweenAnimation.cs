@@ -137,11 +137,5 @@ namespace DG.Tweening
         {
             DOTween.Complete(gameObject);
         }
-
-        public void DOKill()
-        {
-            DOTween.Kill(gameObject);
-            tween = null;
-        }
     }
 }

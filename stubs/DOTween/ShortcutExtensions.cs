@@ -70,18 +70,6 @@ namespace DG.Tweening
 
         // Material ////////////////////////////////////////////////////////////
 
-        public static Tweener DOColor(this Material target, Color endValue, float duration)
-        {
-            Tweener t = DOTween.To(() => target.color, x => target.color = x, endValue, duration);
-            return TweenSettingsExtensions.SetTarget(t, target);
-        }
-
-        public static Tweener DOFade(this Material target, float endValue, float duration)
-        {
-            Tweener t = DOTween.To(() => target.color.a, x => { Color c = target.color; c.a = x; target.color = c; }, endValue, duration);
-            return TweenSettingsExtensions.SetTarget(t, target);
-        }
-
         public static Tweener DOOffset(this Material target, Vector2 endValue, float duration)
         {
             Tweener t = DOTween.To(() => target.mainTextureOffset, x => target.mainTextureOffset = x, endValue, duration);
@@ -93,26 +81,6 @@ namespace DG.Tweening
         public static int DOKill(this Component target, bool complete = false)
         {
             return DOTween.Kill(target, complete);
-        }
-
-        public static int DOKill(this Material target, bool complete = false)
-        {
-            return DOTween.Kill(target, complete);
-        }
-
-        public static int DOComplete(this Component target, bool withCallbacks = false)
-        {
-            return DOTween.Complete(target, withCallbacks);
-        }
-
-        public static int DOPlay(this Component target)
-        {
-            return DOTween.Play(target);
-        }
-
-        public static int DOPause(this Component target)
-        {
-            return DOTween.Pause(target);
         }
 
         // Helpers //////////////////////////////////////////////////////////////

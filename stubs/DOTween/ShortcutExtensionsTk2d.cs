@@ -20,11 +20,6 @@ namespace DG.Tweening
             return ShortcutExtensions.Float(target, () => target.color.a, x => { Color c = target.color; c.a = x; target.color = c; }, endValue, duration);
         }
 
-        public static Tweener DOScale(this tk2dTextMesh target, Vector3 endValue, float duration)
-        {
-            return ShortcutExtensions.Vector(target, () => target.scale, x => target.scale = x, endValue, duration);
-        }
-
         public static Tweener DOColor(this tk2dTextMesh target, Color endValue, float duration)
         {
             return ShortcutExtensions.ColorTo(target, () => target.color, x => { target.color = x; target.Commit(); }, endValue, duration);

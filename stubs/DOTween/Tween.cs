@@ -365,20 +365,6 @@ namespace DG.Tweening
             AddTween(lastAppendStart, t);
         }
 
-        internal void Prepend(Tween t)
-        {
-            if (t == null || !t.isActive || t.sequenceParent != null || startupDone)
-                return;
-            float shift = t.FullDuration;
-            foreach (Item item in items)
-                item.start += shift;
-            lastAppendStart += shift;
-            duration += shift;
-            AddTween(0f, t);
-            items.Insert(0, items[items.Count - 1]);
-            items.RemoveAt(items.Count - 1);
-        }
-
         internal void Interval(float interval)
         {
             if (startupDone)

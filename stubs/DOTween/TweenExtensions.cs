@@ -55,17 +55,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
-        {
-            if (t != null && t.isActive)
-            {
-                t.easeType = ease;
-                t.easeCurve = null;
-                t.easeOvershootOrAmplitude = overshoot;
-            }
-            return t;
-        }
-
         public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
         {
             if (t != null && t.isActive)
@@ -127,27 +116,6 @@ namespace DG.Tweening
         {
             if (s != null && s.isActive)
                 s.Append(t);
-            return s;
-        }
-
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.Join(t);
-            return s;
-        }
-
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.Prepend(t);
-            return s;
-        }
-
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.AddTween(atPosition, t);
             return s;
         }
 
@@ -253,25 +221,6 @@ namespace DG.Tweening
         public static bool IsComplete(this Tween t)
         {
             return t != null && t.isActive && t.isComplete;
-        }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.isActive)
-                return 0f;
-            if (!includeLoops)
-                return t.duration;
-            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
-        }
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.isActive)
-                return 0f;
-            float local = Mathf.Max(0f, t.time - t.delay);
-            if (includeLoops || t.duration <= 0f)
-                return local;
-            return local - t.completedLoops * t.duration;
         }
 
     }

@@ -8,12 +8,6 @@ namespace UnityEngine
     {
         private readonly string m_ClassName;
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            m_ClassName = className;
-            Debug.Log("AndroidJavaObject: " + className + " (no Java on this host)");
-        }
-
         protected AndroidJavaObject(string className, bool log)
         {
             m_ClassName = className;
@@ -21,25 +15,11 @@ namespace UnityEngine
                 Debug.Log("AndroidJavaClass: " + className + " (no Java on this host)");
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-        }
-
-        public T Call<T>(string methodName, params object[] args)
-        {
-            return default(T);
-        }
-
         public void CallStatic(string methodName, params object[] args)
         {
         }
 
         public T CallStatic<T>(string methodName, params object[] args)
-        {
-            return default(T);
-        }
-
-        public T Get<T>(string fieldName)
         {
             return default(T);
         }

@@ -82,22 +82,6 @@ namespace UnityEngine
             return i;
         }
 
-        // Adds a key whose tangents follow its neighbours (smooth).
-        public int AddKey(float time, float value)
-        {
-            float tangent = 0f;
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < time)
-                i++;
-            if (i > 0 && i < m_Keys.Count)
-            {
-                Keyframe prev = m_Keys[i - 1];
-                Keyframe next = m_Keys[i];
-                tangent = (next.value - prev.value) / (next.time - prev.time);
-            }
-            return AddKey(new Keyframe(time, value, tangent, tangent));
-        }
-
         public float Evaluate(float time)
         {
             int count = m_Keys.Count;
@@ -162,90 +146,10 @@ namespace UnityEngine
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, tangent, tangent), new Keyframe(timeEnd, valueEnd, tangent, tangent));
         }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
-        }
-    }
-
-    [Serializable]
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-
-        public GradientColorKey(Color col, float time)
-        {
-            color = col;
-            this.time = time;
-        }
-    }
-
-    [Serializable]
-    public struct GradientAlphaKey
-    {
-        public float alpha;
-        public float time;
-
-        public GradientAlphaKey(float alpha, float time)
-        {
-            this.alpha = alpha;
-            this.time = time;
-        }
     }
 
     [Serializable]
     public class Gradient
     {
-        private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        // Blends linearly between the keys around the time.
-        public Color Evaluate(float time)
-        {
-            Color c = Color.white;
-            if (m_ColorKeys != null && m_ColorKeys.Length > 0)
-            {
-                GradientColorKey[] k = m_ColorKeys;
-                if (time <= k[0].time)
-                    c = k[0].color;
-                else if (time >= k[k.Length - 1].time)
-                    c = k[k.Length - 1].color;
-                else
-                {
-                    for (int i = 1; i < k.Length; i++)
-                    {
-                        if (time <= k[i].time)
-                        {
-                            c = Color.Lerp(k[i - 1].color, k[i].color, Mathf.InverseLerp(k[i - 1].time, k[i].time, time));
-                            break;
-                        }
-                    }
-                }
-            }
-            float a = 1f;
-            if (m_AlphaKeys != null && m_AlphaKeys.Length > 0)
-            {
-                GradientAlphaKey[] k = m_AlphaKeys;
-                if (time <= k[0].time)
-                    a = k[0].alpha;
-                else if (time >= k[k.Length - 1].time)
-                    a = k[k.Length - 1].alpha;
-                else
-                {
-                    for (int i = 1; i < k.Length; i++)
-                    {
-                        if (time <= k[i].time)
-                        {
-                            a = Mathf.Lerp(k[i - 1].alpha, k[i].alpha, Mathf.InverseLerp(k[i - 1].time, k[i].time, time));
-                            break;
-                        }
-                    }
-                }
-            }
-            c.a = a;
-            return c;
-        }
     }
 }

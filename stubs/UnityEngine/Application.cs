@@ -152,11 +152,6 @@ namespace UnityEngine
             return SceneManagement.SceneManager.IndexOfScene(levelName) >= 0;
         }
 
-        public static bool CanStreamedLevelBeLoaded(int levelIndex)
-        {
-            return levelIndex >= 0 && levelIndex < SceneManagement.SceneManager.sceneCountInBuildSettings;
-        }
-
         // No advertising identifier exists on this platform: the request is refused and the callback never runs.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {

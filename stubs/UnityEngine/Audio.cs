@@ -129,14 +129,6 @@ namespace UnityEngine
             m_Playing = true;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
             m_Playing = false;

@@ -20,14 +20,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            a = 1f;
-        }
-
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
@@ -61,12 +53,6 @@ namespace UnityEngine
                     default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
                 }
             }
-        }
-
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return LerpUnclamped(a, b, t);
         }
 
         public static Color LerpUnclamped(Color a, Color b, float t)
@@ -126,12 +112,6 @@ namespace UnityEngine
         private static byte ToByte(float v)
         {
             return (byte)Mathf.Round(Mathf.Clamp01(v) * 255f);
-        }
-
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
         }
 
         public override string ToString()

@@ -36,11 +36,6 @@ namespace UnityEngine
             set { attachedObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return attachedObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return attachedObject.GetComponent<T>();
@@ -54,16 +49,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return attachedObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return attachedObject.GetComponentInChildren<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return attachedObject.GetComponentInChildren<T>(includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()

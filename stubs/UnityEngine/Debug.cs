@@ -44,27 +44,12 @@ namespace UnityEngine
             Write("Log", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("Log", message);
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning", message);
-        }
-
         public static void LogError(object message)
-        {
-            Write("Error", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write("Error", message);
         }
@@ -77,11 +62,6 @@ namespace UnityEngine
                 return;
             }
             Write("Exception", exception.ToString(), exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         public static void LogFormat(string format, params object[] args)

@@ -91,11 +91,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool CompareTag(string tag)
-        {
-            return tagName == tag;
-        }
-
         // ---- Components ----
 
         public T AddComponent<T>() where T : Component
@@ -152,18 +147,6 @@ namespace UnityEngine
                 if (!c.isDestroyed && c is T)
                     found.Add((T)(object)c);
             return found.ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            List<Component> found = new List<Component>();
-            CollectInChildren(transformComponent, typeof(T), includeInactive, found, true);
-            return found.Count > 0 ? (T)(object)found[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -53,9 +53,7 @@ namespace UnityEngine
         public static int touchCount { get { return touches.Count; } }
 
         public static bool GetKeyDown(KeyCode key) { return Down(Get(keys, key)); }
-        public static bool GetKeyUp(KeyCode key) { return Up(Get(keys, key)); }
 
-        public static bool GetMouseButtonDown(int button) { return Down(Get(mouseButtons, button)); }
         public static bool GetMouseButtonUp(int button) { return Up(Get(mouseButtons, button)); }
 
         // Setters for tests and the start.

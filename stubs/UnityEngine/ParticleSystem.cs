@@ -49,12 +49,6 @@ namespace UnityEngine
             m_Paused = false;
         }
 
-        public void Stop()
-        {
-            m_Playing = false;
-            m_Paused = false;
-        }
-
         public void Pause()
         {
             if (m_Playing)
@@ -132,24 +126,6 @@ namespace UnityEngine
                 m_ConstantMax = constant;
                 m_CurveMax = null;
                 m_CurveMultiplier = 0f;
-            }
-
-            public MinMaxCurve(float min, float max)
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-                m_CurveMax = null;
-                m_CurveMultiplier = 0f;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve)
-            {
-                m_Mode = ParticleSystemCurveMode.Curve;
-                m_ConstantMin = 0f;
-                m_ConstantMax = 0f;
-                m_CurveMax = curve;
-                m_CurveMultiplier = multiplier;
             }
 
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }

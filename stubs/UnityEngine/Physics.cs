@@ -122,15 +122,5 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             return false;
         }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(ray, out hitInfo, maxDistance, -5);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity, -5);
-        }
     }
 }

@@ -16,11 +16,6 @@ namespace UnityEngine
         public PhysicsMaterial2D()
         {
         }
-
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
-        }
     }
 
     // No physics step runs here. A force changes the velocity at once by what one fixed step of it
@@ -77,11 +72,6 @@ namespace UnityEngine
             set { m_CenterOfMass = value; }
         }
 
-        public Vector2 worldCenterOfMass
-        {
-            get { return position + (Vector2)(transform.rotation * (Vector3)m_CenterOfMass); }
-        }
-
         public Vector2 position
         {
             get { return transform.position; }
@@ -130,29 +120,9 @@ namespace UnityEngine
             angularVelocity = m_AngularVelocity + torque / m_Inertia * StepOf(mode) * Mathf.Rad2Deg;
         }
 
-        public void AddForceAtPosition(Vector2 force, Vector2 position)
-        {
-            AddForceAtPosition(force, position, ForceMode2D.Force);
-        }
-
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
-        {
-            AddForce(force, mode);
-            Vector2 arm = position - worldCenterOfMass;
-            AddTorque(arm.x * force.y - arm.y * force.x, mode);
-        }
-
         private static float StepOf(ForceMode2D mode)
         {
             return mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
-        }
-
-        // As Box2D does, a body put to sleep loses its velocities.
-        public void Sleep()
-        {
-            m_Sleeping = true;
-            m_Velocity = Vector2.zero;
-            m_AngularVelocity = 0f;
         }
     }
 
@@ -387,14 +357,6 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
             return new Collider2D[0];
-        }
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-        }
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
-        {
         }
     }
 }

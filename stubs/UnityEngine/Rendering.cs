@@ -187,10 +187,6 @@ namespace UnityEngine
     {
         private readonly TextureFormat m_Format;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             m_Width = width;
@@ -216,10 +212,6 @@ namespace UnityEngine
         public void Apply()
         {
         }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
     }
 
     public class RenderTexture : Texture
@@ -233,10 +225,6 @@ namespace UnityEngine
             this.depth = depth;
             this.format = format;
             name = "";
-        }
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-        {
         }
 
         public int depth { get; set; }

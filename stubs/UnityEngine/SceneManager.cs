@@ -59,11 +59,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static int sceneCountInBuildSettings
-        {
-            get { return SceneNames.Count; }
-        }
-
         internal static int IndexOfScene(string name)
         {
             if (string.IsNullOrEmpty(name))

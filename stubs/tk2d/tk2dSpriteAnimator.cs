@@ -71,11 +71,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         }
     }
 
-    public bool IsPlaying(string name)
-    {
-        return playing && currentClip != null && currentClip.name == name;
-    }
-
     /// <summary>Plays the current clip, or the default clip when none has played yet.</summary>
     public void Play()
     {
@@ -101,11 +96,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         clipTime = 0.0f;
         playing = true;
         ShowFrame(0);
-    }
-
-    public void Stop()
-    {
-        playing = false;
     }
 
     private void Start()

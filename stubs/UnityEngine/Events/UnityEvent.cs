@@ -28,20 +28,6 @@ namespace UnityEngine.Events
         {
         }
 
-        public PersistentCall(Object target, string methodName)
-        {
-            m_Target = target;
-            m_MethodName = methodName;
-        }
-
-        public PersistentCall(Object target, string methodName, object argument)
-        {
-            m_Target = target;
-            m_MethodName = methodName;
-            m_HasArgument = true;
-            m_Argument = argument;
-        }
-
         public Object target { get { return m_Target; } }
         public string methodName { get { return m_MethodName; } }
 
@@ -141,29 +127,6 @@ namespace UnityEngine.Events
             return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].methodName : string.Empty;
         }
 
-        // What the editor does when a call is wired on a scene object; the start and tests use it
-        // to wire what the scene wired.
-        public void AddPersistentListener(Object target, string methodName)
-        {
-            m_PersistentCalls.Add(new PersistentCall(target, methodName));
-        }
-
-        public void AddPersistentListener(Object target, string methodName, object argument)
-        {
-            m_PersistentCalls.Add(new PersistentCall(target, methodName, argument));
-        }
-
-        protected void AddCall(Delegate call)
-        {
-            if (call != null)
-                RuntimeCalls.Add(call);
-        }
-
-        protected void RemoveCall(Delegate call)
-        {
-            RuntimeCalls.Remove(call);
-        }
-
         // Persistent calls run first, then the listeners added at run time, as in Unity.
         protected void InvokeAll(object[] args)
         {
@@ -200,16 +163,6 @@ namespace UnityEngine.Events
         {
         }
 
-        public void AddListener(UnityAction call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             InvokeAll(new object[0]);
@@ -219,19 +172,5 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokeAll(new object[] { arg0 });
-        }
     }
 }
