@@ -6,8 +6,6 @@ using StandIns;
 
 public class KTUser
 {
-    public string userId { get; set; }
-    public string nickname { get; set; }
 }
 
 public class KTError

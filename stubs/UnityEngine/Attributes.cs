@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     public class HeaderAttribute : PropertyAttribute

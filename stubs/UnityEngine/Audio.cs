@@ -23,9 +23,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
-
         // Length in seconds.
         public float length { get { return m_Frequency > 0 ? m_Samples / (float)m_Frequency : 0f; } }
     }

@@ -19,11 +19,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     // There is no device here: keys, buttons, the pointer and touches are whatever a test sets.
@@ -49,7 +44,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector3 acceleration { get { return s_Acceleration; } }
         public static int touchCount { get { return touches.Count; } }
 
         public static bool GetKeyDown(KeyCode key) { return Down(Get(keys, key)); }

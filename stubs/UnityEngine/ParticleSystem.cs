@@ -38,8 +38,6 @@ namespace UnityEngine
         {
         }
 
-        public bool isPlaying { get { return m_Playing && !m_Paused; } }
-
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
 
@@ -128,10 +126,7 @@ namespace UnityEngine
                 m_CurveMultiplier = 0f;
             }
 
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
 
             public static implicit operator MinMaxCurve(float constant)
             {
@@ -162,10 +157,6 @@ namespace UnityEngine
                 m_GradientMax = gradient;
                 m_ColorMax = Color.black;
             }
-
-            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
 
             public static implicit operator MinMaxGradient(Color color)
             {

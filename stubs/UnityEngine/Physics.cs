@@ -58,7 +58,6 @@ namespace UnityEngine
     {
         [SerializeField]
         private bool m_Enabled = true;
-        public bool isTrigger;
 
         protected Collider()
         {
@@ -106,16 +105,10 @@ namespace UnityEngine
         }
 
         public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
-        public float distance { get { return m_Distance; } }
     }
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-
         // No shapes are tracked here, so a ray hits nothing.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {

@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-
         public PhysicsMaterial2D()
         {
         }
@@ -241,7 +239,6 @@ namespace UnityEngine
 
     public class AnchoredJoint2D : Joint2D
     {
-        public Vector2 anchor;
         public bool autoConfigureConnectedAnchor = true;
 
         protected AnchoredJoint2D()
@@ -251,8 +248,6 @@ namespace UnityEngine
 
     public sealed class HingeJoint2D : AnchoredJoint2D
     {
-        public bool useMotor;
-        public JointMotor2D motor;
         public JointAngleLimits2D limits;
 
         private HingeJoint2D()
@@ -338,11 +333,7 @@ namespace UnityEngine
             m_Contacts = contacts ?? new ContactPoint2D[0];
         }
 
-        public Collider2D collider { get { return m_Collider; } }
-        public Collider2D otherCollider { get { return m_OtherCollider; } }
-        public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
         public Vector2 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint2D[] contacts { get { return m_Contacts; } }
     }

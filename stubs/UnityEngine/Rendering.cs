@@ -195,8 +195,6 @@ namespace UnityEngine
             name = "";
         }
 
-        public TextureFormat format { get { return m_Format; } }
-
         // Nothing is drawn here, so there are no pixels to copy from the active render texture.
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -242,7 +240,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture;
 

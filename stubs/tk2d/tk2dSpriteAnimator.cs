@@ -23,9 +23,6 @@ public class tk2dSpriteAnimationClip
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public float fps = 30.0f;
     public WrapMode wrapMode = WrapMode.Loop;
-
-    /// <summary>Seconds one pass of the clip lasts.</summary>
-    public float Duration { get { return fps > 0 ? frames.Length / fps : 0.0f; } }
 }
 
 /// <summary>A library of clips, looked up by name.</summary>
@@ -57,9 +54,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     private tk2dSpriteAnimationClip currentClip;
     private float clipTime;
     private bool playing;
-
-    public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-    public bool Playing { get { return playing; } }
 
     public tk2dSpriteAnimationClip DefaultClip
     {

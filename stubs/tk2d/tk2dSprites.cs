@@ -187,7 +187,6 @@ public class tk2dClippedSprite : tk2dBaseSprite
 /// <summary>Makes a sprite from a texture at runtime; the texture is held, nothing is drawn.</summary>
 public class tk2dSpriteFromTexture : MonoBehaviour
 {
-    public Texture texture;
 }
 
 /// <summary>Merges child sprites into one mesh for drawing; nothing is drawn here, so Build has no mesh to make.</summary>
