@@ -32,14 +32,9 @@ namespace DG.Tweening
         internal bool isActive = true;
         internal bool isComplete;
         internal bool startupDone;
-        internal bool playedOnce;
         internal Sequence sequenceParent;
 
-        internal TweenCallback onStart;
-        internal TweenCallback onUpdate;
-        internal TweenCallback onStepComplete;
         internal TweenCallback onComplete;
-        internal TweenCallback onKill;
         internal TweenCallback onRewind;
 
         // Time since the start, delay included, and the loops done at that time.
@@ -100,12 +95,6 @@ namespace DG.Tweening
                 startupDone = true;
                 Startup();
             }
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                if (fireCallbacks && onStart != null)
-                    onStart();
-            }
 
             bool finished = loops >= 0 && local >= duration * loops;
             int newLoops;
@@ -137,8 +126,6 @@ namespace DG.Tweening
                 {
                     Apply(completedLoops, duration, true, fireCallbacks);
                     completedLoops++;
-                    if (fireCallbacks && onStepComplete != null)
-                        onStepComplete();
                 }
                 if (!isActive)
                     return;
@@ -146,8 +133,6 @@ namespace DG.Tweening
 
             if (!finished || backwards)
                 Apply(finished ? loops - 1 : completedLoops, position, !backwards, fireCallbacks);
-            if (fireCallbacks && onUpdate != null)
-                onUpdate();
 
             if (finished && !isComplete)
             {
@@ -219,8 +204,6 @@ namespace DG.Tweening
             Sequence sequence = this as Sequence;
             if (sequence != null)
                 sequence.KillChildren();
-            if (onKill != null)
-                onKill();
         }
 
         /// <summary>One frame of the runner for a root tween.</summary>
@@ -465,8 +448,6 @@ namespace DG.Tweening
                     item.tween.isActive = false;
                     if (item.tween is Sequence s)
                         s.KillChildren();
-                    if (item.tween.onKill != null)
-                        item.tween.onKill();
                 }
             }
         }

@@ -3,19 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode
-    {
-        Constant = 0,
-        Curve = 1,
-        TwoConstants = 3
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0,
-        Gradient = 1
-    }
-
     public class ParticleSystem : Component
     {
         [SerializeField]
@@ -107,23 +94,11 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             [SerializeField]
-            private ParticleSystemCurveMode m_Mode;
-            [SerializeField]
-            private float m_ConstantMin;
-            [SerializeField]
             private float m_ConstantMax;
-            [SerializeField]
-            private AnimationCurve m_CurveMax;
-            [SerializeField]
-            private float m_CurveMultiplier;
 
             public MinMaxCurve(float constant)
             {
-                m_Mode = ParticleSystemCurveMode.Constant;
-                m_ConstantMin = 0f;
                 m_ConstantMax = constant;
-                m_CurveMax = null;
-                m_CurveMultiplier = 0f;
             }
 
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
@@ -138,22 +113,18 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             [SerializeField]
-            private ParticleSystemGradientMode m_Mode;
-            [SerializeField]
             private Gradient m_GradientMax;
             [SerializeField]
             private Color m_ColorMax;
 
             public MinMaxGradient(Color color)
             {
-                m_Mode = ParticleSystemGradientMode.Color;
                 m_GradientMax = null;
                 m_ColorMax = color;
             }
 
             public MinMaxGradient(Gradient gradient)
             {
-                m_Mode = ParticleSystemGradientMode.Gradient;
                 m_GradientMax = gradient;
                 m_ColorMax = Color.black;
             }

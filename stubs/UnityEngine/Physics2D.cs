@@ -30,7 +30,6 @@ namespace UnityEngine
         private float m_AngularVelocity;
         [SerializeField]
         private Vector2 m_CenterOfMass;
-        private bool m_Sleeping;
 
         private Rigidbody2D()
         {
@@ -48,7 +47,6 @@ namespace UnityEngine
             set
             {
                 m_Velocity = value;
-                m_Sleeping = false;
             }
         }
 
@@ -59,7 +57,6 @@ namespace UnityEngine
             set
             {
                 m_AngularVelocity = value;
-                m_Sleeping = false;
             }
         }
 
@@ -319,11 +316,6 @@ namespace UnityEngine
         private Collider2D m_OtherCollider;
         private Vector2 m_RelativeVelocity;
         private ContactPoint2D[] m_Contacts;
-
-        public Collision2D()
-        {
-            m_Contacts = new ContactPoint2D[0];
-        }
 
         public Collision2D(Collider2D collider, Collider2D otherCollider, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
         {
