@@ -83,22 +83,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
-            {
-                for (int j = 0; j < 4; j++)
-                {
-                    float s = 0f;
-                    for (int k = 0; k < 4; k++)
-                        s += a[i, k] * b[k, j];
-                    r[i, j] = s;
-                }
-            }
-            return r;
-        }
-
         public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
 
         public bool Equals(Matrix4x4 other)
@@ -118,9 +102,6 @@ namespace UnityEngine
                 h = h * 31 + this[i].GetHashCode();
             return h;
         }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
         public override string ToString()
         {

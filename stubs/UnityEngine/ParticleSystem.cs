@@ -102,11 +102,6 @@ namespace UnityEngine
             }
 
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
         }
 
         [Serializable]
@@ -127,16 +122,6 @@ namespace UnityEngine
             {
                 m_GradientMax = gradient;
                 m_ColorMax = Color.black;
-            }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
-            }
-
-            public static implicit operator MinMaxGradient(Gradient gradient)
-            {
-                return new MinMaxGradient(gradient);
             }
         }
     }
