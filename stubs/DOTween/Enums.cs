@@ -61,8 +61,6 @@ namespace DG.Tweening
 
     public delegate void TweenCallback();
 
-    public delegate void TweenCallback<in T>(T value);
-
     public interface IDOTweenInit
     {
     }

@@ -6,9 +6,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     // One call wired in the editor: a target object, the name of one of its methods and, for a
     // method with one parameter, the fixed argument passed to it.
     [Serializable]
@@ -84,19 +81,6 @@ namespace UnityEngine.Events
         [SerializeField]
         private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        [NonSerialized]
-        private List<Delegate> m_RuntimeCalls;
-
-        private List<Delegate> RuntimeCalls
-        {
-            get
-            {
-                if (m_RuntimeCalls == null)
-                    m_RuntimeCalls = new List<Delegate>();
-                return m_RuntimeCalls;
-            }
-        }
-
         // Calls by reflection and lets the called code's own exception through.
         internal static void Call(MethodBase method, object target, object[] args)
         {
@@ -127,32 +111,12 @@ namespace UnityEngine.Events
             return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].methodName : string.Empty;
         }
 
-        // Persistent calls run first, then the listeners added at run time, as in Unity.
+        // Runs the persistent calls, as in Unity.
         protected void InvokeAll(object[] args)
         {
             PersistentCall[] persistent = m_PersistentCalls.ToArray();
             foreach (PersistentCall call in persistent)
                 call.Invoke(args);
-            Delegate[] runtime = RuntimeCalls.ToArray();
-            foreach (Delegate call in runtime)
-            {
-                UnityAction action = call as UnityAction;
-                if (action != null)
-                {
-                    action();
-                    continue;
-                }
-                try
-                {
-                    call.DynamicInvoke(args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    if (e.InnerException == null)
-                        throw;
-                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
-            }
         }
     }
 
@@ -167,10 +131,5 @@ namespace UnityEngine.Events
         {
             InvokeAll(new object[0]);
         }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
     }
 }
