@@ -61,8 +61,6 @@ namespace DG.Tweening
 
     public delegate void TweenCallback();
 
-    public delegate void TweenCallback<in T>(T value);
-
     public interface IDOTweenInit
     {
     }
@@ -80,9 +78,6 @@ namespace DG.Tweening.Core.Enums
     // The game imports this namespace without naming anything in it.
     public enum UpdateMode
     {
-        Update,
-        Goto,
-        IgnoreOnUpdate,
     }
 }
 
@@ -91,7 +86,5 @@ namespace DG.Tweening.Plugins.Core.PathCore
     // The game imports this namespace without naming anything in it.
     public struct ControlPoint
     {
-        public UnityEngine.Vector3 a;
-        public UnityEngine.Vector3 b;
     }
 }

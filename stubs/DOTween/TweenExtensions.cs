@@ -55,17 +55,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
-        {
-            if (t != null && t.isActive)
-            {
-                t.easeType = ease;
-                t.easeCurve = null;
-                t.easeOvershootOrAmplitude = overshoot;
-            }
-            return t;
-        }
-
         public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
         {
             if (t != null && t.isActive)
@@ -95,45 +84,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onStepComplete = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.isActive)
                 t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.isActive)
-                t.onKill = action;
             return t;
         }
 
@@ -165,27 +119,6 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.Join(t);
-            return s;
-        }
-
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.Prepend(t);
-            return s;
-        }
-
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            if (s != null && s.isActive)
-                s.AddTween(atPosition, t);
-            return s;
-        }
-
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
             if (s != null && s.isActive)
@@ -197,13 +130,6 @@ namespace DG.Tweening
         {
             if (s != null && s.isActive)
                 s.AddCallback(s.Length, callback);
-            return s;
-        }
-
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-        {
-            if (s != null && s.isActive)
-                s.AddCallback(atPosition, callback);
             return s;
         }
     }
@@ -282,14 +208,6 @@ namespace DG.Tweening
             t.DoRewind(includeDelay);
         }
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.isActive || t.sequenceParent != null)
-                return;
-            t.SetTime(t.delay + to, true);
-            t.isPlaying = andPlay && !t.isComplete;
-        }
-
         public static bool IsActive(this Tween t)
         {
             return t != null && t.isActive;
@@ -303,25 +221,6 @@ namespace DG.Tweening
         public static bool IsComplete(this Tween t)
         {
             return t != null && t.isActive && t.isComplete;
-        }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.isActive)
-                return 0f;
-            if (!includeLoops)
-                return t.duration;
-            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
-        }
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.isActive)
-                return 0f;
-            float local = Mathf.Max(0f, t.time - t.delay);
-            if (includeLoops || t.duration <= 0f)
-                return local;
-            return local - t.completedLoops * t.duration;
         }
 
     }

@@ -7,14 +7,9 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public enum SystemLanguage
@@ -155,11 +150,6 @@ namespace UnityEngine
         public static bool CanStreamedLevelBeLoaded(string levelName)
         {
             return SceneManagement.SceneManager.IndexOfScene(levelName) >= 0;
-        }
-
-        public static bool CanStreamedLevelBeLoaded(int levelIndex)
-        {
-            return levelIndex >= 0 && levelIndex < SceneManagement.SceneManager.sceneCountInBuildSettings;
         }
 
         // No advertising identifier exists on this platform: the request is refused and the callback never runs.

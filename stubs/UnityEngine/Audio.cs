@@ -23,10 +23,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
-
         // Length in seconds.
         public float length { get { return m_Frequency > 0 ? m_Samples / (float)m_Frequency : 0f; } }
     }
@@ -130,14 +126,6 @@ namespace UnityEngine
             m_Playing = true;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
             m_Playing = false;
@@ -152,14 +140,6 @@ namespace UnityEngine
             float position = time;
             m_Playing = false;
             m_StartPosition = position;
-        }
-
-        public void UnPause()
-        {
-            if (m_Clip == null || m_Playing)
-                return;
-            Seek(m_StartPosition);
-            m_Playing = true;
         }
     }
 }

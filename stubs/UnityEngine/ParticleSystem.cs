@@ -3,22 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode
-    {
-        Constant = 0,
-        Curve = 1,
-        TwoCurves = 2,
-        TwoConstants = 3
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3
-    }
-
     public class ParticleSystem : Component
     {
         [SerializeField]
@@ -41,20 +25,12 @@ namespace UnityEngine
         {
         }
 
-        public bool isPlaying { get { return m_Playing && !m_Paused; } }
-
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
 
         public void Play()
         {
             m_Playing = true;
-            m_Paused = false;
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
             m_Paused = false;
         }
 
@@ -90,12 +66,6 @@ namespace UnityEngine
                 get { return m_ParticleSystem.m_EmissionRate; }
                 set { m_ParticleSystem.m_EmissionRate = value; }
             }
-
-            public MinMaxCurve rateOverTime
-            {
-                get { return m_ParticleSystem.m_EmissionRate; }
-                set { m_ParticleSystem.m_EmissionRate = value; }
-            }
         }
 
         public struct ColorOverLifetimeModule
@@ -124,61 +94,19 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             [SerializeField]
-            private ParticleSystemCurveMode m_Mode;
-            [SerializeField]
-            private float m_ConstantMin;
-            [SerializeField]
             private float m_ConstantMax;
-            [SerializeField]
-            private AnimationCurve m_CurveMax;
-            [SerializeField]
-            private float m_CurveMultiplier;
 
             public MinMaxCurve(float constant)
             {
-                m_Mode = ParticleSystemCurveMode.Constant;
-                m_ConstantMin = 0f;
                 m_ConstantMax = constant;
-                m_CurveMax = null;
-                m_CurveMultiplier = 0f;
             }
 
-            public MinMaxCurve(float min, float max)
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-                m_CurveMax = null;
-                m_CurveMultiplier = 0f;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve)
-            {
-                m_Mode = ParticleSystemCurveMode.Curve;
-                m_ConstantMin = 0f;
-                m_ConstantMax = 0f;
-                m_CurveMax = curve;
-                m_CurveMultiplier = multiplier;
-            }
-
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
         }
 
         [Serializable]
         public struct MinMaxGradient
         {
-            [SerializeField]
-            private ParticleSystemGradientMode m_Mode;
             [SerializeField]
             private Gradient m_GradientMax;
             [SerializeField]
@@ -186,30 +114,14 @@ namespace UnityEngine
 
             public MinMaxGradient(Color color)
             {
-                m_Mode = ParticleSystemGradientMode.Color;
                 m_GradientMax = null;
                 m_ColorMax = color;
             }
 
             public MinMaxGradient(Gradient gradient)
             {
-                m_Mode = ParticleSystemGradientMode.Gradient;
                 m_GradientMax = gradient;
                 m_ColorMax = Color.black;
-            }
-
-            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-            public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
-            }
-
-            public static implicit operator MinMaxGradient(Gradient gradient)
-            {
-                return new MinMaxGradient(gradient);
             }
         }
     }

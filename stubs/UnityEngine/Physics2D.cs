@@ -11,16 +11,8 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-        public float bounciness;
-
         public PhysicsMaterial2D()
         {
-        }
-
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
         }
     }
 
@@ -38,7 +30,6 @@ namespace UnityEngine
         private float m_AngularVelocity;
         [SerializeField]
         private Vector2 m_CenterOfMass;
-        private bool m_Sleeping;
 
         private Rigidbody2D()
         {
@@ -50,19 +41,12 @@ namespace UnityEngine
             set { m_Mass = Math.Max(value, 0.0001f); }
         }
 
-        public float inertia
-        {
-            get { return m_Inertia; }
-            set { m_Inertia = Math.Max(value, 0.0001f); }
-        }
-
         public Vector2 velocity
         {
             get { return m_Velocity; }
             set
             {
                 m_Velocity = value;
-                m_Sleeping = false;
             }
         }
 
@@ -73,7 +57,6 @@ namespace UnityEngine
             set
             {
                 m_AngularVelocity = value;
-                m_Sleeping = false;
             }
         }
 
@@ -82,11 +65,6 @@ namespace UnityEngine
         {
             get { return m_CenterOfMass; }
             set { m_CenterOfMass = value; }
-        }
-
-        public Vector2 worldCenterOfMass
-        {
-            get { return position + (Vector2)(transform.rotation * (Vector3)m_CenterOfMass); }
         }
 
         public Vector2 position
@@ -137,44 +115,9 @@ namespace UnityEngine
             angularVelocity = m_AngularVelocity + torque / m_Inertia * StepOf(mode) * Mathf.Rad2Deg;
         }
 
-        public void AddForceAtPosition(Vector2 force, Vector2 position)
-        {
-            AddForceAtPosition(force, position, ForceMode2D.Force);
-        }
-
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
-        {
-            AddForce(force, mode);
-            Vector2 arm = position - worldCenterOfMass;
-            AddTorque(arm.x * force.y - arm.y * force.x, mode);
-        }
-
         private static float StepOf(ForceMode2D mode)
         {
             return mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
-        }
-
-        // As Box2D does, a body put to sleep loses its velocities.
-        public void Sleep()
-        {
-            m_Sleeping = true;
-            m_Velocity = Vector2.zero;
-            m_AngularVelocity = 0f;
-        }
-
-        public void WakeUp()
-        {
-            m_Sleeping = false;
-        }
-
-        public bool IsSleeping()
-        {
-            return m_Sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !m_Sleeping;
         }
     }
 
@@ -279,9 +222,7 @@ namespace UnityEngine
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
-        public bool enableCollision;
         public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
 
         protected Joint2D()
         {
@@ -295,8 +236,6 @@ namespace UnityEngine
 
     public class AnchoredJoint2D : Joint2D
     {
-        public Vector2 anchor;
-        public Vector2 connectedAnchor;
         public bool autoConfigureConnectedAnchor = true;
 
         protected AnchoredJoint2D()
@@ -306,9 +245,6 @@ namespace UnityEngine
 
     public sealed class HingeJoint2D : AnchoredJoint2D
     {
-        public bool useMotor;
-        public JointMotor2D motor;
-        public bool useLimits;
         public JointAngleLimits2D limits;
 
         private HingeJoint2D()
@@ -381,11 +317,6 @@ namespace UnityEngine
         private Vector2 m_RelativeVelocity;
         private ContactPoint2D[] m_Contacts;
 
-        public Collision2D()
-        {
-            m_Contacts = new ContactPoint2D[0];
-        }
-
         public Collision2D(Collider2D collider, Collider2D otherCollider, Vector2 relativeVelocity, params ContactPoint2D[] contacts)
         {
             m_Collider = collider;
@@ -394,12 +325,7 @@ namespace UnityEngine
             m_Contacts = contacts ?? new ContactPoint2D[0];
         }
 
-        public Collider2D collider { get { return m_Collider; } }
-        public Collider2D otherCollider { get { return m_OtherCollider; } }
-        public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Rigidbody2D otherRigidbody { get { return m_OtherCollider != null ? m_OtherCollider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
         public Vector2 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint2D[] contacts { get { return m_Contacts; } }
     }
@@ -414,14 +340,6 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
             return new Collider2D[0];
-        }
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-        }
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
-        {
         }
     }
 }

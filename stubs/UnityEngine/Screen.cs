@@ -6,23 +6,7 @@ namespace UnityEngine
     public enum ScreenOrientation
     {
         Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        Landscape = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
-    }
-
-    public enum DeviceOrientation
-    {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        FaceUp = 5,
-        FaceDown = 6
+        LandscapeLeft = 3
     }
 
     public sealed class SleepTimeout
@@ -42,10 +26,6 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; }
         public static ScreenOrientation orientation { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
 
         static Screen()
         {
@@ -53,14 +33,6 @@ namespace UnityEngine
             fullScreen = true;
             sleepTimeout = SleepTimeout.SystemSetting;
             orientation = ScreenOrientation.LandscapeLeft;
-        }
-
-        // Unity's way to change the resolution; tests and the start use it to pick a screen size.
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_Width = width;
-            s_Height = height;
-            fullScreen = fullscreen;
         }
     }
 }

@@ -14,11 +14,8 @@ public class tk2dSpriteAnimationClip
     public enum WrapMode
     {
         Loop,
-        LoopSection,
         Once,
         PingPong,
-        RandomFrame,
-        RandomLoop,
         Single,
     }
 
@@ -26,9 +23,6 @@ public class tk2dSpriteAnimationClip
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public float fps = 30.0f;
     public WrapMode wrapMode = WrapMode.Loop;
-
-    /// <summary>Seconds one pass of the clip lasts.</summary>
-    public float Duration { get { return fps > 0 ? frames.Length / fps : 0.0f; } }
 }
 
 /// <summary>A library of clips, looked up by name.</summary>
@@ -61,10 +55,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     private float clipTime;
     private bool playing;
 
-    public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-    public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
-    public bool Playing { get { return playing; } }
-
     public tk2dSpriteAnimationClip DefaultClip
     {
         get
@@ -73,11 +63,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
                 return null;
             return library.clips[defaultClipId];
         }
-    }
-
-    public bool IsPlaying(string name)
-    {
-        return playing && currentClip != null && currentClip.name == name;
     }
 
     /// <summary>Plays the current clip, or the default clip when none has played yet.</summary>
@@ -105,11 +90,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         clipTime = 0.0f;
         playing = true;
         ShowFrame(0);
-    }
-
-    public void Stop()
-    {
-        playing = false;
     }
 
     private void Start()

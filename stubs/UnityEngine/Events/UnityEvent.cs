@@ -6,9 +6,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     // One call wired in the editor: a target object, the name of one of its methods and, for a
     // method with one parameter, the fixed argument passed to it.
     [Serializable]
@@ -26,20 +23,6 @@ namespace UnityEngine.Events
         // For the engine's serializer.
         private PersistentCall()
         {
-        }
-
-        public PersistentCall(Object target, string methodName)
-        {
-            m_Target = target;
-            m_MethodName = methodName;
-        }
-
-        public PersistentCall(Object target, string methodName, object argument)
-        {
-            m_Target = target;
-            m_MethodName = methodName;
-            m_HasArgument = true;
-            m_Argument = argument;
         }
 
         public Object target { get { return m_Target; } }
@@ -98,19 +81,6 @@ namespace UnityEngine.Events
         [SerializeField]
         private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        [NonSerialized]
-        private List<Delegate> m_RuntimeCalls;
-
-        private List<Delegate> RuntimeCalls
-        {
-            get
-            {
-                if (m_RuntimeCalls == null)
-                    m_RuntimeCalls = new List<Delegate>();
-                return m_RuntimeCalls;
-            }
-        }
-
         // Calls by reflection and lets the called code's own exception through.
         internal static void Call(MethodBase method, object target, object[] args)
         {
@@ -141,60 +111,12 @@ namespace UnityEngine.Events
             return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].methodName : string.Empty;
         }
 
-        // What the editor does when a call is wired on a scene object; the start and tests use it
-        // to wire what the scene wired.
-        public void AddPersistentListener(Object target, string methodName)
-        {
-            m_PersistentCalls.Add(new PersistentCall(target, methodName));
-        }
-
-        public void AddPersistentListener(Object target, string methodName, object argument)
-        {
-            m_PersistentCalls.Add(new PersistentCall(target, methodName, argument));
-        }
-
-        public void RemoveAllListeners()
-        {
-            RuntimeCalls.Clear();
-        }
-
-        protected void AddCall(Delegate call)
-        {
-            if (call != null)
-                RuntimeCalls.Add(call);
-        }
-
-        protected void RemoveCall(Delegate call)
-        {
-            RuntimeCalls.Remove(call);
-        }
-
-        // Persistent calls run first, then the listeners added at run time, as in Unity.
+        // Runs the persistent calls, as in Unity.
         protected void InvokeAll(object[] args)
         {
             PersistentCall[] persistent = m_PersistentCalls.ToArray();
             foreach (PersistentCall call in persistent)
                 call.Invoke(args);
-            Delegate[] runtime = RuntimeCalls.ToArray();
-            foreach (Delegate call in runtime)
-            {
-                UnityAction action = call as UnityAction;
-                if (action != null)
-                {
-                    action();
-                    continue;
-                }
-                try
-                {
-                    call.DynamicInvoke(args);
-                }
-                catch (TargetInvocationException e)
-                {
-                    if (e.InnerException == null)
-                        throw;
-                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
-            }
         }
     }
 
@@ -205,38 +127,9 @@ namespace UnityEngine.Events
         {
         }
 
-        public void AddListener(UnityAction call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             InvokeAll(new object[0]);
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokeAll(new object[] { arg0 });
         }
     }
 }
