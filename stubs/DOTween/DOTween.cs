@@ -159,7 +159,7 @@ namespace DG.Tweening
         }
 
         /// <summary>One frame: every playing root tween moves on by the frame's time.</summary>
-        internal static void Update(float deltaTime, float unscaledDeltaTime)
+        internal static void Update(float deltaTime)
         {
             foreach (Tween t in tweens.ToArray())
             {
@@ -167,7 +167,7 @@ namespace DG.Tweening
                     continue;
                 try
                 {
-                    t.Advance((t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * timeScale);
+                    t.Advance(deltaTime * timeScale);
                 }
                 catch (Exception e)
                 {
@@ -190,7 +190,7 @@ namespace DG.Tweening.Core
     {
         private void Update()
         {
-            DOTween.Update(Time.deltaTime, Time.unscaledDeltaTime);
+            DOTween.Update(Time.deltaTime);
         }
     }
 }

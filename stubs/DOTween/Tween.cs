@@ -26,7 +26,6 @@ namespace DG.Tweening
         internal bool autoKill = DOTween.defaultAutoKill;
         internal bool isRelative;
         internal bool isFrom;
-        internal bool isIndependentUpdate;
         internal bool isPlaying = true;
         internal bool isBackwards;
         internal bool isActive = true;

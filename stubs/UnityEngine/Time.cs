@@ -17,11 +17,6 @@ namespace UnityEngine
 
         public static int frameCount { get; internal set; }
 
-        public static float unscaledDeltaTime
-        {
-            get { return EngineHost.FrameTime; }
-        }
-
         public static float deltaTime
         {
             get { return inFixedStep ? fixedDeltaTime : EngineHost.FrameTime * timeScaleValue; }
