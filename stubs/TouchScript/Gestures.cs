@@ -15,7 +15,7 @@ namespace TouchScript.Events
 namespace TouchScript.Gestures
 {
     /// <summary>
-    /// A gesture recognised from touches. There are no touches headless.
+    /// A gesture recognised from touches. There are no touches headless, so StateChanged never fires.
     /// </summary>
     public abstract class Gesture : MonoBehaviour
     {
@@ -28,7 +28,7 @@ namespace TouchScript.Gestures
         public event EventHandler<GestureStateChangeEventArgs> StateChanged;
     }
 
-    /// <summary>A drag: Began, then Changed once per move with that move's delta, then Ended.</summary>
+    /// <summary>A drag: Changed once per move with that move's delta, then Ended.</summary>
     public class PanGesture : Gesture
     {
         public Vector3 LocalDeltaPosition { get; private set; }
