@@ -383,6 +383,12 @@ public class SdkTests : IDisposable
 
         Assert.True(Host.RunUntil(() => delivered().Contains("\"event\":\"install\""), 500));
         Assert.NotNull(Analytics.Instance);
+        // The other services of the first scene are up too, the SDKs once ExtentionsInitializer ran.
+        EngineHost.RunFrames(3);
+        Assert.True(NTP.Instance && AnimationPresets.Instance && GlobalTimeCounter.Instance && AudioManager.Instance
+            && MobInAppService.Instance && SyncManager.Instance && CouponsManager.Instance && TrophyActivityManager.Instance
+            && HalloweenActivityManager.Instance && SplashManager.Instance);
+        Assert.True(NativeStore.Instance && RC.SDK.AdNetwork.MobMediationManager.Instance && RC.SDK.KTPlayManager.Instance);
     }
 
     [Fact]
