@@ -21,11 +21,6 @@ namespace StandIn.Server
         public const int DEFAULT_HTTP_PORT = 8787;
         public const int DEFAULT_NTP_PORT = 8123;
 
-        /// <summary>
-        /// Key of the config wire encoding; mirrors the game's RC.CoreDataConfigLoader.DEFAULT_XOR_KEY.
-        /// </summary>
-        public const ulong CONFIG_XOR_KEY = 3735928559;
-
         public static IDisposable Start(int httpPort, int ntpPort, string configPath = null)
         {
             var instance = new Instance(httpPort, ntpPort, configPath ?? FindConfigPath());
@@ -62,19 +57,13 @@ namespace StandIn.Server
         }
 
         /// <summary>
-        /// The wire encoding that RC.Crypt.CryptUtils.DecryptString reads (RC.Crypt.CryptStream in
-        /// Crypt mode): byte b at position p becomes ((b + 200 + p) mod 256) XOR key[p mod 4], the key
-        /// taken as its four low bytes, lowest first.
+        /// The wire encoding that RC.Crypt.CryptUtils.DecryptString reads: the game's own CryptStream in Crypt mode.
         /// </summary>
-        public static byte[] EncodeConfig(byte[] plain, ulong xorKey)
+        private static byte[] encodeConfig(byte[] plain)
         {
-            var result = new byte[plain.Length];
-            for (int p = 0; p < plain.Length; p++)
-            {
-                byte keyByte = (byte)(xorKey >> (8 * (p % 4)));
-                result[p] = (byte)((byte)(plain[p] + 200 + p) ^ keyByte);
-            }
-            return result;
+            var encoded = new MemoryStream();
+            new RC.Crypt.CryptStream(encoded, RC.Crypt.CryptMode.Crypt, RC.CoreDataConfigLoader.DEFAULT_XOR_KEY).Write(plain, 0, plain.Length);
+            return encoded.ToArray();
         }
 
         private static int readPort(string[] args, int index, string variable, int fallback)
@@ -274,7 +263,7 @@ namespace StandIn.Server
                 }
 
                 byte[] plain = Encoding.UTF8.GetBytes(json.ToString(Formatting.None));
-                return new Reply(200, "application/octet-stream", EncodeConfig(plain, CONFIG_XOR_KEY));
+                return new Reply(200, "application/octet-stream", encodeConfig(plain));
             }
 
             /// <summary>
