@@ -20,7 +20,7 @@ public class EconomyTests
     /// A fresh profile (the game's own wipe, so that nothing an earlier test bought stays in memory) with the
     /// shipped catalogue and config, and this wallet.
     /// </summary>
-    private static void Profile(int coins = 0, int crystals = 0)
+    internal static void Profile(int coins = 0, int crystals = 0)
     {
         Host.Fresh();
         CurrencyManager.ClearAllCurrency();
@@ -111,7 +111,7 @@ public class EconomyTests
     }
 
     /// <summary>The popup controller of a menu scene holding a message box.</summary>
-    private static MessageBox Popups()
+    internal static MessageBox Popups()
     {
         new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
         var controller = Scene<SplashController>();
@@ -126,12 +126,12 @@ public class EconomyTests
         return box;
     }
 
-    private static string Text(Component owner, string field)
+    internal static string Text(Component owner, string field)
     {
         return ((tk2dTextMesh)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).text;
     }
 
-    private static void Click(Component owner, string field)
+    internal static void Click(Component owner, string field)
     {
         var btn = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         btn.GetComponent<tk2dUIItem>().SimulateClick();

@@ -14,14 +14,14 @@ public class FormatTests
         Assert.Equal("FF8000FF", TextFormatter.FormatColorToHex(new Color32(255, 128, 0, 255)));
         Assert.Equal(2.5f, TextFormatter.ConvertStringToFloat("2,5"));
 
-        // The time formats are built when the text table hooks the language.
+        // The time formats are built from the units of the English table when the text table hooks the language.
         TextPresets.Get(TextPresets.COMPLETED);
-        Assert.Equal("01TEXT_FORMATTER_D 05TEXT_FORMATTER_H", TextFormatter.FormatTimeHhmmss(new TimeSpan(1, 5, 3, 0)));
-        Assert.Equal("02TEXT_FORMATTER_H 07TEXT_FORMATTER_M", TextFormatter.FormatTimeHhmmss(new TimeSpan(2, 7, 9)));
-        Assert.Equal("03TEXT_FORMATTER_M 09TEXT_FORMATTER_S", TextFormatter.FormatTimeHhmmss(189f));
-        Assert.Equal("09TEXT_FORMATTER_S", TextFormatter.FormatTimeHhmmss(9f));
-        Assert.Equal("04.4TEXT_FORMATTER_S", 4.45.FormatTimeForStopwatcher());
-        Assert.Equal("01TEXT_FORMATTER_M 05.2TEXT_FORMATTER_S", 65.2.FormatTimeForStopwatcher());
+        Assert.Equal("01d 05h", TextFormatter.FormatTimeHhmmss(new TimeSpan(1, 5, 3, 0)));
+        Assert.Equal("02h 07m", TextFormatter.FormatTimeHhmmss(new TimeSpan(2, 7, 9)));
+        Assert.Equal("03m 09s", TextFormatter.FormatTimeHhmmss(189f));
+        Assert.Equal("09s", TextFormatter.FormatTimeHhmmss(9f));
+        Assert.Equal("04.4s", 4.45.FormatTimeForStopwatcher());
+        Assert.Equal("01m 05.2s", 65.2.FormatTimeForStopwatcher());
 
         try
         {
@@ -51,5 +51,21 @@ public class FormatTests
             TimerPresets.SpinsTimes.Clear();
             TimerPresets.SpinsTimes.AddRange(spinsTimes);
         }
+    }
+
+    [Fact]
+    public void ShortfallDialogAndCoinShopShowTheMissingAmount()
+    {
+        EconomyTests.Profile(coins: 300, crystals: 50);
+        RC.UI.MessageBox box = EconomyTests.Popups();
+
+        CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => { });
+        Assert.StartsWith("You need 200" + TextPresets.COINS + " more to purchase this", EconomyTests.Text(box, "messageText"));
+        box.CloseSplash();
+
+        CurrencyManager.TryBuy(new CurrencyItem(80, CurrencyType.CRYSTALS), CurrencyManager.REASON_OF_CHANGE.buy_ticket, "ticket", s => { });
+        Assert.Equal("You need 30" + TextPresets.CRYSTALS + " more to purchase this", EconomyTests.Text(box, "messageText"));
+        EconomyTests.Click(box, "btnGetCoins");
+        Assert.Equal("You need 30 more crystals", EconomyTests.Text(SplashController.Instance.splashCoinsShop, "messageText"));
     }
 }
