@@ -408,4 +408,95 @@ public class UiTests
         Assert.True(EngineHost.RunUntil(() => !manager.IsPlaying, 30));
         Assert.All(particles, p => Assert.Equal(new Vector3(3f, 3f, 3f), p.transform.localScale));
     }
+
+    // ---------------------------------------------------------------- settings pop-ups: language and statistics
+
+    /// <summary>The settings page of the menu scene with the pop-ups it opens (hidden until opened) and a translated label.</summary>
+    private static Settings SettingsPage()
+    {
+        var root = new GameObject("Menu");
+        root.SetActive(false);
+        Add<Camera>(root, "MainMenuCamera").gameObject.AddComponent<tk2dCamera>();
+        var splashes = Add<SplashController>(root, "SplashController");
+        splashes.splashSwitchLanguage = SceneObjects.Make<SplashSwitchLanguage>(splashes.gameObject, "SplashSwitchLanguage");
+        splashes.splashStatistics = SceneObjects.Make<SplashStatistics>(splashes.gameObject, "SplashStatistics");
+        splashes.splashSwitchLanguage.gameObject.SetActive(false);
+        splashes.splashStatistics.gameObject.SetActive(false);
+
+        var settings = SceneObjects.Make<Settings>(root, "Settings");
+        FirstScene.Set(settings, "page", Add<Page>(root, "SettingsPage"));
+        FirstScene.Set(settings, "soundMusicButton", SceneObjects.Make<BtnOnOff>(settings.gameObject, "soundMusicButton"));
+        FirstScene.Set(settings, "soundEffectButton", SceneObjects.Make<BtnOnOff>(settings.gameObject, "soundEffectButton"));
+        ShadowTextMesh label = SceneObjects.Make<ShadowTextMesh>(settings.gameObject, "label");
+        label.needToTranslate = true;
+        label.keyValue = TextPresets.Statistics_Races_started;
+        root.SetActive(true);
+        settings.gameObject.SetActive(true);    // the page system shows the page its Awake hid
+        return settings;
+    }
+
+    [Fact]
+    public void LanguageButtonListsTheLanguagesAndATapSwitchesThemAndIsKeptAtTheNextStart()
+    {
+        Host.Fresh();
+        string data = EngineHost.DataPath;
+        Settings settings = SettingsPage();
+        ShadowTextMesh label = settings.transform.Find("label").GetComponent<ShadowTextMesh>();
+        Assert.Equal("Races started", label.text);
+
+        Click(SceneObjects.Field<SimpleBtn>(settings, "languageButton"));
+        SplashSwitchLanguage popup = SplashController.Instance.splashSwitchLanguage;
+        Assert.True(popup.gameObject.activeSelf);
+        SimpleBtn[] languages = popup.GetComponentsInChildren<SimpleBtn>();
+        Assert.Equal(new[] { "English", "\u2460简体中文", "\u2460한국어", "\u2460日本語" },
+            languages.Select(b => SceneObjects.Field<ShadowTextMesh>(b, "btnText").text));
+        try
+        {
+            Click(languages[2]);
+            Assert.Equal(LanguageCode.KO, Language.CurrentLanguage());
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Equal("\u2460" + TextPresets.Statistics_Races_started, label.text);
+
+            Host.Fresh();
+            Assert.Equal(LanguageCode.EN, Language.CurrentLanguage());
+            Host.Fresh(data);
+            Assert.Equal(LanguageCode.KO, Language.CurrentLanguage());
+        }
+        finally
+        {
+            Language.SwitchLanguage(LanguageCode.EN);
+        }
+    }
+
+    [Fact]
+    public void StatsButtonShowsTheCountersAfterTwoRaces()
+    {
+        // The game scene of a player past the tutorial (two races already counted).
+        GarageTests.Garage garage = GarageTests.Build();
+        LoadGameData();
+        for (int race = 0; race < 2; race++)
+        {
+            Click(SceneObjects.Field<SimpleBtn>(garage.Controller, "BtnPlay"));
+            EngineHost.RunFrames(3);
+            Assert.Equal(CoreData.GameState.gameRuning, CoreData.gameState);
+            CoreData.gameState = CoreData.GameState.finish;
+            EngineHost.RunFrames(2);
+            CoreData.gameState = CoreData.GameState.carBuild;
+            EngineHost.RunFrames(2);
+        }
+        // Back in the menu scene, which replaces the game scene.
+        UnityEngine.Object.Destroy(garage.Root);
+        EngineHost.Step();
+        Settings settings = SettingsPage();
+        Click(SceneObjects.Field<SimpleBtn>(settings, "statsButton"));
+
+        SplashStatistics popup = SplashController.Instance.splashStatistics;
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal("Races started: 4", SceneObjects.Field<ShadowTextMesh>(popup, "racesStartedText").text);
+        // The level record keeps the first finish (saved when the next race starts); the level-end screen,
+        // which saves the last one, is not in this scene.
+        Assert.Equal("Races completed: 1", SceneObjects.Field<ShadowTextMesh>(popup, "racesCompletedText").text);
+        Assert.Equal("Different rovers built: 1", SceneObjects.Field<ShadowTextMesh>(popup, "differentRoversBuiltText").text);
+        Assert.Equal("Total air time: 00s", SceneObjects.Field<ShadowTextMesh>(popup, "totalAirtimeText").text);
+    }
 }

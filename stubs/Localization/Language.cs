@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The language codes the game compares against, plus the default.</summary>
+/// <summary>The languages the localisation offers; the game compares against the last three.</summary>
 public enum LanguageCode
 {
     EN,
@@ -15,18 +15,20 @@ public enum LanguageCode
 /// <summary>
 /// Looks keys up in the table of the current language: the text asset "Languages/&lt;code&gt;" from Resources, one
 /// "KEY=text" entry a line ("\n" in the text stands for a line break). A key that is not in the table, or a
-/// language without a table, reads as the key itself. Loaded lazily, so it is safe to call from static
-/// initialisers.
+/// language without a table, reads as the key itself. The chosen language is kept in PlayerPrefs (English until
+/// one is chosen), so it holds at the next start. Loaded lazily, so it is safe to call from static initialisers.
 /// </summary>
 public static class Language
 {
-    private static LanguageCode currentLanguage = LanguageCode.EN;
+    private const string ChosenLanguageKey = "Language";
+    private static LanguageCode tableLanguage;
     private static Dictionary<string, string> table;
     private static readonly List<Action> switchHandlers = new List<Action>();
 
     public static LanguageCode CurrentLanguage()
     {
-        return currentLanguage;
+        string chosen = PlayerPrefs.GetString(ChosenLanguageKey, LanguageCode.EN.ToString());
+        return Enum.IsDefined(typeof(LanguageCode), chosen) ? (LanguageCode)Enum.Parse(typeof(LanguageCode), chosen) : LanguageCode.EN;
     }
 
     public static string Get(string key)
@@ -35,9 +37,11 @@ public static class Language
         {
             return null;
         }
-        if (table == null)
+        LanguageCode code = CurrentLanguage();
+        if (table == null || tableLanguage != code)
         {
-            table = LoadTable(currentLanguage);
+            table = LoadTable(code);
+            tableLanguage = code;
         }
         string text;
         return table.TryGetValue(key, out text) ? text : key;
@@ -57,14 +61,20 @@ public static class Language
         handler();
     }
 
-    /// <summary>Makes another language current, reloads its table and tells every registered handler.</summary>
+    /// <summary>
+    /// Makes another language current and keeps the choice, tells every registered handler, then sends
+    /// ChangedLanguage(code) to every active object so the texts on screen follow.
+    /// </summary>
     public static void SwitchLanguage(LanguageCode code)
     {
-        currentLanguage = code;
-        table = LoadTable(code);
+        PlayerPrefs.SetString(ChosenLanguageKey, code.ToString());
         foreach (Action handler in switchHandlers.ToArray())
         {
             handler();
+        }
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+        {
+            go.SendMessage("ChangedLanguage", code, SendMessageOptions.DontRequireReceiver);
         }
     }
 
