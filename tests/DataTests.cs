@@ -294,9 +294,10 @@ public class DataTests
     }
 
     /// <summary>The settings page as the menu scene holds it, opened by the page system.</summary>
-    private sealed class SettingsPage
+    internal sealed class SettingsPage
     {
         public RC2.Settings Settings;
+        public RC.UI.SimpleBtn Synchronize;
         public RC.UI.BtnOnOff Effects;
         public RC.UI.BtnOnOff Music;
         public RC.UI.SimpleBtn StopAds;
@@ -311,6 +312,7 @@ public class DataTests
             FirstScene.Set(page.Settings, "page", EngineHost.NewPrefab("Page").AddComponent<RC2.Page>());
             FirstScene.Set(page.Settings, "languageButton", Button<RC.UI.SimpleBtn>(go, "Language"));
             FirstScene.Set(page.Settings, "statsButton", Button<RC.UI.SimpleBtn>(go, "Stats"));
+            FirstScene.Set(page.Settings, "synchronizeButton", page.Synchronize = Button<RC.UI.SimpleBtn>(go, "Synchronize"));
             FirstScene.Set(page.Settings, "stopAdsButton", page.StopAds = Button<RC.UI.SimpleBtn>(go, "StopAds"));
             FirstScene.Set(page.Settings, "soundEffectButton", page.Effects = Button<RC.UI.BtnOnOff>(go, "SoundEffect"));
             FirstScene.Set(page.Settings, "soundMusicButton", page.Music = Button<RC.UI.BtnOnOff>(go, "SoundMusic"));

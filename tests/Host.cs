@@ -25,6 +25,7 @@ public static class Host
         }
         EngineHost.DataPath = dataPath ?? NewDataFolder();
         EngineHost.ServerAddress = "http://127.0.0.1:" + HttpPort;
+        EngineHost.LocalPlayer = null;
         EngineHost.RealTime = false;
         EngineHost.Reset();
     }

@@ -160,6 +160,25 @@ public class ModeTests
         Assert.Equal(seed, LevelConstructor.seed);
     }
 
+    [Fact]
+    public void SignedInPlayerStartsTheTournamentRunFromItsMenu()
+    {
+        SyncTests.StartGame("G:1002,Tour Pilot");
+        RC2.TournamentsLauncherMenu menu = build<RC2.TournamentsLauncherMenu>();
+        menu.gameObject.SetActive(true);    // Awake hides the page and queues its start-up
+        build<RC2.SequenceInitializer>().gameObject.SetActive(true);
+        EngineHost.RunFrames(1);
+        menu.gameObject.SetActive(true);    // the page system shows it
+        Assert.True(Host.RunUntil(() => menu.Status == RC2.TournamentsLauncherMenu.TournamentsStatus.Available, 500));
+
+        var play = (RC.UI.SimpleBtn)typeof(RC2.TournamentsLauncherMenu).GetField("playButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+        play.GetComponent<tk2dUIItem>().SimulateClick();
+
+        Assert.True(Host.RunUntil(() => menu.Status == RC2.TournamentsLauncherMenu.TournamentsStatus.Play, 500));
+        Assert.Same(CoreData.GameModes.Tournament, CoreData.gameMode);
+        Assert.Equal(8000, CoreData.CurrentLevel.levelID);
+    }
+
     /// <summary>Part ids the player can still get, for gift slots.</summary>
     private static int[] missingParts(int count)
     {

@@ -1,10 +1,11 @@
-// Tests of the profile sync against the server stand-in, and of the Game Center account switch.
+// Tests of the profile sync against the server stand-in, of the Game Center account switch, and of what a signed-in player sends.
 using System.IO;
 using RC;
 using RC.Currency;
 using RC.DataItem;
 using RC.SDK;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SyncTests
@@ -14,6 +15,56 @@ public class SyncTests
     {
         SyncManager.Init(EngineHost.NewPrefab("SyncManager").AddComponent<SyncManager>());
         return SyncManager.Instance;
+    }
+
+    /// <summary>
+    /// The player's start on a data folder past the first race's tutorial, signed in to Game Center as the given
+    /// player ("id,name"; null: no sign-in setting); runs until the game leaves the first scene.
+    /// </summary>
+    internal static void StartGame(string player)
+    {
+        Host.Fresh();
+        EngineHost.LocalPlayer = player;
+        PlayerPrefs.SetInt("splashTutorial_2", 1);
+        FirstScene.Build("127.0.0.1", Host.NtpPort);
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name != "MainLoader", 1000));
+    }
+
+    [Theory]
+    [InlineData("G:1001,Ann Pilot", "G:1001")]
+    [InlineData(null, "")]
+    public void SignedInPlayerSyncsAtTheStartAndAgainFromTheSynchronizeButton(string player, string syncedUser)
+    {
+        bool signedIn = player != null;
+        StartGame(player);
+        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > 0, 100));
+        ulong first = CoreDataSync.service_lastSyncID;
+
+        DataTests.SettingsPage.Open().Synchronize.GetComponent<tk2dUIItem>().SimulateClick();
+
+        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > first, 100));
+        Assert.Equal(syncedUser, CoreDataSync.service_OldGCUserID);
+    }
+
+    [Fact]
+    public void BigfootTrophyOfASignedInPlayerComesBackInTheTickerBar()
+    {
+        StartGame("G:1003,Bigfoot Hunter");
+        // A run on Enceladus reaches 600 m, the task of the Bigfoot trophy.
+        RC2.RC2Utill.SetCurrentLevelByMissionId((int)RC.Level.Level.LevelName.Enceladus);
+        CoreData.gameState = CoreData.GameState.gameRuning;
+        CarBlackBox.MileageChangeAction(600f);
+        CoreData.gameState = CoreData.GameState.mainMenu;
+        Assert.Equal(TrophyData.TrophyState.COMPLETE, CoreDataShop.AllTrophies[(int)CoreDataShop.TrophyIDs.Bigfoot].State);
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WWWPost>() == null, 500));
+
+        var bar = new GameObject("TickerBar");
+        bar.SetActive(false);
+        var text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+        FirstScene.Set(bar.AddComponent<TickerBar>(), "textMesh", text);
+        bar.SetActive(true);
+
+        Assert.True(Host.RunUntil(() => text.text.Contains("Bigfoot Hunter found Bigfoot"), 500));
     }
 
     [Fact]

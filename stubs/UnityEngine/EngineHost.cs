@@ -25,6 +25,8 @@ namespace UnityEngine
         private static string sceneListPath;
         private static string serverAddress;
         private static bool serverAddressSet;
+        private static string localPlayer;
+        private static bool localPlayerSet;
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -59,21 +61,35 @@ namespace UnityEngine
         /// <summary>When set (e.g. "http://127.0.0.1:8787"), web requests go to the same path and query on this address. Default: $GAME_SERVER.</summary>
         public static string ServerAddress
         {
-            get
-            {
-                if (!serverAddressSet)
-                {
-                    string env = Environment.GetEnvironmentVariable("GAME_SERVER");
-                    serverAddress = string.IsNullOrEmpty(env) ? null : env;
-                    serverAddressSet = true;
-                }
-                return serverAddress;
-            }
+            get { return setting("GAME_SERVER", ref serverAddress, ref serverAddressSet); }
             set
             {
                 serverAddress = value;
                 serverAddressSet = true;
             }
+        }
+
+        /// <summary>The player that Game Center sign-in (Social.localUser) signs in, as "id" or "id,name"; when null, sign-in fails. Default: $GAME_PLAYER.</summary>
+        public static string LocalPlayer
+        {
+            get { return setting("GAME_PLAYER", ref localPlayer, ref localPlayerSet); }
+            set
+            {
+                localPlayer = value;
+                localPlayerSet = true;
+            }
+        }
+
+        /// <summary>A setting's value: the one set, else the environment variable's (null when empty or missing).</summary>
+        private static string setting(string variable, ref string value, ref bool set)
+        {
+            if (!set)
+            {
+                string env = Environment.GetEnvironmentVariable(variable);
+                value = string.IsNullOrEmpty(env) ? null : env;
+                set = true;
+            }
+            return value;
         }
 
         /// <summary>Folder of the shipped assets (001_RC/Resources), found by walking up from the current directory or the application base.</summary>

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine's Social API and Game Center platform (UnityEngine.SocialPlatforms): always signed out, every request answers false, written for this project's build.
+// Stand-in for the Unity engine's Social API and Game Center platform (UnityEngine.SocialPlatforms): sign-in signs in the
+// player that EngineHost.LocalPlayer names and fails without one; reports and the Game Center screens are not there
+// (every report answers false), written for this project's build.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -17,19 +19,27 @@ namespace UnityEngine.SocialPlatforms
 
     public class LocalUser : ILocalUser
     {
+        private string signedInId = "";
+        private string signedInName = "";
+
         internal LocalUser()
         {
         }
 
-        public string userName { get { return ""; } }
-        public string id { get { return ""; } }
-        public bool authenticated { get { return false; } }
+        public string userName { get { return signedInName; } }
+        public string id { get { return signedInId; } }
+        public bool authenticated { get { return signedInId.Length > 0; } }
 
-        // There is no Game Center here: sign-in never succeeds.
+        // Signs in the player of the setting ("id" or "id,name"; the name is the id when none is given); without
+        // the setting, sign-in fails and nobody is signed in.
         public void Authenticate(Action<bool> callback)
         {
+            string player = EngineHost.LocalPlayer ?? "";
+            int comma = player.IndexOf(',');
+            signedInId = comma < 0 ? player : player.Substring(0, comma);
+            signedInName = comma < 0 ? player : player.Substring(comma + 1);
             if (callback != null)
-                callback(false);
+                callback(authenticated);
         }
     }
 }

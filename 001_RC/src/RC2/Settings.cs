@@ -7,7 +7,7 @@ using UnityEngine;
 namespace RC2
 {
 	/// <summary>
-	/// Settings page: sound toggles, language, stats and a stop-ads button shown only when an
+	/// Settings page: sound toggles, language, stats, synchronize and a stop-ads button shown only when an
 	/// ad-removal video applies.
 	/// </summary>
 	public class Settings : MonoBehaviour
@@ -26,6 +26,9 @@ namespace RC2
 
 		[SerializeField]
 		private SimpleBtn statsButton;
+
+		[SerializeField]
+		private SimpleBtn synchronizeButton;
 
 		[SerializeField]
 		private BtnOnOff soundMusicButton;
@@ -63,6 +66,7 @@ namespace RC2
 			languageButton.OnButtonClick += languageButtonClick;
 			stopAdsButton.OnButtonClick += stopAdsButtonClick;
 			statsButton.OnButtonClick += statsButtonClick;
+			synchronizeButton.OnButtonClick += btnSynchronizeClick;
 			soundMusicButton.OnStateChanged += soundMusicButtonClick;
 			soundEffectButton.OnStateChanged += soundEffectButtonClick;
 			// Subscribes this instance; OnDisable removes the same method, so reopening does not
@@ -83,6 +87,7 @@ namespace RC2
 			languageButton.OnButtonClick -= languageButtonClick;
 			stopAdsButton.OnButtonClick -= stopAdsButtonClick;
 			statsButton.OnButtonClick -= statsButtonClick;
+			synchronizeButton.OnButtonClick -= btnSynchronizeClick;
 			soundMusicButton.OnStateChanged -= soundMusicButtonClick;
 			soundEffectButton.OnStateChanged -= soundEffectButtonClick;
 			Settings.UpdateSettingMenu = (Action)Delegate.Remove(Settings.UpdateSettingMenu, new Action(updateMenuAction));
