@@ -134,6 +134,9 @@ namespace UnityEngine
             m_Direction = direction.normalized;
         }
 
+        public Vector3 origin { get { return m_Origin; } }
+        public Vector3 direction { get { return m_Direction; } }
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);

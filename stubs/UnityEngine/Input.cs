@@ -21,9 +21,11 @@ namespace UnityEngine
     {
     }
 
-    // There is no device here: keys, buttons, the pointer and touches are whatever a test sets.
+    // There is no device here: keys, buttons and the pointer are whatever a test sets.
     // A press or release set by a test shows in GetKeyDown/GetKeyUp (GetMouseButtonDown/Up) during
     // the first frame (Time.frameCount) that asks about it, and not after that frame.
+    // The pointer is one finger on a touch screen: it counts as a touch while button 0 is held
+    // and in the frame it is released, as the touch that ends is still counted in that frame.
     public static class Input
     {
         private class ButtonState
@@ -37,14 +39,20 @@ namespace UnityEngine
 
         private static readonly Dictionary<KeyCode, ButtonState> keys = new Dictionary<KeyCode, ButtonState>();
         private static readonly Dictionary<int, ButtonState> mouseButtons = new Dictionary<int, ButtonState>();
-        private static readonly List<Touch> touches = new List<Touch>();
         private static Vector3 s_MousePosition;
         private static Vector3 s_Acceleration;
 
         public static bool multiTouchEnabled { get; set; }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static int touchCount { get { return touches.Count; } }
+        public static int touchCount
+        {
+            get
+            {
+                ButtonState pointer = Get(mouseButtons, 0);
+                return Up(pointer) || pointer.held ? 1 : 0;
+            }
+        }
 
         public static bool GetKeyDown(KeyCode key) { return Down(Get(keys, key)); }
 
@@ -54,11 +62,14 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool pressed) { Set(Get(keys, key), pressed); }
 
+        public static void SetMouseButton(int button, bool pressed) { Set(Get(mouseButtons, button), pressed); }
+
+        public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
+
         public static void ResetState()
         {
             keys.Clear();
             mouseButtons.Clear();
-            touches.Clear();
             s_MousePosition = Vector3.zero;
             s_Acceleration = Vector3.zero;
             multiTouchEnabled = false;
