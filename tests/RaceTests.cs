@@ -352,6 +352,67 @@ public class RaceTests
         }
     }
 
+    [Fact]
+    public void TheCameraFollowsTheRoversHead()
+    {
+        Run();
+        var camera = new GameObject("Camera").AddComponent<Camera>();
+        camera.gameObject.tag = "MainCamera";
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        Head head = Make<Head>("Head");
+
+        foreach (float x in new[] { 100f, 130f })
+        {
+            head.transform.position = new Vector3(x, 6f, 0f);
+            EngineHost.RunFrames(1);
+            Assert.Equal(new Vector3(x + 5f, 6f, -10f), camera.transform.position);
+        }
+    }
+
+    [Fact]
+    public void RunningDryAfterACheckpointOffersToContinueFromIt()
+    {
+        using GarageTests.Garage game = GarageTests.Build();
+        CoreData.gameState = CoreData.GameState.startGame;
+        EngineHost.RunFrames(2);
+        LevelParam level = CoreData.CurrentLevel;
+        Vector2 cabin = game.Model.GetCabinPosition();
+        Vector3 start = game.Impact.GetRoverPart((int)cabin.x, (int)cabin.y).transform.position;
+        var point = Make<CheckPoint>("CheckPoint");
+        point.checkpointSettings = new CheckpointSettings { gizmoCenter = new GameObject("Gizmo").transform };
+        point.checkpointSettings.gizmoCenter.position = new Vector3(300f, 5f, 0f);
+        EngineHost.RunFrames(1);
+        level.energyLimit = level.energyRealLimit = 50f;
+        level.energy = 30f;
+        level.mileage = 150f;
+
+        point.SendMessage("OnTriggerEnter2D", (Collider2D)null);
+        level.energy = 0f;
+        CoreData.gameState = CoreData.GameState.fuelEmpty;
+        EngineHost.RunFrames(2);
+        SplashLevelEnded splash = Make<SplashLevelEnded>("SplashLevelEnded");
+        splash.OpenSplash();
+        var offer = Field<CheckpointLevelEnd>(splash, "checkpointLevelEnd");
+        FirstScene.Set(offer, "adButtonTextIcon", new GameObject("Icon").AddComponent<tk2dSprite>());
+        Assert.True(EngineHost.RunUntil(() => offer.gameObject.activeSelf, 100));
+
+        int price = point.PriceInCrystalsOfCheckpoint();
+        var crystals = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS);
+        RC.Currency.CurrencyManager.AddMoney(price, RC.Currency.CurrencyType.CRYSTALS, RC.Currency.CurrencyManager.REASON_OF_CHANGE.none);
+        double wallet = crystals.GetBalance();
+        Field<SimpleBtn>(offer, "crystalsButton").GetComponent<tk2dUIItem>().SimulateClick();
+        EngineHost.RunFrames(2);
+
+        Assert.Equal(wallet - price, crystals.GetBalance());
+        Assert.Equal(2, point.countOfTry);
+        Vector3 rebuilt = game.Impact.GetRoverPart((int)cabin.x, (int)cabin.y).transform.position;
+        Assert.True((start + point.RoverStartPosition() - rebuilt).magnitude < 1e-3f);
+        Assert.Equal(30f, level.energy);
+        Assert.Equal(150f, level.mileage);
+        Assert.Equal(CoreData.GameState.gameRuning, CoreData.gameState);
+        splash.gameObject.SetActive(false);
+    }
+
     private static PartOfLevel[] Regions(PartOfLevel.LevelDifficult difficulty, int count)
     {
         var regions = new PartOfLevel[count];

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Position the game camera follows; setting it tells every listener.
+/// Position of the game camera; setting it moves that camera there (its depth kept) and tells
+/// every listener.
 /// </summary>
 public static class GlobalCam
 {
@@ -12,6 +13,8 @@ public static class GlobalCam
     {
         set
         {
+            Transform camera = Camera.main.transform;
+            camera.position = new Vector3(value.x, value.y, camera.position.z);
             if (ChangeCameraPostion != null)
             {
                 ChangeCameraPostion(value);

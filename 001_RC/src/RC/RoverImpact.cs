@@ -120,8 +120,27 @@ namespace RC
             return carPartsArray[ i, j ];
         }
 
+        /// <summary>
+        /// The checkpoint reached becomes the last taken one and keeps the run as it is there:
+        /// what continuing from it (CheckpointLevelEnd.ResetAllParams) gives back to the level,
+        /// and the parts still working.
+        /// </summary>
         private void saveCheckPointState( CheckPoint checkPoint )
         {
+            CheckPoint.LastTakenCheckpoint = checkPoint;
+            Level.LevelParam level = CoreData.CurrentLevel;
+            CheckpointSettings settings = checkPoint.checkpointSettings;
+            settings.energy = level.energy;
+            settings.energyLimit = level.energyLimit;
+            settings.energyRealLimit = level.energyRealLimit;
+            settings.turboIsActivated = level.turboIsActivated;
+            settings.anyPartWasBroken = level.anyPartWasBroken;
+            settings.cabinRoofIsAlive = RoofJoint.EnableRoofJoint;
+            settings.mileage = level.mileage;
+            settings.progress = level.progress;
+            settings.totalDistanceTravelled = level.totalDistanceTravelled;
+            settings.lastTimePointIndex = level.RealTimePoint.Count;
+
             for ( int i = 0; i < ROWS; i++ )
             {
                 for ( int j = 0; j < COLUMNS; j++ )
