@@ -1,5 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
+using RC;
+using RC.Currency;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class BootTests
@@ -26,5 +32,25 @@ public class BootTests
         Assert.Contains("player: reached scene Game", second);
         Assert.DoesNotContain("[Exception]", second);
         Assert.Equal(2, prefInt(data, "countOfStartingGame"));
+    }
+
+    private static bool firstSceneLeft()
+    {
+        return SceneManager.GetActiveScene().name != "MainLoader";
+    }
+
+    [Fact]
+    public void OnlyWhatAskedToBeKeptOutlivesTheFirstSceneAndTheNextScenesPopUpsServeIt()
+    {
+        Host.Fresh();
+        List<GameObject> roots = FirstScene.Build("127.0.0.1", Host.NtpPort);
+        Assert.True(Host.RunUntil(firstSceneLeft, 1000));
+
+        Assert.Equal(new[] { "GameLoaderController" }, roots.Where(root => root).Select(root => root.name));
+        SplashController splashes = MetaScene.Splashes("splashMessageBox");
+        Assert.Same(splashes, SplashController.Instance);
+        CurrencyManager.SetMoney(0, CurrencyType.COINS);
+        CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => { });
+        Assert.Same(splashes.splashMessageBox, splashes.GetTopSplash());
     }
 }

@@ -102,7 +102,12 @@ namespace UnityEngine
                 go = ((Component)target).gameObject;
             if (go == null)
                 return;
-            go.transform.root.gameObject.keptOnLoad = true;
+            if (go.transform.parent != null)
+            {
+                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+                return;
+            }
+            go.keptOnLoad = true;
         }
 
         // ---- Instantiate ----
