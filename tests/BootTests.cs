@@ -53,4 +53,40 @@ public class BootTests
         CurrencyManager.TryBuy(new CurrencyItem(500, CurrencyType.COINS), CurrencyManager.REASON_OF_CHANGE.buy_part, "part", s => { });
         Assert.Same(splashes.splashMessageBox, splashes.GetTopSplash());
     }
+
+    /// <summary>Syncs this device's profile, then checks it again as a device that never synced: the server holds a newer one, so the game merges.</summary>
+    private static void merge()
+    {
+        SyncManager.Instance.DevelopSyncForTesting();
+        Assert.True(Host.RunUntil(() => CoreDataSync.service_lastSyncID > 0, 200));
+        CoreDataSync.service_lastSyncID = 0;
+        SyncManager.Instance.DevelopSyncForTesting();
+    }
+
+    [Fact]
+    public void AMergeInTheFirstSceneShowsItsLockScreen()
+    {
+        Host.Fresh();
+        FirstScene.Build("127.0.0.1", Host.NtpPort);
+        RC.UI.SplashLockScreen lockScreen = SplashController.Instance.splashLockScreen;
+        var exceptions = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) =>
+        {
+            if (type == LogType.Exception)
+                exceptions.Add(text);
+        };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            merge();
+            Assert.True(Host.RunUntil(() => lockScreen && lockScreen.gameObject.activeSelf, 200));
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+
+        Assert.Same(lockScreen, SplashController.Instance.GetTopSplash());
+        Assert.Empty(exceptions);
+    }
 }
