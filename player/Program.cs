@@ -17,7 +17,7 @@ public static class Program
         Console.WriteLine("player: data folder " + EngineHost.DataPath + ", server " + EngineHost.ServerAddress);
 
         EngineHost.RealTime = true;
-        FirstScene.Build("127.0.0.1", ntpPort);
+        FirstScene.Open("127.0.0.1", ntpPort);
         EngineHost.SendApplicationFocus(true);
         if (frames > 0)
             EngineHost.RunFrames(frames);

@@ -89,4 +89,18 @@ public class BootTests
         Assert.Same(lockScreen, SplashController.Instance.GetTopSplash());
         Assert.Empty(exceptions);
     }
+
+    [Fact]
+    public void AfterAMergeTheFirstSceneIsBuiltAgainAndTheGameReachesItsNextScene()
+    {
+        Host.Fresh();
+        FirstScene.Open("127.0.0.1", Host.NtpPort);
+        Assert.True(Host.RunUntil(firstSceneLeft, 1000));
+
+        merge();
+
+        Assert.True(Host.RunUntil(() => !firstSceneLeft(), 500));
+        Assert.True(SplashController.Instance);
+        Assert.True(Host.RunUntil(firstSceneLeft, 1000));
+    }
 }

@@ -38,6 +38,10 @@ namespace UnityEngine
         /// <summary>Frame time step in seconds (unscaled); Time.deltaTime = FrameTime * Time.timeScale.</summary>
         public static float FrameTime { get; set; } = 0.02f;
 
+        /// <summary>Called with the build index of each scene the game loads, once the objects of the scene before are
+        /// unloaded: the host makes the scene's objects there, as Unity reads them from the scene file.</summary>
+        public static Action<int> SceneLoaded { get; set; }
+
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; set; }
 
@@ -194,7 +198,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object as closing the application does (OnDisable, OnDestroy), clears scene, time and
-        /// engine state, reloads PlayerPrefs from DataPath.</summary>
+        /// engine state and the SceneLoaded hook, reloads PlayerPrefs from DataPath.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -210,6 +214,7 @@ namespace UnityEngine
             Coroutines.running.Clear();
             fixedBudget = 0f;
             QuitRequested = false;
+            SceneLoaded = null;
             Time.ResetClock();
             Input.ResetState();
             Resources.ClearCache();

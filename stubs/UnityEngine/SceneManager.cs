@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's SceneManagement (scene list from a text file; scenes hold no content), written for this project's build.
+// Stand-in for the Unity engine's SceneManagement (scene list from a text file; the host makes a scene's objects), written for this project's build.
 using System.Collections.Generic;
 using System.IO;
 
@@ -137,6 +137,8 @@ namespace UnityEngine.SceneManagement
                     EngineHost.DestroySceneObjects();
                     activeScene = loaded;
                 }
+                if (EngineHost.SceneLoaded != null)
+                    EngineHost.SceneLoaded(p.index);
                 p.operation.done = true;
             }
         }
