@@ -164,6 +164,8 @@ public class ModeTests
     public void SignedInPlayerStartsTheTournamentRunFromItsMenu()
     {
         SyncTests.StartGame("G:1002,Tour Pilot");
+        // The menu scene's own camera: the first scene's is gone with it.
+        new GameObject("MainMenuCamera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
         RC2.TournamentsLauncherMenu menu = build<RC2.TournamentsLauncherMenu>();
         menu.gameObject.SetActive(true);    // Awake hides the page and queues its start-up
         build<RC2.SequenceInitializer>().gameObject.SetActive(true);
