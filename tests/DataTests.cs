@@ -390,16 +390,13 @@ public class DataTests
     {
         Host.Fresh();
         Boot();
-        JObject adsOn = ShippedConfig();
-        adsOn["hash"] = "ads on";
-        foreach (string key in new[] { "ad_applovin_enabled", "ad_applovin_interstitial_enabled", "ad_applovin_rewarded_enabled" })
-            adsOn["advertising"][key] = true;
-        Assert.True(CoreDataConfigLoader.StartParsingConfig(adsOn.ToString()));
+        JObject shipped = ShippedConfig();
+        shipped["hash"] = string.Empty;
+        Assert.True(CoreDataConfigLoader.StartParsingConfig(shipped.ToString()));
         GlobalTimeCounter.ClearAllAlarms();
         PlayerPrefs.SetString("InstallDataTime", System.DateTime.UtcNow.AddHours(-hoursAfterInstall).Ticks.ToString());
         RC.SDK.AdNetwork.MobMediationManager mediation = EngineHost.NewPrefab("MobMediationManager").AddComponent<RC.SDK.AdNetwork.MobMediationManager>();
-        FirstScene.Set(mediation, "applovinManager", EngineHost.NewPrefab("AppLovinManager").AddComponent<RC.SDK.AdNetwork.AppLovinManager>());
-        AppLovin.MakeRewardedReadyForTest();
+        FirstScene.Set(mediation, "unityADSManager", EngineHost.NewPrefab("UnityADSManager").AddComponent<RC.SDK.AdNetwork.UnityADSManager>());
         SettingsPage settings = null;
         try
         {
@@ -413,13 +410,9 @@ public class DataTests
         }
         finally
         {
-            // Leave no filled ad, open page or switched-on network to the next test.
+            // Leave no open page to the next test.
             if (settings != null)
                 settings.Close();
-            AppLovin.ShowRewardedInterstitial("cleanup");
-            JObject shipped = ShippedConfig();
-            shipped["hash"] = string.Empty;
-            CoreDataConfigLoader.StartParsingConfig(shipped.ToString(), true);
         }
     }
 }

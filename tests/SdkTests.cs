@@ -25,16 +25,18 @@ public class SdkTests : IDisposable
         IntegrationTest.ClearResult();
     }
 
-    /// <summary>Applies the shipped config with one ad network (all its ad types) turned on, as the config loader does.</summary>
-    private void applyAdConfig(string network, int warmup = 60)
+    /// <summary>Applies the shipped config as the config loader does; with a network named, that one alone (all its ad types) is on ("none": no network).</summary>
+    private void applyAdConfig(string network, int warmup = 0, int timer = 0)
     {
         var config = JObject.Parse(File.ReadAllText(StandInServer.FindConfigPath()));
         var advertising = (JObject)config["advertising"];
         if (network != null)
         {
-            foreach (string kind in new[] { "", "_interstitial", "_rewarded" })
-                advertising["ad_" + network + kind + "_enabled"] = true;
+            foreach (string name in new[] { "applovin", "unityads", "supersonic" })
+                foreach (string kind in new[] { "", "_interstitial", "_rewarded" })
+                    advertising["ad_" + name + kind + "_enabled"] = name == network;
             advertising["ad_warmup"] = warmup;
+            advertising["ad_timer"] = timer;
             adConfigChanged = true;
         }
         config["hash"] = Guid.NewGuid().ToString("N");
@@ -42,13 +44,13 @@ public class SdkTests : IDisposable
     }
 
     /// <summary>A fresh game with loaded data, the given ad network configured and the mediation started as ExtentionsInitializer does.</summary>
-    private void startMediation(string network, int warmup = 0)
+    private void startMediation(string network, int warmup = 0, int timer = 0)
     {
         Host.Fresh();
         GlobalTimeCounter.ClearAllAlarms();
         CoreDataLoader.LoadContentFromAsset();
         CoreDataLoader.LoadAllData();
-        applyAdConfig(network, warmup);
+        applyAdConfig(network, warmup, timer);
         GlobalTimeCounter.InitGlobalTimeCounter(EngineHost.NewPrefab("GlobalTimeCounter").AddComponent<GlobalTimeCounter>());
 
         var mediation = EngineHost.NewPrefab("MobMediationManager").AddComponent<MobMediationManager>();
@@ -70,10 +72,9 @@ public class SdkTests : IDisposable
     // ---- 9. Rewarded and interstitial ads ----
 
     [Theory]
-    [InlineData("unityads", false, 1)]
     [InlineData("applovin", true, 1)]
     [InlineData("applovin", false, 0)]
-    [InlineData(null, false, 0)]
+    [InlineData("none", false, 0)]
     public void ShopVideoPaysItsCrystalOnlyWhenTheNetworkHasAVideo(string network, bool appLovinFilled, int crystalsPaid)
     {
         if (appLovinFilled)
@@ -118,19 +119,40 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
-    public void LevelEndCrystalVideoPaysTheAmountOnItsButton()
+    public void ShippedConfigServesUnityAdsFromAFreshStart()
     {
-        startMediation("unityads");
+        Host.Fresh();
+        // A new process: no game state and no config loaded yet.
+        CoreData.gameState = CoreData.GameState.none;
+        CoreDataConfigLoader.SetConfigNotLoaded();
+        FirstScene.Build("127.0.0.1", Host.NtpPort);
+        Assert.True(Host.RunUntil(() => MobMediationManager.WasInit, 500));
+        Assert.Equal("UnityADS", MobMediationSDK.GetActiveNetworkName());
+
+        // The coin shop's video card shows, and its tap pays the card's amount.
+        PurchaseInfo card = CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL];
+        int before = balance(CurrencyType.CRYSTALS);
+        Assert.True(card.Available());
+        card.PurchaseAction();
+        EngineHost.RunFrames(5);
+        Assert.Equal(before + card.GameCurrency.Money, balance(CurrencyType.CRYSTALS));
+
+        // A level-end video button pays the amount on it.
         CoreData.CurrentLevel = new RC.Level.LevelParam();
         var configuration = new LevelEndedConfiguration();
         Assert.True(configuration.AdForCrystal(7, MobMediationManager.ADZones.winCrystals));
-        int before = balance(CurrencyType.CRYSTALS);
-
+        before = balance(CurrencyType.CRYSTALS);
         watchLevelEndVideo(configuration);
-
         Assert.Equal(before + 7, balance(CurrencyType.CRYSTALS));
         Assert.True(CoreData.CurrentLevel.alreadyActiveVideo);
-        Assert.True(GlobalTimeCounter.AlarmIsActive("AdTimer"));
+
+        // No interstitial at its trigger until the new install's first starts have passed.
+        Assert.Equal(1, CoreData.MainData.CountOfStartingGame);
+        Assert.Equal(0, showInterstitial());
+        CoreData.MainData.CountOfStartingGame = CoreDataSocial.AdBeforeStartsIteration;
+        Assert.Equal(0, showInterstitial());
+        CoreData.MainData.CountOfStartingGame++;
+        Assert.Equal(1, showInterstitial());
     }
 
     /// <summary>As SplashLevelEnded does: the reward goes to the configuration, the video shown is its zone's.</summary>
@@ -214,24 +236,23 @@ public class SdkTests : IDisposable
     }
 
     [Theory]
-    [InlineData("none", 1)]
     [InlineData("payer", 0)]
     [InlineData("receipt", 0)]
-    [InlineData("newInstall", 0)]
     [InlineData("fewStartsLongAgo", 1)]
     [InlineData("AdWarmup", 0)]
     [InlineData("AdTimer", 0)]
+    [InlineData("AdTimerAfterRewarded", 0)]
     public void InterstitialIsHeldBackByEachGate(string gate, int shown)
     {
-        startMediation("unityads", gate == "AdWarmup" ? 60 : 0);
+        startMediation("unityads", gate == "AdWarmup" ? 60 : 0, gate.StartsWith("AdTimer") ? 60 : 0);
         oldFreePlayer();
         switch (gate)
         {
             case "payer": CoreData.MainData.SeqiAP = 1; break;
             case "receipt": PlayerPrefs.SetInt("TransactionReceiptIndex", 1); break;
-            case "newInstall": CoreData.MainData.CountOfStartingGame = 2; PlayerPrefs.SetString("InstallDataTime", DateTime.UtcNow.Ticks.ToString()); break;
             case "fewStartsLongAgo": CoreData.MainData.CountOfStartingGame = 2; break;
             case "AdTimer": Assert.Equal(1, showInterstitial()); break;
+            case "AdTimerAfterRewarded": CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL].PurchaseAction(); EngineHost.RunFrames(3); break;
         }
         Assert.Equal(shown, showInterstitial());
     }
@@ -244,14 +265,15 @@ public class SdkTests : IDisposable
         CoreData.MainData.SeqiAP = 0;
     }
 
-    /// <summary>Asks for an interstitial; returns how many started.</summary>
+    /// <summary>Asks for an interstitial as its trigger (the build area's start) does; returns how many started.</summary>
     private static int showInterstitial()
     {
         interstitialsShown = 0;
         MobMediationSDK.OnAdVideoStarted += countInterstitial;
         try
         {
-            MobMediationSDK.ShowInterstitial(MobMediationManager.ADZones.applicationActive, "test");
+            if (MobMediationSDK.IsInterstitialAvalible(MobMediationManager.ADZones.video))
+                MobMediationSDK.ShowInterstitial(MobMediationManager.ADZones.video, "InBuildArea", false);
             EngineHost.RunFrames(3);
         }
         finally
