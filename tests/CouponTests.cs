@@ -12,9 +12,11 @@ public class CouponTests
         return MetaScene.Splashes("splashMessageBox", "splashCouponReward");
     }
 
-    private static void link(string url)
+    /// <summary>A deep link the device hands to the game: the game's own scheme, then the path.</summary>
+    private static void link(string path)
     {
-        new GameObject("DeepLinkingHandler").AddComponent<DeepLinkingHandler>().DidGotUrl(url);
+        string scheme = (string)typeof(DeepLinkingHandler).GetField("protocol", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        new GameObject("DeepLinkingHandler").AddComponent<DeepLinkingHandler>().DidGotUrl(scheme + path);
     }
 
     [Fact]
@@ -23,14 +25,14 @@ public class CouponTests
         SplashController splashes = start();
         int coins = MetaScene.Coins;
 
-        link("rovercraft://coupon/COINS2000?from=mail");
+        link("coupon/COINS2000?from=mail");
         Assert.True(Host.RunUntil(() => splashes.splashCouponReward.gameObject.activeSelf, 500));
         Assert.Equal(coins + 2000, MetaScene.Coins);
         Assert.True(((GameObject)MetaScene.Get(splashes.splashCouponReward, "coinsContainer")).activeSelf);
         Assert.Contains("COINS2000", PlayerPrefsX.GetStringArray("AllCoupons"));
         splashes.splashCouponReward.CloseSplash();
 
-        link("rovercraft://coupon/COINS2000");
+        link("coupon/COINS2000");
         Assert.True(Host.RunUntil(() => splashes.splashMessageBox.gameObject.activeSelf, 500));
         Assert.Contains(TextPresets.Get(TextPresets.Already_used_this_coupon), MetaScene.Texts(splashes.splashMessageBox));
         Assert.Equal(coins + 2000, MetaScene.Coins);

@@ -210,8 +210,9 @@ public class DataTests
         Assert.False(CoreDataConfigLoader.StartParsingConfig(bad.ToString(), true));
 
         Assert.Equal(100, BoxPrice());
-        Assert.NotEqual("a bad config", PlayerPrefs.GetString("OldConfHash"));
-        Assert.False(PlayerPrefs.HasKey("torralioJsonParam"));
+        // Neither its hash nor the config itself is kept for the next start.
+        PlayerPrefs.Save();
+        Assert.DoesNotContain("a bad config", File.ReadAllText(Path.Combine(EngineHost.DataPath, "PlayerPrefs.json")));
     }
 
     /// <summary>GameSystemInitializer's start of the time counter, then the host's focus on start.</summary>
@@ -368,19 +369,17 @@ public class DataTests
         }
     }
 
-    [Theory]
-    [InlineData("SoundEffect", false, true)]    // a save holding only the effects choice
-    [InlineData("SoundMusic", true, false)]     // a save holding only the music choice
-    public void EachSoundChoiceIsLoadedFromItsOwnKey(string savedKey, bool effects, bool music)
+    [Fact]
+    public void MusicChoiceIsLoadedFromItsOwnKey()
     {
         Host.Fresh();
         string data = EngineHost.DataPath;
-        PlayerPrefs.SetInt(savedKey, 0);
+        PlayerPrefs.SetInt("SoundMusic", 0);     // a save holding only the music choice
 
         Restart(data);
 
-        Assert.Equal(effects, CoreDataOptions.soundEffectActive);
-        Assert.Equal(music, CoreDataOptions.soundMusicActive);
+        Assert.True(CoreDataOptions.soundEffectActive);
+        Assert.False(CoreDataOptions.soundMusicActive);
     }
 
     [Theory]

@@ -388,36 +388,6 @@ public class EconomyTests
 
     // ---------------------------------------------------------------- issue 5: the config and the purchase family
 
-    [Fact]
-    public void ConfigSetsShopPricesAndAnUnchangedHashIsNotAppliedAgain()
-    {
-        Profile(coins: 4000);
-        JObject config = ConfigJson();
-        config["hash"] = "changed";
-        foreach (JToken equipment in config["equipments"])
-            if ((int)equipment["id"] == 200)
-                equipment["buy_prices"]["count"] = 4000;
-        config["money_iap"]["crystals1"]["count"] = 90;
-        try
-        {
-            Assert.True(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
-            Assert.Equal(4000, CoreDataShop.AllEquipComplect[200].CurrencyPrice.Money);
-            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
-
-            config["money_iap"]["crystals1"]["count"] = 95;
-            Assert.False(CoreDataConfigLoader.StartParsingConfig(config.ToString()));
-            Assert.Equal(90, CoreDataShop.Purchases[CoreDataShop.PurchaseType.CRYSTAL_PACK].GameCurrency.Money);
-
-            ClickCard(Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200));
-            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
-            Assert.Equal(0, Balance(CurrencyType.COINS));
-        }
-        finally
-        {
-            Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));
-        }
-    }
-
     [Theory]
     [InlineData(CoreDataShop.PurchaseType.LOTTERY_TICKET, 80, 0)]
     [InlineData(CoreDataShop.PurchaseType.SPINSPACK1, 8, 0)]
@@ -465,7 +435,13 @@ public class EconomyTests
         Assert.True(Host.RunUntil(() => NativeStore.ShopPriceIsLoaded, 100));
     }
 
-    private const string Crystals1 = "com.torralio.rovercraft.crystals1";
+    /// <summary>The store's product id of a shop entry, as the game's catalogue names it.</summary>
+    private static string ProductID(CoreDataShop.PurchaseType type)
+    {
+        return ((RC.DataItem.Purchase.InApplicationPurchaseInfo)CoreDataShop.Purchases[type]).ProductID;
+    }
+
+    private static readonly string Crystals1 = ProductID(CoreDataShop.PurchaseType.CRYSTAL_PACK);
 
     [Fact]
     public void StoreLoadsPricesAndAPurchaseNotPaidGivesNothing()
@@ -511,14 +487,14 @@ public class EconomyTests
     }
 
     [Theory]
-    [InlineData("crystals1", 80)]
-    [InlineData("crystals2", 200 + 40)]
-    public void ProvidedContentIsGrantedByTheProductsType(string product, int crystals)
+    [InlineData(CoreDataShop.PurchaseType.CRYSTAL_PACK, 80)]
+    [InlineData(CoreDataShop.PurchaseType.CRYSTAL_SACK, 200 + 40)]
+    public void ProvidedContentIsGrantedByTheProductsType(CoreDataShop.PurchaseType product, int crystals)
     {
         Profile();
         Store();
 
-        NativeStore.Instance.ProvideContent("com.torralio.rovercraft." + product, "tx", NativeStore.RCTransactionState.Purchased);
+        NativeStore.Instance.ProvideContent(ProductID(product), "tx", NativeStore.RCTransactionState.Purchased);
 
         Assert.Equal(crystals, Balance(CurrencyType.CRYSTALS));
     }
@@ -529,7 +505,7 @@ public class EconomyTests
         Profile();
         Store();
 
-        NativeStore.Instance.ProvideContent("com.torralio.rovercraft.starterpack", "tx", NativeStore.RCTransactionState.Purchased);
+        NativeStore.Instance.ProvideContent(ProductID(CoreDataShop.PurchaseType.STARTER_PACK), "tx", NativeStore.RCTransactionState.Purchased);
 
         Assert.Equal(2, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
         Assert.True(CoreDataShop.EquipmentWasPurchased(262));

@@ -483,6 +483,22 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
+    public void CancelAllOnTheDevPanelLeavesNoNotificationToBeReceived()
+    {
+        Host.Fresh();
+        object panel = Activator.CreateInstance(typeof(SplashDevMenu).Assembly.GetType("RC.UI.Notification"), true);
+        var buttons = UiTests.DevPanel(panel, "idPrevButton", "idNextButton", "test", "cancellNotificationBtn", "cancellAllNotificationBtn");
+        FirstScene.Set(panel, "text", new GameObject("text").AddComponent<tk2dTextMesh>());
+        panel.GetType().GetMethod("OnEnable").Invoke(panel, null);
+        NotificationManager.SetOnesNotification("MoonAttempts", "attempts restored", 0.1);
+
+        buttons["cancellAllNotificationBtn"].GetComponent<tk2dUIItem>().SimulateClick();
+        System.Threading.Thread.Sleep(200);
+
+        Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
+    }
+
+    [Fact]
     public void DailyChallengeNotificationReceivedInTheBackgroundStartsTheChallengeOnReturn()
     {
         Host.Fresh();

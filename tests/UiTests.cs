@@ -256,7 +256,7 @@ public class UiTests
     }
 
     /// <summary>A dev panel (a plain serialized object inside the dev menu) with its buttons; the panel's OnEnable wires them.</summary>
-    private static Dictionary<string, SimpleBtn> DevPanel(object panel, params string[] buttons)
+    internal static Dictionary<string, SimpleBtn> DevPanel(object panel, params string[] buttons)
     {
         var go = new GameObject(panel.GetType().Name);
         var result = new Dictionary<string, SimpleBtn>();
