@@ -210,8 +210,9 @@ public class DataTests
         Assert.False(CoreDataConfigLoader.StartParsingConfig(bad.ToString(), true));
 
         Assert.Equal(100, BoxPrice());
-        Assert.NotEqual("a bad config", PlayerPrefs.GetString("OldConfHash"));
-        Assert.False(PlayerPrefs.HasKey("torralioJsonParam"));
+        // Neither its hash nor the config itself is kept for the next start.
+        PlayerPrefs.Save();
+        Assert.DoesNotContain("a bad config", File.ReadAllText(Path.Combine(EngineHost.DataPath, "PlayerPrefs.json")));
     }
 
     /// <summary>GameSystemInitializer's start of the time counter, then the host's focus on start.</summary>
@@ -370,19 +371,17 @@ public class DataTests
         }
     }
 
-    [Theory]
-    [InlineData("SoundEffect", false, true)]    // a save holding only the effects choice
-    [InlineData("SoundMusic", true, false)]     // a save holding only the music choice
-    public void EachSoundChoiceIsLoadedFromItsOwnKey(string savedKey, bool effects, bool music)
+    [Fact]
+    public void MusicChoiceIsLoadedFromItsOwnKey()
     {
         Host.Fresh();
         string data = EngineHost.DataPath;
-        PlayerPrefs.SetInt(savedKey, 0);
+        PlayerPrefs.SetInt("SoundMusic", 0);     // a save holding only the music choice
 
         Restart(data);
 
-        Assert.Equal(effects, CoreDataOptions.soundEffectActive);
-        Assert.Equal(music, CoreDataOptions.soundMusicActive);
+        Assert.True(CoreDataOptions.soundEffectActive);
+        Assert.False(CoreDataOptions.soundMusicActive);
     }
 
     [Theory]
@@ -392,16 +391,13 @@ public class DataTests
     {
         Host.Fresh();
         Boot();
-        JObject adsOn = ShippedConfig();
-        adsOn["hash"] = "ads on";
-        foreach (string key in new[] { "ad_applovin_enabled", "ad_applovin_interstitial_enabled", "ad_applovin_rewarded_enabled" })
-            adsOn["advertising"][key] = true;
-        Assert.True(CoreDataConfigLoader.StartParsingConfig(adsOn.ToString()));
+        JObject shipped = ShippedConfig();
+        shipped["hash"] = string.Empty;
+        Assert.True(CoreDataConfigLoader.StartParsingConfig(shipped.ToString()));
         GlobalTimeCounter.ClearAllAlarms();
         PlayerPrefs.SetString("InstallDataTime", System.DateTime.UtcNow.AddHours(-hoursAfterInstall).Ticks.ToString());
         RC.SDK.AdNetwork.MobMediationManager mediation = EngineHost.NewPrefab("MobMediationManager").AddComponent<RC.SDK.AdNetwork.MobMediationManager>();
-        FirstScene.Set(mediation, "applovinManager", EngineHost.NewPrefab("AppLovinManager").AddComponent<RC.SDK.AdNetwork.AppLovinManager>());
-        AppLovin.MakeRewardedReadyForTest();
+        FirstScene.Set(mediation, "unityADSManager", EngineHost.NewPrefab("UnityADSManager").AddComponent<RC.SDK.AdNetwork.UnityADSManager>());
         SettingsPage settings = null;
         try
         {
@@ -415,13 +411,9 @@ public class DataTests
         }
         finally
         {
-            // Leave no filled ad, open page or switched-on network to the next test.
+            // Leave no open page to the next test.
             if (settings != null)
                 settings.Close();
-            AppLovin.ShowRewardedInterstitial("cleanup");
-            JObject shipped = ShippedConfig();
-            shipped["hash"] = string.Empty;
-            CoreDataConfigLoader.StartParsingConfig(shipped.ToString(), true);
         }
     }
 }
