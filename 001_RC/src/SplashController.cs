@@ -397,7 +397,7 @@ public class SplashController : MonoBehaviour
         if (CountOfOpenedSplases > 0)
         {
             SplashBase oldTopSplash = SplashesStack.Pop();
-            oldTopSplash.hide_thisIsServiceMethod();
+            oldTopSplash.close_thisIsServiceMethod();
             SplashBase newTopSplash = GetTopSplash();
             // The popup underneath is shown again only if the closed one had hidden it.
             if (newTopSplash != null && oldTopSplash.hidePrevious)
@@ -432,7 +432,7 @@ public class SplashController : MonoBehaviour
             else
             {
                 wasHidePrevious = splash.hidePrevious;
-                splash.hide_thisIsServiceMethod();
+                splash.close_thisIsServiceMethod();
             }
         }
         SplashesStack = new Stack<SplashBase>(allSplashes);

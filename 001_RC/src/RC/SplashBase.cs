@@ -1,12 +1,13 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace RC
 {
     /// <summary>
     /// Base of every popup. SplashController owns the stack of open popups: OpenSplash pushes this
-    /// popup on it and CloseSplash takes it off; the controller shows and hides the popup through
-    /// the service methods.
+    /// popup on it and CloseSplash takes it off; the controller shows, hides and closes the popup
+    /// through the service methods.
     /// </summary>
     public abstract class SplashBase : MonoBehaviour
     {
@@ -24,7 +25,7 @@ namespace RC
         public bool canBeClosedByBackButton = true;
 
         /// <summary>
-        /// Called after the popup has closed through CloseSplash.
+        /// Called once the popup has closed, whichever way, and its closing effect has ended.
         /// </summary>
         public Action OnClose;
 
@@ -48,6 +49,11 @@ namespace RC
         /// </summary>
         [SerializeField]
         protected DOEOpeningClosing tweenManager;
+
+        /// <summary>
+        /// Runs on the controller from a close until the popup is hidden.
+        /// </summary>
+        private Coroutine closing;
 
         protected virtual void Awake()
         {
@@ -103,14 +109,10 @@ namespace RC
             {
                 SplashController.Instance.CloseSplash(splashName);
             }
-            if (gameObject.activeSelf)
+            if (gameObject.activeSelf && closing == null)
             {
-                // Not in the controller's stack (or no controller): hidden directly.
-                hide_thisIsServiceMethod();
-            }
-            if (OnClose != null)
-            {
-                OnClose();
+                // Not in the controller's stack (or no controller): closed directly.
+                close_thisIsServiceMethod();
             }
         }
 
@@ -128,6 +130,12 @@ namespace RC
         /// </summary>
         public void show_thisIsServiceMethod()
         {
+            if (closing != null)
+            {
+                // Opened again while closing: it stays open.
+                SplashController.Instance.StopCoroutine(closing);
+                closing = null;
+            }
             gameObject.SetActive(true);
             if (tweenManager != null)
             {
@@ -141,6 +149,51 @@ namespace RC
         public void hide_thisIsServiceMethod()
         {
             gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Closes the popup; only SplashController and CloseSplash call it. The closing effect plays
+        /// and the popup hides when it ends (at once without one); OnClose follows, a frame later at
+        /// the soonest, so it also comes after the closing code of an override. Without an active
+        /// controller to wait on, the popup hides and OnClose is raised at once.
+        /// </summary>
+        public void close_thisIsServiceMethod()
+        {
+            SplashController host = SplashController.Instance;
+            if (host == null || !host.isActiveAndEnabled)
+            {
+                closed();
+                return;
+            }
+            if (tweenManager != null && gameObject.activeInHierarchy)
+            {
+                tweenManager.Close();
+            }
+            if (tweenManager == null || !tweenManager.IsClosing)
+            {
+                hide_thisIsServiceMethod();
+            }
+            closing = host.StartCoroutine(closeWhenEffectEnds());
+        }
+
+        private IEnumerator closeWhenEffectEnds()
+        {
+            do
+            {
+                yield return null;
+            }
+            while (tweenManager != null && tweenManager.IsClosing);
+            closing = null;
+            closed();
+        }
+
+        private void closed()
+        {
+            hide_thisIsServiceMethod();
+            if (OnClose != null)
+            {
+                OnClose();
+            }
         }
 
         protected virtual void menuUIItemClick()
