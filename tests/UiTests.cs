@@ -5,7 +5,10 @@ using RC;
 using RC.UI;
 using RC.Level;
 using RC2;
+using RC.Trigger;
+using DG.Tweening.Core;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 public class UiTests
@@ -407,5 +410,118 @@ public class UiTests
         Assert.All(particles, p => Assert.InRange(p.transform.localScale.x, 1.1f, 2.9f));
         Assert.True(EngineHost.RunUntil(() => !manager.IsPlaying, 30));
         Assert.All(particles, p => Assert.Equal(new Vector3(3f, 3f, 3f), p.transform.localScale));
+    }
+
+    /// <summary>
+    /// A normal run on the way to the finish line, with the trophy service and the pop-ups the finish opens; no
+    /// level table, so only a test raises the player's level. Call TrophyTests.stop with the manager when done.
+    /// </summary>
+    private static TrophyActivityManager RaceToTheFinish(out SplashController splashes, out FinishFlag flag)
+    {
+        TrophyActivityManager manager = TrophyTests.start();
+        ExperienceManager.LevelsDestinations = null;
+        CoreData.gameMode = CoreData.GameModes.Normal;
+        CoreData.CurrentLevel = new LevelParam { levelID = 19, mileage = 400f, RealTimePoint = new List<double> { 20.0, 41.5 } };
+        CoreData.gameState = CoreData.GameState.gameRuning;
+        MetaScene.Camera();
+        var root = new GameObject("SplashController");
+        root.SetActive(false);
+        splashes = root.AddComponent<SplashController>();
+        splashes.splashLevelUp = MetaScene.Part<SplashLevelUp>(root, "splashLevelUp");
+        splashes.trophyTskNotification = MetaScene.Part<TrophyTskNotification>(root, "trophyTskNotification");
+        splashes.splashLevelEnded = SceneObjects.Make<SplashLevelEnded>(root, "splashLevelEnded");
+        root.SetActive(true);
+        var pointer = SceneObjects.Make<PointerFinishAnimationController>("Pointer");
+        var screen = SceneObjects.Field<tk2dSpriteAnimator>(pointer, "screenAppSpriteAnimator");
+        SceneObjects.Field<tk2dSpriteAnimation>(screen, "library").clips = new[]
+        {
+            new tk2dSpriteAnimationClip { frames = new[] { new tk2dSpriteAnimationFrame() }, wrapMode = tk2dSpriteAnimationClip.WrapMode.Once },
+            new tk2dSpriteAnimationClip { name = "ScreenPlayAnimation" },
+        };
+        flag = new GameObject("Finish").AddComponent<FinishFlag>();
+        FirstScene.Set(flag, "pointerFinishAnimationController", pointer);
+        flag.transform.localPosition = new Vector3(800f, 0f, 0f);
+        EngineHost.RunFrames(1);
+        return manager;
+    }
+
+    /// <summary>Gives a pop-up content whose closing effect shrinks it to nothing over 0.2 s, wired as a scene wires it.</summary>
+    private static Transform ClosingEffect(SplashBase splash)
+    {
+        var content = Add<DOEOpeningClosing>(splash.gameObject, "content");
+        var shrink = content.gameObject.AddComponent<DOEAnimation>();
+        shrink.target = content.transform;
+        shrink.animationType = DOTweenAnimationType.Scale;
+        shrink.duration = 0.2f;
+        shrink.autoPlay = false;
+        shrink.autoKill = false;
+        var call = (PersistentCall)Activator.CreateInstance(typeof(PersistentCall), true);
+        FirstScene.Set(call, "m_Target", shrink);
+        FirstScene.Set(call, "m_MethodName", "DOERestart");
+        content.OnClose = new UnityEvent();
+        ((List<PersistentCall>)MetaScene.Get(content.OnClose, "m_PersistentCalls")).Add(call);
+        content.HasOnClose = true;
+        FirstScene.Set(splash, "tweenManager", content);
+        return content.transform;
+    }
+
+    [Fact]
+    public void OneTapClosesTheLevelUpWithItsEffectPaysItOnceAndTheLevelEndFollows()
+    {
+        TrophyActivityManager manager = RaceToTheFinish(out SplashController splashes, out FinishFlag flag);
+        try
+        {
+            SplashLevelUp levelUp = splashes.splashLevelUp;
+            Transform content = ClosingEffect(levelUp);
+            ExperienceManager.RewardForLevel = new List<RC.Currency.CurrencyItem>
+            {
+                null, new RC.Currency.CurrencyItem(100, RC.Currency.CurrencyType.CRYSTALS), new RC.Currency.CurrencyItem(200, RC.Currency.CurrencyType.CRYSTALS),
+            };
+            ExperienceManager.Level = 3;
+            var crystals = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.CRYSTALS);
+            int wallet = crystals.GetBalance();
+
+            flag.SendMessage("OnTriggerEnter2D");
+            Assert.True(EngineHost.RunUntil(() => levelUp.gameObject.activeSelf, 100));
+            SceneObjects.Field<tk2dUIItem>(levelUp, "menuUIItem").SimulateClick();
+
+            Assert.True(levelUp.gameObject.activeSelf);
+            EngineHost.RunFrames(5);
+            Assert.InRange(content.localScale.x, 0.01f, 0.99f);
+            Assert.True(levelUp.gameObject.activeSelf);
+            Assert.True(EngineHost.RunUntil(() => !levelUp.gameObject.activeSelf, 30));
+            Assert.Same(splashes.splashLevelEnded, splashes.GetTopSplash());
+            EngineHost.RunFrames(30);
+            Assert.False(levelUp.gameObject.activeSelf);
+            Assert.Equal(wallet + 300, crystals.GetBalance());
+        }
+        finally
+        {
+            TrophyTests.stop(manager);
+        }
+    }
+
+    [Fact]
+    public void RunEndedWithATrophyNoticeShowsTheLevelEndOnceTheNoticeIsClosed()
+    {
+        TrophyActivityManager manager = RaceToTheFinish(out SplashController splashes, out FinishFlag flag);
+        try
+        {
+            CarBlackBox.speed = 55f;
+            int coins = MetaScene.Coins;
+
+            flag.SendMessage("OnTriggerEnter2D");
+            Assert.True(EngineHost.RunUntil(() => splashes.trophyTskNotification.gameObject.activeSelf, 100));
+            Assert.False(splashes.splashLevelEnded.gameObject.activeSelf);
+            SceneObjects.Field<SimpleBtn>(splashes.trophyTskNotification, "btn_x").GetComponent<tk2dUIItem>().SimulateClick();
+
+            Assert.True(EngineHost.RunUntil(() => splashes.splashLevelEnded.gameObject.activeSelf, 100));
+            Assert.Equal(coins + 1000, MetaScene.Coins);
+            Assert.Equal(400, CoreData.CurrentLevel.recordMileage);
+        }
+        finally
+        {
+            TrophyTests.stop(manager);
+        }
     }
 }
