@@ -361,14 +361,21 @@ public class ModeTests
         Assert.Contains("\"mileage\":777", records);
     }
 
+    /// <summary>The network time object as the first scene holds it, asking the server stand-in on the given port.</summary>
+    private static NTP ntpAsking(int port)
+    {
+        NTP ntp = build<NTP>();
+        FirstScene.Set(ntp, "ntpServer", "127.0.0.1");
+        FirstScene.Set(ntp, "ntpPort", port);
+        ntp.gameObject.SetActive(true);
+        return ntp;
+    }
+
     [Fact]
     public void XmasEventDaySetIsPlayedForTokensAndTheCountdownTicksEachSecond()
     {
         freshWithData();
-        NTP ntp = build<NTP>();
-        FirstScene.Set(ntp, "ntpServer", "127.0.0.1");
-        FirstScene.Set(ntp, "ntpPort", Host.NtpPort);
-        ntp.gameObject.SetActive(true);
+        ntpAsking(Host.NtpPort);
         NTP.RequestDate();
         Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
         SpecialEventItem xmas = CoreDataShop.Xmas2016EventItem;
@@ -416,6 +423,26 @@ public class ModeTests
             xmas.StartTime = start;
             xmas.EndTime = end;
             CoreData.ActiveSpecialEvents.Remove(xmas.EventName);
+        }
+    }
+
+    [Theory]
+    [InlineData(-200, true)]
+    [InlineData(-400, false)]
+    public void NetworkTimeRunsOnFromTheServersMomentUnlessItIsAYearFromTheDeviceClock(int days, bool taken)
+    {
+        freshWithData();
+        DateTime moment = DateTime.UtcNow.Date.AddDays(days);
+        int ntpPort = Host.FreePort();
+        using (StandIn.Server.StandInServer.Start(Host.FreePort(), ntpPort, null, moment))
+        {
+            NTP ntp = ntpAsking(ntpPort);
+            System.Threading.Thread.Sleep(500);
+            NTP.RequestDate();
+            // A refused answer is asked for three times over about 3 s.
+            Assert.Equal(taken, Host.RunUntil(() => NTP.IsOk, 250));
+            if (taken)
+                Assert.InRange(ntp.Date, moment.AddSeconds(0.5), moment.AddMinutes(1));
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (config, profile sync, coupons, boards, receipts, NTP) on 127.0.0.1, written for this project's build.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -21,9 +22,12 @@ namespace StandIn.Server
         public const int DEFAULT_HTTP_PORT = 8787;
         public const int DEFAULT_NTP_PORT = 8123;
 
-        public static IDisposable Start(int httpPort, int ntpPort, string configPath = null)
+        /// <summary>
+        /// ntpStart: the moment (UTC) the NTP answer starts from, running on with the clock; null answers the current time.
+        /// </summary>
+        public static IDisposable Start(int httpPort, int ntpPort, string configPath = null, DateTime? ntpStart = null)
         {
-            var instance = new Instance(httpPort, ntpPort, configPath ?? FindConfigPath());
+            var instance = new Instance(httpPort, ntpPort, configPath ?? FindConfigPath(), ntpStart);
             instance.Run();
             return instance;
         }
@@ -33,10 +37,14 @@ namespace StandIn.Server
             int httpPort = readPort(args, 0, "SERVER_HTTP_PORT", DEFAULT_HTTP_PORT);
             int ntpPort = readPort(args, 1, "SERVER_NTP_PORT", DEFAULT_NTP_PORT);
             string configPath = args.Length > 2 ? args[2] : Environment.GetEnvironmentVariable("SERVER_CONFIG");
+            string ntpTime = Environment.GetEnvironmentVariable("SERVER_NTP_TIME");
+            DateTime? ntpStart = string.IsNullOrEmpty(ntpTime) ? (DateTime?)null
+                : DateTime.Parse(ntpTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 
-            using (Start(httpPort, ntpPort, string.IsNullOrEmpty(configPath) ? null : configPath))
+            using (Start(httpPort, ntpPort, string.IsNullOrEmpty(configPath) ? null : configPath, ntpStart))
             {
-                Console.WriteLine("server stand-in listening on http://127.0.0.1:" + httpPort + "/ and udp " + ntpPort);
+                Console.WriteLine("server stand-in listening on http://127.0.0.1:" + httpPort + "/ and udp " + ntpPort
+                    + (ntpStart.HasValue ? ", NTP time from " + ntpStart.Value.ToString("u", CultureInfo.InvariantCulture) : ""));
                 Thread.Sleep(Timeout.Infinite);
             }
         }
@@ -78,6 +86,7 @@ namespace StandIn.Server
             private readonly int httpPort;
             private readonly int ntpPort;
             private readonly string configPath;
+            private readonly TimeSpan ntpOffset;
             private readonly object stateLock = new object();
             private HttpListener listener;
             private UdpClient udp;
@@ -89,11 +98,12 @@ namespace StandIn.Server
             private const int TICKER_COUNT = 10;
             private readonly List<string> storeEvents = new List<string>();
 
-            public Instance(int httpPort, int ntpPort, string configPath)
+            public Instance(int httpPort, int ntpPort, string configPath, DateTime? ntpStart)
             {
                 this.httpPort = httpPort;
                 this.ntpPort = ntpPort;
                 this.configPath = configPath;
+                ntpOffset = ntpStart.HasValue ? ntpStart.Value - DateTime.UtcNow : TimeSpan.Zero;
 
                 int seed;
                 boards = new Boards(int.TryParse(Environment.GetEnvironmentVariable("SERVER_TOURNAMENT_SEED"), out seed) ? (int?)seed : null);
@@ -291,7 +301,7 @@ namespace StandIn.Server
 
             /// <summary>
             /// Answers each 48-byte client request with a 48-byte server reply whose receive and
-            /// transmit timestamps are the current time.
+            /// transmit timestamps are the current time, moved by the offset of the start moment.
             /// </summary>
             private void ntpLoop()
             {
@@ -324,10 +334,10 @@ namespace StandIn.Server
                     reply[3] = 0xEC; // precision about a microsecond
                     Encoding.ASCII.GetBytes("LOCL", 0, 4, reply, 12);
                     Array.Copy(request, 40, reply, 24, 8); // originate = the client's transmit time
-                    DateTime now = DateTime.UtcNow;
+                    DateTime now = DateTime.UtcNow + ntpOffset;
                     writeTimestamp(reply, 16, now);
                     writeTimestamp(reply, 32, now);
-                    writeTimestamp(reply, 40, DateTime.UtcNow);
+                    writeTimestamp(reply, 40, DateTime.UtcNow + ntpOffset);
 
                     try
                     {
