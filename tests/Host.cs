@@ -21,7 +21,7 @@ public static class Host
         {
             HttpPort = FreePort();
             NtpPort = FreePort();
-            server = StandInServer.Start(HttpPort, NtpPort);
+            server = StandInServer.Start(HttpPort, NtpPort, null, StandInServer.NtpStartSetting());
         }
         EngineHost.DataPath = dataPath ?? NewDataFolder();
         EngineHost.ServerAddress = "http://127.0.0.1:" + HttpPort;

@@ -32,14 +32,20 @@ namespace StandIn.Server
             return instance;
         }
 
+        /// <summary>The moment SERVER_NTP_TIME names (UTC), or null when it is not set.</summary>
+        public static DateTime? NtpStartSetting()
+        {
+            string ntpTime = Environment.GetEnvironmentVariable("SERVER_NTP_TIME");
+            return string.IsNullOrEmpty(ntpTime) ? (DateTime?)null
+                : DateTime.Parse(ntpTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+        }
+
         public static void Main(string[] args)
         {
             int httpPort = readPort(args, 0, "SERVER_HTTP_PORT", DEFAULT_HTTP_PORT);
             int ntpPort = readPort(args, 1, "SERVER_NTP_PORT", DEFAULT_NTP_PORT);
             string configPath = args.Length > 2 ? args[2] : Environment.GetEnvironmentVariable("SERVER_CONFIG");
-            string ntpTime = Environment.GetEnvironmentVariable("SERVER_NTP_TIME");
-            DateTime? ntpStart = string.IsNullOrEmpty(ntpTime) ? (DateTime?)null
-                : DateTime.Parse(ntpTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+            DateTime? ntpStart = NtpStartSetting();
 
             using (Start(httpPort, ntpPort, string.IsNullOrEmpty(configPath) ? null : configPath, ntpStart))
             {
