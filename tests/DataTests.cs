@@ -258,11 +258,11 @@ public class DataTests
     }
 
     /// <summary>GameSystemInitializer's start of the NTP object, its server and port pointed at the server stand-in.</summary>
-    private static void StartNtp()
+    private static void StartNtp(int port)
     {
         NTP prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
         FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
-        FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
+        FirstScene.Set(prefab, "ntpPort", port);
         Object.Instantiate(prefab.gameObject);
     }
 
@@ -271,7 +271,7 @@ public class DataTests
     {
         Host.Fresh();
         string data = EngineHost.DataPath;
-        StartNtp();
+        StartNtp(Host.NtpPort);
         StartTimeCounter();
         Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
         Assert.InRange((NTP.Instance.DateNow - System.DateTime.UtcNow).TotalSeconds, -5, 5);
@@ -283,7 +283,7 @@ public class DataTests
         PlayerPrefs.SetString("LocalTimeWasValid", validTime.AddMinutes(-2).ToString());
         Host.Fresh(data);
         GlobalTimeCounter.DeleteTimerById("ServerTimer");
-        StartNtp();
+        StartNtp(Host.NtpPort);
         StartTimeCounter();
 
         GlobalTimeCounter.Timer timer = GlobalTimeCounter.GetOrCreateTimer("ServerTimer");
@@ -291,6 +291,20 @@ public class DataTests
         Assert.InRange(timer.seconds, 0f, 5f);
         Assert.True(Host.RunUntil(() => !timer.IsActive, 500));
         Assert.True(timer.IsComplete);
+    }
+
+    [Fact]
+    public void NetworkTimeAYearFromTheDeviceClockIsRefused()
+    {
+        Host.Fresh();
+        int ntpPort = Host.FreePort();
+        using (StandIn.Server.StandInServer.Start(Host.FreePort(), ntpPort, null, System.DateTime.UtcNow.AddDays(-366)))
+        {
+            StartNtp(ntpPort);
+            NTP.RequestDate();
+            // A refused answer is asked for three times over about 3 s.
+            Assert.False(Host.RunUntil(() => NTP.IsOk, 250));
+        }
     }
 
     /// <summary>The settings page as the menu scene holds it, opened by the page system.</summary>

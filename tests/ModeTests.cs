@@ -8,12 +8,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Game modes and their boards: planets, moon challenges, the daily challenge, the Xmas and
-/// Halloween events, the tournament.
+/// Game modes and their boards: planets, moon challenges, the daily challenge, the Halloween
+/// event and the events' end gift, the tournament. The Xmas event's tests are in XmasTests.
 /// </summary>
 public class ModeTests
 {
-    private static void freshWithData()
+    internal static void freshWithData()
     {
         Host.Fresh();
         CoreDataLoader.LoadContentFromAsset();
@@ -21,6 +21,12 @@ public class ModeTests
         CoreData.AllLevel.Clear();
         CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
+        menuScene();
+    }
+
+    /// <summary>The menu scene's camera and scene switcher.</summary>
+    internal static void menuScene()
+    {
         Camera camera = new GameObject("Camera").AddComponent<Camera>();
         camera.gameObject.tag = "MainCamera";
         camera.gameObject.AddComponent<tk2dCamera>();
@@ -39,13 +45,13 @@ public class ModeTests
     }
 
     /// <summary>Runs frames until every request sent so far has its reply.</summary>
-    private static bool repliesIn()
+    internal static bool repliesIn()
     {
         return Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<WWWPost>()
             .All(p => p.State != WWWPost.PostState.active && p.State != WWWPost.PostState.inprogress), 500);
     }
 
-    private static T prefab<T>() where T : Component
+    internal static T prefab<T>() where T : Component
     {
         return EngineHost.NewPrefab(typeof(T).Name).AddComponent<T>();
     }
@@ -55,7 +61,7 @@ public class ModeTests
     /// components, and their own parts three levels down) filled with child objects the way the
     /// scene holds them; the caller activates it.
     /// </summary>
-    private static T build<T>() where T : Component
+    internal static T build<T>() where T : Component
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
@@ -125,7 +131,7 @@ public class ModeTests
         Assert.Contains(HalloweenActivityManager.Instance.HalloweenTournamentData.Leaders, l => l.Result == 4321);
     }
 
-    private static void loadTournament()
+    internal static void loadTournament()
     {
         bool loaded = false;
         Action onLoaded = () => loaded = true;
@@ -160,88 +166,7 @@ public class ModeTests
         Assert.Equal(seed, LevelConstructor.seed);
     }
 
-    /// <summary>Part ids the player can still get, for gift slots.</summary>
-    private static int[] missingParts(int count)
-    {
-        return CoreDataShop.AllParts.Where(p => p.Value.CountOfParts > 0 && RC.RoverPart.GamePartData.GetCountOfPart(p.Key) == 0)
-            .Select(p => (int)p.Key).Take(count).ToArray();
-    }
-
-    /// <summary>The collection page with one gift slot per (part id, useful) pair.</summary>
-    private static XmasCollection xmasCollection(params object[] slots)
-    {
-        XmasCollection collection = build<XmasCollection>();
-        var container = new GameObject("container");
-        FirstScene.Set(collection, "container", container.transform);
-        container.transform.parent = collection.transform;
-        var row = new GameObject("row");
-        row.transform.parent = container.transform;
-        for (int i = 0; i < slots.Length; i += 2)
-        {
-            XmasPartSlot slot = build<XmasPartSlot>();
-            slot.gameObject.SetActive(true);
-            slot.transform.parent = row.transform;
-            slot.type = XmasPartSlot.SlotType.Part;
-            slot.id = (int)slots[i];
-            slot.isUseful = (bool)slots[i + 1];
-        }
-        collection.gameObject.SetActive(true);
-        collection.UpdateView();
-        return collection;
-    }
-
-    [Fact]
-    public void XmasGiftPoolHoldsEachGiftOnce()
-    {
-        freshWithData();
-        int[] ids = missingParts(2);
-        CoreDataShop.PurchaseEquipment(CoreDataShop.XMAS2015_XMAS1_CABIN);
-        XmasCollection.NumberOfGifts = 0;
-        XmasCollection collection = xmasCollection(ids[0], true, ids[1], false);
-
-        int gift = collection.GenGift();
-
-        int[] given = new[] { gift }.Concat(PlayerPrefsX.GetIntArray("Xmas2016Pull")).OrderBy(id => id).ToArray();
-        Assert.Equal(ids.OrderBy(id => id).ToArray(), given);
-    }
-
-    [Fact]
-    public void XmasBoxStoresTheReplacementOfAGiftAlreadyOwned()
-    {
-        freshWithData();
-        int[] ids = missingParts(1);
-        CoreDataShop.PurchaseEquipment(CoreDataShop.XMAS2015_XMAS1_CABIN);
-        XmasCollection.NumberOfGifts = 0;
-        xmasCollection(ids[0], true);
-        PropertyInfo gift = typeof(XmasBox).GetProperty("gift", BindingFlags.Static | BindingFlags.NonPublic);
-        gift.SetValue(null, CoreDataShop.XMAS2015_XMAS1_CABIN);
-
-        Assert.Equal(ids[0], gift.GetValue(null));
-        Assert.Equal(ids[0], PlayerPrefs.GetInt("Xmas2016Gift"));
-        Assert.Equal(ids[0], gift.GetValue(null));
-    }
-
-    [Fact]
-    public void XmasOfferShownTwiceClosesOnce()
-    {
-        freshWithData();
-        RC.UI.XmasEventOffer offer = build<RC.UI.XmasEventOffer>();
-        // Awake hides the offer; it is then shown, hidden and shown again.
-        offer.gameObject.SetActive(true);
-        int closed = 0;
-        offer.OnClose += () => closed++;
-        offer.gameObject.SetActive(true);
-        offer.gameObject.SetActive(false);
-        offer.gameObject.SetActive(true);
-
-        var closeButton = (RC.UI.SimpleBtn)typeof(RC.BaseWindow).GetField("btn_x", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(offer);
-        closeButton.GetComponent<tk2dUIItem>().SimulateClick();
-
-        Assert.Equal(1, closed);
-        Assert.False(offer.gameObject.activeSelf);
-    }
-
-    private static bool reachScene(string name)
+    internal static bool reachScene(string name)
     {
         return Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == name, 200);
     }
@@ -359,91 +284,6 @@ public class ModeTests
         string records = string.Join("\n", System.IO.Directory.GetFiles(EngineHost.DataPath).Select(System.IO.File.ReadAllText));
         Assert.Contains("\"seed_id\":" + CoreDataSocial.Tournament.tournamentData.Seed, records);
         Assert.Contains("\"mileage\":777", records);
-    }
-
-    /// <summary>The network time object as the first scene holds it, asking the server stand-in on the given port.</summary>
-    private static NTP ntpAsking(int port)
-    {
-        NTP ntp = build<NTP>();
-        FirstScene.Set(ntp, "ntpServer", "127.0.0.1");
-        FirstScene.Set(ntp, "ntpPort", port);
-        ntp.gameObject.SetActive(true);
-        return ntp;
-    }
-
-    [Fact]
-    public void XmasEventDaySetIsPlayedForTokensAndTheCountdownTicksEachSecond()
-    {
-        freshWithData();
-        ntpAsking(Host.NtpPort);
-        NTP.RequestDate();
-        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
-        SpecialEventItem xmas = CoreDataShop.Xmas2016EventItem;
-        DateTime start = xmas.StartTime, end = xmas.EndTime;
-        try
-        {
-            // The event runs on the network date: its sixth day here, which is set (11 + 5) % 14.
-            xmas.StartTime = NTP.Instance.DateNow.Date.AddDays(-5);
-            xmas.EndTime = NTP.Instance.DateNow.Date.AddDays(5);
-            GameModeSpecialEvent xmasMode = CoreData.GameModes.SpecialEvent;
-            XmasEvenetMenu menu = build<XmasEvenetMenu>();
-            menu.gameObject.SetActive(true);
-            menu.gameObject.SetActive(true);
-
-            Assert.Equal(12, xmasMode.LastLevels);
-            Assert.Equal(xmasMode.MaxAttempts, xmasMode.Attempts);
-            Assert.True(CoreDataShop.HasFreeTokens);
-            Assert.True(xmasMode.Timer.IsActive);
-
-            var timerText = (tk2dTextMesh)typeof(XmasEvenetMenu).GetField("timerText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
-            timerText.text = "shown";
-            EngineHost.RunFrames(10);
-            Assert.Equal("shown", timerText.text);
-            EngineHost.RunFrames(50);
-            Assert.NotEqual("shown", timerText.text);
-
-            XmasLevel first = menu.GetComponentsInChildren<XmasLevel>().Single(l => l.name == "Level1");
-            first.GetComponent<tk2dUIItem>().SimulateClick();
-            Assert.Same(xmasMode, CoreData.gameMode);
-            Assert.Equal(GameModeSpecialEvent.LEVELS_ID[12], xmasMode.levelId);
-            Assert.True(reachScene("Game"));
-
-            int tokens = RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.TOKENS).GetBalance();
-            xmasMode.TryRunGame();
-            Assert.NotNull(xmasMode.LoadLevel());
-            CoreData.gameState = CoreData.GameState.finish;
-            xmasMode.Finish();
-            xmasMode.SplashLevelEnded_Finish();
-            Assert.Equal(xmasMode.MaxAttempts - 1, xmasMode.Attempts);
-            Assert.Equal(ChallengeData.ChallengeStatus.COMPLETED, GameModeSpecialEvent.LevelsStatus[12]);
-            Assert.Equal(tokens + 5, RC.Currency.CurrencyManager.GetCurrency(RC.Currency.CurrencyType.TOKENS).GetBalance());
-        }
-        finally
-        {
-            xmas.StartTime = start;
-            xmas.EndTime = end;
-            CoreData.ActiveSpecialEvents.Remove(xmas.EventName);
-        }
-    }
-
-    [Theory]
-    [InlineData(-200, true)]
-    [InlineData(-400, false)]
-    public void NetworkTimeRunsOnFromTheServersMomentUnlessItIsAYearFromTheDeviceClock(int days, bool taken)
-    {
-        freshWithData();
-        DateTime moment = DateTime.UtcNow.Date.AddDays(days);
-        int ntpPort = Host.FreePort();
-        using (StandIn.Server.StandInServer.Start(Host.FreePort(), ntpPort, null, moment))
-        {
-            NTP ntp = ntpAsking(ntpPort);
-            System.Threading.Thread.Sleep(500);
-            NTP.RequestDate();
-            // A refused answer is asked for three times over about 3 s.
-            Assert.Equal(taken, Host.RunUntil(() => NTP.IsOk, 250));
-            if (taken)
-                Assert.InRange(ntp.Date, moment.AddSeconds(0.5), moment.AddMinutes(1));
-        }
     }
 
     [Fact]
@@ -567,22 +407,6 @@ public class ModeTests
             Assert.Equal(info.getExpByMeters(paidFor[i]), ExperienceManager.ExperienceTotal - before);
         }
         Assert.Equal(650, CoreDataSocial.Tournament.OldRecord);
-    }
-
-    [Fact]
-    public void XmasEventFailureEndsAsAPlanetRunNotAsATournamentRun()
-    {
-        freshWithData();
-        SyncManager.Init(prefab<SyncManager>());
-        CoreData.gameMode = CoreData.GameModes.SpecialEvent;
-        CoreData.CurrentLevel = new LevelParam { levelID = 1, mileage = 555 };
-        CoreData.gameState = CoreData.GameState.fuelEmpty;
-
-        CoreData.gameMode.SplashLevelEnded_Failure();
-        Assert.True(repliesIn());
-
-        loadTournament();
-        Assert.Null(CoreDataSocial.Tournament.tournamentData.Position_My);
     }
 
     [Fact]
