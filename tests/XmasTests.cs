@@ -123,10 +123,8 @@ public class XmasTests
         start();
         int[] ids = missingParts(2);
         xmasCollection(ids[0], true, ids[1], false);
-        // The first scene's gift pop-up with the parts it shows, loaded (its Awake hides it).
-        SplashGift splash = SplashController.Instance.splashGift;
-        MetaScene.Fill(splash);
-        splash.gameObject.SetActive(true);
+        // The menu scene's gift pop-up with the parts it shows (its Awake hides it).
+        SplashGift splash = MetaScene.Splashes("splashGift").splashGift;
         Currency tokens = CurrencyManager.GetCurrency(CurrencyType.TOKENS);
         int balance = tokens.GetBalance();
 
