@@ -1,6 +1,8 @@
 // Tests of the game's data jobs: shipped assets, remote config, saved progress and its check, options.
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using RC;
 using RC.Currency;
@@ -258,13 +260,25 @@ public class DataTests
         Assert.True(timer.IsComplete);
     }
 
-    /// <summary>GameSystemInitializer's start of the NTP object, its server and port pointed at the server stand-in.</summary>
-    private static void StartNtp()
+    /// <summary>GameSystemInitializer's start of the NTP object, its server and port pointed at the given port on loopback.</summary>
+    private static void StartNtp(int port)
     {
         NTP prefab = EngineHost.NewPrefab("NTP").AddComponent<NTP>();
         FirstScene.Set(prefab, "ntpServer", "127.0.0.1");
-        FirstScene.Set(prefab, "ntpPort", Host.NtpPort);
+        FirstScene.Set(prefab, "ntpPort", port);
         Object.Instantiate(prefab.gameObject);
+    }
+
+    /// <summary>Passes the NTP request held at the relay to the server stand-in, and its reply back.</summary>
+    private static void RelayNtp(UdpClient relay)
+    {
+        relay.Client.ReceiveTimeout = 5000;
+        var game = new IPEndPoint(IPAddress.Any, 0);
+        byte[] request = relay.Receive(ref game);
+        var server = new IPEndPoint(IPAddress.Loopback, Host.NtpPort);
+        relay.Send(request, request.Length, server);
+        byte[] reply = relay.Receive(ref server);
+        relay.Send(reply, reply.Length, game);
     }
 
     [Fact]
@@ -272,7 +286,7 @@ public class DataTests
     {
         Host.Fresh();
         string data = EngineHost.DataPath;
-        StartNtp();
+        StartNtp(Host.NtpPort);
         StartTimeCounter();
         Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
         Assert.InRange((NTP.Instance.DateNow - System.DateTime.UtcNow).TotalSeconds, -5, 5);
@@ -284,14 +298,20 @@ public class DataTests
         PlayerPrefs.SetString("LocalTimeWasValid", validTime.AddMinutes(-2).ToString());
         Host.Fresh(data);
         GlobalTimeCounter.DeleteTimerById("ServerTimer");
-        StartNtp();
-        StartTimeCounter();
-
         GlobalTimeCounter.Timer timer = GlobalTimeCounter.GetOrCreateTimer("ServerTimer");
-        Assert.True(timer.IsActive);
-        Assert.InRange(timer.seconds, 0f, 5f);
+        // The reply is held until the timers are loaded, as a device's comes frames later; on loopback it could
+        // otherwise be in before the load, which then counts the time away at once.
+        using (var relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        {
+            StartNtp(((IPEndPoint)relay.Client.LocalEndPoint).Port);
+            StartTimeCounter();
+            Assert.True(timer.IsActive);
+            Assert.InRange(timer.seconds, 0f, 5f);
+            RelayNtp(relay);
+        }
         Assert.True(Host.RunUntil(() => !timer.IsActive, 500));
         Assert.True(timer.IsComplete);
+        Assert.InRange(timer.seconds, 120f, 125f);
     }
 
     /// <summary>The settings page as the menu scene holds it, opened by the page system.</summary>
