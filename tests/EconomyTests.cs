@@ -110,8 +110,8 @@ public class EconomyTests
         }
     }
 
-    /// <summary>The popup controller of a menu scene holding a message box.</summary>
-    private static MessageBox Popups()
+    /// <summary>The popup controller of a menu scene holding a message box (and the popups the scene adds).</summary>
+    private static MessageBox Popups(Action<SplashController> scene = null)
     {
         new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<tk2dCamera>();
         var controller = Scene<SplashController>();
@@ -120,6 +120,8 @@ public class EconomyTests
         controller.splashMessageBox = box;
         controller.splashCoinsShop = Scene<SplashCoinsShop>(controller.transform);
         controller.splashCoinsShop.gameObject.SetActive(true);
+        if (scene != null)
+            scene(controller);
         controller.gameObject.SetActive(true);
         Assert.False(box.gameObject.activeSelf);
         Assert.Same(box, MessageBox.instance);
@@ -169,6 +171,24 @@ public class EconomyTests
         return shop;
     }
 
+    /// <summary>The category shop of a menu scene, open, with the part shop it opens.</summary>
+    private static SplashCategoryShop CategoryShop()
+    {
+        CoreData.ActiveSpecialEvents = new List<string>();
+        SplashCategoryShop categories = null;
+        Popups(controller =>
+        {
+            categories = controller.splashCategoryShop = Scene<SplashCategoryShop>(controller.transform);
+            ((Component)typeof(SplashCategoryShop).GetField("planeShopCategoryPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(categories)).gameObject.AddComponent<tk2dUIItem>();
+            controller.splashPartShop = Scene<SplashPartsShop>();
+            controller.splashPartShop.gameObject.AddComponent<tk2dCameraAnchor>();
+            controller.splashPartShop.gameObject.SetActive(true);
+        });
+        SplashController.Instance.RegisterOpenedSplash(SplashController.SplashNames.SplashCategoryShop);
+        EngineHost.RunFrames(1);
+        return categories;
+    }
+
     private static PlaneGetEquipment Card(Component shop, int equipmentID)
     {
         foreach (PlaneGetEquipment card in shop.GetComponentsInChildren<PlaneGetEquipment>())
@@ -177,10 +197,15 @@ public class EconomyTests
         throw new InvalidOperationException("no card " + equipmentID);
     }
 
-    private static void ClickCard(PlaneGetEquipment card)
+    private static Component Front(PlaneGetEquipment card, string field)
     {
         object front = typeof(PlaneGetEquipment).GetField("frontSide", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(card);
-        ((Component)front.GetType().GetField("button").GetValue(front)).GetComponent<tk2dUIItem>().SimulateClick();
+        return (Component)front.GetType().GetField(field).GetValue(front);
+    }
+
+    private static void ClickCard(PlaneGetEquipment card)
+    {
+        Front(card, "button").GetComponent<tk2dUIItem>().SimulateClick();
     }
 
     // ---------------------------------------------------------------- 6. wallet and shortfall dialog
@@ -281,6 +306,53 @@ public class EconomyTests
         Assert.Equal(1000, Balance(CurrencyType.COINS));
         Assert.Equal(49, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
         Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, black.planeState);
+    }
+
+    [Fact]
+    public void WheelsTileShowsTheWheelCardsAndBuysPartsWhileTheyAreAffordable()
+    {
+        Profile(coins: 500);
+        string data = EngineHost.DataPath;
+        SplashCategoryShop categories = CategoryShop();
+
+        foreach (PlaneShopCategory tile in categories.GetComponentsInChildren<PlaneShopCategory>())
+            if (tile.category == PlaneGetEquipment.PlaneCategory.wheels)
+                tile.GetComponent<tk2dUIItem>().SimulateClick();
+        EngineHost.RunFrames(1);
+
+        SplashPartsShop shop = SplashController.Instance.splashPartShop;
+        Assert.Same(shop, SplashController.Instance.GetTopSplash());
+        var shown = new List<CoreDataShop.PartType>();
+        foreach (PlaneGetEquipment card in shop.GetComponentsInChildren<PlaneGetEquipment>())
+            if (card.gameObject.activeSelf && card.category != PlaneGetEquipment.PlaneCategory.None)
+                shown.Add(card.partType);
+        Assert.Contains(CoreDataShop.PartType.wheel_sport, shown);
+        Assert.All(shown, part => Assert.Equal(CoreDataShop.PartCategory.Wheel, CoreDataShop.AllParts[part].Category));
+        Assert.DoesNotContain(CoreDataShop.PartType.wheel_xmas, shown);
+
+        PlaneGetEquipment wheel = Card(shop, (int)CoreDataShop.PartType.wheel_base);
+        int owned = GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_base);
+        int spent = 0;
+        for (int i = 0; i < 2; i++)
+        {
+            CurrencyItem price = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.wheel_base);
+            Assert.Equal(price.FormattedValue, ((ShadowTextMesh)Front(wheel, "gameCoinsMesh")).text);
+            spent += price.Money;
+            ClickCard(wheel);
+        }
+        Assert.Equal(500 - spent, Balance(CurrencyType.COINS));
+
+        ClickCard(Card(shop, (int)CoreDataShop.PartType.wheel_starterpack));     // sold only in the starter pack
+        Assert.Equal(0, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
+        Assert.Equal(500 - spent, Balance(CurrencyType.COINS));
+
+        ClickCard(Card(shop, (int)CoreDataShop.PartType.wheel_steel));
+        Assert.True(SplashController.Instance.splashMessageBox.gameObject.activeSelf);
+        Assert.Equal(0, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_steel));
+
+        DataTests.Restart(data);
+        Assert.Equal(owned + 2, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_base));
+        Assert.Equal(500 - spent, Balance(CurrencyType.COINS));
     }
 
     [Fact]
