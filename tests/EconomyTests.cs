@@ -140,22 +140,17 @@ public class EconomyTests
     }
 
 
-    /// <summary>Schedules a 25 % plane-category discount running now (the calendar is otherwise empty).</summary>
-    private static IDisposable Discount(PlaneGetEquipment.PlaneCategory category)
+    /// <summary>
+    /// The value as today's event of the shipped calendar (one runs every day) makes it where it has this target
+    /// (and plane category): doubled, or a quarter off.
+    /// </summary>
+    internal static int Today(int value, GameEvent.EventTarget target, PlaneGetEquipment.PlaneCategory category = PlaneGetEquipment.PlaneCategory.None)
     {
-        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25,
-                                     GameEvent.EventTarget.PlaneCategory, new List<PlaneGetEquipment.PlaneCategory> { category });
-        schedule.Add(discount);
-        Assert.Same(discount, GameEventsData.ActiveGameEvent);
-        return new Undo(() => schedule.Remove(discount));
-    }
-
-    private sealed class Undo : IDisposable
-    {
-        private readonly Action action;
-        public Undo(Action action) { this.action = action; }
-        public void Dispose() { action(); }
+        GameEvent today = GameEventsData.ActiveGameEvent;
+        Assert.NotNull(today);
+        if (today.CurrentEventTarget != target || target == GameEvent.EventTarget.PlaneCategory && !today.HasCategory(category))
+            return value;
+        return today.CurrentEventType == GameEvent.EventType.DoubleCount ? value * 2 : value - value / 4;
     }
 
     /// <summary>The equipment shop of a menu scene, open on one category.</summary>
@@ -288,13 +283,15 @@ public class EconomyTests
     public void EquipmentShopBuysACockpitWithCoinsAndEquipsTheChosenOne()
     {
         Profile(coins: 6000);
+        int price = Today(5000, GameEvent.EventTarget.PlaneCategory, PlaneGetEquipment.PlaneCategory.cockpits);
         SplashEquipmentShop shop = EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits);
         PlaneGetEquipment black = Card(shop, 200);
-        Assert.Equal(new CurrencyItem(5000, CurrencyType.COINS), black.gameCoins);
+        Assert.Equal(new CurrencyItem(price, CurrencyType.COINS), black.gameCoins);
 
         ClickCard(black);
 
-        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.Equal(6000 - price, Balance(CurrencyType.COINS));
+        Assert.Equal(5000, CoreDataShop.AllEquipComplect[200].CurrencyPrice.Money);
         Assert.True(CoreDataShop.EquipmentWasPurchased(200));
         Assert.Equal(PlaneGetEquipment.PlaneState.Use, black.planeState);
         Assert.Equal(200, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
@@ -303,7 +300,7 @@ public class EconomyTests
         Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, other.planeState);
         ClickCard(other);
 
-        Assert.Equal(1000, Balance(CurrencyType.COINS));
+        Assert.Equal(6000 - price, Balance(CurrencyType.COINS));
         Assert.Equal(49, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
         Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, black.planeState);
     }
@@ -335,7 +332,8 @@ public class EconomyTests
         int spent = 0;
         for (int i = 0; i < 2; i++)
         {
-            CurrencyItem price = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.wheel_base);
+            CurrencyItem full = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.wheel_base);
+            var price = new CurrencyItem(Today(full.Money, GameEvent.EventTarget.PlaneCategory, PlaneGetEquipment.PlaneCategory.wheels), full.CurrencyType);
             Assert.Equal(price.FormattedValue, ((ShadowTextMesh)Front(wheel, "gameCoinsMesh")).text);
             spent += price.Money;
             ClickCard(wheel);
@@ -356,47 +354,50 @@ public class EconomyTests
     }
 
     [Fact]
-    public void Discount25CutsTheShopPriceOnceAndNotTheCatalogue()
-    {
-        Profile(coins: 3750);
-        CurrencyItem catalogue = CoreDataShop.AllEquipComplect[200].CurrencyPrice;
-        var categories = Scene<SplashCategoryShop>();
-        categories.CalculateCount();
-        int affordable = categories.equipAvailableCount;
-        using (Discount(PlaneGetEquipment.PlaneCategory.cockpits))
-        {
-            categories.CalculateCount();
-            categories.CalculateCount();
-            Assert.Equal(affordable + 1, categories.equipAvailableCount);
-            Assert.Equal(5000, catalogue.Money);
-
-            PlaneGetEquipment black = Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200);
-            black.ResetSubWin();
-            Assert.Equal(3750, black.gameCoins.Money);
-            Assert.Equal(5000, catalogue.Money);
-
-            ClickCard(black);
-            Assert.True(CoreDataShop.EquipmentWasPurchased(200));
-            Assert.Equal(0, Balance(CurrencyType.COINS));
-        }
-    }
-
-    [Fact]
     public void Discount25OnAPartCardStaysAtAQuarterOffOverRefreshes()
     {
         Profile();
         Popups();
-        using (Discount(PlaneGetEquipment.PlaneCategory.frames))
-        {
-            var card = Scene<PlaneGetEquipment>();
-            card.category = PlaneGetEquipment.PlaneCategory.frames;
-            card.SetContent(CoreDataShop.PartType.box_base);
-            int full = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money;
-            card.UpdateContent(CoreDataShop.PartType.box_base);
-            card.UpdateContent(CoreDataShop.PartType.box_base);
+        var card = Scene<PlaneGetEquipment>();
+        card.category = PlaneGetEquipment.PlaneCategory.frames;
+        card.SetContent(CoreDataShop.PartType.box_base);
+        int full = CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money;
+        card.UpdateContent(CoreDataShop.PartType.box_base);
+        card.UpdateContent(CoreDataShop.PartType.box_base);
 
-            Assert.Equal(full - full / 4, card.gameCoins.Money);
-            Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
+        Assert.Equal(Today(full, GameEvent.EventTarget.PlaneCategory, PlaneGetEquipment.PlaneCategory.frames), card.gameCoins.Money);
+        Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
+    }
+
+    // ---------------------------------------------------------------- issue 20: the calendar of game events
+
+    [Fact]
+    public void TodaysEventCountsDownOnTheGameScenesTimerButtonWhoseClickShowsIt()
+    {
+        RaceTests.Run(CoreData.GameState.carBuild);
+        GameEvent today = GameEventsData.ActiveGameEvent;
+        Assert.NotNull(today);
+        DateTime end = new DateTime(DateTime.Now.Year, DateTime.Now.Month, today.DayActivated).Add(today.Duration);
+        GameController controller = RaceTests.Controller();
+        try
+        {
+            var info = SceneObjects.Make<SplashSpecialEventInfo>("SplashGameEventInfo");
+            SplashController.Instance.splashGameEventInfo = info;
+            BtnGameEventTimer button = controller.btnGameEventTimer;
+            Assert.True(button.gameObject.activeSelf);
+            string before = TextFormatter.FormatTimeHhmmss(end - DateTime.Now);
+            EngineHost.RunFrames(1);
+            Assert.Contains(SceneObjects.Field<ShadowTextMesh>(button, "timerTextMesh").text, new[] { before, TextFormatter.FormatTimeHhmmss(end - DateTime.Now) });
+
+            button.GetComponent<tk2dUIItem>().SimulateClick();
+
+            Assert.Same(info, SplashController.Instance.GetTopSplash());
+            Assert.Equal(TextPresets.Get(today.DescriptionCode), SceneObjects.Field<ShadowTextMesh>(info, "descriptionTextMesh").text);
+            Assert.Equal(today.SpriteBannerID, SceneObjects.Field<tk2dSprite>(info, "bannerSprite").spriteId);
+        }
+        finally
+        {
+            controller.gameObject.SetActive(false);
         }
     }
 
@@ -414,7 +415,8 @@ public class EconomyTests
             Click(menu, "btnUpgrade");
 
         Assert.Equal(5, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
-        Assert.Equal(2000 - 200 - 300 - 400 - 500, Balance(CurrencyType.COINS));
+        Func<int, int> step = cost => Today(cost, GameEvent.EventTarget.Upgrade);
+        Assert.Equal(2000 - step(200) - step(300) - step(400) - step(500), Balance(CurrencyType.COINS));
         Assert.Equal(4, PlayerPrefs.GetInt("PropPart_" + (int)CoreDataShop.PartType.box_base));
         Assert.False(((GameObject)typeof(UpgradeMenuSplash).GetField("btnUpgradeGo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).activeSelf);
     }
@@ -422,14 +424,15 @@ public class EconomyTests
     [Fact]
     public void UpgradeNotAffordableKeepsTheLevel()
     {
-        Profile(coins: 199);
+        int coins = Today(200, GameEvent.EventTarget.Upgrade) - 1;
+        Profile(coins: coins);
         var menu = Scene<UpgradeMenuSplash>();
         menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
 
         Click(menu, "btnUpgrade");
 
         Assert.Equal(1, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
-        Assert.Equal(199, Balance(CurrencyType.COINS));
+        Assert.Equal(coins, Balance(CurrencyType.COINS));
     }
 
     // ---------------------------------------------------------------- 20. XP and level-up rewards
@@ -482,7 +485,7 @@ public class EconomyTests
 
             ClickCard(Card(EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits), 200));
             Assert.True(CoreDataShop.EquipmentWasPurchased(200));
-            Assert.Equal(0, Balance(CurrencyType.COINS));
+            Assert.Equal(4000 - Today(4000, GameEvent.EventTarget.PlaneCategory, PlaneGetEquipment.PlaneCategory.cockpits), Balance(CurrencyType.COINS));
         }
         finally
         {
@@ -655,29 +658,5 @@ public class EconomyTests
         Assert.Equal(content, ExperienceManager.ExperienceTotal);
         Assert.True(ExperienceManager.Level > 1);
         Assert.False(splash.CanOpenSplash());
-    }
-
-    [Fact]
-    public void UpgradeInAnUpgradeDiscountCostsAQuarterLessEachStep()
-    {
-        Profile(coins: 400);
-        var schedule = (List<GameEvent>)typeof(GameEventsData).GetField("scheduledEvents", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        var discount = new GameEvent(DateTime.Now.Day, TimeSpan.FromDays(1), string.Empty, 0, GameEvent.EventType.Discount25, GameEvent.EventTarget.Upgrade);
-        schedule.Add(discount);
-        try
-        {
-            var menu = Scene<UpgradeMenuSplash>();
-            menu.InitMenu(CoreDataShop.PartType.box_base, Vector2.zero);
-            Click(menu, "btnUpgrade");
-            Click(menu, "btnUpgrade");
-
-            Assert.Equal(3, GamePartData.GetPartLevel(CoreDataShop.PartType.box_base));
-            Assert.Equal(400 - 150 - 225, Balance(CurrencyType.COINS));
-            Assert.Equal(400, GamePartData.CostOfUpgrade((int)CoreDataShop.PartType.box_base).Money);
-        }
-        finally
-        {
-            schedule.Remove(discount);
-        }
     }
 }

@@ -13,7 +13,7 @@ public class RaceTests
 {
     /// <summary>A fresh run in normal mode, in the given state, with a long level (mission 19, which has no planet
     /// entry, so its bonus is the fallback one whatever planets are loaded).</summary>
-    private static LevelParam Run(CoreData.GameState state = CoreData.GameState.gameRuning)
+    internal static LevelParam Run(CoreData.GameState state = CoreData.GameState.gameRuning)
     {
         Host.Fresh();
         CoreData.gameMode = CoreData.GameModes.Normal;
@@ -111,7 +111,8 @@ public class RaceTests
         LevelParam level = Run();
         BaseLoot.CoeffCoins = 1f;
         BaseLoot.EnableLoot = true;
-        int coinsFor05 = CoreDataShop.LootCoins[BaseLoot.LootType.Money05];
+        int coins = EconomyTests.Today(CoreDataShop.LootCoins[BaseLoot.LootType.Money05], RC.DataItem.GameEvent.EventTarget.Loots)
+                    + EconomyTests.Today(CoreDataShop.CoinsInDropBox, RC.DataItem.GameEvent.EventTarget.Loots);
         Loot money = Loot(BaseLoot.LootType.Money05);
         Loot box = Loot(BaseLoot.LootType.DropBox);
         level.energyLimit = level.energyRealLimit = 100f;
@@ -123,7 +124,7 @@ public class RaceTests
         box.SendMessage("OnTriggerEnter2D", (Collider2D)null);
         battery.SendMessage("OnTriggerEnter2D", (Collider2D)null);
 
-        Assert.Equal(coinsFor05 + CoreDataShop.CoinsInDropBox, level.Coin);
+        Assert.Equal(coins, level.Coin);
         Assert.Equal(1, level.countOfBox);
         Assert.Equal(100f, level.energy);
         Assert.Equal(1, level.totalJerrycansCollected);
@@ -131,7 +132,7 @@ public class RaceTests
         CoreData.gameState = CoreData.GameState.restart;
         Loot late = Loot(BaseLoot.LootType.Money05);
         late.SendMessage("OnTriggerEnter2D", (Collider2D)null);
-        Assert.Equal(coinsFor05 + CoreDataShop.CoinsInDropBox, level.Coin);
+        Assert.Equal(coins, level.Coin);
     }
 
     [Theory]
@@ -173,7 +174,7 @@ public class RaceTests
         CoreData.GAME_COINS_FOR_VIDEO = 100;
         CoreData.GAME_COINS_FOR_VIDEO_ROUNDER = 50;
 
-        Assert.Equal(bonus, CoreData.GetVideoViewBonus(RC.Currency.CurrencyType.COINS));
+        Assert.Equal(EconomyTests.Today(bonus, RC.DataItem.GameEvent.EventTarget.Ad), CoreData.GetVideoViewBonus(RC.Currency.CurrencyType.COINS));
     }
 
     [Fact]
@@ -284,7 +285,7 @@ public class RaceTests
     }
 
     /// <summary>The game scene's controller with the objects its Start and handlers use; disable it when done.</summary>
-    private static GameController Controller()
+    internal static GameController Controller()
     {
         CoreData.MainData.TotalRaceCount = 2;
         PlayerPrefs.SetInt("splashTutorial_1", 1);

@@ -1,4 +1,5 @@
 using RC.DataItem;
+using UnityEngine;
 
 namespace RC.UI
 {
@@ -7,11 +8,19 @@ namespace RC.UI
     /// </summary>
     public class SplashSpecialEventInfo : SplashBase
     {
-        private GameEvent gameEvent;
+        [SerializeField]
+        private ShadowTextMesh descriptionTextMesh;
 
+        [SerializeField]
+        private tk2dSprite bannerSprite;
+
+        /// <summary>
+        /// Shows the event's description and its banner.
+        /// </summary>
         public void SetContent(GameEvent gameEvent)
         {
-            this.gameEvent = gameEvent;
+            descriptionTextMesh.setText(TextPresets.Get(gameEvent.DescriptionCode));
+            bannerSprite.SetSprite(gameEvent.SpriteBannerID);
         }
     }
 }
