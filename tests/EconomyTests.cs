@@ -154,9 +154,9 @@ public class EconomyTests
     }
 
     /// <summary>The equipment shop of a menu scene, open on one category.</summary>
-    private static SplashEquipmentShop EquipmentShop(PlaneGetEquipment.PlaneCategory category)
+    private static SplashEquipmentShop EquipmentShop(PlaneGetEquipment.PlaneCategory category, Action<SplashController> scene = null)
     {
-        Popups();
+        Popups(scene);
         var shop = Scene<SplashEquipmentShop>();
         shop.gameObject.AddComponent<tk2dCameraAnchor>();
         shop.gameObject.SetActive(true);
@@ -306,6 +306,24 @@ public class EconomyTests
     }
 
     [Fact]
+    public void StarterPackCockpitOpensThePackAndNoCardBuysAtANegativePrice()
+    {
+        Profile(coins: 500);
+        SplashEquipmentShop shop = EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits,
+            controller => controller.splashStarterPack = Scene<SplashStarterPack>(controller.transform));
+        PlaneGetEquipment starter = Card(shop, 262);
+        Assert.Equal(TextPresets.Get(TextPresets.GET), ((ShadowTextMesh)Front(starter, "gameCoinsMesh")).text);
+
+        ClickCard(starter);
+        Assert.Same(SplashController.Instance.splashStarterPack, SplashController.Instance.GetTopSplash());
+        ClickCard(Card(shop, 556));     // won with the Bigfoot trophy, whose pop-up takes no cards
+
+        Assert.Equal(500, Balance(CurrencyType.COINS));
+        Assert.False(CoreDataShop.EquipmentWasPurchased(262));
+        Assert.False(CoreDataShop.EquipmentWasPurchased(556));
+    }
+
+    [Fact]
     public void WheelsTileShowsTheWheelCardsAndBuysPartsWhileTheyAreAffordable()
     {
         Profile(coins: 500);
@@ -340,8 +358,8 @@ public class EconomyTests
         }
         Assert.Equal(500 - spent, Balance(CurrencyType.COINS));
 
-        ClickCard(Card(shop, (int)CoreDataShop.PartType.wheel_starterpack));     // sold only in the starter pack
-        Assert.Equal(0, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_starterpack));
+        ClickCard(Card(shop, (int)CoreDataShop.PartType.wheel_bigfoot_front));     // won with the Bigfoot trophy
+        Assert.Equal(0, GamePartData.GetCountOfPart(CoreDataShop.PartType.wheel_bigfoot_front));
         Assert.Equal(500 - spent, Balance(CurrencyType.COINS));
 
         ClickCard(Card(shop, (int)CoreDataShop.PartType.wheel_steel));

@@ -3,7 +3,7 @@ namespace RC.UI
     /// <summary>
     /// Popup offering the starter pack.
     /// </summary>
-    public class SplashStarterPack : SplashBase
+    public class SplashStarterPack : SplashForPack
     {
     }
 }

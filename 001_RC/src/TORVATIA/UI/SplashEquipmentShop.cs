@@ -91,7 +91,12 @@ namespace RC.UI
             switch (a_plane.planeState)
             {
                 case PlaneGetEquipment.PlaneState.Def:
-                    CurrencyManager.TryBuy(a_plane.gameCoins, CurrencyManager.REASON_OF_CHANGE.buy_equipment, sender, buyPlaneStateDef, null);
+                    // A negative price marks an item not sold for currency (packs, trophies, event
+                    // loot), as CoreDataShop counts the items on sale.
+                    if (a_plane.gameCoins.Money >= 0)
+                    {
+                        CurrencyManager.TryBuy(a_plane.gameCoins, CurrencyManager.REASON_OF_CHANGE.buy_equipment, sender, buyPlaneStateDef, null);
+                    }
                     break;
                 case PlaneGetEquipment.PlaneState.Purchased:
                     updateStateAllPlane(a_plane);
