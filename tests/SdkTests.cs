@@ -128,6 +128,8 @@ public class SdkTests : IDisposable
         FirstScene.Build("127.0.0.1", Host.NtpPort);
         Assert.True(Host.RunUntil(() => MobMediationManager.WasInit, 500));
         Assert.Equal("UnityADS", MobMediationSDK.GetActiveNetworkName());
+        // The boot ends in the next scene, where the shop is.
+        Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "MainLoader", 1000));
 
         // The coin shop's video card shows, and its tap pays the card's amount.
         PurchaseInfo card = CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL];
