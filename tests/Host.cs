@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using RC;
 using StandIn.Server;
 using UnityEngine;
 
@@ -28,6 +29,11 @@ public static class Host
         EngineHost.LocalPlayer = null;
         EngineHost.RealTime = false;
         EngineHost.Reset();
+        // A new process holds none of the last test's game state: its requests in flight, currencies, loaders, game state.
+        WWWManager.SessionCounter = 0;
+        RC.Currency.CurrencyManager.ClearAllCurrency();
+        CoreDataLoader.ClearAllLoadedPointer();
+        CoreData.gameState = CoreData.GameState.none;
     }
 
     public static string NewDataFolder()

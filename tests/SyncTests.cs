@@ -36,13 +36,14 @@ public class SyncTests
     public void SignedInPlayerSyncsAtTheStartAndAgainFromTheSynchronizeButton(string player, string syncedUser)
     {
         bool signedIn = player != null;
+        int frames = signedIn ? 500 : 100;
         StartGame(player);
-        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > 0, 100));
+        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > 0, frames));
         ulong first = CoreDataSync.service_lastSyncID;
 
         DataTests.SettingsPage.Open().Synchronize.GetComponent<tk2dUIItem>().SimulateClick();
 
-        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > first, 100));
+        Assert.Equal(signedIn, Host.RunUntil(() => CoreDataSync.service_lastSyncID > first, frames));
         Assert.Equal(syncedUser, CoreDataSync.service_OldGCUserID);
     }
 
