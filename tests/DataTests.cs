@@ -28,7 +28,6 @@ public class DataTests
         CoreData.AllLevel.Clear();
         GamePartData.UserParts.Clear();
         GamePartData.NewParts.Clear();
-        CurrencyManager.ClearAllCurrency();
         Boot();
     }
 

@@ -23,7 +23,6 @@ public class EconomyTests
     internal static void Profile(int coins = 0, int crystals = 0)
     {
         Host.Fresh();
-        CurrencyManager.ClearAllCurrency();
         CoreDataLoader.LoadContentFromAsset();
         CoreDataSync.ClearSyncData();
         Assert.True(CoreDataConfigLoader.StartParsingConfig(ConfigJson().ToString(), true));

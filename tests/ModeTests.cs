@@ -19,7 +19,6 @@ public class ModeTests
         CoreDataLoader.LoadContentFromAsset();
         // A new process starts with no level data; the loaders add only what is saved.
         CoreData.AllLevel.Clear();
-        CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
         menuScene();
     }
@@ -40,7 +39,6 @@ public class ModeTests
         Host.Fresh(EngineHost.DataPath);
         // A new process starts with no level data; the loaders add only what is saved.
         CoreData.AllLevel.Clear();
-        CoreDataLoader.ClearAllLoadedPointer();
         CoreDataLoader.LoadAllData();
     }
 

@@ -122,8 +122,7 @@ public class SdkTests : IDisposable
     public void ShippedConfigServesUnityAdsFromAFreshStart()
     {
         Host.Fresh();
-        // A new process: no game state and no config loaded yet.
-        CoreData.gameState = CoreData.GameState.none;
+        // A new process: no config loaded yet.
         CoreDataConfigLoader.SetConfigNotLoaded();
         FirstScene.Build("127.0.0.1", Host.NtpPort);
         Assert.True(Host.RunUntil(() => MobMediationManager.WasInit, 500));
