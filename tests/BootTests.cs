@@ -47,6 +47,7 @@ public class BootTests
         Assert.True(Host.RunUntil(firstSceneLeft, 1000));
 
         Assert.Equal(new[] { "GameLoaderController" }, roots.Where(root => root).Select(root => root.name));
+        Assert.True(Object.FindObjectOfType<GameLoader>());
         SplashController splashes = MetaScene.Splashes("splashMessageBox");
         Assert.Same(splashes, SplashController.Instance);
         CurrencyManager.SetMoney(0, CurrencyType.COINS);

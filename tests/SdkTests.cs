@@ -503,15 +503,13 @@ public class SdkTests : IDisposable
     public void DailyChallengeNotificationReceivedInTheBackgroundStartsTheChallengeOnReturn()
     {
         Host.Fresh();
-        GlobalTimeCounter.ClearAllAlarms();
-        GlobalTimeCounter.InitGlobalTimeCounter(EngineHost.NewPrefab("GlobalTimeCounter").AddComponent<GlobalTimeCounter>());
-        new GameObject("GameLoader").AddComponent<GameLoader>();
+        FirstScene.Build("127.0.0.1", Host.NtpPort);
         EngineHost.SendApplicationFocus(true);
-        EngineHost.RunFrames(2);
+        Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "MainLoader", 1000));
+        // The menu scene's controller sets its state; no daily challenge is running.
         CoreData.gameState = CoreData.GameState.mainMenu;
         CoreData.gameMode = CoreData.GameModes.Normal;
         CoreData.CurrentLevel = new RC.Level.LevelParam { levelID = 5 };
-        // No daily challenge is running.
         GameModeDailyChallenges.Timer.Disable();
         NotificationManager.SetOnesNotification("Old", "handled before", 0);
 
@@ -524,6 +522,7 @@ public class SdkTests : IDisposable
         Assert.IsType<GameModeDailyChallenges>(CoreData.gameMode);
         Assert.Equal(1, CoreData.CurrentLevel.levelID);
         Assert.Empty(NotificationManager.GetAllReceivedNotifiactionID());
+        Assert.Contains("\"event\":\"notification\",\"params\":{\"list\":[\"DailyChallengeTimer\"]}", analyticsRecords());
     }
 
     // ---- 35. The RCTesting server checks, as Unity Test Tools runs them ----
