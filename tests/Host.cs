@@ -55,8 +55,8 @@ public static class Host
         }
     }
 
-    /// <summary>Starts the player program on a data folder against this test run's server; returns its output.</summary>
-    public static string StartPlayer(string dataPath)
+    /// <summary>Starts the player program on a data folder against this test run's server, signed in as the Game Center player given; returns its output.</summary>
+    public static string StartPlayer(string dataPath, string gamePlayer = null)
     {
         var info = new ProcessStartInfo("mono", "\"" + typeof(FirstScene).Assembly.Location + "\" \"" + dataPath + "\"")
         {
@@ -66,6 +66,8 @@ public static class Host
         };
         info.EnvironmentVariables["GAME_SERVER"] = "http://127.0.0.1:" + HttpPort;
         info.EnvironmentVariables["SERVER_NTP_PORT"] = NtpPort.ToString();
+        if (gamePlayer != null)
+            info.EnvironmentVariables["GAME_PLAYER"] = gamePlayer;
         using (Process player = Process.Start(info))
         {
             string output = player.StandardOutput.ReadToEnd() + player.StandardError.ReadToEnd();

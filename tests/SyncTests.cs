@@ -131,4 +131,20 @@ public class SyncTests
         Assert.False(PlayerPrefs.HasKey("AllLevels"));
         Assert.False(CoreData.AllLevel.ContainsKey(3));
     }
+
+    [Fact]
+    public void AnAccountSwitchAtTheStartBootsTheNewPlayersFreshProfileAndSyncsIt()
+    {
+        StartGame("G:2001");
+        Assert.True(Host.RunUntil(() => CoreDataSync.service_lastSyncID > 0, 500));
+        PlayerPrefs.Save();
+        string data = EngineHost.DataPath;
+
+        string output = Host.StartPlayer(data, "G:2002");
+
+        Assert.Contains("player: reached scene Game", output);
+        var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+        Assert.Equal("G:2002", (string)prefs["OldGCUserID"]["string"]);
+        Assert.NotEqual(CoreDataSync.service_lastSyncID.ToString(), (string)prefs["lastSyncID"]["string"]);
+    }
 }

@@ -30,6 +30,9 @@ namespace RC
         public static bool LoadingConfigWasCompleteState;
         public static bool AllComponentsWasLoadedState;
 
+        /// <summary>The controller kept from the first scene loaded last.</summary>
+        private static GameLoaderController current;
+
         bool componentWasLoaded;
 
         private void Awake()
@@ -54,6 +57,14 @@ namespace RC
             if (!componentWasLoaded)
             {
                 componentWasLoaded = true;
+                // The first scene loaded again (account switch, merge) replaces the controller kept
+                // from the last one, so that only this one takes the config, and its components load anew.
+                if (current != null)
+                {
+                    Destroy(current.gameObject);
+                }
+                current = this;
+                AllComponentsWasLoadedState = false;
                 // The coroutine runs only on the first enable. Re-enabling only re-subscribes to
                 // config completion.
                 DontDestroyOnLoad(this);
