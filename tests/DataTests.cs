@@ -46,7 +46,7 @@ public class DataTests
         Assert.True(CoreDataLoader.AllAssetWasLoaded);
         Assert.Equal(59, CoreDataShop.AllParts.Count);
         Assert.Equal(100, CoreDataShop.AllParts[CoreDataShop.PartType.box_base].CurrencyPrices[0].Money);
-        Assert.Equal(50, CoreDataShop.AllEquipComplect.Count);
+        Assert.Equal(51, CoreDataShop.AllEquipComplect.Count);
         Assert.True(CoreDataShop.AllEquipComplect.ContainsKey(120));
         Assert.Equal(3, CoreDataShop.AllTrophyTask.Count);
         Assert.True(CoreDataShop.AllTrophyTask.ContainsKey(CoreDataShop.TrophyTask.SET_M_350_TITAN));

@@ -278,30 +278,33 @@ public class EconomyTests
 
     // ---------------------------------------------------------------- 7. shop
 
-    [Fact]
-    public void EquipmentShopBuysACockpitWithCoinsAndEquipsTheChosenOne()
+    /// <summary>Cards on sale for coins, a quarter off on their category's discount days, and the base item of each type.</summary>
+    [Theory]
+    [InlineData(PlaneGetEquipment.PlaneCategory.cockpits, CoreDataShop.EquipmentPackType.cockpit, 200, 5000, 49)]
+    [InlineData(PlaneGetEquipment.PlaneCategory.clothes, CoreDataShop.EquipmentPackType.helmet, 201, 1000, 120)]
+    public void EquipmentShopBuysAnItemWithCoinsAtTodaysPriceAndEquipsTheChosenOne(PlaneGetEquipment.PlaneCategory category, CoreDataShop.EquipmentPackType type, int id, int fullPrice, int baseId)
     {
         Profile(coins: 6000);
-        int price = Today(5000, GameEvent.EventTarget.PlaneCategory, PlaneGetEquipment.PlaneCategory.cockpits);
-        SplashEquipmentShop shop = EquipmentShop(PlaneGetEquipment.PlaneCategory.cockpits);
-        PlaneGetEquipment black = Card(shop, 200);
-        Assert.Equal(new CurrencyItem(price, CurrencyType.COINS), black.gameCoins);
+        int price = Today(fullPrice, GameEvent.EventTarget.PlaneCategory, category);
+        SplashEquipmentShop shop = EquipmentShop(category);
+        PlaneGetEquipment item = Card(shop, id);
+        Assert.Equal(new CurrencyItem(price, CurrencyType.COINS), item.gameCoins);
 
-        ClickCard(black);
+        ClickCard(item);
 
         Assert.Equal(6000 - price, Balance(CurrencyType.COINS));
-        Assert.Equal(5000, CoreDataShop.AllEquipComplect[200].CurrencyPrice.Money);
-        Assert.True(CoreDataShop.EquipmentWasPurchased(200));
-        Assert.Equal(PlaneGetEquipment.PlaneState.Use, black.planeState);
-        Assert.Equal(200, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
+        Assert.Equal(fullPrice, CoreDataShop.AllEquipComplect[id].CurrencyPrice.Money);
+        Assert.True(CoreDataShop.EquipmentWasPurchased(id));
+        Assert.Equal(PlaneGetEquipment.PlaneState.Use, item.planeState);
+        Assert.Equal(id, CoreDataShop.ActiveEquipmentPack[type]);
 
-        PlaneGetEquipment other = Card(shop, 49);
+        PlaneGetEquipment other = Card(shop, baseId);
         Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, other.planeState);
         ClickCard(other);
 
         Assert.Equal(6000 - price, Balance(CurrencyType.COINS));
-        Assert.Equal(49, CoreDataShop.ActiveEquipmentPack[CoreDataShop.EquipmentPackType.cockpit]);
-        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, black.planeState);
+        Assert.Equal(baseId, CoreDataShop.ActiveEquipmentPack[type]);
+        Assert.Equal(PlaneGetEquipment.PlaneState.Purchased, item.planeState);
     }
 
     [Fact]
