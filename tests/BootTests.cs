@@ -10,10 +10,15 @@ using Xunit;
 
 public class BootTests
 {
+    /// <summary>The PlayerPrefs that a start saved in its data folder.</summary>
+    internal static JObject Prefs(string dataPath)
+    {
+        return JObject.Parse(File.ReadAllText(Path.Combine(dataPath, "PlayerPrefs.json")));
+    }
+
     private static int prefInt(string dataPath, string key)
     {
-        var prefs = JObject.Parse(File.ReadAllText(Path.Combine(dataPath, "PlayerPrefs.json")));
-        return (int)prefs[key]["int"];
+        return (int)Prefs(dataPath)[key]["int"];
     }
 
     [Fact]
@@ -34,7 +39,7 @@ public class BootTests
         Assert.Equal(2, prefInt(data, "countOfStartingGame"));
     }
 
-    private static bool firstSceneLeft()
+    internal static bool firstSceneLeft()
     {
         return SceneManager.GetActiveScene().name != "MainLoader";
     }

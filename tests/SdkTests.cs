@@ -128,7 +128,7 @@ public class SdkTests : IDisposable
         Assert.True(Host.RunUntil(() => MobMediationManager.WasInit, 500));
         Assert.Equal("UnityADS", MobMediationSDK.GetActiveNetworkName());
         // The boot ends in the next scene, where the shop is.
-        Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "MainLoader", 1000));
+        Assert.True(Host.RunUntil(BootTests.firstSceneLeft, 1000));
 
         // The coin shop's video card shows, and its tap pays the card's amount.
         PurchaseInfo card = CoreDataShop.Purchases[CoreDataShop.PurchaseType.WATCH_VIDEO_CRYSTAL];
@@ -505,7 +505,7 @@ public class SdkTests : IDisposable
         Host.Fresh();
         FirstScene.Build("127.0.0.1", Host.NtpPort);
         EngineHost.SendApplicationFocus(true);
-        Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "MainLoader", 1000));
+        Assert.True(Host.RunUntil(BootTests.firstSceneLeft, 1000));
         // The menu scene's controller sets its state; no daily challenge is running.
         CoreData.gameState = CoreData.GameState.mainMenu;
         CoreData.gameMode = CoreData.GameModes.Normal;

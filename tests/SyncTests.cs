@@ -143,7 +143,7 @@ public class SyncTests
         string output = Host.StartPlayer(data, "G:2002");
 
         Assert.Contains("player: reached scene Game", output);
-        var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+        var prefs = BootTests.Prefs(data);
         Assert.Equal("G:2002", (string)prefs["OldGCUserID"]["string"]);
         Assert.NotEqual(CoreDataSync.service_lastSyncID.ToString(), (string)prefs["lastSyncID"]["string"]);
     }
