@@ -28,7 +28,7 @@ namespace AWSSDK.AWSKinesisFirehose {
     }
 
     /// <summary>
-    /// Copy constructor. WriteKinesisLogs is not copied and stays false. LogLevels shares the same
+    /// Copy constructor. WriteKinesisLogs is copied as well. LogLevels shares the same
     /// array instance.
     /// </summary>
     public AwsKinesisConfig(AwsKinesisConfig config) {
@@ -37,6 +37,7 @@ namespace AWSSDK.AWSKinesisFirehose {
       this.SecretAccessKey = config.SecretAccessKey;
       this.Region = config.Region;
       this.WriteLocalLogs = config.WriteLocalLogs;
+      this.WriteKinesisLogs = config.WriteKinesisLogs;
       SessionId = config.SessionId;
       DeviceId = config.DeviceId;
       GameObjectName = config.GameObjectName;
