@@ -39,12 +39,22 @@ public class AutoHide : MonoBehaviour {
     }
 
     void hide() {
-        // Only everywhere and inRelease hide the object; inDevise and inUnityEditor do nothing
-        // here.
+        // Hides the object only when the current platform or build matches whereHide.
         switch (whereHide) {
             case WhereHide.everywhere:
-            case WhereHide.inRelease:
                 this.gameObject.SetActive(false);
+                break;
+            case WhereHide.inDevise:
+                if (!Application.isEditor)
+                    this.gameObject.SetActive(false);
+                break;
+            case WhereHide.inUnityEditor:
+                if (Application.isEditor)
+                    this.gameObject.SetActive(false);
+                break;
+            case WhereHide.inRelease:
+                if (!Application.isEditor && !Debug.isDebugBuild)
+                    this.gameObject.SetActive(false);
                 break;
         }
     }

@@ -97,6 +97,12 @@ namespace UnityEngine
             get { return true; }
         }
 
+        // A built player, not the editor.
+        public static bool isEditor
+        {
+            get { return false; }
+        }
+
         // The application's bundle id, as the player's build settings would give it.
         public static string identifier
         {

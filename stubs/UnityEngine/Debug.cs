@@ -15,6 +15,12 @@ namespace UnityEngine
     {
         private static readonly object sync = new object();
 
+        // A release build.
+        public static bool isDebugBuild
+        {
+            get { return false; }
+        }
+
         private static void Write(string level, object message)
         {
             string text = message == null ? "Null" : message.ToString();
