@@ -38,7 +38,10 @@ public static class CryptUtility
 	{
 		UTF8Encoding encoding = new UTF8Encoding ();
 		byte[] bytes = encoding.GetBytes (strToEncrypt);
-		// Fewer than four encoded bytes, such as "abc", makes ToInt32 throw.
+		// Fewer than four encoded bytes, such as "abc", are padded with zeros.
+		if (bytes.Length < 4) {
+			Array.Resize (ref bytes, 4);
+		}
 		return BitConverter.ToInt32 (bytes, 0);
 	}
 }
