@@ -74,6 +74,7 @@ public class DOEControllerOfAnimationProcess <T> where T : MonoBehaviour, IDOEEx
 			this.manager.ManagerOfDOEExecutableChanged(executable);
 		
 		// The source is taken over and cleared, so each Source assignment applies to one run only.
+		DOEAbstractManager previousManager = this.manager;
 		this.manager = executable.Source;
 		executable.Source = null;
 		
@@ -82,6 +83,9 @@ public class DOEControllerOfAnimationProcess <T> where T : MonoBehaviour, IDOEEx
 		{
 			if(coroutine != null)
 				executable.StopCoroutine(coroutine);
+			
+			if(this.manager != previousManager && this.manager != null)
+				this.manager.DOEStarted(executable);
 			
 			// A run already in progress restarts its timer with the elapsed time, e.g. started at
 			// 10s, rerun at 12s waits 2s; the manager is not told a second time.
@@ -111,6 +115,7 @@ public class DOEControllerOfAnimationProcess <T> where T : MonoBehaviour, IDOEEx
 			return false;
 		
 		CountOfLoop = countOfLoop;
+		executable.StartCoroutine(loopWithCounterCoroutine(duration, rewind));
 		return true;
 	}
 	
