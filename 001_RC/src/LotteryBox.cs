@@ -209,14 +209,16 @@ public class LotteryBox : MonoBehaviour {
         gift.GiveGift();
 
         // Only when the real-prize index lies inside the status list is it marked as given;
-        // otherwise the method returns early, the saved gift key stays, and the prize is offered
-        // again on the next enable.
+        // otherwise the saved gift key is deleted and the method returns early, so the prize is
+        // not offered again on the next enable.
         if (RC.MiniGame.LotteryPoolData.CurrentPoolValue.PoolPrizeStatusList.Count > RC.MiniGame.LotteryPoolData.CurrentPoolValue.poolRealPrizeIndex) {
             RC.MiniGame.LotteryPoolData.CurrentPoolValue.PoolPrizeStatusList[RC.MiniGame.LotteryPoolData.CurrentPoolValue.poolRealPrizeIndex] = true;
         } else {
             if (RC.UI.SplashDevMenu.isLogDebugInfo) {
                 Debug.LogError("LotteryBox.giveGiftAction : PoolPrizeStatusList havent index " + RC.MiniGame.LotteryPoolData.CurrentPoolValue.poolRealPrizeIndex);
             }
+            PlayerPrefs.DeleteKey("LotteryGift");
+            PlayerPrefs.Save();
             return;
         }
 
