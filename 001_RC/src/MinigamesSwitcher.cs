@@ -43,7 +43,7 @@ public class MinigamesSwitcher : MonoBehaviour {
         StartCoroutine(CheckRouletteSpins());
         // Sets the midpoint without raising OnScroll, so the initial position cannot trigger the
         // jump to the lottery.
-        area.SetScrollPercentWithoutEvent(50);
+        area.SetScrollPercentWithoutEvent(0.5f);
     }
 
     void Update()
