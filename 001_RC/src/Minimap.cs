@@ -297,10 +297,10 @@ public class Minimap : MonoBehaviour{
             if(checkPoint != null && Mathf.Abs(checkPoint.PositionInCamera.x - positionRoverInCamera.x) <= w)
                 inside = checkPoint;
             else {
-                // Finds the leftmost checkpoint in range; inside stays null when there is none.
+                // Finds the leftmost checkpoint in the visible window; inside stays null when there is none.
                 for(int i = 0; i < count; i++){
                     checkPoint = allCheckPointsInMinimap[i];
-                    if(Mathf.Abs(checkPoint.PositionInCamera.x - positionRoverInCamera.x) <= w){
+                    if(Mathf.Abs(checkPoint.PositionInCamera.x - xOffsetValue*widthCamera) <= w*0.5f){
                         inside = checkPoint;
                         break;
                     }
