@@ -314,6 +314,20 @@ public class DataTests
     }
 
     [Fact]
+    public void NetworkTimeRunsOnWhenARefreshFails()
+    {
+        Host.Fresh();
+        StartNtp(Host.NtpPort);
+        NTP.RequestDate();
+        Assert.True(Host.RunUntil(() => NTP.IsOk, 500));
+        FirstScene.Set(NTP.Instance, "ntpPort", Host.FreePort());
+        System.DateTime before = NTP.Instance.DateNow;
+        NTP.RequestDate();
+        Assert.False(Host.RunUntil(() => NTP.IsOk, 250));
+        Assert.InRange((NTP.Instance.DateNow - before).TotalSeconds, 2, 10);
+    }
+
+    [Fact]
     public void NetworkTimeAYearFromTheDeviceClockIsRefused()
     {
         Host.Fresh();

@@ -42,7 +42,7 @@ public class NTP : MonoBehaviour
 	public bool IsSuccess { get; private set; }
 
 	/// <summary>
-	/// Reset to 0 when a new request starts and advanced only while IsSuccess holds.
+	/// Reset to 0 when a request succeeds and advanced in real time while IsDateValid holds.
 	/// </summary>
 	float TimeAfterSuccessRequest;
 
@@ -211,8 +211,8 @@ public class NTP : MonoBehaviour
 
 	void Update()
 	{
-		if(IsSuccess)
-			TimeAfterSuccessRequest += Time.deltaTime;
+		if(IsDateValid)
+			TimeAfterSuccessRequest += Time.unscaledDeltaTime;
 	}
 
 	public static void RequestDate()
@@ -244,7 +244,6 @@ public class NTP : MonoBehaviour
 		if (operation == null)
 		{
 			IsSuccess = false;
-			TimeAfterSuccessRequest = 0;
 
 			// Builds the retrying worker around ThreadFunc.
 			operation = new ThreadOperationWithRetry<DateTime>(ThreadFunc, 2, TimeSpan.FromSeconds(1));
@@ -286,11 +285,11 @@ public class NTP : MonoBehaviour
 		var result = operation.Result;
 		IsSuccess = result.IsSuccess;
 
-		// On failure Date is kept, and DateNow returns it frozen because the counter no longer
-		// advances.
+		// On failure Date is kept, and DateNow keeps extrapolating from it.
 		if (result.IsSuccess)
 		{
 			IsDateValid = true;
+			TimeAfterSuccessRequest = 0;
 			Date = result.Result;
 		}
 

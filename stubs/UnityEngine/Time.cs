@@ -22,6 +22,11 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : EngineHost.FrameTime * timeScaleValue; }
         }
 
+        public static float unscaledDeltaTime
+        {
+            get { return EngineHost.FrameTime; }
+        }
+
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale
