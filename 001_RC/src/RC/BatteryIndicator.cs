@@ -129,6 +129,11 @@ namespace RC
                 return;
             }
 
+            if (!regionIsActive && currentBattery != baseLootInstance)
+            {
+                return;
+            }
+
             // Tracks only the battery whose region is active; leaving the region clears it and
             // hides the pointer.
             currentBattery = regionIsActive ? baseLootInstance : null;
