@@ -223,7 +223,7 @@ namespace RC.CarElement
         }
 
         /// <summary>
-        /// Both caches hold one entry per live joint, in the same order as PartJoints at build
+        /// Both caches hold one entry per joint slot, in the same order as PartJoints at build
         /// time.
         /// </summary>
         private void SavePartJoints()
@@ -239,6 +239,12 @@ namespace RC.CarElement
                     // that made the joint.
                     Rigidbody2DCache.Add(item.GetComponent<Rigidbody2D>());
                     ConnectedbodyCache.Add(item.connectedBody);
+                }
+                else
+                {
+                    // Empty slots keep their place so indices match PartJoints.
+                    Rigidbody2DCache.Add(null);
+                    ConnectedbodyCache.Add(null);
                 }
             }
         }
