@@ -26,12 +26,12 @@ namespace RC.CarElement
 
         const int STATE_COM_NORMAL_MIN           = 0;
         const int STATE_COM_NORMAL_MAX           = 0;
-        const int STATE_COM_TURBO_MIN            = -12;
-        const int STATE_COM_TURBO_MAX            = -16;
+        const int STATE_COM_TURBO_MIN            = -16;
+        const int STATE_COM_TURBO_MAX            = -12;
         const int STATE_COM_FORVARD_MIN          = -10;
         const int STATE_COM_FORVARD_MAX          = -6;
-        const int STATE_COM_BACK_MIN             = 10;
-        const int STATE_COM_BACK_MAX             = 6;
+        const int STATE_COM_BACK_MIN             = 6;
+        const int STATE_COM_BACK_MAX             = 10;
 
         #endregion
 
