@@ -33,7 +33,7 @@ namespace RC.CarElement
             // down. For example, at 45° it is 1 − |0.25 − 0.5| × 2 = 0.5.
             var coeff = 1 - Mathf.Abs(Vector3.Angle(Vector3.up, thisRigidbody.velocity) / 180 - 0.5f) * 2;
 
-            thisRigidbody.AddRelativeForce(-thisRigidbody.transform.up * coeff * properties.Properties.LiftCoefficient);
+            thisRigidbody.AddForce(-thisRigidbody.transform.up * coeff * properties.Properties.LiftCoefficient);
         }
 
     }
