@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using RC.Level;
 using UnityEngine;
 
@@ -133,7 +134,7 @@ namespace RC.DataItem
                             // aborting the whole rover.
                             if (partInfo.Length < 2
                                 || !int.TryParse(partInfo[0], out partTypeValue)
-                                || !double.TryParse(partInfo[1], out partLevelValue))
+                                || !double.TryParse(partInfo[1], NumberStyles.Float, CultureInfo.InvariantCulture, out partLevelValue))
                             {
                                 Debug.LogError("LeaderboardData.GetRoverParts : part entry not converted: " + temp[j]);
                                 continue;
