@@ -194,6 +194,8 @@ public class PartSlot
             }
           }
 
+          partSlotGM.allChildSlots.Clear();
+
           partSlotGM.SetLockedType(CoreDataShop.PartType.Locked, partSlotGM.rotatePosition, hideImage: false);
 
           this.allChildSlots.Add(constructionZoneGM[PosI + matrixCellRotated.Yoffset, PosJ + matrixCellRotated.Xoffset]);
