@@ -33,7 +33,7 @@ namespace RC
 		public override object ReadJson (JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			if (reader.TokenType == JsonToken.Null) {
-				if (!ReflectionUtils.IsNullableType (objectType)) {
+				if (objectType.IsValueType && !ReflectionUtils.IsNullableType (objectType)) {
 					throw new Exception (StringUtils.FormatWith ("Cannot convert null value to {0}.", CultureInfo.InvariantCulture, objectType));
 				}
 
