@@ -229,7 +229,11 @@ namespace RC{
 
 		public void FillLeaderboard(Level.Level.LevelName levelName){
 			PlanetsLeaderboard.levelName = levelName;
-			UpdateContent ();
+			if (Status == TournamentsStatus.Wait) {
+				SyncManager.GetPlanetsBoardData ((int)levelName);
+			} else {
+				UpdateContent ();
+			}
 		}
 
 		void hideInfo(){
@@ -250,6 +254,8 @@ namespace RC{
 		}
 
 		void updateLeaders(){
+			countOfLeaders = 0;
+			countOfUsedLines = 0;
 			if (CoreDataSocial.PlanetsLeaderboard.AllPlanetsBoard [levelName].Leaders == null)
 				return;
 
@@ -406,6 +412,8 @@ namespace RC{
 		}
 
 		void WaitAction(int levelId) {
+			if (levelId != (int)levelName)
+				return;
 			if (CoreDataSocial.PlanetsLeaderboard.AllPlanetsBoard.ContainsKey (levelName)) {
 				Status = TournamentsStatus.Available;
 			} else {
@@ -414,6 +422,8 @@ namespace RC{
 		}
 
 		void WaitFailedAction(int levelId) {
+			if (levelId != (int)levelName)
+				return;
 			Status = TournamentsStatus.Unavailable;
 		}
 
