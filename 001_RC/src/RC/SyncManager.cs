@@ -822,6 +822,7 @@ namespace RC
 			else
 			{
 				Debug.LogWarning("SyncManager.wwwResponseCallbackMerge : Callback json not contains profile key;");
+				unblockingTheGame();
 				return;
 			}
 
