@@ -62,9 +62,14 @@ namespace RC.UI
         {
             if (gameEvent != null)
             {
-                // The event starts at midnight on DayActivated of the current month; a day that
-                // the month lacks throws.
-                var gameEventStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, gameEvent.DayActivated, 0, 0, 0);
+                // The event starts at midnight on DayActivated of the current month, or of the previous
+                // month while that date is still ahead; a day the month lacks rolls into the next month.
+                var monthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1, 0, 0, 0);
+                var gameEventStart = monthStart.AddDays(gameEvent.DayActivated - 1);
+                if (gameEventStart > DateTime.Now)
+                {
+                    gameEventStart = monthStart.AddMonths(-1).AddDays(gameEvent.DayActivated - 1);
+                }
                 gameEventStart = gameEventStart.Add(gameEvent.Duration);
                 
                 var dateTimeDifference = gameEventStart - DateTime.Now;
