@@ -224,7 +224,7 @@ namespace RC.UI
     /// </summary>
     public void StartAction()
     {
-      wasScale = false;
+      scaleConstructionZone(false);
       foreach (BtnPart btnPart in partButtons.Values)
       {
         if ((Object) btnPart != (Object) null && (Object) btnPart.gameObject != (Object) null)
@@ -443,6 +443,7 @@ namespace RC.UI
       // it or returns it with ReturnPart in hideDndObject.
       roverDataModel.UsePart(btnPart.CurrentPartType);
       dnd = true;
+      tmpPartSlot = null;
       dndObject.SetType(btnPart.CurrentPartType, 0.0f);
       // The proxy starts 30 units above the button and at z -6, so it draws in front of the grid
       // and tray.
@@ -514,6 +515,7 @@ namespace RC.UI
       if (missionParts == GamePartData.UserParts)
       {
         canUseUserParts = true;
+        GamePartData.UserPartsChanged -= new Action<CoreDataShop.PartType>(userPartChanged);
         GamePartData.UserPartsChanged += new Action<CoreDataShop.PartType>(userPartChanged);
       }
       // Static service buttons take the first tray positions, so part buttons are indexed after
@@ -626,11 +628,14 @@ namespace RC.UI
 
     private void scaleConstructionZone(bool needScale)
     {
-      // num is +1 for zooming in and -1 for undoing a zoom, so scale and offset change
-      // symmetrically.
-      int num = 1;
+      // num is +1 for zooming in, -1 for undoing a zoom and 0 when nothing changes, so scale and
+      // offset change symmetrically.
+      int num = 0;
       if (needScale && !wasScale)
+      {
+        num = 1;
         wasScale = true;
+      }
       else if (!needScale && wasScale)
       {
         num = -1;
@@ -688,9 +693,9 @@ namespace RC.UI
         {
           if (!roverDataModel.CanPastePartToSlot(component, dndObject))
           {
-            // A cabin that cannot go into the target slot is restored to its original slot, while
-            // other parts fly back to the tray.
-            if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin)
+            // A cabin from the grid that cannot go into the target slot is restored to its original
+            // slot, while other parts fly back to the tray.
+            if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && (UnityEngine.Object) tmpPartSlot != (UnityEngine.Object) null)
             {
               roverDataModel.PastePartToSlot(tmpPartSlot, dndObject);
               dndObject.Hide();
@@ -715,7 +720,7 @@ namespace RC.UI
             dndObject.Hide();
         }
       }
-      else if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin)
+      else if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && (UnityEngine.Object) tmpPartSlot != (UnityEngine.Object) null)
       {
         roverDataModel.PastePartToSlot(tmpPartSlot, dndObject);
         dndObject.Hide();
