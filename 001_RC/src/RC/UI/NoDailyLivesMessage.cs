@@ -21,6 +21,8 @@ namespace RC.UI {
 
 		private GameMode.IDataOfGameMode data;
 
+		private Vector3 btnPayPosition;
+
 		private static NoDailyLivesMessage instanceCache;
 		private NoDailyLivesMessage() {}
 		public static NoDailyLivesMessage instance {
@@ -31,6 +33,7 @@ namespace RC.UI {
 
         protected override void Awake() {
             base.Awake();
+            btnPayPosition = btnPay.transform.localPosition;
 
             // Only the first instance to wake is kept as the shared instance.
             if (instanceCache == null) {
@@ -55,6 +58,9 @@ namespace RC.UI {
 			if ( !RC.SDK.MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.challengeLives) ) {
 				btnWatchVideo.gameObject.SetActive(false);
 				btnPay.transform.localPosition = new Vector3 (0, btnPay.transform.localPosition.y, btnPay.transform.localPosition.z);
+			} else {
+				btnWatchVideo.gameObject.SetActive(true);
+				btnPay.transform.localPosition = btnPayPosition;
 			}
 
 			updateView ();
@@ -107,10 +113,12 @@ namespace RC.UI {
             if (RC.SDK.MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.challengeLives)) {
                 if (SplashDevMenu.isLogDebugInfo)
                     Debug.Log("NoDailyLivesMessage.ShowAd");
+                RC.SDK.MobMediationSDK.OnAdVideoStarted -= onAdRewardedVideoStarted;
                 RC.SDK.MobMediationSDK.OnAdVideoStarted += onAdRewardedVideoStarted;
                 // Registered for each ad shown and removed by the handler itself once it fires.
                 // The success handler is not removed in OnDisable, so the reward still arrives
                 // after the video start has closed the popup.
+                RC.SDK.MobMediationSDK.OnAdRewardedSuccess -= onAdRewardedVideoResultSuccess;
                 RC.SDK.MobMediationSDK.OnAdRewardedSuccess += onAdRewardedVideoResultSuccess;
                 RC.SDK.MobMediationSDK.ShowRewardedVideo(RC.SDK.AdNetwork.MobMediationManager.ADZones.challengeLives, splashName.ToString());
             }
