@@ -55,9 +55,8 @@ namespace RC.UI
         {
           value += new Vector3(Width/4, Height/2, 0);
         }
-				// Uses the cache directly, so it needs elementTransform or GlobalPosition to have
-				// been read first.
-				elementTransformCache.position = value;
+				// Goes through elementTransform, so the cache is filled on first use.
+				elementTransform.position = value;
 			}
 		}
 
@@ -84,9 +83,9 @@ namespace RC.UI
 
 		public void SetType(CoreDataShop.PartType partType, float rotatePosition = 0f)
 		{
-      // Also reads elementTransformCache without the lazy fill, so the cache must already be set.
+      // Also goes through elementTransform, so the cache is filled on first use.
       // Cabins keep scale 1; all other parts use 1.25.
-      elementTransformCache.localScale = (partType == CoreDataShop.PartType.cabin) ? new Vector3(1f, 1f, 1f) : new Vector3(1.25f, 1.25f, 1.25f);
+      elementTransform.localScale = (partType == CoreDataShop.PartType.cabin) ? new Vector3(1f, 1f, 1f) : new Vector3(1.25f, 1.25f, 1.25f);
 
 			this.rotatePosition = rotatePosition;
 			this.elementTransform.rotation = Quaternion.Euler(new Vector3(0, 0, rotatePosition));
