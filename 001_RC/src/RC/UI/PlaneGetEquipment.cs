@@ -385,8 +385,8 @@ namespace RC.UI
                 return;
             }
 
-            // An ID of 0 is treated as a part card here.
-            if (equipmentID == 0 && CoreDataShop.IsLockedPart(partType))
+            // An ID equal to the part enum value is treated as a part card here.
+            if (equipmentID == (int)partType && CoreDataShop.IsLockedPart(partType))
             {
                 return;
             }
