@@ -41,6 +41,7 @@ namespace RC.UI
 		{
 			base.OnDisable();
 			btnWatchVideo.OnButtonClick -= watchVideo;
+			MobMediationSDK.OnAdRewardedSuccess -= onAdRewardedVideoResultSuccess;
 		}
 
 		private void watchVideo(object sender)
@@ -69,7 +70,8 @@ namespace RC.UI
 			if (MobMediationSDK.IsRewardedVideoAvalible(MobMediationManager.ADZones.stopADS))
 			{
 				// The handler is attached only for this video and removed in the success handler.
-				// If the video never succeeds it stays attached.
+				// If the video never succeeds it stays attached until the popup is disabled.
+				MobMediationSDK.OnAdRewardedSuccess -= onAdRewardedVideoResultSuccess;
 				MobMediationSDK.OnAdRewardedSuccess += onAdRewardedVideoResultSuccess;
 				if (SplashDevMenu.isLogDebugInfo)
 				{
