@@ -321,8 +321,8 @@ namespace RC.UI
 		
 		public void OnEnable(MonoBehaviour monoBehaviour){
 			devMenu = monoBehaviour;
-			// Thumb's original local y is stored in z; onScroll then writes this vector as-is.
-			thumbPosition = new Vector3(0, 0, thumbTransform.localPosition.y);
+			// Thumb's original local y and z are kept; onScroll then writes this vector as-is.
+			thumbPosition = new Vector3(0, thumbTransform.localPosition.y, thumbTransform.localPosition.z);
 			scrollBar.OnDown += onDown;
 			scrollableArea.OnScroll += onScroll;
 			scrollableArea.VisibleAreaLength = CameraConfig.ScreenWidthPerUnits;
