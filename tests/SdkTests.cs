@@ -611,6 +611,7 @@ public class SdkTests : IDisposable
 
             WWWPost second = WWWManager.Instance.NewPOSTRequest("https://sync.example/v2/store/ticker_json");
             Assert.Same(first, second);
+            second.WWWResponseWithError += (post, www, data) => failures++;
             Assert.True(Host.RunUntil(() => failures == 2, 1000));
             Assert.Equal(8, requests);
         }

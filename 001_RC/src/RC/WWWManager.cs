@@ -216,9 +216,10 @@ namespace RC
                 }
 
                 WWWResponseWithError.Invoke(this, www, specialData);
-                // Drops success handlers so they are not carried into the next request that reuses
+                // Drops both handlers so they are not carried into the next request that reuses
                 // this pooled post.
                 WWWResponse = (post, www1, specialData1) => { };
+                WWWResponseWithError = (post, www1, specialData1) => { };
                 WWWManager.SessionCounter -= 1;
                 State = PostState.completed;
 
@@ -232,6 +233,7 @@ namespace RC
                 Debug.Log("WWWPOST.waitForRequest : Request data: " + www.text);
             
             WWWResponse.Invoke(this, www, specialData);
+            WWWResponse = (post, www1, specialData1) => { };
             WWWResponseWithError = (post, www1, specialData1) => { };
             WWWManager.SessionCounter -= 1;
             countOfTry = 0;
