@@ -269,7 +269,10 @@ namespace RC2
                 var levelLockedLevelTask = CoreDataShop.AllLevelsInfo[Level.LevelName.Tournament].UserLevelUnlocked;
                 if (level >= levelLockedLevelTask)
                 {
-                    addInfoOfPlane(tournamentPlane);
+                    if (!infoOfButtos.Contains(tournamentPlane))
+                    {
+                        infoOfButtos.Add(tournamentPlane);
+                    }
                 }
             }
 
