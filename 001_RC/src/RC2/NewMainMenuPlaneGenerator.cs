@@ -486,6 +486,8 @@ namespace RC2 {
 			// Stops every coroutine on this component, both unlocks in progress and the open()
 			// coroutine. The check below then restarts them from the current unlock flags.
 			StopAllCoroutines();
+			isAnyUnlocking = false;
+			scrollManager.isScrollingAllowed = true;
 			Debug.Log("NewMainMenuPlaneGenerator.onPlayerLevelChangedAction : IEAnimateUnlock coroutine stopped");
 			checkForNeededUnlockingAnimation();
 		}
