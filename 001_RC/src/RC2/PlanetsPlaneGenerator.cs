@@ -157,7 +157,7 @@ namespace RC2
 
         private void onEnableSpecialEvent()
         {
-            bool isSpecialEventActiv = CoreData.EventActive("Xmas2016");
+            bool isSpecialEventActiv = CoreData.EventActive("Halloween2016");
 
             // if not special event 
             if (!specialEventLevelInfo) return; 
