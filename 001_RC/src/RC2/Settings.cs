@@ -116,6 +116,7 @@ namespace RC2
 		private void updateMenuAction()
 		{
 			checkActiveADSButton();
+			Positionin();
 		}
 
 		private void btnSynchronizeCreate()
@@ -197,7 +198,7 @@ namespace RC2
 			// The button is hidden for new players still inside the early start-count and
 			// install-hours window, after any purchase receipt or in-app purchase, while the
 			// BlockAd alarm is running, or when interstitials are off or no stop-ads video is
-			// loaded. The button is only ever turned off here, never back on.
+			// loaded. Otherwise the button is shown.
 			if ((CoreData.MainData.CountOfStartingGame <= CoreDataSocial.AdBeforeStartsIteration && CoreData.TimeAfterInstall.TotalHours < CoreDataSocial.AdBeforeHours) || PlayerPrefs.GetInt("TransactionReceiptIndex", 0) > 0 || CoreData.MainData.SeqiAP > 0 || GlobalTimeCounter.AlarmIsActive("BlockAd") || !MobMediationSDK.IsInterstitialActive || !MobMediationSDK.IsRewardedVideoAvalible(RC.SDK.AdNetwork.MobMediationManager.ADZones.stopADS))
 			{
 				if (SplashDevMenu.isLogDebugInfo)
@@ -205,6 +206,10 @@ namespace RC2
 					UnityEngine.Debug.Log("Settings.checkActiveADSButton : TurnOFF ADS button: ");
 				}
 				stopAdsButton.gameObject.SetActive(false);
+			}
+			else
+			{
+				stopAdsButton.gameObject.SetActive(true);
 			}
 		}
 	}
