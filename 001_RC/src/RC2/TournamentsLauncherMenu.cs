@@ -352,6 +352,8 @@ namespace RC2
 
         private void updateLeaders()
         {
+            countOfLeaders = 0;
+            countOfUsedLines = 0;
             if (CoreDataSocial.Tournament.tournamentData.Leaders == null)
                 return;
 
