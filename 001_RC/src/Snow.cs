@@ -90,7 +90,7 @@ public class Snow : MonoBehaviour
             // The child shares this object's layer so physics layer rules treat it the same.
             colliderTransform = new GameObject("Collision").transform;
             colliderTransform.gameObject.layer = gameObject.layer;
-            colliderTransform.parent = transform;
+            colliderTransform.SetParent(transform, false);
         }
 
         var collider = colliderTransform.GetComponent<PolygonCollider2D>();

@@ -24,7 +24,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        internal void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentTransform))
                 return;
