@@ -35,6 +35,7 @@ namespace RC.DataItem.Purchase
                         {
                         // Subscribe before showing so the success callback is already attached
                         // when the reward fires.
+                        MobMediationSDK.OnAdRewardedSuccess -= onAdRewardedVideoResultSuccess;
                         MobMediationSDK.OnAdRewardedSuccess += onAdRewardedVideoResultSuccess;
 
                         MobMediationSDK.ShowRewardedVideo( MobMediationManager.ADZones.storeCrystals, SplashController.SplashNames.SplashCoinShop.ToString() );
