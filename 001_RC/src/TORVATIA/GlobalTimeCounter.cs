@@ -498,6 +498,8 @@ namespace RC {
       if (serverTimeDelta < 0) {
         serverTimeDelta = 0;
         reloadWithValidationTime = true;
+      } else {
+        reloadWithValidationTime = false;
       }
 
       if (SplashDevMenu.isLogDebugInfo) {
