@@ -37,7 +37,7 @@ namespace RC.UI
 
         protected override void OnEnable()
         {
-            if (this.EnableOpenAnimation)
+            if (this.EnableOpenAnimation && contentTransform != null)
             {
                 AnimOpenSplash();
             }
