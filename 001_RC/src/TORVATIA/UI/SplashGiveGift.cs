@@ -72,6 +72,7 @@ namespace RC.UI {
             // closing grants no event gift.
             if (CoreData.gameMode.Id != CoreData.GameModeId.SpecialEvent || CoreData.CurrentLevel == null || CoreData.CurrentLevel.SpecialEvent == null)
             {
+                eventItemCached = null;
                 return;
             }
             configurateSplashContent(CoreData.CurrentLevel.SpecialEvent);
