@@ -57,6 +57,7 @@ public class UFOobject : MonoBehaviour {
             objectParticleSystem.Play();
             followObjectTransform = other.gameObject.transform;
             deltaPositionOY = followObjectTransform.position.y - objectTransform.position.y;
+            startMovePosition = followObjectTransform.position.x;
             // Saves only the y component before overriding global 2D gravity, which affects every
             // 2D body in the scene.
             tmpGravityForce = Physics2D.gravity.y;
