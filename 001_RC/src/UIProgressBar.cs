@@ -129,7 +129,7 @@ public class UIProgressBar : MonoBehaviour
     public void IndicateOverflow()
     {
         // Does not restart while a pulse is running: four yoyo loops of 0.5 s give one 2 s pulse.
-        if (pointerTweener == null || pointerTweener.IsComplete())
+        if (pointerTweener == null || !pointerTweener.IsActive() || pointerTweener.IsComplete())
         {
             pointerTweener = labelTransform.DOScale(1.15f, 0.5f).SetEase(Ease.InOutQuart).SetLoops(4, LoopType.Yoyo).SetAutoKill();
         }
