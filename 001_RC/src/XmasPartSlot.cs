@@ -47,9 +47,9 @@ public class XmasPartSlot : MonoBehaviour
 		iconCollected.SetActive(false);
 		backgroundNormal.SetActive(false);
 		numberOfPart.gameObject.SetActive(false);
-		// num is how many are still missing; only exactly zero shows the collected state.
+		// num is how many are still missing; zero or fewer shows the collected state.
 		int num = count - countOfUserParts;
-		if (num == 0)
+		if (num <= 0)
 		{
 			backgroundCollected.SetActive(true);
 			iconCollected.SetActive(true);
