@@ -202,7 +202,7 @@ public class EconomyTests
         Front(card, "button").GetComponent<tk2dUIItem>().SimulateClick();
     }
 
-    // ---------------------------------------------------------------- 6. wallet and shortfall dialog
+    // ---------------------------------------------------------------- wallet and shortfall dialog
 
     [Fact]
     public void TryBuySpendsWhenAffordableAndTheBalanceIsKept()
@@ -276,7 +276,7 @@ public class EconomyTests
         Assert.False(MessageBox.ShowOffer());
     }
 
-    // ---------------------------------------------------------------- 7. shop
+    // ---------------------------------------------------------------- shop
 
     /// <summary>Cards on sale for coins, a quarter off on their category's discount days, and the base item of each type.</summary>
     [Theory]
@@ -389,7 +389,7 @@ public class EconomyTests
         Assert.Equal(full, CoreDataShop.GetCurrencyPriceOfPart(CoreDataShop.PartType.box_base).Money);
     }
 
-    // ---------------------------------------------------------------- issue 20: the calendar of game events
+    // ---------------------------------------------------------------- the calendar of game events
 
     [Fact]
     public void TodaysEventCountsDownOnTheGameScenesTimerButtonWhoseClickShowsIt()
@@ -421,7 +421,7 @@ public class EconomyTests
         }
     }
 
-    // ---------------------------------------------------------------- 11. upgrade a part
+    // ---------------------------------------------------------------- upgrade a part
 
     [Fact]
     public void UpgradePaysEachStepAndStopsAtTheTopLevel()
@@ -455,7 +455,7 @@ public class EconomyTests
         Assert.Equal(coins, Balance(CurrencyType.COINS));
     }
 
-    // ---------------------------------------------------------------- 20. XP and level-up rewards
+    // ---------------------------------------------------------------- XP and level-up rewards
 
     [Fact]
     public void XpReachesNewLevelsAndTheLevelUpSplashPaysTheirRewardsOnce()
@@ -481,7 +481,7 @@ public class EconomyTests
         Assert.Equal(200 + 300, Balance(CurrencyType.COINS));
     }
 
-    // ---------------------------------------------------------------- issue 5: the config and the purchase family
+    // ---------------------------------------------------------------- the config and the purchase family
 
     [Theory]
     [InlineData(CoreDataShop.PurchaseType.LOTTERY_TICKET, 80, 0)]
@@ -514,7 +514,7 @@ public class EconomyTests
         }
     }
 
-    // ---------------------------------------------------------------- 8. in-app store
+    // ---------------------------------------------------------------- in-app store
 
     /// <summary>Starts the store as ExtentionsInitializer does and waits for the prices.</summary>
     private static void Store()

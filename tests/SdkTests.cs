@@ -69,7 +69,7 @@ public class SdkTests : IDisposable
         return CurrencyManager.GetCurrency(type).Balance;
     }
 
-    // ---- 9. Rewarded and interstitial ads ----
+    // ---- Rewarded and interstitial ads ----
 
     [Theory]
     [InlineData("applovin", true, 1)]
@@ -379,7 +379,7 @@ public class SdkTests : IDisposable
         return (SimpleBtn)splash.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(splash);
     }
 
-    // ---- 28. Analytics records to the Firehose client ----
+    // ---- Analytics records to the Firehose client ----
 
     private static string streamFile()
     {
@@ -435,7 +435,7 @@ public class SdkTests : IDisposable
         Assert.Contains("\"planet_id\":42", delivered());
     }
 
-    // ---- 33. Ticker, jackpot and bigfoot events ----
+    // ---- Ticker, jackpot and bigfoot events ----
 
     [Fact]
     public void JackpotAndBigfootEventsComeBackInTheTickerBar()
@@ -463,7 +463,7 @@ public class SdkTests : IDisposable
         Assert.Contains(player + " hit the jackpot", text.text);
     }
 
-    // ---- 34. Local notifications ----
+    // ---- Local notifications ----
 
     [Fact]
     public void AttemptsNotificationIsReceivedOnlyAfterTheLastRefillAlarm()
@@ -525,7 +525,7 @@ public class SdkTests : IDisposable
         Assert.Contains("\"event\":\"notification\",\"params\":{\"list\":[\"DailyChallengeTimer\"]}", analyticsRecords());
     }
 
-    // ---- 35. The RCTesting server checks, as Unity Test Tools runs them ----
+    // ---- The RCTesting server checks, as Unity Test Tools runs them ----
 
     [Theory]
     [InlineData(typeof(RCTesting.RC_SyncTestingCheckSync))]
