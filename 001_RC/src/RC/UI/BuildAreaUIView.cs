@@ -227,14 +227,14 @@ namespace RC.UI
       scaleConstructionZone(false);
       foreach (BtnPart btnPart in partButtons.Values)
       {
-        if ((Object) btnPart != (Object) null && (Object) btnPart.gameObject != (Object) null)
-          Object.Destroy((Object) btnPart.gameObject);
+        if (btnPart != null && btnPart.gameObject != null)
+          Object.Destroy(btnPart.gameObject);
       }
       partButtons.Clear();
       foreach (BtnPartSlot btnPartSlot in constructionZoneView)
       {
-        if ((Object) btnPartSlot != (Object) null && (Object) btnPartSlot.gameObject != (Object) null)
-          Object.Destroy((Object) btnPartSlot.gameObject);
+        if (btnPartSlot != null && btnPartSlot.gameObject != null)
+          Object.Destroy(btnPartSlot.gameObject);
       }
       generateCoustructionZone();
       partButtonInstantiate(CoreData.gameMode.InitPartBtn());
@@ -250,7 +250,7 @@ namespace RC.UI
     {
       foreach (KeyValuePair<CoreDataShop.PartType, BtnPart> keyValuePair in partButtons)
       {
-        if ((Object) keyValuePair.Value != (Object) null)
+        if (keyValuePair.Value != null)
         {
           keyValuePair.Value.isDown -= new Action<BtnPart>(dndOnElementBtn);
           keyValuePair.Value.isClick -= new Action<BtnPart>(clickOnElementBtn);
@@ -262,7 +262,7 @@ namespace RC.UI
       {
         for (int index2 = 0; index2 < constrZoneWidth; ++index2)
         {
-          if ((Object) constructionZoneView[index1, index2] != (Object) null)
+          if (constructionZoneView[index1, index2] != null)
           {
             constructionZoneView[index1, index2].isDown -= new Action<BtnPartSlot>(clickDownOnSlotBtn);
             constructionZoneView[index1, index2].isClick -= new Action<BtnPartSlot>(clickClickOnSlotBtn);
@@ -276,7 +276,7 @@ namespace RC.UI
       CoreDataShop.NewEquipmentIsActive -= new Action<CoreDataShop.EquipmentPackType, int>(userEquipmentChanged);
       // tk2dUIManager may already be destroyed during scene teardown, so it is checked before
       // unsubscribing.
-      if ((Object) tk2dUIManager.Instance != (Object) null)
+      if (tk2dUIManager.Instance != null)
         tk2dUIManager.Instance.OnAnyPress -= new Action(onAnyPressed);
       MobMediationSDK.OnAdVideoFinished -= new MobMediationSDK.AdVideoFinished(AdInterstitialFinished);
     }
@@ -353,7 +353,7 @@ namespace RC.UI
 
     private void userEquipmentChanged(CoreDataShop.EquipmentPackType type, int equipmentID)
     {
-      if (!((Object) heroIcon != (Object) null))
+      if (heroIcon == null)
         return;
       heroIcon.UpdateSprite();
     }
@@ -362,11 +362,11 @@ namespace RC.UI
     {
       // PosI is the row and PosJ is the column, matching constructionZoneView indices.
       BtnPartSlot partSlot = constructionZoneView[slot.PosI, slot.PosJ];
-      if ((UnityEngine.Object) partSlot == (UnityEngine.Object) null)
+      if (partSlot == null)
         return;
       if (slot.CurrentPartType == CoreDataShop.PartType.None || slot.CurrentPartType == CoreDataShop.PartType.Locked)
       {
-        if (partSlot.CurrentPartType == CoreDataShop.PartType.cabin && (UnityEngine.Object) heroIcon != (UnityEngine.Object) null)
+        if (partSlot.CurrentPartType == CoreDataShop.PartType.cabin && heroIcon != null)
           heroIcon.gameObject.SetActive(false);
         partSlot.ClearType();
         // A Locked slot is cleared like an empty one, but its background is also tinted red.
@@ -379,7 +379,7 @@ namespace RC.UI
         partSlot.SetType(slot.CurrentPartType, slot.GetRotatePosition, !slot.ImageHidden);
         // A cabin spans two cells, with its left half at PosJ-1. The hero icon is attached only
         // when the right half is updated and the cell to its left is also a cabin.
-        if (slot.CurrentPartType != CoreDataShop.PartType.cabin || slot.PosJ - 1 < 0 || (constructionZoneView[slot.PosI, slot.PosJ - 1].CurrentPartType != CoreDataShop.PartType.cabin || !((UnityEngine.Object) heroIcon != (UnityEngine.Object) null)))
+        if (slot.CurrentPartType != CoreDataShop.PartType.cabin || slot.PosJ - 1 < 0 || (constructionZoneView[slot.PosI, slot.PosJ - 1].CurrentPartType != CoreDataShop.PartType.cabin || heroIcon == null))
           return;
         heroIcon.gameObject.SetActive(true);
         heroIcon.SetCocpitSprite(constructionZoneView[slot.PosI, slot.PosJ - 1].Icon);
@@ -417,22 +417,22 @@ namespace RC.UI
       CoreDataShop.PartType key = btnPart.CurrentPartType;
       if (GamePartData.UserParts[key] == 0 || !partButtons.ContainsKey(key))
         return;
-      tk2dCamera component = Camera.main.GetComponent<tk2dCamera>();
-      Transform transform1 = component.transform;
-      Transform transform2 = btnPart.transform;
-      Rect screenExtents = component.ScreenExtents;
-      // num1 and num2 are the right and left world x limits for the button. Between them, a menu
-      // centred on the button fits on screen with its border. The tray is shifted just enough to
-      // bring the button inside that range.
-      float num1 = transform1.position.x + screenExtents.width / 2f - upgradeMenuSplash.Width / 2f - upgradeMenuSplash.Border;
-      float num2 = transform1.position.x - screenExtents.width / 2f + upgradeMenuSplash.Width / 2f + upgradeMenuSplash.Border;
-      if ((double) transform2.position.x < (double) num2)
-        partsZoneTr.localPosition += Vector3.right * (num2 - transform2.position.x);
-      else if ((double) transform2.position.x > (double) num1)
-        partsZoneTr.localPosition += Vector3.right * (num1 - transform2.position.x);
+      tk2dCamera uiCamera = Camera.main.GetComponent<tk2dCamera>();
+      Transform cameraTransform = uiCamera.transform;
+      Transform buttonTransform = btnPart.transform;
+      Rect screenExtents = uiCamera.ScreenExtents;
+      // rightLimit and leftLimit are the right and left world x limits for the button. Between
+      // them, a menu centred on the button fits on screen with its border. The tray is shifted just
+      // enough to bring the button inside that range.
+      float rightLimit = cameraTransform.position.x + screenExtents.width / 2f - upgradeMenuSplash.Width / 2f - upgradeMenuSplash.Border;
+      float leftLimit = cameraTransform.position.x - screenExtents.width / 2f + upgradeMenuSplash.Width / 2f + upgradeMenuSplash.Border;
+      if (buttonTransform.position.x < leftLimit)
+        partsZoneTr.localPosition += Vector3.right * (leftLimit - buttonTransform.position.x);
+      else if (buttonTransform.position.x > rightLimit)
+        partsZoneTr.localPosition += Vector3.right * (rightLimit - buttonTransform.position.x);
       // The menu is centred above the button: half the button height, plus the border, plus half
       // the menu height.
-      Vector2 position = transform2.position + Vector3.up * (btnPart.Height / 2f + btnPart.Border + upgradeMenuSplash.Height / 2f);
+      Vector2 position = buttonTransform.position + Vector3.up * (btnPart.Height / 2f + btnPart.Border + upgradeMenuSplash.Height / 2f);
       upgradeMenuSplash.InitMenu(key, position);
     }
 
@@ -486,11 +486,11 @@ namespace RC.UI
         return;
       SplashController instance = SplashController.Instance;
       SplashBase topSplash = instance.GetTopSplash();
-      if ((UnityEngine.Object) topSplash != (UnityEngine.Object) null)
+      if (topSplash != null)
         Debug.Log("BuildAreaUIView.onAnyPressed : TopSplashName : " + topSplash.name);
       // The menu closes on an outside press only when no other splash is open (except the sync
       // screen) and no tray button is mid-click.
-      if (instance.CountOfOpenedSplases > 1 || (UnityEngine.Object) topSplash != (UnityEngine.Object) null && topSplash.splashName != SplashController.SplashNames.SplashSyncScreen || partButtons.Values.Any<BtnPart>(x => x.IsClicked))
+      if (instance.CountOfOpenedSplases > 1 || topSplash != null && topSplash.splashName != SplashController.SplashNames.SplashSyncScreen || partButtons.Values.Any<BtnPart>(x => x.IsClicked))
         return;
       upgradeMenuSplash.DisableMenu();
       if (scrollablePartZoneController.enabled)
@@ -561,11 +561,11 @@ namespace RC.UI
     {
       // Screen width converted to world units at the current zoom. If the zoomed tray is shorter
       // than this, scrolling is disabled.
-      float num = CameraConfig.ScreenWidth / (CameraConfig.PixelsPerMeter * CameraConfig.CameraZoomFactor);
+      float screenWidthInUnits = CameraConfig.ScreenWidth / (CameraConfig.PixelsPerMeter * CameraConfig.CameraZoomFactor);
       // partZoneLength becomes the zoomed length here, so changePartZonePosition must set the
       // unzoomed value before each call.
       partZoneLength = partZoneLength * (1f + ScalePresets.ZOOM_0_1.x);
-      if ((double) partZoneLength < (double) num)
+      if (partZoneLength < screenWidthInUnits)
       {
         scrollablePartZoneController.enabled = false;
         tutorialSpriteUpdPosition.transform.localPosition = new Vector3(6f, tutorialSpriteUpdPosition.transform.localPosition.y, tutorialSpriteUpdPosition.transform.localPosition.z);
@@ -576,33 +576,33 @@ namespace RC.UI
         scrollablePartZoneController.enabled = true;
         tutorialSpriteUpdPosition.transform.localPosition = new Vector3(8.2f, tutorialSpriteUpdPosition.transform.localPosition.y, tutorialSpriteUpdPosition.transform.localPosition.z);
         tutorialSpriteDnDPosition.transform.localPosition = new Vector3(6f, tutorialSpriteDnDPosition.transform.localPosition.y, tutorialSpriteDnDPosition.transform.localPosition.z);
-        // num2 is the zoomed half button plus border. It is removed from the visible length and
+        // buttonOffset is the zoomed half button plus border. It is removed from the visible length and
         // added to the content offset, so the first button is not clipped.
-        float num2 = (btnPartPref.Width / 2f + btnPartPref.Border) * (1f + ScalePresets.ZOOM_0_1.x);
-        scrollablePartZoneController.VisibleAreaLength = num - num2;
+        float buttonOffset = (btnPartPref.Width / 2f + btnPartPref.Border) * (1f + ScalePresets.ZOOM_0_1.x);
+        scrollablePartZoneController.VisibleAreaLength = screenWidthInUnits - buttonOffset;
         // The extra 0.1 in content length keeps the last button fully reachable at the scroll end.
         scrollablePartZoneController.ContentLength = partZoneLength + 0.1f;
         partZoneControllerAnchor.AnchorPoint = tk2dBaseSprite.Anchor.LowerLeft;
-        trScrollingContentOffset.localPosition = new Vector3(trScrollingContentOffsetLocalPositionX + num2 + 0.4f, trScrollingContentOffset.localPosition.y, trScrollingContentOffset.localPosition.z);
+        trScrollingContentOffset.localPosition = new Vector3(trScrollingContentOffsetLocalPositionX + buttonOffset + 0.4f, trScrollingContentOffset.localPosition.y, trScrollingContentOffset.localPosition.z);
         scrollAreaCollider.size = new Vector3(CameraConfig.CameraZoomFactor * CameraConfig.ScreenWidth / CameraConfig.PixelsPerMeter * 2f, btnPartPref.Height, 0.05f);
       }
     }
 
     private void updatePartBtn(CoreDataShop.PartType partType)
     {
-      int num1 = canUseUserParts ? GamePartData.GetCountOfPart(partType) : missionParts[partType];
+      int countOfParts = canUseUserParts ? GamePartData.GetCountOfPart(partType) : missionParts[partType];
       if (!partButtons.ContainsKey(partType))
       {
         if (!CoreData.gameMode.CanAppendPartBtn)
           return;
         // A new type goes at the next free index after the service buttons and existing buttons.
         // The tray is then resized for one more button.
-        int num2 = partButtons.Count + staticServiceBtns.Length;
-        instantiatePartBtn(partType, num1, num2++);
-        changePartZonePosition(num2);
+        int buttonIndex = partButtons.Count + staticServiceBtns.Length;
+        instantiatePartBtn(partType, countOfParts, buttonIndex++);
+        changePartZonePosition(buttonIndex);
       }
       else
-        partButtons[partType].countOfParts = num1 - roverDataModel.GetCountOfUsedPart(partType);
+        partButtons[partType].countOfParts = countOfParts - roverDataModel.GetCountOfUsedPart(partType);
     }
 
     public void generateCoustructionZone()
@@ -628,23 +628,23 @@ namespace RC.UI
 
     private void scaleConstructionZone(bool needScale)
     {
-      // num is +1 for zooming in, -1 for undoing a zoom and 0 when nothing changes, so scale and
+      // zoomStep is +1 for zooming in, -1 for undoing a zoom and 0 when nothing changes, so scale and
       // offset change symmetrically.
-      int num = 0;
+      int zoomStep = 0;
       if (needScale && !wasScale)
       {
-        num = 1;
+        zoomStep = 1;
         wasScale = true;
       }
       else if (!needScale && wasScale)
       {
-        num = -1;
+        zoomStep = -1;
         wasScale = false;
       }
-      constructionZoneTr.localScale += (float) num * ScalePresets.ZOOM_0_1;
+      constructionZoneTr.localScale += zoomStep * ScalePresets.ZOOM_0_1;
       // Zooming in also lowers the zone by 1.2, and undoing the zoom raises it back.
-      constructionZoneTr.transform.localPosition -= (float) num * new Vector3(0.0f, 1.2f, 0.0f);
-      partsZoneTr.localScale += (float) num * ScalePresets.ZOOM_0_1;
+      constructionZoneTr.transform.localPosition -= zoomStep * new Vector3(0.0f, 1.2f, 0.0f);
+      partsZoneTr.localScale += zoomStep * ScalePresets.ZOOM_0_1;
     }
 
     private void dragAndDropPart()
@@ -683,7 +683,7 @@ namespace RC.UI
       if (Physics.Raycast(Camera.main.ScreenPointToRay(GetMousePosition), out hit, 100f, 32768) && hit.collider.name.Contains(btnPartSlotPref.name))
       {
         BtnPartSlot component = hit.collider.transform.GetComponent<BtnPartSlot>();
-        if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+        if (component == null)
           return;
         if (!CoreData.gameMode.CanDndDrop(component, dndObject))
         {
@@ -695,7 +695,7 @@ namespace RC.UI
           {
             // A cabin from the grid that cannot go into the target slot is restored to its original
             // slot, while other parts fly back to the tray.
-            if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && (UnityEngine.Object) tmpPartSlot != (UnityEngine.Object) null)
+            if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && tmpPartSlot != null)
             {
               roverDataModel.PastePartToSlot(tmpPartSlot, dndObject);
               dndObject.Hide();
@@ -720,7 +720,7 @@ namespace RC.UI
             dndObject.Hide();
         }
       }
-      else if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && (UnityEngine.Object) tmpPartSlot != (UnityEngine.Object) null)
+      else if (dndObject.CurrntPartType == CoreDataShop.PartType.cabin && tmpPartSlot != null)
       {
         roverDataModel.PastePartToSlot(tmpPartSlot, dndObject);
         dndObject.Hide();
