@@ -21,20 +21,20 @@ public class SpecialWheelsSuspensionElement : MonoBehaviour
   {
     // With either point unset, thisTransform is never assigned, and Update exits early for the
     // same reason.
-    if ((UnityEngine.Object) this.point1 == (UnityEngine.Object) null || (UnityEngine.Object) this.point2 == (UnityEngine.Object) null)
+    if (this.point1 == null || this.point2 == null)
       return;
     this.thisTransform = this.gameObject.transform;
   }
 
   private void Start()
   {
-    if ((UnityEngine.Object) this.point1 == (UnityEngine.Object) null || (UnityEngine.Object) this.point2 == (UnityEngine.Object) null)
+    if (this.point1 == null || this.point2 == null)
       return;
   }
 
   private void Update()
   {
-    if ((UnityEngine.Object) this.point1 == (UnityEngine.Object) null || (UnityEngine.Object) this.point2 == (UnityEngine.Object) null)
+    if (this.point1 == null || this.point2 == null)
       return;
     this.pos1 = this.point1.transform.position;
     this.pos2 = this.point2.transform.position;

@@ -34,7 +34,7 @@ namespace RC.CarElement
     /// Starts with an empty handler so it can be invoked without a null check; listeners receive
     /// the GameObject instance ID and the power.
     /// </summary>
-    public static Action<int, float> WheelPowerActive = (Action<int, float>) ((instanceID, power) => {});
+    public static Action<int, float> WheelPowerActive = (instanceID, power) => {};
     private int instanceIDCache = -1;
 
     [SerializeField]
@@ -42,14 +42,14 @@ namespace RC.CarElement
     {
       get
       {
-        float num = 0.0f;
+        float totalAngularVelocity = 0.0f;
         for (int index = 0; index < allWheelJoints.Length; ++index)
         {
           WheelJoint2D wheelJoint2D = allWheelJoints[index];
-          num += ((Joint2D) wheelJoint2D).connectedBody.angularVelocity;
+          totalAngularVelocity += wheelJoint2D.connectedBody.angularVelocity;
         }
         // The mean over all joints: four joints whose bodies each spin at 30 give 30.
-        return num / (float) allWheelJoints.Length;
+        return totalAngularVelocity / allWheelJoints.Length;
       }
     }
 
@@ -95,7 +95,7 @@ namespace RC.CarElement
         this.CurrentWheelPower = this.allWheelJoints[0].jointSpeed;
         foreach (WheelJoint2D allWheelJoint in this.allWheelJoints)
         {
-          if ((UnityEngine.Object) allWheelJoint != (UnityEngine.Object) null)
+          if (allWheelJoint != null)
             allWheelJoint.useMotor = false;
         }
       }
@@ -112,16 +112,16 @@ namespace RC.CarElement
     {
       WheelJoint2D wheelJoint2D = this.allWheelJoints[0];
       // A MaxRPM near zero disables driving, and no fuel is spent.
-      if ((double) Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
+      if (Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
         return;
       float consumption = this.partSPrWheel.Properties.Consumption;
       this.StartCoroutine(this.IEForwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(wheelJoint2D.jointSpeed);
-      float num = Math.Abs(CarBlackBox.exactSpeed);
+      float speed = Math.Abs(CarBlackBox.exactSpeed);
       // Reported power is consumption × |speed| × |joint speed| × 0.01; for example 2 × 10 × 50 ×
       // 0.01 = 10.
-      float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
+      float power = (float) ((double) consumption * (double) speed * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhTrack.WheelPowerActive(this.instanceID, power);
     }
 
@@ -134,20 +134,20 @@ namespace RC.CarElement
       {
         currentWheel = this.allWheelJoints[i];
         JointMotor2D motor = currentWheel.motor;
-        float oZAngularVelocity = ((Joint2D) currentWheel).connectedBody.angularVelocity;
+        float oZAngularVelocity = currentWheel.connectedBody.angularVelocity;
         // Forward drives toward negative angular velocity; the motor engages only while the spin
         // is still above -MaxRPM.
-        if ((double) oZAngularVelocity > -(double) this.partSPrWheel.Properties.MaxRPM)
+        if (oZAngularVelocity > -this.partSPrWheel.Properties.MaxRPM)
         {
           currentWheel.useMotor = true;
           // Acceleration is scaled by 1000 and by the frame time, and the result is added to the
           // current spin, so the target moves away from it by that amount.
-          float num = oZAngularVelocity - this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
+          float motorSpeed = oZAngularVelocity - this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
           motor.maxMotorTorque = this.partSPrWheel.Properties.MaxTorque;
-          motor.motorSpeed = num;
+          motor.motorSpeed = motorSpeed;
           currentWheel.motor = motor;
         }
-        yield return (object) new WaitForFixedUpdate();
+        yield return new WaitForFixedUpdate();
         currentWheel.useMotor = false;
       }
     }
@@ -155,14 +155,14 @@ namespace RC.CarElement
     protected override void SpecialBackAction()
     {
       WheelJoint2D wheelJoint2D = this.allWheelJoints[0];
-      if ((double) Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
+      if (Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
         return;
       float consumption = this.partSPrWheel.Properties.Consumption;
       this.StartCoroutine(this.IEBackwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(wheelJoint2D.jointSpeed);
-      float num = Math.Abs(CarBlackBox.exactSpeed);
-      float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
+      float speed = Math.Abs(CarBlackBox.exactSpeed);
+      float power = (float) ((double) consumption * (double) speed * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhTrack.WheelPowerActive(this.instanceID, power);
     }
 
@@ -171,18 +171,18 @@ namespace RC.CarElement
       for (int i = 0; i < this.allWheelJoints.Length; ++i)
       {
         WheelJoint2D currentWheel = this.allWheelJoints[i];
-        float oZAngularVelocity = ((Joint2D) currentWheel).connectedBody.angularVelocity;
+        float oZAngularVelocity = currentWheel.connectedBody.angularVelocity;
         JointMotor2D motor = currentWheel.motor;
         // Backward mirrors forward: it drives toward positive spin and is capped at +MaxRPM.
-        if ((double) oZAngularVelocity < (double) this.partSPrWheel.Properties.MaxRPM)
+        if (oZAngularVelocity < this.partSPrWheel.Properties.MaxRPM)
         {
           currentWheel.useMotor = true;
-          float num = oZAngularVelocity + this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
+          float motorSpeed = oZAngularVelocity + this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
           motor.maxMotorTorque = this.partSPrWheel.Properties.MaxTorque;
-          motor.motorSpeed = num;
+          motor.motorSpeed = motorSpeed;
           currentWheel.motor = motor;
         }
-        yield return (object) new WaitForFixedUpdate();
+        yield return new WaitForFixedUpdate();
         currentWheel.useMotor = false;
       }
     }

@@ -13,7 +13,7 @@ namespace RC.CarElement
     private const int FIRE_PARTICLE_EMIT = 1;
     [SerializeField]
     private PartSPrTurbo partSPrTurbo;
-    public static Action<int, float> TurboPowerActive = (Action<int, float>) ((instanceID, power) => {});
+    public static Action<int, float> TurboPowerActive = (instanceID, power) => {};
     private int instanceIDCache = -1;
 
     private int instanceID
@@ -37,18 +37,18 @@ namespace RC.CarElement
 
     protected override void SpecialTurboAction()
     {
-      Rigidbody2D component = this.GetComponent<Rigidbody2D>();
-      if ((double) CoreData.CurrentLevel.energy > 0.0)
+      Rigidbody2D body = this.GetComponent<Rigidbody2D>();
+      if (CoreData.CurrentLevel.energy > 0.0)
       {
         this.partSPrTurbo.FireParticle.Emit(1);
         float power = this.partSPrTurbo.Properties.Power;
         // Speed is held at 2 or more, so the force stays bounded near standstill and shrinks as
         // the car speeds up.
-        float num = (double) Mathf.Abs(CarBlackBox.speed) < 2.0 ? 2f : Mathf.Abs(CarBlackBox.speed);
+        float speed = Mathf.Abs(CarBlackBox.speed) < 2.0 ? 2f : Mathf.Abs(CarBlackBox.speed);
         // Force is 60 × power × dt ÷ (speed / 5); for example with power 10, dt 0.02 and speed 10
         // it is 12 along local right.
-        Vector2 vector2 = 60f * Vector2.right * power * Time.fixedDeltaTime / (num / 5f);
-        component.AddRelativeForce(vector2);
+        Vector2 force = 60f * Vector2.right * power * Time.fixedDeltaTime / (speed / 5f);
+        body.AddRelativeForce(force);
       }
       // Fuel is spent and power reported even when energy is empty and no force was applied.
       this.SpendFuel(this.partSPrTurbo.Properties.Consumption);

@@ -22,7 +22,7 @@ namespace RC.CarElement
     [SerializeField]
     private float CurrentWheelPower;
     private Rigidbody2D CachedRigidbody2D;
-    public static Action<int, float> WheelPowerActive = (Action<int, float>) ((instanceID, power) => {});
+    public static Action<int, float> WheelPowerActive = (instanceID, power) => {};
     private int instanceIDCache = -1;
     /// <summary>
     /// These defaults are replaced from the generator's suspension settings on every physics tick.
@@ -57,14 +57,14 @@ namespace RC.CarElement
 
     protected override void LateUpdate()
     {
-      if ((UnityEngine.Object) this.partSPrWheel.AnchorWheelTransform != (UnityEngine.Object) null)
+      if (this.partSPrWheel.AnchorWheelTransform != null)
       {
         // The anchor takes the wheel's x and y, keeps its own z, and has its rotation cleared.
         Vector3 vector3 = new Vector3(this.partSPrWheel.WheelTransform.position.x, this.partSPrWheel.WheelTransform.position.y, this.partSPrWheel.AnchorWheelTransform.position.z);
         this.partSPrWheel.AnchorWheelTransform.position = vector3;
         this.partSPrWheel.AnchorWheelTransform.rotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
       }
-      if (!((UnityEngine.Object) this.partSPrWheel.EngineTransform != (UnityEngine.Object) null))
+      if (this.partSPrWheel.EngineTransform == null)
         return;
       // The engine follows the background with horizontal jitter between -0.1 and SpendFuelTime.
       Vector3 vector3_1 = new Vector3(this.partSPrWheel.BgTransform.position.x + UnityEngine.Random.Range(-0.1f, SpendFuelTime), this.partSPrWheel.BgTransform.position.y, this.partSPrWheel.EngineTransform.position.z);
@@ -80,7 +80,7 @@ namespace RC.CarElement
       if (this.ActiveForward || this.ActiveBack)
         return;
       PartSPhWheel.WheelPowerActive(this.instanceID, 0.0f);
-      if (!((UnityEngine.Object) this.wheelSpring != (UnityEngine.Object) null))
+      if (this.wheelSpring == null)
         return;
       this.CurrentWheelPower = this.wheelSpring.jointSpeed;
       this.wheelSpring.useMotor = false;
@@ -88,14 +88,14 @@ namespace RC.CarElement
 
     protected override void SpecialForwardAction()
     {
-      if ((double) Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
+      if (Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
         return;
       float consumption = this.partSPrWheel.Properties.Consumption;
       this.StartCoroutine(this.IEForwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(this.wheelSpring.jointSpeed);
-      float num = Math.Abs(CarBlackBox.exactSpeed);
-      float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
+      float speed = Math.Abs(CarBlackBox.exactSpeed);
+      float power = (float) ((double) consumption * (double) speed * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhWheel.WheelPowerActive(this.instanceID, power);
     }
 
@@ -104,28 +104,28 @@ namespace RC.CarElement
       float oZAngularVelocity = this.CachedRigidbody2D.angularVelocity;
       JointMotor2D motor = this.wheelSpring.motor;
       // The motor engages only below the RPM cap and is released after one physics step.
-      if ((double) oZAngularVelocity > -(double) this.partSPrWheel.Properties.MaxRPM)
+      if (oZAngularVelocity > -this.partSPrWheel.Properties.MaxRPM)
       {
         this.wheelSpring.useMotor = true;
-        float num = oZAngularVelocity - this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
+        float motorSpeed = oZAngularVelocity - this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
         motor.maxMotorTorque = this.partSPrWheel.Properties.MaxTorque;
-        motor.motorSpeed = num;
+        motor.motorSpeed = motorSpeed;
         this.wheelSpring.motor = motor;
       }
-      yield return (object) new WaitForFixedUpdate();
+      yield return new WaitForFixedUpdate();
       this.wheelSpring.useMotor = false;
     }
 
     protected override void SpecialBackAction()
     {
-      if ((double) Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
+      if (Math.Abs(this.partSPrWheel.Properties.MaxRPM) < 0.00999999977648258)
         return;
       float consumption = this.partSPrWheel.Properties.Consumption;
       this.StartCoroutine(this.IEBackwardAction());
       this.SpendFuel(consumption);
       this.CurrentWheelPower = Math.Abs(this.wheelSpring.jointSpeed);
-      float num = Math.Abs(CarBlackBox.exactSpeed);
-      float power = (float) ((double) consumption * (double) num * (double) this.CurrentWheelPower * 0.00999999977648258);
+      float speed = Math.Abs(CarBlackBox.exactSpeed);
+      float power = (float) ((double) consumption * (double) speed * (double) this.CurrentWheelPower * 0.00999999977648258);
       PartSPhWheel.WheelPowerActive(this.instanceID, power);
     }
 
@@ -133,15 +133,15 @@ namespace RC.CarElement
     {
       float oZAngularVelocity = this.CachedRigidbody2D.angularVelocity;
       JointMotor2D motor = this.wheelSpring.motor;
-      if ((double) oZAngularVelocity < (double) this.partSPrWheel.Properties.MaxRPM)
+      if (oZAngularVelocity < this.partSPrWheel.Properties.MaxRPM)
       {
         this.wheelSpring.useMotor = true;
-        float num = oZAngularVelocity + this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
+        float motorSpeed = oZAngularVelocity + this.partSPrWheel.Properties.Acceleration * 1000f * Time.deltaTime;
         motor.maxMotorTorque = this.partSPrWheel.Properties.MaxTorque;
-        motor.motorSpeed = num;
+        motor.motorSpeed = motorSpeed;
         this.wheelSpring.motor = motor;
       }
-      yield return (object) new WaitForFixedUpdate();
+      yield return new WaitForFixedUpdate();
       this.wheelSpring.useMotor = false;
     }
 
@@ -153,26 +153,26 @@ namespace RC.CarElement
       this.FREE_WHEEL_ZONE_BOTTOM = this.partSPrWheel.SuspensionProperties.FREE_WHEEL_ZONE_BOTTOM;
       this.TOP_WHEEL_POSITION = this.partSPrWheel.SuspensionProperties.TOP_WHEEL_POSITION;
       this.BOTTOM_WHEEL_POSITION = this.partSPrWheel.SuspensionProperties.BOTTOM_WHEEL_POSITION;
-      if ((UnityEngine.Object) this.wheelTransform == (UnityEngine.Object) null || (UnityEngine.Object) this.wheelSpring == (UnityEngine.Object) null || (UnityEngine.Object) this.wheelBgTransform == (UnityEngine.Object) null)
+      if (this.wheelTransform == null || this.wheelSpring == null || this.wheelBgTransform == null)
         return;
       JointSuspension2D suspension = this.wheelSpring.suspension;
       float f = 0.0f;
       // Measures the wheel's vertical offset from the background in local space.
-      float num1 = this.wheelTransform.localPosition.y - this.wheelBgTransform.localPosition.y;
+      float wheelOffset = this.wheelTransform.localPosition.y - this.wheelBgTransform.localPosition.y;
       // Inside the free zone from -0.1 to 0.1 the factor stays 0; above it, 0.3 in the range 0.1
       // to 0.5 gives 0.5 × 4.5 = 2.25 Hz.
-      if ((double) num1 > (double) this.FREE_WHEEL_ZONE_TOP)
-        f = Mathf.InverseLerp(this.FREE_WHEEL_ZONE_TOP, this.TOP_WHEEL_POSITION, num1);
-      else if ((double) num1 < (double) this.FREE_WHEEL_ZONE_BOTTOM)
-        f = Mathf.InverseLerp(this.FREE_WHEEL_ZONE_BOTTOM, this.BOTTOM_WHEEL_POSITION, num1);
-      float num2 = f * this.MAX_SPRING;
-      float num3 = this.MAX_DAMPER;
+      if (wheelOffset > this.FREE_WHEEL_ZONE_TOP)
+        f = Mathf.InverseLerp(this.FREE_WHEEL_ZONE_TOP, this.TOP_WHEEL_POSITION, wheelOffset);
+      else if (wheelOffset < this.FREE_WHEEL_ZONE_BOTTOM)
+        f = Mathf.InverseLerp(this.FREE_WHEEL_ZONE_BOTTOM, this.BOTTOM_WHEEL_POSITION, wheelOffset);
+      float frequency = f * this.MAX_SPRING;
+      float dampingRatio = this.MAX_DAMPER;
       // A zero result keeps the previous frequency, because a frequency of 0 would make the joint
       // rigid.
-      if ((double) num2 != 0.0)
-        suspension.frequency = num2;
+      if (frequency != 0.0)
+        suspension.frequency = frequency;
       // Negative damping is raised to 0.
-      suspension.dampingRatio = (double) num3 < 0.0 ? 0.0f : num3;
+      suspension.dampingRatio = dampingRatio < 0.0 ? 0.0f : dampingRatio;
       suspension.angle = 90f;
       this.wheelSpring.suspension = suspension;
     }
