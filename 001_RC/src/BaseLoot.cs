@@ -377,20 +377,20 @@ public abstract class BaseLoot : MonoBehaviour
         }
         // The cast truncates. For example, 7 coins × CoeffCoins 1.5 = 10.5, which becomes 10. A
         // double-count loot event then doubles it to 20.
-        int num = (int)((float)CoreDataShop.CoinsInDropBox * CoeffCoins);
+        int coins = (int)(CoreDataShop.CoinsInDropBox * CoeffCoins);
         if (GameEventsData.SomeGameEventIsActive)
         {
             GameEvent activeGameEvent = GameEventsData.ActiveGameEvent;
             if (activeGameEvent.CurrentEventTarget == GameEvent.EventTarget.Loots && activeGameEvent.CurrentEventType == GameEvent.EventType.DoubleCount)
             {
-                num *= 2;
+                coins *= 2;
             }
         }
-        CoreData.CurrentLevel.addCoin(num);
-        CoreData.CurrentLevel.totalCoinsCollected += num;
+        CoreData.CurrentLevel.addCoin(coins);
+        CoreData.CurrentLevel.totalCoinsCollected += coins;
         CoreData.CurrentLevel.countOfBox++;
         coinsCoutMesh.gameObject.SetActive(value: true);
-        coinsCoutMesh.text = "+" + TextFormatter.FormatNumber(num);
+        coinsCoutMesh.text = "+" + TextFormatter.FormatNumber(coins);
         coinsCoutMesh.Commit();
         // After the payout the box shows the Money00 sprite.
         icon.SetSprite(67);
@@ -406,17 +406,17 @@ public abstract class BaseLoot : MonoBehaviour
         if (CoreDataShop.LootCoins.ContainsKey(lootTypeCash))
         {
             // For example, 5 × 1.2 = 6, or 12 during a double-count loot event.
-            int num = (int)((float)CoreDataShop.LootCoins[lootTypeCash] * CoeffCoins);
+            int coins = (int)(CoreDataShop.LootCoins[lootTypeCash] * CoeffCoins);
             if (GameEventsData.SomeGameEventIsActive)
             {
                 GameEvent activeGameEvent = GameEventsData.ActiveGameEvent;
                 if (activeGameEvent.CurrentEventTarget == GameEvent.EventTarget.Loots && activeGameEvent.CurrentEventType == GameEvent.EventType.DoubleCount)
                 {
-                    num *= 2;
+                    coins *= 2;
                 }
             }
-            CoreData.CurrentLevel.addCoin(num);
-            CoreData.CurrentLevel.totalCoinsCollected += num;
+            CoreData.CurrentLevel.addCoin(coins);
+            CoreData.CurrentLevel.totalCoinsCollected += coins;
         }
     }
 

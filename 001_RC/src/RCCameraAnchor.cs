@@ -138,9 +138,9 @@ public class RCCameraAnchor : MonoBehaviour
     /// </summary>
     public static void SetVector(ref Vector3 vector, Anchor anchor, float orthoSizeX, float orthoSizeY)
     {
-        Vector3 vector3 = VectorFromAnchor(anchor) - new Vector3(0.5f, 0.5f, 0f);
-        vector.x = vector3.x * orthoSizeX;
-        vector.y = vector3.y * orthoSizeY;
+        Vector3 offset = VectorFromAnchor(anchor) - new Vector3(0.5f, 0.5f, 0f);
+        vector.x = offset.x * orthoSizeX;
+        vector.y = offset.y * orthoSizeY;
 
     }
 }

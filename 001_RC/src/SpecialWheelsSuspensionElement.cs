@@ -38,10 +38,10 @@ public class SpecialWheelsSuspensionElement : MonoBehaviour
       return;
     this.pos1 = this.point1.transform.position;
     this.pos2 = this.point2.transform.position;
-    Vector3 vector3 = (this.pos1 + this.pos2) / 2f;
-    this.thisTransform.position = vector3;
+    Vector3 midpoint = (this.pos1 + this.pos2) / 2f;
+    this.thisTransform.position = midpoint;
     // Changes only the local copy after the position has been set, so zOffset has no effect.
-    vector3.z += this.zOffset;
+    midpoint.z += this.zOffset;
     // The forward axis is testVector and the up axis is the direction between the points.
     this.thisTransform.rotation = Quaternion.LookRotation(this.testVector, this.pos2 - this.pos1);
   }

@@ -59,9 +59,9 @@ namespace RC2
         /// </summary>
         public static Vector3 GetPagePosition(Vector2 page, float z = 0f)
         {
-            var vector3 = new Vector3(CameraConfig.ScreenWidthPerUnits * page.x, CameraConfig.ScreenHeightPerUnits * page.y, z);
-            if (SplashDevMenu.isLogDebugInfo) Debug.Log("Page.GetPagePosition" + PAGE_LOG_CODE + "-43444d) : " + vector3.ToString() + " page: " + page.ToString());
-            return vector3;
+            var position = new Vector3(CameraConfig.ScreenWidthPerUnits * page.x, CameraConfig.ScreenHeightPerUnits * page.y, z);
+            if (SplashDevMenu.isLogDebugInfo) Debug.Log("Page.GetPagePosition" + PAGE_LOG_CODE + "-43444d) : " + position.ToString() + " page: " + page.ToString());
+            return position;
         }
 
         public static void SetPagePosition(Transform anchor, Vector2 page)

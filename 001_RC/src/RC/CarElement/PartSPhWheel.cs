@@ -60,16 +60,16 @@ namespace RC.CarElement
       if (this.partSPrWheel.AnchorWheelTransform != null)
       {
         // The anchor takes the wheel's x and y, keeps its own z, and has its rotation cleared.
-        Vector3 vector3 = new Vector3(this.partSPrWheel.WheelTransform.position.x, this.partSPrWheel.WheelTransform.position.y, this.partSPrWheel.AnchorWheelTransform.position.z);
-        this.partSPrWheel.AnchorWheelTransform.position = vector3;
+        Vector3 anchorPosition = new Vector3(this.partSPrWheel.WheelTransform.position.x, this.partSPrWheel.WheelTransform.position.y, this.partSPrWheel.AnchorWheelTransform.position.z);
+        this.partSPrWheel.AnchorWheelTransform.position = anchorPosition;
         this.partSPrWheel.AnchorWheelTransform.rotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
       }
       if (this.partSPrWheel.EngineTransform == null)
         return;
       // The engine follows the background with horizontal jitter between -0.1 and SpendFuelTime.
-      Vector3 vector3_1 = new Vector3(this.partSPrWheel.BgTransform.position.x + UnityEngine.Random.Range(-0.1f, SpendFuelTime), this.partSPrWheel.BgTransform.position.y, this.partSPrWheel.EngineTransform.position.z);
+      Vector3 enginePosition = new Vector3(this.partSPrWheel.BgTransform.position.x + UnityEngine.Random.Range(-0.1f, SpendFuelTime), this.partSPrWheel.BgTransform.position.y, this.partSPrWheel.EngineTransform.position.z);
       this.partSPrWheel.EngineTransform.rotation = this.partSPrWheel.BgTransform.rotation;
-      this.partSPrWheel.EngineTransform.position = vector3_1;
+      this.partSPrWheel.EngineTransform.position = enginePosition;
     }
 
     protected override void FixedUpdate()

@@ -71,11 +71,11 @@ namespace RC.CarElement
     public override void BuffForSpecialProperties(float buffCoeff)
     {
       // buffCoeff is treated as a percentage, so 20 raises an effect of 5 to 6.
-      float num = 0.01f * buffCoeff;
+      float buffShare = 0.01f * buffCoeff;
       PartSPrBuff.BuffSpecialProperties properties = this.properties;
       // The struct is copied, changed and written back, because changing a property on the
       // returned copy would be lost.
-      properties.BuffEffect = this.properties.BuffEffect + this.properties.BuffEffect * num;
+      properties.BuffEffect = this.properties.BuffEffect + this.properties.BuffEffect * buffShare;
       this.properties = properties;
     }
 

@@ -28,11 +28,11 @@ namespace RC.CarElement
 
     public override void BuffForSpecialProperties(float buffCoeff)
     {
-      float num = 0.01f * buffCoeff;
+      float buffShare = 0.01f * buffCoeff;
       PartSPrGyro.GyroSpecialProperties properties = this.properties;
       // Percent buff, truncated to an integer; a 15% buff on 10 adds 1, giving 11.
-      properties.Max = this.properties.Max + (int) ((float) this.properties.Max * num);
-      properties.Power = this.properties.Power + (int) ((float) this.properties.Power * num);
+      properties.Max = this.properties.Max + (int) (this.properties.Max * buffShare);
+      properties.Power = this.properties.Power + (int) (this.properties.Power * buffShare);
       this.properties = properties;
     }
 

@@ -251,9 +251,9 @@ namespace RC.DataItem
 				return Vector3.zero;
 			}
 
-			var vector3 = (overallCenterOfMass + overallX)/mass;
+			var centerOfMass = (overallCenterOfMass + overallX)/mass;
 
-			return vector3;
+			return centerOfMass;
 		}
 
 

@@ -73,10 +73,10 @@ namespace RC.UI
                 this.CloseSplash();
                 return;
             }
-            bool flag = CurrencyManager.CanBuy(this.crystalsForConversion.Money, this.crystalsForConversion.CurrencyType);
+            bool canBuyCrystals = CurrencyManager.CanBuy(this.crystalsForConversion.Money, this.crystalsForConversion.CurrencyType);
             // Converts directly only when the target is not crystals and the player can afford the
             // crystals. Otherwise it opens the coin shop with the needed crystal amount.
-            if (this.targetCurrencyType != CurrencyType.CRYSTALS && flag)
+            if (this.targetCurrencyType != CurrencyType.CRYSTALS && canBuyCrystals)
             {
                 if (this.onGetCoins != null)
                 {
