@@ -64,15 +64,16 @@ namespace RC.UI
             {
                 // The event starts at midnight on DayActivated of the current month, or of the previous
                 // month while that date is still ahead; a day the month lacks rolls into the next month.
-                var monthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1, 0, 0, 0);
+                var now = DateTime.Now;
+                var monthStart = new DateTime(now.Year, now.Month, 1, 0, 0, 0);
                 var gameEventStart = monthStart.AddDays(gameEvent.DayActivated - 1);
-                if (gameEventStart > DateTime.Now)
+                if (gameEventStart > now)
                 {
                     gameEventStart = monthStart.AddMonths(-1).AddDays(gameEvent.DayActivated - 1);
                 }
                 gameEventStart = gameEventStart.Add(gameEvent.Duration);
                 
-                var dateTimeDifference = gameEventStart - DateTime.Now;
+                var dateTimeDifference = gameEventStart - now;
 
                 // Once the event has ended the button turns itself off.
                 if (dateTimeDifference.TotalSeconds > 0)
