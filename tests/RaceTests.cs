@@ -208,6 +208,21 @@ public class RaceTests
         Assert.Equal(20f, idle.angularVelocity, 3);
     }
 
+    [Fact]
+    public void AWheelBuffIsAPercentageAsOnTheOtherParts()
+    {
+        Run();
+        var wheel = new GameObject("Wheel").AddComponent<PartSPrWheel>();
+        FirstScene.Set(wheel, "properties", new PartSPrWheel.WheelSpecialProperties(100f, 10f, 1f, 50f));
+
+        wheel.BuffForSpecialProperties(20f);
+
+        Assert.Equal(120f, wheel.Properties.MaxRPM, 3);
+        Assert.Equal(12f, wheel.Properties.Acceleration, 3);
+        Assert.Equal(60f, wheel.Properties.MaxTorque, 3);
+        Assert.Equal(1f, wheel.Properties.Consumption, 3);
+    }
+
     [Theory]
     [InlineData(CoreDataShop.PartType.jet, CarController.BtnJetState.Normal)]
     [InlineData(CoreDataShop.PartType.turbine, CarController.BtnJetState.Drop)]

@@ -108,9 +108,9 @@ namespace RC.CarElement
 
         public override void BuffForSpecialProperties(float buffCoeff)
         {
-            // The factor here is 0.1, not the 0.01 the other parts use, so a buff of 10 doubles
-            // the stats (factor 1.0). Consumption is left unbuffed.
-            float buffModif = 0.1f * buffCoeff;
+            // The buff coefficient is a percentage, as for the other parts: a buff of 20 scales the
+            // stats by 1.2. Consumption is left unbuffed.
+            float buffModif = 0.01f * buffCoeff;
             properties.MaxRPM += properties.MaxRPM * buffModif;
             properties.Acceleration += properties.Acceleration * buffModif;
             properties.MaxTorque += properties.MaxTorque * buffModif;
