@@ -56,6 +56,25 @@ public class RaceTests
     }
 
     [Fact]
+    public void AMileageHandlerReadsTheNewMileage()
+    {
+        Host.Fresh();
+        float seen = -1f;
+        EventHandler read = (sender, e) => seen = CoreData.MainData.Mileage;
+        CoreData.MainData.MileageWasChanged += read;
+        try
+        {
+            CoreData.MainData.SetMileage(42);
+        }
+        finally
+        {
+            CoreData.MainData.MileageWasChanged -= read;
+        }
+
+        Assert.Equal(42f, seen);
+    }
+
+    [Fact]
     public void EachFlightAddsToTotalFlyTimeAndTheLongestIsKept()
     {
         LevelParam level = Run();

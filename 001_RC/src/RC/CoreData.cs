@@ -804,10 +804,10 @@ namespace RC
             
             public static void SetMileage(int mileage, System.Object sender = null)
             {
-                // Listeners are notified before the new value is stored, so reading Mileage inside
-                // a handler still returns the old value. Negative input is stored as 0.
-                MileageWasChanged(sender, EventArgs.Empty);
+                // The new value is stored before listeners are notified, so a handler reads it from
+                // Mileage. Negative input is stored as 0.
                 mileageCache = mileage < 0 ? 0 : mileage;
+                MileageWasChanged(sender, EventArgs.Empty);
             }
 
 
