@@ -537,7 +537,7 @@ public class UiTests
     }
 
     /// <summary>Gives a pop-up content whose closing effect shrinks it to nothing over 0.2 s, wired as a scene wires it.</summary>
-    private static Transform ClosingEffect(SplashBase splash)
+    internal static Transform ClosingEffect(SplashBase splash)
     {
         var content = Add<DOEOpeningClosing>(splash.gameObject, "content");
         var shrink = content.gameObject.AddComponent<DOEAnimation>();
@@ -614,5 +614,31 @@ public class UiTests
         {
             TrophyTests.stop(manager);
         }
+    }
+
+    [Fact]
+    public void PagesRefilledWithFewerPagesOpenTheFirstPage()
+    {
+        Host.Fresh();
+        CoreData.gameMode = CoreData.GameModes.Normal;
+        CoreData.CurrentLevel = new LevelParam { levelID = 3 };
+        MetaScene.Camera();
+        var go = new GameObject("PageView");
+        go.SetActive(false);
+        go.AddComponent<TouchScript.Gestures.PanGesture>();
+        go.AddComponent<TouchScript.Gestures.FlickGesture>();
+        var view = go.AddComponent<PageViewController>();
+        MetaScene.Fill(view);
+        var pages = new List<Transform>();
+        for (int i = 0; i < 3; i++)
+            pages.Add(new GameObject("Page" + i).transform);
+        view.SetPagesAreaContent(pages, new Dictionary<RC.Level.Level.LevelName, int> { { (RC.Level.Level.LevelName)3, 2 } });
+        Assert.Equal(2, MetaScene.Get(view, "pagesAreaObjectsPointerCache"));
+
+        view.UpdatePagesAreaContent(pages.Take(1).ToList());
+
+        Assert.Equal(0, MetaScene.Get(view, "pagesAreaObjectsPointerCache"));
+        Assert.Single((List<tk2dSprite>)MetaScene.Get(view, "pageDots"));
+        go.SetActive(false);
     }
 }

@@ -186,6 +186,8 @@ namespace RC
         Destroy( item.gameObject );
       }
       pageDots.Clear();
+      // The old index names a dot that is gone, so the pointer restarts at the first page.
+      pagesAreaObjectsPointerCache = 0;
 
       // Reuses the previous level-position map and resets the pointer through
       // setDefaultConfiguration.
