@@ -275,9 +275,6 @@ public class SplashLotteryPrize : RC.SplashBase
         if (currentGift != null)
         {
             currentGift.PressOk();
-            // The queue is emptied after any press, so only the first gift is ever granted.
-            // nextGift then finds nothing and closes.
-            Clear();
             currentGift = null;
         }
         nextGift();
