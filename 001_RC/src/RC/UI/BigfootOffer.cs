@@ -59,7 +59,8 @@ namespace RC.UI
         // Instantiate window
         static public BigfootOffer Instantiate( Vector3 localPosition, Transform parentTransform = null )
         {
-            // Clones the template and activates it. Returns null while no template has registered.
+            // Clones the template; activating the clone runs its Awake, which hides it until the
+            // caller's OpenSplash. Returns null while no template has registered.
             if ( instanceCache != null )
             {
                 BigfootOffer weekly = GameObject.Instantiate( instanceCache );
@@ -76,8 +77,8 @@ namespace RC.UI
         #region PROTECTED
 
         /// <summary>
-        /// Every copy deactivates itself on Awake. Only the first one becomes the template, and
-        /// clones are shown by Instantiate setting them active again.
+        /// Every copy deactivates itself on Awake. Only the first one becomes the template, and a
+        /// clone made by Instantiate is shown with OpenSplash, as a YesNoMessageBox clone is.
         /// </summary>
         protected override void Awake( )
         {

@@ -26,8 +26,9 @@ namespace RC.UI
         }
 
         /// <summary>
-        /// Clones the first instance seen in Awake and shows the clone; returns null when no
-        /// instance has woken yet.
+        /// Clones the first instance seen in Awake; activating the clone runs its Awake, which hides
+        /// it again, so the caller shows it with OpenSplash. Returns null when no instance has woken
+        /// yet.
         /// </summary>
         public static DailyChallengeOffer Instantiate(Vector3 localPosition, Transform parentTransform = null)
         {
@@ -51,7 +52,7 @@ namespace RC.UI
             {
                 DailyChallengeOffer.instanceCache = base.gameObject.GetComponent<DailyChallengeOffer>();
             }
-            // Starts hidden; it is shown through the splash controller or by Instantiate.
+            // Starts hidden; it is shown through the splash controller (OpenSplash).
             base.gameObject.SetActive(false);
         }
 

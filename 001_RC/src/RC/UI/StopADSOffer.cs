@@ -39,8 +39,8 @@ namespace RC.UI
         }
 
         /// <summary>
-        /// Returns null until some instance has run Awake. The clone is activated, which sets its
-        /// text and hooks its events.
+        /// Returns null until some instance has run Awake. Activating the clone runs its Awake, which
+        /// hides it again; OpenSplash shows it, and OnEnable then sets its text and hooks its events.
         /// </summary>
         public static StopADSOffer Instantiate(Vector3 localPosition, Transform parentTransform = null)
         {
